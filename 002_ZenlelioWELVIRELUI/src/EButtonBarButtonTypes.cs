@@ -1,0 +1,12 @@
+namespace Zenlelio.WELVIREL.UI
+{
+    /// <summary>
+    /// Controls how a button-bar button behaves when it is pressed.
+    /// </summary>
+    public enum EButtonBarButtonTypes
+    {
+        Simple,
+        Toggle,
+        Radio,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Zenlelio.WELVIREL.UI
+{
+  /// <summary>
+  /// Visual emphasis for a wizard button.
+  /// </summary>
+  public enum EUIWizardButtonMode
+  {
+    Default,
+    Highlight,
+    Primary,
+  }
+}

@@ -1,0 +1,18 @@
+using System.Collections;
+using UserInterface.Annotations;
+
+namespace Zenlelio.WELVIREL.UI
+{
+
+    public interface IUIToolBarMenu : IUIToolBarItem
+    {
+
+        /// <summary>
+        /// Null means the menu has no entries.
+        /// </summary>
+        [CanBeNull]
+        IEnumerable ItemsSource { get; }
+
+    } // interface IUIToolBarMenu
+
+} // namespace Zenlelio.WELVIREL.UI

@@ -1,0 +1,14 @@
+namespace Zenlelio.WELVIREL.Suite.Common
+{
+	/// <summary>
+	/// Wibu is the zero member, so an unset value reads as Wibu.
+	/// </summary>
+	public enum LicenseTechnology
+	{
+		/// <summary>
+		/// Includes also Wibu based Licenses like Codemeter, Wibu and ZENLELIO-DONGLE-ETERNAL
+		/// </summary>
+		Wibu,
+		Thales
+	}
+}

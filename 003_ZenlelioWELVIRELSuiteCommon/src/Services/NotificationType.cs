@@ -1,0 +1,7 @@
+namespace Zenlelio.WELVIREL.Suite.Common.Services
+{
+    /// <summary>
+    /// Severity, which selects the icon and color of a notification.
+    /// </summary>
+    public enum NotificationType { Info, Warning, Error, Success }
+}

@@ -1,0 +1,21 @@
+namespace Zenlelio.WELVIREL.Suite.Common
+{
+    /// <summary>
+    /// Software is the zero member, so an unset value means a software installation.
+    /// </summary>
+    public enum SoftwareType
+    {
+        /// <summary>
+        /// A software installation
+        /// </summary>
+        Software,
+        /// <summary>
+        /// A suite installation
+        /// </summary>
+        Suite,
+        /// <summary>
+        /// A driver installation
+        /// </summary>
+        Driver,
+    }
+}

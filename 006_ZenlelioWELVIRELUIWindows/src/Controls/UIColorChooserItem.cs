@@ -1,0 +1,10 @@
+namespace Zenlelio.WELVIREL.UI.Windows.Controls
+{
+	/// <summary>
+	/// Represents a color chooser item.
+	/// </summary>
+	public class UIColorChooserItem : UIBrushChooserItem
+	{
+
+	}
+}

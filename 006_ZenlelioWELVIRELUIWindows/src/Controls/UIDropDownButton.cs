@@ -1,0 +1,101 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Markup;
+
+namespace Zenlelio.WELVIREL.UI.Windows.Controls
+{
+    [DefaultProperty("Items")]
+    [ContentProperty("Items")]
+    public class UIDropDownButton : UIDropDownButtonBase, IUIToolBarDropDownButtonItem
+    {
+        /// <summary>
+        /// The default style key is overridden so this type picks up its own theme style, which
+        /// must supply the combo box template part the base class requires.
+        /// </summary>
+        static UIDropDownButton()
+        {
+            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(UIDropDownButton), new FrameworkPropertyMetadata(typeof(UIDropDownButton)));
+        }
+
+        /// <summary>
+        /// After the base has bound the command, the icon follows the chosen entry; with nothing
+        /// selected the previous icon is left as it is.
+        /// </summary>
+        protected override void SetSelectedItem()
+        {
+            base.SetSelectedItem();
+
+            if (SelectedItem != null)
+            {
+                if (SelectedItem is UIDropDownItem item)
+                {
+                    Icon = item.Icon;
+                }
+                else
+                {
+                    // Entries that are not UIDropDownItem must implement IUIIconItem, or this cast
+                    // throws.
+                    Icon = UIIconBase.Create(((IUIIconItem)SelectedItem).Icon);
+                }
+            }
+        }
+
+        #region public members
+
+        public enum LayerDefault
+        {
+            BgFill,
+            BgStroke,
+            Txt,
+            Arrow,
+            PopUpStroke,
+        }
+
+        public enum Spacing
+        {
+            Height,
+        }
+
+        public override System.Collections.IList Items
+        {
+            get
+            {
+                return base.Items;
+            }
+        }
+
+        #endregion
+
+        #region _IUIHideableItem
+
+        /// <summary>
+        /// Hidden maps to Collapsed, so a hidden button takes no layout space; Hidden visibility
+        /// also reads back as hidden.
+        /// </summary>
+        bool IUIHideableItem.IsHidden
+        {
+            get => Visibility != Visibility.Visible;
+            set => Visibility = value ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        #endregion
+
+        #region _IUIToolBarDropDownButtonItem
+
+        /// <summary>
+        /// This cast succeeds only if Items implements the generic interface; the cached List does,
+        /// and a WPF ItemCollection may not.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (System.Collections.Generic.IEnumerable<IUIDropDownItem>)Items;
+
+        #endregion
+
+        #region _IUIItem
+
+        object IUIItem.ToolTip => ToolTip;
+
+        void IUIItem.set_IsEnabled(bool value) => IsEnabled = value;
+
+        #endregion
+    }
+}

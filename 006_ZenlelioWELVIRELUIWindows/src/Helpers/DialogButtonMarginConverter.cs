@@ -1,0 +1,35 @@
+using System;
+using System.Windows;
+using Zenlelio.WELVIREL.UI.Windows.Dialog.Elements;
+
+namespace Zenlelio.WELVIREL.UI.Windows.Helpers
+{
+    /// <summary>
+    /// Gives the target margin to the trailing button and the default margin to all others.
+    /// </summary>
+    internal class DialogButtonMarginConverter : ItemIndexToThicknessBase<IUIDialogButton>
+    {
+        protected override bool IsVisible(IUIDialogButton item)
+        {
+            return item != null;
+        }
+
+        protected override object ToThickness(object[] values, IUIDialogButton targetItem, System.Windows.Controls.ItemCollection items, Thickness targetThickness, Thickness defaultThickness)
+        {
+            int num = items.IndexOf(targetItem);
+            if (num < 0)
+            {
+                return defaultThickness;
+            }
+            var visibleItems = ItemToThicknessHelper.GetVisibleItems<IUIDialogButton>(items, IsVisible);
+            int num2 = visibleItems.IndexOf(targetItem);
+            // Compares the visible index with the count of all items, so when some items are
+            // hidden, no button reaches this threshold.
+            if (num2 < items.Count - 1)
+            {
+                return defaultThickness;
+            }
+            return targetThickness;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Media;
+using Zenlelio.WELVIREL.UI.Windows.Interfaces;
+
+namespace Zenlelio.WELVIREL.UI.Windows.Helpers
+{
+    /// <summary>
+    /// Exposes DpiHelper.GetDpi through IDpiAccess, so callers depend only on the interface.
+    /// </summary>
+    internal class DpiAccess : IDpiAccess
+    {
+        public DpiScale GetDpi(Visual window)
+        {
+            return DpiHelper.GetDpi(window);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+
+
+namespace Zenlelio.WELVIREL.UI.Windows.Zui
+{
+    internal partial class RDtemplates : ResourceDictionary
+    {
+        /// <summary>
+        /// The constructor is empty: the compiled markup for this partial class fills the resource
+        /// entries, so code added here runs without them.
+        /// </summary>
+        public RDtemplates()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace Zenlelio.WELVIREL.UI.Windows.Zui
+{
+    internal partial class RDuitreeviewstyles : ResourceDictionary
+    {
+        /// <summary>
+        /// The constructor is empty: the compiled markup for this partial class fills the resource
+        /// entries, so code added here runs without them.
+        /// </summary>
+        public RDuitreeviewstyles()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shell;
+
+
+namespace Zenlelio.WELVIREL.UI.Windows.Zui
+{
+    internal partial class RDuiwindowstyles : ResourceDictionary
+    {
+        /// <summary>
+        /// The constructor is empty: the compiled markup for this partial class fills the resource
+        /// entries, so code added here runs without them.
+        /// </summary>
+        public RDuiwindowstyles()
+        {
+        }
+    }
+}

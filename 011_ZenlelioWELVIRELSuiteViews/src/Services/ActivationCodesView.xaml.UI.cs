@@ -1,0 +1,30 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+
+using Zenlelio.WELVIREL.Suite.ApplicationContext;
+using Zenlelio.WELVIREL.Suite.Implementation.Base;
+using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
+
+namespace Zenlelio.WELVIREL.Suite.Views.Services;
+
+/// <summary>
+/// Interaction logic for ActivationCodesView.xaml
+/// </summary>
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), sortOrder: 14)]
+[ExcludeFromCodeCoverage]
+public partial class ActivationCodesView : AutomationUserControl
+{
+    /// <summary>
+    /// Initializes a new instance of the <see cref="ActivationCodesView"/> class.
+    /// </summary>
+    public ActivationCodesView()
+    {
+        // Builds the visual tree from the XAML; it must run before any code that touches named
+        // elements. The sortOrder of 14 places this view before the extended codes view, which
+        // uses 15.
+        InitializeComponent();
+    }
+}

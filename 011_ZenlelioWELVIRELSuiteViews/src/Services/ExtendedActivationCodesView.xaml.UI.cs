@@ -1,0 +1,29 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+
+using Zenlelio.WELVIREL.Suite.ApplicationContext;
+using Zenlelio.WELVIREL.Suite.Implementation.Base;
+using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
+
+namespace Zenlelio.WELVIREL.Suite.Views.Services;
+
+/// <summary>
+/// Interaction logic for ExtendedActivationCodesView.xaml
+/// </summary>
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), sortOrder: 15)]
+[ExcludeFromCodeCoverage]
+public partial class ExtendedActivationCodesView : AutomationUserControl
+{
+    /// <summary>
+    /// Initializes a new instance of the <see cref="ExtendedActivationCodesView"/> class.
+    /// </summary>
+    public ExtendedActivationCodesView()
+    {
+        // Loads the markup for this view. It shares its contract with the plain activation codes
+        // view, and its sortOrder of 15 puts it directly after that one, which uses 14.
+        InitializeComponent();
+    }
+}

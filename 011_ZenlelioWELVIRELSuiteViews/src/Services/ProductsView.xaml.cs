@@ -1,0 +1,23 @@
+using System.Diagnostics.CodeAnalysis;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
+
+namespace Zenlelio.WELVIREL.Suite.Views.Services
+{
+    [ViewExport(typeof(IProductsUIContract), 17)]
+    [ExcludeFromCodeCoverage]
+    public partial class ProductsView
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Exported for the products contract with an extra attribute value of 17.
+        /// </summary>
+        public ProductsView()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,47 @@
+using System.ComponentModel.Composition;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+
+using Microsoft.Extensions.Logging;
+
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI.Windows.Controls;
+using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
+
+#if ASYNC_LOGGING
+using Zenlelio.WELVIREL.Suite.Common.Extensions;
+#endif
+namespace Zenlelio.WELVIREL.Suite.Views.Steps.Settings;
+
+/// <summary>
+/// Interaction logic for GeneralSettingsStepItemView.xaml
+/// </summary>
+[ExcludeFromCodeCoverage]
+#pragma warning disable WPF0041 // Set mutable dependency properties using SetCurrentValue
+ [ViewExport(typeof(IGeneralSettingsStepItemUiContract))]
+ public partial class GeneralSettingsStepItemView : AutomationUserControl
+ {
+ /* Private fields ============================================================================================================= */
+ /// <summary>
+ /// This member is thread-safe.
+ /// </summary>
+ private readonly ILogger<GeneralSettingsStepItemView> _Logger;
+
+ /* Constructors =============================================================================================================== */
+
+ /// <summary>
+ /// Constructor of <see cref="GeneralSettingsStepItemView"/>.
+ /// </summary>
+ [ImportingConstructor]
+ public GeneralSettingsStepItemView
+ (
+ [Import] ILoggerFactory loggerFactory
+ )
+ {
+ InitializeComponent();
+ _Logger = new Logger<GeneralSettingsStepItemView>(loggerFactory);
+ _Logger.LogTrace("View is created");
+ }
+ }
+ #pragma warning restore WPF0041 // Set mutable dependency properties using SetCurrentValue

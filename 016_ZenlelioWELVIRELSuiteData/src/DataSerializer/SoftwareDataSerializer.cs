@@ -1,0 +1,21 @@
+using Microsoft.Extensions.Logging;
+using Zenlelio.WELVIREL.Suite.Common.Services;
+using Zenlelio.WELVIREL.Suite.Contracts.Services;
+
+namespace Zenlelio.WELVIREL.Suite.Data.DataSerializer;
+
+/// <summary>
+/// JSON serializer for SoftwareData using the default settings of DataJsonSerializer.
+/// </summary>
+internal class SoftwareDataSerializer : DataJsonSerializer<SoftwareData>
+{
+    #region Utils
+
+    public SoftwareDataSerializer(IDirectoryServiceContract directoryService, IFileServiceContract fileService, 
+        ILoggerFactory loggerFactory)
+        : base(directoryService, fileService, loggerFactory)
+    {
+    }
+
+    #endregion
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Buffers;
+using Zenlelio.WELVIREL.Suite.Base;
+
+namespace Zenlelio.WELVIREL.Suite.Data;
+
+/// <summary>
+/// Lists are parallel by index: relative path, its split parts and the IFileData parsed from it.
+/// </summary>
+internal interface IParsedDataProcessingPart : IDataProcessingPart
+{
+    IReadOnlyList<String> RelativePathArray { get; }
+    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<IFileData> DataArray { get; }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Zenlelio.WELVIREL.Suite.Base;
+
+namespace Zenlelio.WELVIREL.Suite.Data;
+
+/// <summary>
+/// Lists are parallel by index: relative path, its split parts and the software data loaded from
+/// it.
+/// </summary>
+internal interface ISoftwareDataProcessingPart : IDataProcessingPart
+{
+    IReadOnlyList<String> RelativePathArray { get; }
+    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<SoftwareData> DataArray { get; }
+}

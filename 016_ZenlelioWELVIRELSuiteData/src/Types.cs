@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Zenlelio.WELVIREL.Suite.Data
+{
+    /// <summary>
+    /// Holds the acquired paths, in relative and absolute form, for one processing run.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    internal readonly record struct AcquireDataProcessingPart(
+        IReadOnlyList<string> RelativePathArray,
+        IReadOnlyList<string> AbsolutePathArray) : IAcquireDataProcessingPart;
+
+    /// <summary>
+    /// Holds the configuration records together with their relative paths and the path parts each
+    /// one was split into.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    internal readonly record struct ConfigurationDataProcessingPart(
+        IReadOnlyList<string> RelativePathArray,
+        IReadOnlyList<(string PathPart, string PropertyName, string InstanceID)> RelativePathPartsArray,
+        IReadOnlyList<ConfigurationData> DataArray) : IConfigurationDataProcessingPart;
+
+    /// <summary>
+    /// Holds the same shape as the configuration part, but for dependency records.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    internal readonly record struct DependenciesDataProcessingPart(
+        IReadOnlyList<string> RelativePathArray,
+        IReadOnlyList<(string PathPart, string PropertyName, string InstanceID)> RelativePathPartsArray,
+        IReadOnlyList<DependenciesData> DataArray) : IDependenciesDataProcessingPart;
+}

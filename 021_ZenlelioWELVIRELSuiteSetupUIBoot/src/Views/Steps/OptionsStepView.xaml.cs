@@ -1,0 +1,14 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Views.Steps
+{
+    [ExcludeFromCodeCoverage]
+    public partial class OptionsStepView
+    {
+        public OptionsStepView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
