@@ -19,32 +19,11 @@ namespace Zenlelio.WELVIREL.Suite.ShortcutExecutor
     {
       ProcessStartInfo psi = new ProcessStartInfo(_EXECUTABLE);
 
-      string arguments = "";
-      if (args != null)
+      // Each argument is handed on as one argument, whatever spaces it holds.
+      foreach (string arg in args ?? Array.Empty<string>())
       {
-        // A single argument is passed through unchanged, and no arguments leave the string empty.
-        if (args.Length == 1)
-        {
-          arguments = args[0];
-        }
-        else if (args.Length > 1)
-        {
-          System.Text.StringBuilder sb = new System.Text.StringBuilder();
-          for (int i = 0; i < args.Length; i++)
-          {
-            string arg = args[i];
-            sb.Append(arg);
-            // No trailing separator, so ["a", "b c"] becomes "a b c"; the inner space is not
-            // quoted, so ZQS.exe sees three arguments.
-            if (i < args.Length - 1)
-            {
-              sb.Append(' ');
-            }
-          }
-          arguments = sb.ToString();
-        }
+        psi.ArgumentList.Add(arg);
       }
-      psi.Arguments = arguments;
 
       // The launcher does not wait for the suite and exits right after starting it.
       Process.Start(psi);
