@@ -1,10 +1,5 @@
 namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
 
-/// <summary>
-/// DTO with required data for a OIDC login
-/// </summary>
-public record OpenIdClientOptions(String ResourceBaseAddress, String IdentityProvider, String ClientId, String ClientSecret, Uri RedirectUri, String Scope);
-
 /// <summary>Service to perform Open ID Connect (OIDC) requests.</summary>
 public interface IOpenIdServiceContract
 {

@@ -1,20 +1,6 @@
 namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 /// <summary>
-/// The values start at 1 and are set explicitly, so they can be compared with the numeric system
-/// type the machine reports. Keep them fixed.
-/// </summary>
-public enum ComputerSystemType
-{
-    Workstation = 1,
-    Notebook = 2,
-    MobileWorkstation = 3,
-    Mini = 4,
-    Server = 5,
-    Virtual = 6
-}
-
-/// <summary>
 /// Provides functionality to retrieve system and process information using Windows Management Instrumentation (WMI).
 /// </summary>
 /// <remarks>Implementations of this interface allow access to properties such as manufacturer, model, system type, operating system caption, and BIOS serial number for the local machine.

@@ -1,0 +1,8 @@
+namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
+
+/// <summary>
+/// Represents a license category of a software: its name and display names per culture.
+/// </summary>
+public interface ILicenseCategory : ISoftwareItemName
+{
+}
