@@ -37,7 +37,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
         /// Each entry maps an item id to the quantity to activate. Items that are rejected come
         /// back in InvalidItems, not in LicenseFiles.
         /// </summary>
-        Task<(IReadOnlyList<LicenseFile> LicenseFiles, IReadOnlyList<InvalidItem> InvalidItems)> ActivateAsync(
+        Task<(IReadOnlyList<LicenseFile> Activated, IReadOnlyList<InvalidItem> Invalid)> ActivateAsync(
             IReadOnlyDictionary<string, int> itemIdsWithQuantity,
             LicenseLockCriteria lockCriteria,
             string customDongleValue = "",
@@ -53,9 +53,9 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
             string customDongleValue = "",
             string fnpTrustedStorageRequest = "");
 
-        Task<(IReadOnlyList<LicenseFile> LicenseFiles, IReadOnlyList<InvalidItem> InvalidItems)> ProcessActivationFileAsync(string fileName);
+        Task<(IReadOnlyList<LicenseFile> Licenses, IReadOnlyList<InvalidItem> Invalid)> ProcessActivationFileAsync(string fileName);
 
-        Task<(string ActivationId, string RevocationId, IReadOnlyList<string> PermissionTickets)> RequestPermissionTicketAsync(string activationId);
+        Task<(string permissionTicket, string permissionTicketData, IReadOnlyList<string> permissionTicketList)> RequestPermissionTicketAsync(string activationId);
 
         Task OfflineInstallLicenseStringAsync(bool networkLic, string activatedLicenseString);
 
@@ -65,12 +65,12 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
         /// This overload takes a single permission ticket. The one after it takes a list of
         /// tickets. Both return a single proof and a list of proofs.
         /// </summary>
-        Task<(string ActivationId, string KeyId, string RevokeProof, IReadOnlyList<string> RevokeProofs)> OfflineRevocateAsync(
+        Task<(string version, string productKey, string revokeProof, IReadOnlyList<string> revokeProofs)> OfflineRevocateAsync(
             bool networkLic,
             string permissionTicket,
             string activationId);
 
-        Task<(string ActivationId, string KeyId, string RevokeProof, IReadOnlyList<string> RevokeProofs)> OfflineRevocateAsync(
+        Task<(string version, string productKey, string revokeProof, IReadOnlyList<string> revokeProofs)> OfflineRevocateAsync(
             bool networkLic,
             IReadOnlyList<string> permissionTickets,
             string activationId);
@@ -81,9 +81,9 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
         /// </summary>
         Task SubmitRevocationProofAsync(string activationId, string version, string productKey, string revokeProof, IReadOnlyList<string> revokeProofs);
 
-        Task<(IReadOnlyList<string> AssignedItems, IReadOnlyList<InvalidItem> InvalidItems, string FingerprintSource, IReadOnlyList<(string Vendor, string Algorithm, string Raw)> FingerprintDevices)> AssignFingerprintAsync(IReadOnlyList<string> itemIds);
+        Task<(IReadOnlyList<string> FingerprintItemIds, IReadOnlyList<InvalidItem> InvalidItems, string CustomerId, IReadOnlyList<(string Name, string Version, string ProductKeyId)> Features)> AssignFingerprintAsync(IReadOnlyList<string> itemIds);
 
-        Task<(IReadOnlyList<string> DeassignedItems, IReadOnlyList<InvalidItem> InvalidItems)> DeassignFingerprintAsync(IReadOnlyList<string> itemIds);
+        Task<(IReadOnlyList<string> FingerprintItemIds, IReadOnlyList<InvalidItem> InvalidItems)> DeassignFingerprintAsync(IReadOnlyList<string> itemIds);
 
         Task AddCustomDeviceAsync(string customDeviceId);
 

@@ -182,8 +182,8 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                     // Duplicate license ids collapse into one through the HashSet. SingleOrDefault
                     // then throws if two distinct ids remain, and the catch block reports that as
                     // a failure. For example, {"A","A"} gives "A", while {"A","B"} throws.
-                    var activationIdV1 = result.createdLicenses
-                        .Select(f => f.licenseId)
+                    var activationIdV1 = result.Features
+                        .Select(f => f.ProductKeyId)
                         .ToHashSet()
                         .SingleOrDefault();
 
@@ -193,7 +193,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                         ? null
                         : [activationIdV1];
 
-                    invalidItems = result.invalidItems!;
+                    invalidItems = result.InvalidItems!;
                 }
                 else
                 {

@@ -88,7 +88,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 		/// <summary>
 		/// Additional values of the license product.
 		/// </summary>
-		public IReadOnlyList<(ILocalizationData Key, string Value)> AdditionalValues { get; }
+		public IReadOnlyList<(ILocalizationData DisplayName, string Value)> AdditionalValues { get; }
 
 		/// <summary>
 		/// Gets the name of the license product.

@@ -18,7 +18,6 @@ using IFileServiceContract = Zenlelio.WELVIREL.Suite.Common.Services.IFileServic
 using ISimpleComponentModelServiceContract = Zenlelio.WELVIREL.Suite.Common.Services.ISimpleComponentModelServiceContract;
 using ISuiteDialogServiceContract = Zenlelio.WELVIREL.Suite.Common.Services.ISuiteDialogServiceContract;
 using LoggerExtensions = Zenlelio.WELVIREL.Suite.Common.Helpers.LoggerExtensions;
-using TelemetryLogger = Zenlelio.WELVIREL.Suite.Common.TelemetryLogger;
 
 namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi;
 
@@ -181,7 +180,7 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
         return wrapper.LastCallErrorMessage == null;
     }
 
-    public async Task<(IReadOnlyList<ILicenseProduct> products, IReadOnlyList<string> errors)> GetProductsAsync()
+    public async Task<(IReadOnlyList<ILicenseProduct>, IReadOnlyList<string>)> GetProductsAsync()
     {
         _Logger.LogTrace("Start getting products...");
         var success = true;

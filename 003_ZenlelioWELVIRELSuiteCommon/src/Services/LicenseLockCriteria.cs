@@ -5,12 +5,28 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
     /// </summary>
     public enum LicenseLockCriteria 
     { 
-        Pc, 
-        Mac,
-        Uuid, 
+        PC, 
+        MAC,
+        UUID, 
         Hostname, 
         Dongle, 
         Lease,
+        Undefined,
+        None,
+        Machine,
+        Fingerprint,
+        Hardware,
+        HardwareKey,
+        CustomDongle,
+        DonglePass,
+        ThisPc,
+        Time,
+        Volume,
+        MachineBiosAndVolume,
+        NetworkCount,
+        ProductVersion,
+        UserName,
+        LockOnRemoteSessionLogon,
         Unknown
     }
 }

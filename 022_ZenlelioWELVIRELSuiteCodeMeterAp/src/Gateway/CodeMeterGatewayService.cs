@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading;
 
 using Zenlelio.WELVIREL.Suite.CodeMeterApi.Contracts;
-using Zenlelio.WELVIREL.Suite.CodeMeterApi.Json;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
