@@ -59,7 +59,7 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
                     foreach (var codeMeterServer in servers)
                     {
                         var cmServerHandle = GetHandleSubsystem(codeMeterServer);
-                        var boxInfos = _CodeMeterApi.CmGetBoxes(cmServerHandle);
+                        var boxInfos = _CodeMeterApi.CmGetBoxes(cmServerHandle, CmGetBoxesOption.CM_GET_BOXES_ALL);
                         // Entries with a zero mask or serial are dropped; names take the form
                         // WIBU=3-12345 for mask 3 and serial 12345.
                         var donglesNames = boxInfos.Where(box => box.BoxMask > 0 && box.SerialNumber != 0).Select(
@@ -81,6 +81,8 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
                 catch (Exception ex)
                 {
                     _Logger.LogDebug("CodemeterAPI to monitor Dongle events failed with exception {exception}", ex);
+                    // A failing pass returns at once (no runtime, no subsystem), so wait before the next one instead of spinning.
+                    observerChanceCts.Token.WaitHandle.WaitOne(TimeSpan.FromSeconds(1));
                 }
             } while (observerChanceCts.Token.IsCancellationRequested == false);
         }, observerChanceCts.Token);
