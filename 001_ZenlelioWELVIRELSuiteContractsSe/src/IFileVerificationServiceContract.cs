@@ -8,12 +8,12 @@ namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
 /// </summary>
 public interface IFileVerificationServiceContract
 {
-    Task<(string usedFileName, string usedArguments, FileVerificationResult fileVerificationResult, string details)> GetValidInstallerPathAsync(string basePath, string installationFilesContent);
+    Task<(string fileName, string arguments, FileVerificationResult result, string signerErrorMessage)> GetValidInstallerPathAsync(string basePath, string installationFilesContent);
 
     /// <summary>
     /// installationFilesContent is optional for uninstalling.
     /// </summary>
-    Task<(string usedFileName, string usedArguments, FileVerificationResult verificationResult, string details)> GetValidUninstallerPathAsync(string softwareContent, string dependenciesContent, string installationFilesContent = null);
+    Task<(string fileName, string arguments, FileVerificationResult result, string signerErrorMessage)> GetValidUninstallerPathAsync(string softwareContent, string dependenciesContent, string installationFilesContent = null);
 
-    Task<(string usedFileName, string usedArguments, FileVerificationResult verificationResult, string details)> GetValidToolPathAsync(string toolFileName, string toolArguments);
+    Task<(string fileName, string arguments, FileVerificationResult result, string signerErrorMessage)> GetValidToolPathAsync(string toolFileName, string toolArguments);
 }

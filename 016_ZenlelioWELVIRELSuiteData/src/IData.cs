@@ -6,6 +6,12 @@ using System.Runtime.CompilerServices;
 namespace Zenlelio.WELVIREL.Suite.Data {
 
     /// <summary>
+    /// Marks the data records that the data comparer walks and the models hold.
+    /// </summary>
+    internal interface IData {
+    }
+
+    /// <summary>
     /// Equality is by content: a data comparer lists differences, and no differences means equal.
     /// </summary>
     internal abstract class Data : IData, IEquatable<IData> {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Zenlelio.WELVIREL.Suite.Data
 {
@@ -9,5 +10,13 @@ namespace Zenlelio.WELVIREL.Suite.Data
     internal interface IDataDifferenceChain : IEquatable<IDataDifferenceChain>
     {
         String PropertiesChain { get; }
+    }
+
+    /// <summary>
+    /// The differences of one chain in order from the compared root; PropertiesChain gives them as
+    /// dotted text.
+    /// </summary>
+    internal interface IDataDifferenceChainList : IReadOnlyList<IDataDifference>, IDataDifferenceChain, IEquatable<IDataDifferenceChainList>
+    {
     }
 }

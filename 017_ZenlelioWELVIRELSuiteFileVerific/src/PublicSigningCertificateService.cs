@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Microsoft.Extensions.Logging;
-using Zenlelio.WELVIREL.Suite.Contracts.Constants;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using System.Security.Cryptography.X509Certificates;
 

@@ -99,7 +99,7 @@ internal static class SignedJsonHelpers
             logger.LogInformation("Generated JSON string to validate: {JsonString}", originalWithOnlyTimestampRootObject.ToJsonString(new JsonSerializerOptions { WriteIndented = false }));
 
             // Make the new JSON document object representation canonical.
-            var canonicalCompleteJsonString = JsonHelpers.ToCanonicalJsonString(originalWithOnlyTimestampRootObject, jsonSchemaString, shouldAddMissingProperties: false);
+            var canonicalCompleteJsonString = JsonHelpers.ToCanonicalJsonString(originalWithOnlyTimestampRootObject, jsonSchemaString);
             logger.LogInformation("Canonicalized JSON string to validate: {JsonString}", canonicalCompleteJsonString);
 
             // Pick only certificates which are valid at the signature creation time.

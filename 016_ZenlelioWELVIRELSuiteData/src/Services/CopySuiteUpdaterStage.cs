@@ -53,9 +53,9 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                     (String path, String version, FileVerificationResult verificationResult, String verificationDetails) =
                         await _FileVerificationService.GetValidToolPathAsync(Path.Combine(_SUITE_UPDATER_SOURCE_DIRECTORY, _SUITE_UPDATER), String.Empty);
 
-                    // Anything other than Trusted fails the stage, but State is left at the
+                    // Anything other than Success fails the stage, but State is left at the
                     // running value and no exception is logged.
-                    if (verificationResult != FileVerificationResult.Trusted)
+                    if (verificationResult != FileVerificationResult.Success)
                     {
                         Logger.LogError("Verification if updater failed. {error} {details}", verificationResult, verificationDetails);
 

@@ -485,7 +485,7 @@ internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISof
 
             _Logger.LogInformation("Prevalidating uninstallation for {software}", software.Name);
             var uninstallerData = await _FileVerificationService.GetValidUninstallerPathAsync(xmlContent, dependencies, installationFiles).ConfigureAwait(false);
-            result = uninstallerData.Result;
+            result = uninstallerData.result;
         }
         else
         {
@@ -497,14 +497,14 @@ internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISof
 
             _Logger.LogInformation("Prevalidating installation for {software}", software.Name);
             var installerData = await _FileVerificationService.GetValidInstallerPathAsync(path, installationFiles).ConfigureAwait(false);
-            result = installerData.Result;
+            result = installerData.result;
         }
 
         _Logger.LogInformation("Prevalidation has result: {result}", result);
 
-        // Only FileVerificationResult.NoErrors counts as success. Every other result, including
+        // Only FileVerificationResult.Success counts as success. Every other result, including
         // warnings, returns false.
-        return result == FileVerificationResult.NoErrors;
+        return result == FileVerificationResult.Success;
     }
     /// <summary>
     /// Re-arms a job restored from disk with freshly built stages for the given software, then puts
