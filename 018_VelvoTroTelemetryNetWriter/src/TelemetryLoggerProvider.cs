@@ -87,7 +87,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       // The account name of the current Windows identity is stored here and only anonymised when
       // written to a file.
-      AccountId = (WindowsIdentity.GetCurrent() as ClaimsIdentity).Name;
+      AccountId = OperatingSystem.IsWindows() ? (WindowsIdentity.GetCurrent() as ClaimsIdentity).Name : Environment.UserName;
     }
 
     public void Dispose()
@@ -164,7 +164,7 @@ namespace VelvoTro.TelemetryNetWriter
     {
       long result;
 
-      using(RegistryKey subKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite\Telemetry"))
+      using(RegistryKey subKey = OperatingSystem.IsWindows() ? Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite\Telemetry") : null)
       {
         // The registry value is in megabytes; for example 50 gives 52,428,800 bytes. A missing
         // value becomes -1 and so the default; anything below 20 Mb is raised to the minimum.
