@@ -17,7 +17,8 @@ public enum LicenseProcessingResult
     /// </summary>
     Succeeded,
     Failed,
-    PartiallyFailed
+    PartiallyFailed,
+    PartiallySucceeded = PartiallyFailed
 }
 
 /// <summary>

@@ -53,7 +53,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
             string customDongleValue = "",
             string fnpTrustedStorageRequest = "");
 
-        Task<(IReadOnlyList<LicenseFile> Licenses, IReadOnlyList<InvalidItem> Invalid)> ProcessActivationFileAsync(string fileName);
+        Task<(IReadOnlyList<LicenseFile> ProcessedFiles, IReadOnlyList<InvalidItem> InvalidItems)> ProcessActivationFileAsync(string fileName);
 
         Task<(string permissionTicket, string permissionTicketData, IReadOnlyList<string> permissionTicketList)> RequestPermissionTicketAsync(string activationId);
 

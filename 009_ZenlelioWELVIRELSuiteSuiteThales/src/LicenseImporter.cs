@@ -238,9 +238,9 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
             // No successes gives Failed, all successes gives Succeeded, anything else gives
             // Partially. Because a json file can add several entries (one per embedded license,
             // plus one for invalid items), a file with two good licenses and one invalid item
-            // counts as two successes out of three, which is Partially. An empty ImportFileNames
+            // counts as two successes out of three, which is PartiallySucceeded. An empty ImportFileNames
             // leaves results empty, and zero successes yields Failed.
-            var result = successCount == 0 ? LicenseProcessingResult.Failed : successCount == results.Count ? LicenseProcessingResult.Succeeded : LicenseProcessingResult.Partially;
+            var result = successCount == 0 ? LicenseProcessingResult.Failed : successCount == results.Count ? LicenseProcessingResult.Succeeded : LicenseProcessingResult.PartiallySucceeded;
             // Only entries that carry installed license text are returned. Failures and multi-item
             // json licenses store null content and drop out here. The returned tuple fills Id with
             // the activation id, DisplayName with the dongle id and Content with the license text,

@@ -792,7 +792,7 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
         // give Success, and anything in between gives PartialSuccess.
         return successCount switch
                {
-                   0 => LicenseProcessingResult.Failure, _ when successCount == results.Count => LicenseProcessingResult.Success, _ => LicenseProcessingResult.PartialSuccess
+                   0 => LicenseProcessingResult.Failed, _ when successCount == results.Count => LicenseProcessingResult.Succeeded, _ => LicenseProcessingResult.PartiallySucceeded
                };
     }
 

@@ -367,8 +367,8 @@ internal class ThreadSafeSwlConnectorWrapper : IThreadSafeSwlConnectorWrapper, I
             .Result;
     }
 
-    public async Task<(IReadOnlyList<IThreadSafeSwlConnectorWrapper.LicenseFile> Licenses,
-        IReadOnlyList<IThreadSafeSwlConnectorWrapper.InvalidItem> Invalid)> ProcessActivationFileAsync(string fileName)
+    public async Task<(IReadOnlyList<IThreadSafeSwlConnectorWrapper.LicenseFile> ProcessedFiles,
+        IReadOnlyList<IThreadSafeSwlConnectorWrapper.InvalidItem> InvalidItems)> ProcessActivationFileAsync(string fileName)
     {
         var ret = await SyncFuncCall(async () =>
         {
