@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.UI
         ///     <c>+1</c> if <paramref name="x"/> greater than <paramref name="y"/>.
         ///     <c>0</c> if <paramref name="x"/> is equal to <paramref name="y"/>.
         /// </returns>
-        public static int Compare(float x, float y)
+        public static int Compare(this float x, float y)
         {
             // Boxes both values and uses Single.Equals, so two NaNs count as equal here and return
             // 0.

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Zenlelio.WELVIREL.UI.Wizard;
 
 namespace Zenlelio.WELVIREL.UI
 {

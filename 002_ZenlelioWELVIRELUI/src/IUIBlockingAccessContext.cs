@@ -18,7 +18,7 @@ namespace Zenlelio.WELVIREL.UI
     /// By disposing former diviation are fixed in mind. Due to associations til blocked.
     /// </item>
     /// </list> </summary>
-    internal interface IUIBlockingAccessContext : IDisposable
+    public interface IUIBlockingAccessContext : IDisposable
     {
         /// <summary>
         /// Returns the ManagedThreadId of the caller once it holds the context.

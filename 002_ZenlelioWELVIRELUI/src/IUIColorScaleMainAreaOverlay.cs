@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using UserInterface.Annotations;
-using Zenlelio.WELVIREL.UI.Controls;
+using JetBrains.Annotations;
 
 namespace Zenlelio.WELVIREL.UI
 {

@@ -1,5 +1,3 @@
-using System.Windows.Media;
-using Zenlelio.WELVIREL.UI.Controls;
 
 namespace Zenlelio.WELVIREL.UI
 {

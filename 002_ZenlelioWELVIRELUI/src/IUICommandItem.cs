@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using UserInterface.Annotations;
+using JetBrains.Annotations;
 
 namespace Zenlelio.WELVIREL.UI
 {

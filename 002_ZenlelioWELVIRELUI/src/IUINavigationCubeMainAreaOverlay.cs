@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Numerics;
 using System.Runtime.CompilerServices;
-using UserInterface.Annotations;
+using JetBrains.Annotations;
 using Zenlelio.WELVIREL.UI.Enumerations;
 
 namespace Zenlelio.WELVIREL.UI

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using UserInterface.Annotations;
+using JetBrains.Annotations;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.UI

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UserInterface.Annotations;
+using JetBrains.Annotations;
 using Zenlelio.WELVIREL.UI.Enumerations;
 
 namespace Zenlelio.WELVIREL.UI

@@ -1,5 +1,5 @@
 using System.Collections;
-using UserInterface.Annotations;
+using JetBrains.Annotations;
 
 namespace Zenlelio.WELVIREL.UI
 {

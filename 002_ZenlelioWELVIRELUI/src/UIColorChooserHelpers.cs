@@ -1,4 +1,3 @@
-using System.Windows.Media;
 
 using Zenlelio.WELVIREL.UI.Enumerations;
 

@@ -2,7 +2,6 @@ namespace Zenlelio.WELVIREL.UI {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Zenlelio.WELVIREL.UI.Enumerations;
     using Zenlelio.WELVIREL.UI.Properties;
 
     /// <summary>

@@ -6,11 +6,6 @@ namespace Zenlelio.WELVIREL.UI
 {
 
     /// <summary>
-    /// Reports which property of the synchronization changed.
-    /// </summary>
-    public delegate void UICollectionSynchronizationChangedEventHandler(object sender, string propertyName);
-
-    /// <summary>
     /// Decides how two colliding ticks are handled; the flags tell whether each value was
     /// generated.
     /// </summary>

@@ -25,11 +25,11 @@ namespace Zenlelio.WELVIREL.UI
             : this(type, instruction, null, standardAction) { }
 
         /// <summary>
-        /// The default standard action is ACCEPT only for OK, YES and RETRY. Every other type,
+        /// The default standard action is DEFAULT only for OK, YES and RETRY. Every other type,
         /// including NO and CLOSE, defaults to CANCEL.
         /// </summary>
         public UIMessageBoxButton(EUIMessageBoxButton type, string instruction, string text)
-            : this(type, instruction, text, type == EUIMessageBoxButton.OK || type == EUIMessageBoxButton.YES || type == EUIMessageBoxButton.RETRY ? EUIMessageBoxButtonStandardAction.ACCEPT : EUIMessageBoxButtonStandardAction.CANCEL) { }
+            : this(type, instruction, text, type == EUIMessageBoxButton.OK || type == EUIMessageBoxButton.YES || type == EUIMessageBoxButton.RETRY ? EUIMessageBoxButtonStandardAction.DEFAULT : EUIMessageBoxButtonStandardAction.CANCEL) { }
 
         /// <summary>
         /// Chains to the custom-icon constructor, which sets Type to CUSTOME. Type is then

@@ -1,4 +1,3 @@
-using Zenlelio.WELVIREL.UI.Enumerations;
 
 namespace Zenlelio.WELVIREL.UI
 {

@@ -1,5 +1,4 @@
 using System;
-using Zenlelio.WELVIREL.UI.Enumerations;
 
 namespace Zenlelio.WELVIREL.UI
 {

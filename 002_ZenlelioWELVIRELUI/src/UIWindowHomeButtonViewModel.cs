@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Zenlelio.WELVIREL.UI.Services;
 
 namespace Zenlelio.WELVIREL.UI
 {

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Numerics;
-using Zenlelio.WELVIREL.Tools.Framework.Logging;
 using Zenlelio.WELVIREL.UI.Charts.Enumerations;
 using Zenlelio.WELVIREL.UI.Enumerations;
 

@@ -12,7 +12,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
     /// Read-only view of a point list, optionally filtered by an index list. Minimum and Maximum
     /// are cached and dropped on any change, and every change is raised as a single Reset notice.
     /// </summary>
-    public sealed class UIChartPointsData : IUIChartPointsData, System.Collections.Specialized.INotifyCollectionChanged
+    public sealed class UIChartPointsData : IUIChartPointsData, IEnumerable<UIChartPoint>, System.Collections.Specialized.INotifyCollectionChanged
     {
         #region internal class
 

@@ -228,11 +228,11 @@ namespace Zenlelio.WELVIREL.UI.Charts
 
                     // Disposed series are skipped, so the result may be shorter than Count or the
                     // ids list. Ids with no match are ignored.
-                    ret=_Series.ToList().Where(series => series.IsValid && idsList.Contains(series.Id)).Select(series => series.GetAsPointsData()).ToList();
+                    ret=_Series.ToList().Where(series => series.IsValid && idsList.Contains(series.Id)).Select(series => series.GetAsPointsData()).ToList<IUIChartPointsData>();
                 }
                 else
                 {
-                    ret=_Series.ToList().Where(series => series.IsValid).Select(series => series.GetAsPointsData()).ToList();
+                    ret=_Series.ToList().Where(series => series.IsValid).Select(series => series.GetAsPointsData()).ToList<IUIChartPointsData>();
                 }
 
                 _AccessContext.DissociateThread();

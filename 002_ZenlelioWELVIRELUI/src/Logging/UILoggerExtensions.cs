@@ -179,7 +179,7 @@ namespace Zenlelio.WELVIREL.UI.Logging
 		                        string memberName, string filePath, int lineNumber,
 		                        int managedThreadId = -1)
 		{
-			logger.Log(logLevel, MergeArgs(message, args, memberName, filePath, lineNumber, managedThreadId, out var result), result);
+			logger.Log(logLevel, exception, MergeArgs(message, args, memberName, filePath, lineNumber, managedThreadId, out var result), result);
 		}
 
 		/// <summary>

@@ -1,0 +1,12 @@
+namespace Zenlelio.WELVIREL.UI.Enumerations
+{
+    /// <summary>
+    /// Colouring of table rows.
+    /// </summary>
+    public enum EUITableRowColors
+    {
+        None,
+
+    } // enum EUITableRowColors
+
+} // namespace Zenlelio.WELVIREL.UI.Enumerations

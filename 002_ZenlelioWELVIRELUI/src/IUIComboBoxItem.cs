@@ -1,0 +1,11 @@
+namespace Zenlelio.WELVIREL.UI
+{
+
+    /// <summary>
+    /// An item of a combo box.
+    /// </summary>
+    public interface IUIComboBoxItem : IUIContentItem, IUIItem
+    {
+    } // interface IUIComboBoxItem
+
+} // namespace Zenlelio.WELVIREL.UI
