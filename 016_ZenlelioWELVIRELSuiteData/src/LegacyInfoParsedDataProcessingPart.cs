@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
 using Zenlelio.WELVIREL.Suite.Data.DataParser;
-using Zenlelio.WELVIREL.Suite.Data.Support;
 
 namespace Zenlelio.WELVIREL.Suite.Data;
 

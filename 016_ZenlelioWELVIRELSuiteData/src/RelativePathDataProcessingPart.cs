@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 
-using Zenlelio.WELVIREL.Suite.Data.Support;
 
 namespace Zenlelio.WELVIREL.Suite.Data;
 

@@ -4,18 +4,8 @@ using System.Linq.Expressions;
 
 using Microsoft.Extensions.Logging;
 
-using Zenlelio.WELVIREL.BaseFramework.Common;
-using Zenlelio.WELVIREL.BaseFramework.Common.Diagnostics;
-using Zenlelio.WELVIREL.BaseFramework.Runtime.Extensions;
-using Zenlelio.WELVIREL.BaseFramework.UI.Common;
-using Zenlelio.WELVIREL.BaseFramework.UI.Forms.Diagnostics;
-using Zenlelio.WELVIREL.BaseFramework.UI.Forms.Extensions;
-using Zenlelio.WELVIREL.BaseFramework.UI.Forms.Services;
-using Zenlelio.WELVIREL.Common;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.CommonServices;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
-using Zenlelio.WELVIREL.Suite.Data.ContractServices;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.Data;

@@ -2,9 +2,7 @@ using System.Linq.Expressions;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Extensions;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.UI;
 

@@ -7,9 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Model;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Model;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Zenlelio.WELVIREL.Suite.Data.Services;

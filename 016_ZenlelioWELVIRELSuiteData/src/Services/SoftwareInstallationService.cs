@@ -11,7 +11,6 @@ using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Contracts;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -24,7 +23,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// </summary>
 [Export(typeof(ISoftwareInstallationServiceContract))]
 [Export(typeof(ISoftwareInstallationServiceContractExt))]
-internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISoftwareInstallationServiceContractExt
+internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareInstallationServiceContractExt
 {
     #region Fields
 
