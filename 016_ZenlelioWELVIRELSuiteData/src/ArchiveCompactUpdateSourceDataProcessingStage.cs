@@ -33,7 +33,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             _Logger = new Logger<ArchiveCompactUpdateSourceDataProcessingStage>(loggerFactory);
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> localizationData)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;
             var list = settings.ToList();

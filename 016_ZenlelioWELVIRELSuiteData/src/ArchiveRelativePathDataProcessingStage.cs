@@ -30,7 +30,7 @@ class ArchiveRelativePathDataProcessingStage : BaseRelativePathDataProcessingSta
   /// including the new data processing part containing the archive path, the remaining input parts
   /// and output localization data.
   /// </returns>
-  protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> Errors)> TransformAsyncInt(
+  protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(
     IReadOnlyList<IDataProcessingSetting> settings,
     IReadOnlyList<IDataProcessingPart> parts,
     CancellationToken cancellationToken)

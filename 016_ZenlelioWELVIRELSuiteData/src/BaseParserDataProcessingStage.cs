@@ -24,7 +24,7 @@ internal abstract class BaseParserDataProcessingStage<TParser> : DataProcessingS
 		_LoggerFactory = loggerFactory;
 	}
 
-	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> Messages)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
 	{
 		InternalStatus = DataProcessingStatus.Running;
 

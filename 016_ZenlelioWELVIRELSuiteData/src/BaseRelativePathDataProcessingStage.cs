@@ -23,7 +23,7 @@ abstract class BaseRelativePathDataProcessingStage : DataProcessingStage, IRelat
 
   #region Methods
   /// <inheritdoc/>
-  protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<ILocalizationData> Errors)> SetupAsyncInt(
+  protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(
     IReadOnlyList<IDataProcessingSetting> settings,
     CancellationToken cancellationToken)
   {

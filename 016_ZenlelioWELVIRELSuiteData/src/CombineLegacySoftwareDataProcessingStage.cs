@@ -54,7 +54,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
 		#region Methods
 
-		protected override async Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> Errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+		protected override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
 		{
 			InternalStatus = DataProcessingStatus.Running;
 

@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             _SimpleComponentModelService = simpleComponentModelService;
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> localizationData)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;
             // The single sub-stage is added first, so Stages[0] in GetOutputPartsAsync refers to

@@ -55,7 +55,7 @@ sealed class ConfigurationRelativePathDataProcessingStage : DataProcessingStage,
 #region Methods
 
   /// <inheritdoc/>
-  protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<ILocalizationData> Errors)> SetupAsyncInt(
+  protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(
     IReadOnlyList<IDataProcessingSetting> settings,
     CancellationToken cancellationToken)
   {
@@ -96,7 +96,7 @@ sealed class ConfigurationRelativePathDataProcessingStage : DataProcessingStage,
   /// A task representing the asynchronous operation, containing the result of the transformation,
   /// including the input parts followed by the new part with the relative paths.
   /// </returns>
-  protected override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> Errors)> TransformAsyncInt(
+  protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(
     IReadOnlyList<IDataProcessingSetting> settings,
     IReadOnlyList<IDataProcessingPart> parts,
     CancellationToken cancellationToken)

@@ -29,7 +29,7 @@ internal class EmbeddedResourceRelativePathDataProcessingStage : DataProcessingS
 
 	#region Methods
 
-	protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> DataArray)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
+	protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
 	{
 		InternalStatus = DataProcessingStatus.Initializing;
 
@@ -45,7 +45,7 @@ internal class EmbeddedResourceRelativePathDataProcessingStage : DataProcessingS
 	}
 
 
-	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Part, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> DataArray)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
 	{
 		InternalStatus = DataProcessingStatus.Running;
 

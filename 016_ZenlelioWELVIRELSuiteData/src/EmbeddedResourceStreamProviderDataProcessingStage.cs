@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     {
         private string? _BasePath;
 
-        protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<Base.ILocalizationData>)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
+        protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<Base.ILocalizationData> errors)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;
 
@@ -27,7 +27,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             return await base.SetupAsyncInt(settings, cancellationToken).ConfigureAwait(false);
         }
 
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<Base.ILocalizationData>)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
 

@@ -26,7 +26,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         [ImportingConstructor]
         public FileReleaseNotesDataProcessingStage([Import] ISimpleComponentModelServiceContract simpleComponentModelService) => this._SimpleComponentModelService = simpleComponentModelService;
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<ILocalizationData> LocalizationDataArray)> SetupAsyncInt(
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(
           IReadOnlyList<IDataProcessingSetting> settings,
           CancellationToken cancellationToken)
         {

@@ -30,7 +30,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             _SimpleComponentModelService = simpleComponentModelService;
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> failureData)> SetupAsyncInt(
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(
             IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;

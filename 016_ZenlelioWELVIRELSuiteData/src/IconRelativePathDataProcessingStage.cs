@@ -13,7 +13,7 @@ internal class IconRelativePathDataProcessingStage : BaseRelativePathDataProcess
 {
 	#region Methods
 
-	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Part, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> DataArray)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+	protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
 	{
 		InternalStatus = DataProcessingStatus.Running;
 

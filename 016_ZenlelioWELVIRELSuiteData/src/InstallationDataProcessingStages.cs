@@ -31,7 +31,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             _SimpleComponentModelService = simpleComponentModelService;
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> failureData)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)> SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;
             // The parametrized stage is the only child, which is why the output is read from

@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal class LegacyInfoRelativePathDataProcessingStage : BaseRelativePathDataProcessingStage, ILegacyInfoRelativePathDataProcessingStage
     {
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> localizations)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
             if (!GetSinglePartValue<ISoftwareDataProcessingPart, IReadOnlyList<SoftwareData>>(parts, part => part.DataArray, d => d is not null, out var dataArray, out var dataArrayPart, out var localization))

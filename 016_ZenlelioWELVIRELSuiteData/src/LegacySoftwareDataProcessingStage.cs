@@ -92,7 +92,7 @@ internal class LegacySoftwareDataProcessingStage : DataProcessingStage, ILegacyS
     }
 
     /// <inheritdoc />
-    protected override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> infos)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+    protected override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
     {
         // Any input part that is missing is replaced by an empty one. The sub-stages and the
         // combine stage then always get a full set of inputs, and the error from the lookup is

@@ -16,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal class NoCompactUpdateSourceDataProcessingStage : DataProcessingStage, INoCompactUpdateSourceDataProcessingStage
     {
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> localizationData)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.RanToCompletion;
 

@@ -25,7 +25,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         {
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> LocalizationDataArray)> TransformAsyncInt(
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(
           IReadOnlyList<IDataProcessingSetting> settings,
           IReadOnlyList<IDataProcessingPart> parts,
           CancellationToken cancellationToken)

@@ -100,7 +100,7 @@ abstract class PipelineDataProcessingStage : DataProcessingStage
   /// A task that represents the asynchronous operation, containing the result of the setup,
   /// including the input settings, input parts, output localization data.
   /// </returns>
-  protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<ILocalizationData> Errors)> TransformAsyncInt(
+  protected sealed override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(
     IReadOnlyList<IDataProcessingSetting> settings,
     IReadOnlyList<IDataProcessingPart> parts,
     CancellationToken cancellationToken)

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal class ReleaseNotesRelativePathDataProcessingStage : BaseRelativePathDataProcessingStage, IReleaseNotesRelativePathDataProcessingStage
     {
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> localizations)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
             // Needs exactly one dependencies part with a non-null DataArray; that part also

@@ -12,7 +12,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         /// <summary>
         /// Needs no earlier input: this is the pipeline's first path stage and always succeeds.
         /// </summary>
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> localizations)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
             string filePath = _RelativePathProvider.GetSoftwareIndexFilePath();

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal class SoftwareRelativePathDataProcessingStage : BaseRelativePathDataProcessingStage, ISoftwareRelativePathDataProcessingStage
     {
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> localizations)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
             // Requires exactly one software-index part with non-null Data; otherwise the stage

@@ -29,7 +29,7 @@ internal class StreamProviderToLegacyInfoParsedDataProcessingStage : DataProcess
     }
 
     /// <inheritdoc />
-    protected override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> infos)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+    protected override async Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
     {
         InternalStatus = DataProcessingStatus.Running;
         if (!GetSinglePart<IStreamProviderDataProcessingPart>(parts, out var streamProviderPart, out var error))

@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal class VersionIndexRelativePathDataProcessingStage : BaseRelativePathDataProcessingStage, IVersionIndexRelativePathDataProcessingStage
     {
-        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<IDataProcessingPart> Parts, IReadOnlyList<Base.ILocalizationData> Issues)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        protected sealed override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Running;
 
