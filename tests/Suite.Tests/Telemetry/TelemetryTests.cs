@@ -1,0 +1,123 @@
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
+using VelvoTro.TelemetryNetCommon;
+using VelvoTro.TelemetryNetCommon.Contracts;
+using VelvoTro.TelemetryNetReader;
+using VelvoTro.TelemetryNetWriter;
+using Xunit;
+
+namespace Suite.Tests.Telemetry;
+
+// The writer logs into a folder the test makes; the reader reads that folder and hands each file to
+// a processor that records it.
+public class TelemetryTests
+{
+    private sealed class RecordingProcessor : ITelemetryProcessor
+    {
+        public List<JObject> Files { get; } = new();
+        public void Process(JObject telemetryData) => Files.Add(telemetryData);
+    }
+
+    private static readonly Guid _AppId = Guid.NewGuid();
+
+    // Writes the entries through an ILogger of the provider; disposing the provider closes and zips the file.
+    private static string Write(Action<ILogger, List<IAuthenticatedUserData>> log, params IAuthenticatedUserData[] initialUsers)
+    {
+        string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
+        long until = DateTimeOffset.UtcNow.AddMinutes(5).ToUnixTimeMilliseconds();
+        var users = new List<IAuthenticatedUserData>(initialUsers);
+        var provider = new TelemetryLoggerProvider(dir, TelemetryLoggerProvider.MIN_LOGS_SIZE, _AppId, "1.2.3", null,
+            _ => { lock (users) return Task.FromResult<(long, IReadOnlyList<IAuthenticatedUserData>)>((until, users.ToArray())); });
+        log(provider.CreateLogger("Category"), users);
+        provider.Dispose();
+        return dir;
+    }
+
+    private static List<JObject> Read(string dir, int minutesToWait = 0)
+    {
+        var processor = new RecordingProcessor();
+        ITelemetryReader reader = TelemetryReader.Create(processor, new TelemetryReaderConfiguration(dir, minutesToWait));
+        Task run = reader.RunAsync();
+        Assert.False(run.IsFaulted);
+        reader.StopAsync(TimeSpan.FromSeconds(5)).Wait();
+        return processor.Files;
+    }
+
+    [Fact]
+    public void WrittenEntriesReachTheProcessorAnonymizedAndTheFileIsDeleted()
+    {
+        string dir = Write((logger, _) =>
+        {
+            logger.LogInformation(new EventId(7, "Start"), "Opened {path}", @"C:\Users\me\a.zqs".ToTelemetryString(true));
+            logger.LogDebug("below the level");
+            logger.LogError(new InvalidOperationException("boom"), "Failed");
+        }, new AuthenticatedUserData(0, "me@example.com"));
+        Assert.Single(Directory.GetFiles(dir, "*.zip"));
+        Assert.Empty(Directory.GetFiles(dir, "*.json"));
+
+        JObject file = Assert.Single(Read(dir));
+        Assert.Equal(_AppId.ToString(), (string)file["ApplicationId"]);
+        JObject[] logs = file["Logs"]!.Cast<JObject>().ToArray();
+        Assert.Equal(2, logs.Length);
+        Assert.Equal(7, (int)logs[0]["EventId"]!);
+        Assert.StartsWith("Opened ", (string)logs[0]["Message"]);
+        Assert.DoesNotContain("me", ((string)logs[0]["Message"]!).ToLowerInvariant());
+        Assert.NotEqual("me@example.com", (string)logs[0]["AuthenticatedUserId"]);
+        Assert.Equal("System.InvalidOperationException", (string)logs[1]["ExceptionType"]);
+        Assert.Empty(Directory.GetFiles(dir));
+    }
+
+    [Fact]
+    public void AChangeOfPersonalizationStartsANewFileThatKeepsTheValues()
+    {
+        string dir = Write((logger, users) =>
+        {
+            logger.LogInformation("Opened {path}", "C:\\a.zqs".ToTelemetryString());
+            Thread.Sleep(20);
+            lock (users) users.Add(new AuthenticatedUserData(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "me@example.com", true));
+            Thread.Sleep(20);
+            logger.LogInformation("Opened {path}", "C:\\a.zqs".ToTelemetryString());
+        }, new AuthenticatedUserData(0));
+
+        List<JObject> files = Read(dir);
+        Assert.Equal(2, files.Count);
+        Assert.NotEqual((string)files[0]["SessionId"], (string)files[1]["SessionId"]);
+        JObject personalized = files.Select(file => (JObject)file["Logs"]![0]!).Single(log => (string)log["AuthenticatedUserId"] == "me@example.com");
+        Assert.Equal("Opened C:\\a.zqs", (string)personalized["Message"]);
+    }
+
+    [Fact]
+    public void TooYoungLockedOrUnreadableFilesAreLeftAlone()
+    {
+        string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
+        string json = Path.Combine(dir, "a.json");
+        File.WriteAllText(json, "{ \"Logs\": [ { \"Message\": \"m\" } ] }");
+        File.WriteAllText(Path.Combine(dir, "b.zip"), "no zip");
+        File.WriteAllText(Path.Combine(dir, "c.json"), "{ no json");
+
+        Assert.Empty(Read(dir, 4));
+        using (new FileStream(json, FileMode.Open, FileAccess.Read, FileShare.None))
+            Assert.Empty(Read(dir));
+        Assert.Equal(3, Directory.GetFiles(dir).Length);
+
+        Assert.Single(Read(dir));
+        Assert.False(File.Exists(json));
+    }
+
+    [Fact]
+    public void TheSizeCapDeletesTheOldestWritableFilesOfTheSameApplicationOnly()
+    {
+        string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
+        string[] files = { "app_1_0_a.zip", "app_1_0_b.json", "app_1_0_c.zip", "other_d.zip" };
+        foreach (string file in files)
+        {
+            File.WriteAllBytes(Path.Combine(dir, file), new byte[1000]);
+            Thread.Sleep(50);
+        }
+        new FileInfo(Path.Combine(dir, files[0])).IsReadOnly = true;
+
+        Assert.True(TelemetryLoggerProvider.UpdaterData.CheckLogsSizeAndCleanUp(dir, "app_1_0", 2500));
+        Assert.Equal(new[] { "app_1_0_a.zip", "app_1_0_c.zip", "other_d.zip" }, Directory.GetFiles(dir).Select(Path.GetFileName).Order());
+        Assert.False(TelemetryLoggerProvider.UpdaterData.CheckLogsSizeAndCleanUp(dir, "app_1_0", 500));
+    }
+}
