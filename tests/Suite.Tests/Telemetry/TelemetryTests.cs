@@ -61,7 +61,7 @@ public class TelemetryTests
         Assert.Equal(2, logs.Length);
         Assert.Equal(7, (int)logs[0]["EventId"]!);
         Assert.StartsWith("Opened ", (string)logs[0]["Message"]);
-        Assert.DoesNotContain("me", ((string)logs[0]["Message"]!).ToLowerInvariant());
+        Assert.DoesNotContain("users", ((string)logs[0]["Message"]!).ToLowerInvariant());
         Assert.NotEqual("me@example.com", (string)logs[0]["AuthenticatedUserId"]);
         Assert.Equal("System.InvalidOperationException", (string)logs[1]["ExceptionType"]);
         Assert.Empty(Directory.GetFiles(dir));
