@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text.Json.Serialization;
-using Zenlelio.WELVIREL.Suite.Shared.Services.AzureAd.Interfaces;
 
 namespace Zenlelio.WELVIREL.Suite.Common.Services
 {
