@@ -187,11 +187,19 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
     }
 
     /// <summary>
-    /// Always wraps an empty array, so every instance holds no items.
+    /// Wraps a copy of the given items; the parameterless form wraps an empty array.
     /// </summary>
-    internal class EquatableReadOnlyList<T>() : ReadOnlyCollection<T>([]), IEquatableList<T>
+    internal class EquatableReadOnlyList<T> : ReadOnlyCollection<T>, IEquatableList<T>
         where T : IEquatable<T>
     {
+        public EquatableReadOnlyList() : base([])
+        {
+        }
+
+        public EquatableReadOnlyList(IEnumerable<T> collection) : base([.. collection])
+        {
+        }
+
         /// <summary>
         /// A shared empty instance, so callers need not allocate new empty lists.
         /// </summary>
@@ -203,7 +211,8 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         public bool Equals(IEquatableReadOnlyList<T>? other) => Equals((IEnumerable<T>?)other);
         public bool Equals(EquatableReadOnlyList<T>? other) => Equals((IEnumerable<T>?)other);
         /// <summary>
-        /// Hashes by Count, which is always 0 here.
+        /// Hashes by Count. Equal contents always have equal counts, so this stays consistent with
+        /// Equals.
         /// </summary>
         public override int GetHashCode() => Count;
 

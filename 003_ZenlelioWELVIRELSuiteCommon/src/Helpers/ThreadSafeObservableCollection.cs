@@ -53,6 +53,19 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             : this((IEnumerable<T>?)null, synchronizationContext)
         { }
 
+        /// <summary>
+        /// Starts with a copy of <paramref name="collection"/> (empty when null); notifications are
+        /// posted to <paramref name="synchronizationContext"/> when one is given.
+        /// </summary>
+        public ThreadSafeObservableCollection(IEnumerable<T>? collection, SynchronizationContext? synchronizationContext = null)
+        {
+            _Items = collection is null ? [] : [.. collection];
+            _SynchronizationContext = synchronizationContext;
+            _ItemsLock = new AsyncReaderWriterLock();
+            _BatchGate = new SemaphoreSlim(1, 1);
+            _PendingEvents = [];
+        }
+
         public int Count
         {
             get

@@ -4,7 +4,6 @@ using System.Security;
 using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using VelvoTro.TelemetryNetCommon;
 
 namespace Zenlelio.WELVIREL.Suite.Common.Services;
 
@@ -32,7 +31,7 @@ public static class SettingsServiceHelpers
 
         // A missing value falls back to an empty string, which is not a byte array, so the caller
         // gets an empty SecureString.
-        if (GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUserPassword), string.Empty) is byte[] data)
+        if (GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_USER_PASSWORD, string.Empty) is byte[] data)
         {
             string decryptedData = dataEncryptionService.Decrypt(data);
 
@@ -41,7 +40,7 @@ public static class SettingsServiceHelpers
             if (decryptedData == null)
             {
                 // Migration scenario: data is still encrypted with LocalMachine scope
-                decryptedData = dataEncryptionService.Decrypt(data, useLocalMachineScope: true);
+                decryptedData = dataEncryptionService.Decrypt(data, true);
 
                 // If machine-scoped decryption succeeds, the password is rewritten with
                 // current-user encryption so later reads succeed on the first attempt.
@@ -74,7 +73,7 @@ public static class SettingsServiceHelpers
 
         byte[] encryptedData = dataEncryptionService.Encrypt(password);
 
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUserPassword), encryptedData);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_USER_PASSWORD, encryptedData);
     }
 
     public static ProxySettings GetProxySettings(IRegistryServiceContract registryService)
@@ -85,10 +84,10 @@ public static class SettingsServiceHelpers
         // was stored with a different registry type. Missing values use the defaults shown here.
         ProxySettings proxySettings = new()
         {
-            Type = Enum.Parse<ProxyType>((string)GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyMode), ProxyType.SYSTEM_PROXY.ToString())),
-            Address = (string)GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ManualProxyAddress), string.Empty),
-            Port = (int)GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ManualProxyPort), DEFAULT_PORT),
-            UseProxyAuthentication = bool.Parse((string)GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUseAuthentication), false.ToString(System.Globalization.CultureInfo.InvariantCulture))),
+            Type = Enum.Parse<ProxyType>((string)GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_MODE, ProxyType.SYSTEM_PROXY.ToString())),
+            Address = (string)GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_ADDRESS, string.Empty),
+            Port = (int)GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_PORT, DEFAULT_PORT),
+            UseProxyAuthentication = bool.Parse((string)GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_USE_PROXY_AUTHENTICATION, false.ToString(System.Globalization.CultureInfo.InvariantCulture))),
             ProxyUserName = GetProxyUserName(registryService)
         };
 
@@ -102,25 +101,25 @@ public static class SettingsServiceHelpers
 
         // Each property is written as a separate registry value under the same subkey, and the
         // password is left untouched.
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyMode), value.Type);
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUserName), value.ProxyUserName);
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUseAuthentication), value.UseProxyAuthentication);
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ManualProxyAddress), value.Address);
-        SetSettingInCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ManualProxyPort), value.Port);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_MODE, value.Type);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_USER_NAME, value.ProxyUserName);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_USE_PROXY_AUTHENTICATION, value.UseProxyAuthentication);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_ADDRESS, value.Address);
+        SetSettingInCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_PORT, value.Port);
     }
 
     public static string GetProxyUserName(IRegistryServiceContract registryService)
     {
         ArgumentNullException.ThrowIfNull(registryService);
 
-        return (string)GetSettingFromCurrentUser(registryService, nameof(IUserSettingsService<ISettingObject>.ProxyUserName), string.Empty);
+        return (string)GetSettingFromCurrentUser(registryService, SettingsKeys.CurrentUser.SETTING_PROXY_USER_NAME, string.Empty);
     }
 
     public static bool GetUseLegacyFileVerification(IRegistryServiceContract registryService)
     {
         ArgumentNullException.ThrowIfNull(registryService);
 
-        object value = GetSettingFromLocalMachine(registryService, nameof(IUserSettingsService<ISettingObject>.UseLegacyFileVerification), default);
+        object value = GetSettingFromLocalMachine(registryService, SettingsKeys.LocalMachine.SETTING_USE_LEGACY_FILE_VERIFICATION, default);
 
         // Only a value whose text is exactly "1" enables the flag; a missing value yields false.
         return value?.ToString() == "1";

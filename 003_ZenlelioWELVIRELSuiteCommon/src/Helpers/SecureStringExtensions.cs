@@ -1,0 +1,25 @@
+using System.Security;
+
+namespace Zenlelio.WELVIREL.Suite.Common.Helpers
+{
+    /// <summary>
+    /// Conversion of plain text to a <see cref="SecureString"/>.
+    /// </summary>
+    public static class SecureStringExtensions
+    {
+        /// <summary>
+        /// Copies the text into a new read-only <see cref="SecureString"/>; null gives an empty one.
+        /// </summary>
+        public static SecureString ToSecureString(this string value)
+        {
+            SecureString secureString = new();
+            foreach (char c in value ?? string.Empty)
+            {
+                secureString.AppendChar(c);
+            }
+
+            secureString.MakeReadOnly();
+            return secureString;
+        }
+    }
+}
