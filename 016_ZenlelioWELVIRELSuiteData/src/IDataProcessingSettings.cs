@@ -15,11 +15,5 @@ namespace Zenlelio.WELVIREL.Suite.Data
         Type Type { get; }
     }
 
-    /// <summary>
-    /// Base path against which relative paths are resolved.
-    /// </summary>
-    internal interface IBasePathDataProcessingSetting : IDataProcessingSetting
-    {
-        string BasePath { get; }
-    }
+    // IBasePathDataProcessingSetting is built from its identical copy in IDataProcessingSetting.cs.
 }

@@ -97,7 +97,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
         protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, 
                                  IReadOnlyList<IDataProcessingPart> parts, 
-                                 IReadOnlyList<ILocalizationData> failureData)> TransformAsyncInt(
+                                 IReadOnlyList<ILocalizationData> errors)> TransformAsyncInt(
             IReadOnlyList<IDataProcessingSetting> settings, 
             IReadOnlyList<IDataProcessingPart> parts, 
             CancellationToken cancellationToken)

@@ -33,7 +33,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             _SimpleComponentModelService = simpleComponentModelService;
         }
 
-        protected override Task<(IReadOnlyList<IDataProcessingSetting> Settings, IReadOnlyList<ILocalizationData> LocalizationData)>
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<ILocalizationData> errors)>
             SetupAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken)
         {
             InternalStatus = DataProcessingStatus.Initializing;

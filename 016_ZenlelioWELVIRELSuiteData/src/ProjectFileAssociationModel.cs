@@ -106,7 +106,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     /// wins when the ID matches both. The flag is true only when the resolved executable file
     /// exists.
     /// </summary>
-    public (bool isProductAvailable, ISolution? product, ISolutionConfiguration? configuration) GetProductOrConfiguration()
+    public (bool isProductAvailable, ISolution? solution, ISolutionConfiguration? configuration) GetProductOrConfiguration()
     {
       var softwareList = _RootInternal.SoftwareList
         .Where(s => s.IsInstalled &&

@@ -729,6 +729,11 @@ namespace Zenlelio.WELVIREL.Suite.Data
     public bool IsMinorUpdateAvailable => ParentRoot.SoftwareList.Any(s => s.Name == Name && s.MajorVersion == MajorVersion && s.Version > Version);
     public ISoftware MinorUpdate => IsMinorUpdateAvailable ? ParentRoot.SoftwareList.Where(s => s.Name == Name && s.MajorVersion == MajorVersion).MaxBy(s => s.Version) : null;
     public bool ParallelInstallationAllowed => Data.Software.Software.ParallelInstallationAllowed;
+
+    /// <summary>
+    /// The software runs while a process of one of its solutions' executables runs.
+    /// </summary>
+    public bool GetIsRunning() => _Solutions.ToArray().Any(solution => solution.GetCanCreateStartProcess() && _ProcessService.GetProcessesByExecutable(solution.PathToExecutable).Any());
     /// <summary>
     /// A missing version string gives 0.0. A malformed string throws FormatException from
     /// Version.Parse.

@@ -135,7 +135,7 @@ internal sealed class SolutionConfigurationTemplateModel
             (preset, dataPreset) => preset.Name.Equals(dataPreset.Name, System.StringComparison.InvariantCulture));
     }
 
-    public IReadOnlyList<(ISoftwareLicense license, bool optional)> Licenses { get; private set; }
+    public IReadOnlyList<(ISoftwareLicense License, bool IsVisibleOnEndUser)> Licenses { get; private set; }
 
     public IReadOnlyObservableCollection<ISolutionConfigurationTemplatePreset> Presets => _Presets;
 

@@ -54,7 +54,7 @@ internal sealed class SolutionModel : BaseModel<SolutionDataSet>, ISolutionExt
     /// </summary>
     private int _FavoriteIndex = 200;
 
-    public IReadOnlyCollection<(IReadOnlyCollection<ISoftwareLicense> LicenseCombination, SolutionLicenseType SolutionLicenseType)> LicenseCombinations { get; private set; } = [];
+    public IReadOnlyCollection<(IReadOnlyCollection<ISoftwareLicense> licenses, SolutionLicenseType solutionLicenseType)> LicenseCombinations { get; private set; } = [];
 
     public SolutionModel(ISoftwareExt parentSoftware, IMainThreadServiceContract mainThreadService, ILicenseServiceContract licenseService, IFileServiceContract fileService, ISettingsServiceContract settingsService, IProcessServiceContract processService, IUIWeakEventListenerServiceExt weakEventListenerService, ITelemetryLoggerFactory telemetryLoggerFactory, ILoggerFactory loggerFactory)
     {

@@ -18,7 +18,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [ExcludeFromCodeCoverage]
     internal readonly record struct ConfigurationDataProcessingPart(
         IReadOnlyList<string> RelativePathArray,
-        IReadOnlyList<(string PathPart, string PropertyName, string InstanceID)> RelativePathPartsArray,
+        IReadOnlyList<(string Parent, string Name, string Revision)> RelativePathPartsArray,
         IReadOnlyList<ConfigurationData> DataArray) : IConfigurationDataProcessingPart;
 
     /// <summary>
@@ -27,6 +27,6 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [ExcludeFromCodeCoverage]
     internal readonly record struct DependenciesDataProcessingPart(
         IReadOnlyList<string> RelativePathArray,
-        IReadOnlyList<(string PathPart, string PropertyName, string InstanceID)> RelativePathPartsArray,
+        IReadOnlyList<(string FilesystemRootFullPath, string FilubeFileRelativePath, string FilubeFileType)> RelativePathPartsArray,
         IReadOnlyList<DependenciesData> DataArray) : IDependenciesDataProcessingPart;
 }

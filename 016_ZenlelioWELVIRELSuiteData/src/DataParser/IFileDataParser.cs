@@ -9,6 +9,6 @@ namespace Zenlelio.WELVIREL.Suite.Data.DataParser
         /// <summary>
         /// Data is null when parsing fails; localizationData then carries the message.
         /// </summary>
-        Task<(IFileData? data, ILocalizationData localizationData)> ParseAsync(String fileRelativePath);
+        Task<(IFileData Data, ILocalizationData? Error)> ParseAsync(String fileRelativePath);
     }
 }

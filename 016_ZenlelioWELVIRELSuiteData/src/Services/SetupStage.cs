@@ -16,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Runs a product's installer through an installation job and maps the job result onto the stage
 /// state. Starts in NotInstalled.
 /// </summary>
-internal class SetupStage : InstallationStage<SetupStage>
+internal class SetupStage : InstallationStage<SetupStage>, IInstallationStage
 {
     private readonly ISoftwareExt _Software;
     private readonly IEnvironmentServiceContract _EnvironmentService;

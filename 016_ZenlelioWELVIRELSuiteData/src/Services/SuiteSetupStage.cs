@@ -19,7 +19,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Hands the self-update to a separate updater process. That process is expected to close this
 /// instance, so every path that reaches the end of the delegate reports Error.
 /// </summary>
-internal class SuiteSetupStage : InstallationStage<SetupStage>
+internal class SuiteSetupStage : InstallationStage<SetupStage>, IInstallationStage
 {
     /// <summary>
     /// Milliseconds, so 60000 is one minute to wait for the updater before the stage gives up.

@@ -14,7 +14,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Removes the updater's folder after a self-update and clears the stored updater path.
 /// </summary>
 [Serializable]
-internal class SuiteUpdaterCleanupStage : InstallationStage<SuiteUpdaterCleanupStage>
+internal class SuiteUpdaterCleanupStage : InstallationStage<SuiteUpdaterCleanupStage>, IInstallationStage
 {
     private readonly ISettingsServiceContract _SettingsService;
     private readonly IDirectoryServiceContract _DirectoryService;

@@ -16,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// product is still registered as installed.
 /// </summary>
 [Serializable]
-internal class UninstallCleanupStage : InstallationStage<UninstallCleanupStage>
+internal class UninstallCleanupStage : InstallationStage<UninstallCleanupStage>, IInstallationStage
 {
     private readonly IDirectoryServiceContract _DirectoryService;
     private readonly IFileServiceContract _FileService;
