@@ -18,7 +18,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
     /// Returns the named color if set; otherwise the ARGB values are mapped to a named color, which
     /// may give null.
     /// </summary>
-    public static Enumerations.EUIColors? ToUIColor(this UIColorData data) => data.Color ?? Color.FromArgb(data.A, data.R, data.G, data.B).GetAsEUIColors();
+    public static UI.Enumerations.EUIColors? ToUIColor(this UIColorData data) => data.Color ?? Color.FromArgb(data.A, data.R, data.G, data.B).GetAsEUIColors();
 
     public static UIGradientStopData ToUIGradientStopData(this GradientStop stop) => new UIGradientStopData(ToUIColorData(stop.Color), stop.Offset);
     public static GradientStop ToGradientStop(this UIGradientStopData data) => new GradientStop(ToColor(data.Color), data.Offset);

@@ -1,4 +1,3 @@
-using Zenlelio.WELVIREL.UI.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,5 @@
 using System.Windows;
+using Zenlelio.WELVIREL.UI.Windows.Helpers;
 
 namespace Zenlelio.WELVIREL.UI.Windows
 {

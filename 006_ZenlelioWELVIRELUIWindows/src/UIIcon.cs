@@ -15,7 +15,6 @@ namespace Zenlelio.WELVIREL.UI.Windows
 	using Zenlelio.WELVIREL.UI.Enumerations;
 	using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 	using Zenlelio.WELVIREL.UI.Windows.Helpers;
-	using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 	using Brush = System.Windows.Media.Brush;
 	using Brushes = System.Windows.Media.Brushes;

@@ -111,7 +111,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
     public static readonly DependencyProperty IsLastItemFocusedProperty = DependencyProperty.Register(nameof(IsLastItemFocused), typeof(bool), typeof(UIMessageBoxView), new PropertyMetadata(false));
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public UITableSelectionFilter DetailsSelectionFilter => new UITableSelectionFilter((item, action) => Enumerations.EUITableSelectionActions.NONE);
+    public UITableSelectionFilter DetailsSelectionFilter => new UITableSelectionFilter((item, action) => UI.Enumerations.EUITableSelectionActions.NONE);
 
     const String _BUTTON_ITEMS_HOST_NAME = "PART_ButtonItemsHost";
 

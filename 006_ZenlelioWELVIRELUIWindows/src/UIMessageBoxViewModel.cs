@@ -14,7 +14,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
   /// <para lang="en">Implementation class of the <see cref="IUIMessageBox"/> interface</para>
   /// <para lang="de">Implementierungsklasse des <see cref="IUIMessageBox"/>-Interfaces</para>
   /// </summary>
-  internal class UIMessageBoxViewModel : UIQuestionViewModel, IUIMessageBox, IInverseWindowDependency
+  internal class UIMessageBoxViewModel : UIQuestionViewModel, IUIMessageBox, IDialogViewModel, IInverseWindowDependency
   {
     #region Fields
 
@@ -298,41 +298,49 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
     string IUIMessageBox.Instruction
     {
+      get { return Instruction; }
       set { Instruction = value; }
     }
 
     string IUIMessageBox.Text
     {
+      get { return Text; }
       set { Text = value; }
     }
 
     EUIMessageBoxIcon IUIMessageBox.Icon
     {
+      get { return Icon; }
       set { Icon = value; }
     }
 
     Enum IUIMessageBox.CustomIcon
     {
+      get { return CustomIcon; }
       set { CustomIcon = value; }
     }
 
     string IUIMessageBox.QuestionText
     {
+      get { return QuestionText; }
       set { QuestionText = value; }
     }
 
     bool IUIMessageBox.IsDetailsExpanded
     {
+      get { return IsDetailsExpanded; }
       set { IsDetailsExpanded = value; }
     }
 
     string IUIMessageBox.DetailsCollapsedLabel
     {
+      get { return DetailsCollapsedLabel; }
       set { DetailsCollapsedLabel = value; }
     }
 
     string IUIMessageBox.DetailsExpandedLabel
     {
+      get { return DetailsExpandedLabel; }
       set { DetailsExpandedLabel = value; }
     }
 

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows;
-using Zenlelio.WELVIREL.UI.Windows.Controls.Generic;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

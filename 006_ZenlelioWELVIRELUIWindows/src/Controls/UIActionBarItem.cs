@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using Zenlelio.WELVIREL.UI.Argon;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.Automation;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
@@ -258,6 +256,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     object IUIItem.ToolTip { get => ToolTip; }
     bool IUIItem.IsEnabled
     {
+      get => IsEnabled;
       set
       {
         IsEnabled = value;

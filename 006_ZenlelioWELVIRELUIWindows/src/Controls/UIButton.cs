@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

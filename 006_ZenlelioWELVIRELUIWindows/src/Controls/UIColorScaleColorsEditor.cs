@@ -8,7 +8,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.XmlAdapters;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

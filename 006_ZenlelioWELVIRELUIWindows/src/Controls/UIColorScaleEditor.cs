@@ -1,9 +1,7 @@
 using Zenlelio.WELVIREL.UI.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Controls.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
 using Zenlelio.WELVIREL.UI.Windows.Properties;
-using Zenlelio.WELVIREL.UI.Windows.ViewModels;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     /// Represents a selectable item in a <see cref="UIComboBox"/> control.
     /// </summary>
     [TemplatePart(Name = _ICON_CONTROL_NAME, Type = typeof(UIIconControl))]
-    public class UIComboBoxItem : ComboBoxItem, IUIComboBoxItem, IDisposable
+    public class UIComboBoxItem : ComboBoxItem, IUIComboBoxItem, IUIIconItem, IDisposable
     {
         private const string _ICON_CONTROL_NAME = "PART_Icon";
 

@@ -94,7 +94,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         object IUIItem.ToolTip => ToolTip;
 
-        void IUIItem.set_IsEnabled(bool value) => IsEnabled = value;
+        bool IUIItem.IsEnabled { get => IsEnabled; set => IsEnabled = value; }
 
         #endregion
     }

@@ -268,10 +268,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             set => base.IsSelected = value;
         }
 
-        void IUIItem.set_IsEnabled(bool value)
+        bool IUIItem.IsEnabled { get => IsEnabled; set
         {
             this.IsEnabled = value;
-        }
+        } }
 
         object IUIItem.ToolTip
         {

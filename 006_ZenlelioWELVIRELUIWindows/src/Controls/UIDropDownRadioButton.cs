@@ -956,6 +956,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         bool IUIItem.IsEnabled
         {
+            get => IsEnabled;
             set => IsEnabled = value;
         }
 

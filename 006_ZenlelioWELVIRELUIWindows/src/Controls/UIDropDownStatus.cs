@@ -92,6 +92,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         bool IUIItem.IsEnabled
         {
+            get => IsEnabled;
             set { IsEnabled = value; }
         }
 

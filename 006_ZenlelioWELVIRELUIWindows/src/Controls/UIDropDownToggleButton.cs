@@ -13,7 +13,6 @@ using System.Windows.Markup;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
@@ -708,10 +707,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         object IUIItem.ToolTip => base.ToolTip;
 
-        void IUIItem.set_IsEnabled(Boolean value)
+        bool IUIItem.IsEnabled { get => IsEnabled; set
         {
             base.IsEnabled = value;
-        }
+        } }
 
         #endregion
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Data;
-using Zenlelio.WELVIREL.UI.Windows.Interface;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

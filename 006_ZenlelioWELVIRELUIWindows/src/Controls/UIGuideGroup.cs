@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Zenlelio.WELVIREL.UI.Behaviors;
 using Zenlelio.WELVIREL.UI.Enumerations;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls

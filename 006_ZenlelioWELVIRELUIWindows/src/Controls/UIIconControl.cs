@@ -931,10 +931,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 		object IUIItem.ToolTip => ToolTip;
 
 		/// <inheritdoc />
-		void IUIItem.set_IsEnabled( bool value )
+		bool IUIItem.IsEnabled { get => IsEnabled; set
 		{
 			IsEnabled = value;
-		}
+		} }
 
 
 		private bool IsIdealSize()

@@ -413,7 +413,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         #region IUIItem
         object IUIItem.ToolTip => ToolTip;
-        void IUIItem.set_IsEnabled(Boolean value) => IsEnabled = value;
+        bool IUIItem.IsEnabled { get => IsEnabled; set => IsEnabled = value; }
         #endregion
         #endregion
 

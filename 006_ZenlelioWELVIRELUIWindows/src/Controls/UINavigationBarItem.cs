@@ -404,6 +404,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
     object IUIItem.ToolTip => this.ToolTip;
 
     bool IUIItem.IsEnabled {
+      get => IsEnabled;
       set => this.IsEnabled = value;
     }
 

@@ -13,8 +13,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Zenlelio.WELVIREL.UI.Windows.Controls.Panels;
-using Zenlelio.WELVIREL.UI.Windows.Dragging;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls

@@ -16,7 +16,6 @@ using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using TextBox = System.Windows.Controls.TextBox;
-using Zenlelio.WELVIREL.UI.Windows.Resources;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

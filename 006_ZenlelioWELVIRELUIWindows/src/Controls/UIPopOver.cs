@@ -6,7 +6,6 @@ using System.Windows.Data;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.Automation;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Logic.ModelBuilder;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

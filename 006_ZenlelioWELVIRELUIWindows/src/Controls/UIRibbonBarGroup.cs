@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Zenlelio.WELVIREL.UI.Windows.Logic.ModelBuilder;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -13,7 +13,6 @@ using System.Windows.Shapes;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.Input;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

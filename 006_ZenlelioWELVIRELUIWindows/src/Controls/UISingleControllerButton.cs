@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Data;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls

@@ -4,7 +4,6 @@ using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Zenlelio.WELVIREL.UI.Windows.Controls.Primitives;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -16,9 +16,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     using System.Windows.Markup;
 
     using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-    using Zenlelio.WELVIREL.UI.Windows.Eventing;
     using Zenlelio.WELVIREL.UI.Windows.Helpers;
-    using Zenlelio.WELVIREL.UI.Windows.ListView;
 
     /// <summary>
     ///     Table control.

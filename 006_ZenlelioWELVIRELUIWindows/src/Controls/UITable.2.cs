@@ -7,11 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Zenlelio.WELVIREL.UI.Enumerations;
-using Zenlelio.WELVIREL.UI.Interfaces;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.Services;
-using Zenlelio.WELVIREL.UI.Windows.Services.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -13,24 +13,14 @@ using System.Globalization;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.EventArgs;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.SelectableItemRegion;
 using System.Threading;
 using System.Text;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.Dragging;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.Search;
-using Zenlelio.WELVIREL.UI.Windows.Helpers.ShowColumnsDialog;
 using System.Windows.Automation.Peers;
-using Zenlelio.WELVIREL.UI.Windows.Behaviors;
-using Zenlelio.WELVIREL.UI.Enumerations.Extensions;
 using System.Xml.Serialization;
-using Zenlelio.WELVIREL.UI.Windows.Dialogs;
 using System.Windows.Shell;
 using System.Windows.Automation;
 using System.Windows.Controls.Primitives;
-using Zenlelio.WELVIREL.UI.Windows.Adapter.DataBinding.Converter.Display;
-using Zenlelio.WELVIREL.UI.Windows.Adapter.Digital.Discrete;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -17,7 +17,6 @@ using System.Windows.Threading;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.Windows;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

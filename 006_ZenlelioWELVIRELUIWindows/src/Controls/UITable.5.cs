@@ -15,7 +15,6 @@ using System.ComponentModel;
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
     using Zenlelio.WELVIREL.UI.Windows.Helpers;
-    using Zenlelio.WELVIREL.UI.Windows.Internal;
 
     public partial class UITable : global::System.Windows.Controls.Control, IDisposable
     {

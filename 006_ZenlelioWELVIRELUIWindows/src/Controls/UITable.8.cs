@@ -18,8 +18,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Xml;
-using Zenlelio.WELVIREL.Core.UI.Extensions;
-using Zenlelio.WELVIREL.PiWeb.UI.Converters;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls

@@ -14,14 +14,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Zenlelio.WELVIREL.UI.Windows.Events;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.ValidationRules;
 using ScrollChangedEventArgs = System.Windows.Controls.ScrollChangedEventArgs;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
 using TextBox = System.Windows.Controls.TextBox;
 using Zenlelio.WELVIREL.UI.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.Resources;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -4,10 +4,7 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Media;
 using Zenlelio.WELVIREL.UI.Enumerations;
-using Zenlelio.WELVIREL.UI.Enumerations.Layers;
-using Zenlelio.WELVIREL.UI.Helpers.Automation;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
-using Zenlelio.WELVIREL.UI.Windows.ResourceHandling;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

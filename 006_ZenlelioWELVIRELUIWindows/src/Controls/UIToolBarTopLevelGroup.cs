@@ -115,6 +115,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
     bool IUIItem.IsEnabled
     {
+      get => IsEnabled;
       set { base.IsEnabled = value; }
     }
 

@@ -13,12 +13,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     using System.Windows.Markup;
     using System.Windows.Media;
     using Zenlelio.WELVIREL.UI.Enumerations;
-    using Zenlelio.WELVIREL.UI.Interfaces;
     using Zenlelio.WELVIREL.UI.Logging;
     using Enumerations;
     using Helpers;
     using Helpers.Exceptions;
-    using Resources.Interfaces;
     using Properties = Zenlelio.WELVIREL.UI.Windows.Properties;
 
     /// <summary>

@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.Utilities;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {

@@ -1,7 +1,7 @@
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 
-namespace Zenlelio.WELVIREL.UI.Windows.Converters
+namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {
     /// <summary>
     /// Represents all states that are necessary to determine the UILayerBrush.

@@ -8,7 +8,6 @@ using Zenlelio.WELVIREL.UI.Windows;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using System.Linq;
-using Zenlelio.WELVIREL.UI.IntelliWedge.Elements;
 using System.Collections;
 using System.Numerics;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Zenlelio.WELVIREL.UI.Windows.Dialog.Elements;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

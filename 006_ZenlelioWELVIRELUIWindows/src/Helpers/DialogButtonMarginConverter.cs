@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Zenlelio.WELVIREL.UI.Windows.Dialog.Elements;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

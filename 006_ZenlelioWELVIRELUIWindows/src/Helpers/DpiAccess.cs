@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

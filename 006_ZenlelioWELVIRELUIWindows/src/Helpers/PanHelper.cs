@@ -22,7 +22,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// Holds the cursor that was active before the pan cursor was set. ResetTemporaryCursor
         /// restores it and clears it.
         /// </summary>
-        private Enumerations.EUICursors? _OldCursor;
+        private UI.Enumerations.EUICursors? _OldCursor;
         private IDirectEventSource _DirectEventSource;
 
         private readonly IPanTargetContainer _PanTarget;
@@ -133,7 +133,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 // Capture is requested on every move while dragging, so movement outside the
                 // target keeps panning.
                 _PanTarget.CaptureMouse();
-                SetTemporaryCursor(Enumerations.EUICursors.PanJustPushedByHand);
+                SetTemporaryCursor(UI.Enumerations.EUICursors.PanJustPushedByHand);
 
                 var mousePos = _PanTarget.GetPosition(e);
                 // Example: anchor (10,10) and mouse (14,7) give a move of (4,-3). The anchor then
@@ -185,7 +185,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
         #region helpers
 
-        private void SetTemporaryCursor(Enumerations.EUICursors newCursor)
+        private void SetTemporaryCursor(UI.Enumerations.EUICursors newCursor)
         {
             // The previous cursor is only saved when the cursor actually changes. Repeated calls
             // during one drag never overwrite the saved original with the pan cursor.

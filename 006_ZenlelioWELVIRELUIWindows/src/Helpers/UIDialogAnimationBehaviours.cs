@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Animation;
 using Zenlelio.WELVIREL.UI.Windows.Controls;
-using Zenlelio.WELVIREL.UI.Windows.Dialog.Elements;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

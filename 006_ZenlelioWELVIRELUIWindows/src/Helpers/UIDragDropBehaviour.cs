@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Zenlelio.WELVIREL.UI.Windows.Controls.Table;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
-using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Zenlelio.WELVIREL.UI.Helpers;
 using Zenlelio.WELVIREL.UI.Enumerations;
 using System.Windows.Data;
 using System.Windows.Markup;

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using Zenlelio.WELVIREL.UI.Windows.Controls.UITable;
+using static Zenlelio.WELVIREL.UI.Windows.Controls.UITable;
 using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows;
