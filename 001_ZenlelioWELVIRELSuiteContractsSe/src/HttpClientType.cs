@@ -34,4 +34,19 @@ public enum HttpClientType
     /// Represents the type of an HTTP client used to communicate with the connected quality API server.
     /// </summary>
     ConnectedQuality,
+
+    /// <summary>
+    /// Client without the default request policies.
+    /// </summary>
+    NoDefaultPolicies,
+
+    /// <summary>
+    /// Names the callers use for the kinds above.
+    /// </summary>
+    Default = ApiServer,
+    Simple = CodeMeter,
+    LongTimeOperation = DownloadJobs,
+    OpenIdClient = OpenId,
+    Standard = ConnectedQuality,
+
 }

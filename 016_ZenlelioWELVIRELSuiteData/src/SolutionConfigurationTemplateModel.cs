@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using Microsoft.Extensions.Logging;
-using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;

@@ -175,7 +175,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.DataParser
         /// Adapts the typed result to the non-generic interface used when parsers are handled
         /// uniformly.
         /// </summary>
-        async Task<(IFileData? Data, ILocalizationData? Data2)> IFileDataParser.ParseAsync(string fileRelativePath)
+        async Task<(IFileData? Data, ILocalizationData? Error)> IFileDataParser.ParseAsync(string fileRelativePath)
         {
             var (data, data2) = await ParseAsync(fileRelativePath).ConfigureAwait(false);
 

@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.DataParser
             return base.ParseIntAsync<ProjectFileAssociationData>(fileRelativePath);
         }
 
-        async Task<(IFileData? data, ILocalizationData? Data2)> IFileDataParser.ParseAsync(string fileRelativePath)
+        async Task<(IFileData? Data, ILocalizationData? Error)> IFileDataParser.ParseAsync(string fileRelativePath)
         {
             var (data, data2) = await ParseAsync(fileRelativePath).ConfigureAwait(false);
 

@@ -29,7 +29,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.DataParser
             return base.ParseIntAsync<SoftwareAdapterDependenciesData>(fileRelativePath);
         }
 
-        async Task<(IFileData? Data, ILocalizationData? Exception)> IFileDataParser.ParseAsync(string fileRelativePath)
+        async Task<(IFileData? Data, ILocalizationData? Error)> IFileDataParser.ParseAsync(string fileRelativePath)
         {
             var (data, exception) = await ParseAsync(fileRelativePath).ConfigureAwait(false);
 

@@ -1,5 +1,4 @@
 using Zenlelio.WELVIREL.Suite.Base;
-using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
