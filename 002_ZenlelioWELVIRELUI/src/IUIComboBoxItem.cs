@@ -4,7 +4,7 @@ namespace Zenlelio.WELVIREL.UI
     /// <summary>
     /// An item of a combo box.
     /// </summary>
-    public interface IUIComboBoxItem : IUIContentItem, IUIItem
+    public interface IUIComboBoxItem : IUIContentItem, IUIIconItem, IUIHideableItem, IUIItem
     {
     } // interface IUIComboBoxItem
 
