@@ -107,8 +107,8 @@ namespace VelvoTro.TelemetryNetWriter
       // A central setting turns telemetry off, and then a provider that discards everything is
       // returned.
       return TelemetryDefaultSettings.GetNoTelemetryDataValue() ?
-        Create(false, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel) :
-        Create(true, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel);
+        Create(true, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel) :
+        Create(false, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel);
     }
 
     /// <summary>

@@ -44,6 +44,13 @@ public class TelemetryTests
     }
 
     [Fact]
+    public void TheProgramGetsTheWriterWhileTelemetryIsNotSwitchedOff()
+    {
+        using var provider = TelemetryLoggerProvider.Create(_AppId, "1.2.3", null, null);
+        Assert.IsType<TelemetryLoggerProvider>(provider);
+    }
+
+    [Fact]
     public void WrittenEntriesReachTheProcessorAnonymizedAndTheFileIsDeleted()
     {
         string dir = Write((logger, _) =>
