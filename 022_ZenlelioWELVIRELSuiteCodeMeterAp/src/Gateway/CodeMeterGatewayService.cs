@@ -145,7 +145,7 @@ namespace Zenlelio.WELVIREL.Suite.CodeMeterApi.Gateway
             var jsonResult = _CodeMeterGateway.GetTicketInformation(entry.Id, out var ticketInfo);
             if (jsonResult != JsonReturnType.Ok)
             {
-                entry.TicketStatus = CodeMeterTicketStatus.ConnectionError;
+                entry.TicketStatus = CodeMeterTicketStatus.Failed;
                 // The gateway return code tells a ticket that does not exist apart from other
                 // failures; only that status later makes CheckLicenseTickets drop the entry.
                 if (ticketInfo?.ReturnMessage?.ReturnCodeInt == _TICKET_DOES_NOT_EXIST)
@@ -162,31 +162,31 @@ namespace Zenlelio.WELVIREL.Suite.CodeMeterApi.Gateway
 
             if (!IsTicketSupported(ticketInfo))
             {
-                entry.TicketStatus = CodeMeterTicketStatus.InvalidTicket;
+                entry.TicketStatus = CodeMeterTicketStatus.TicketNotSupported;
                 _Logger.LogInformation("Invalid or unsupported ticket content");
                 return;
             }
 
             if (!CheckIfAllContainersExist(ticketInfo))
             {
-                entry.TicketStatus = CodeMeterTicketStatus.ContainerUnknown;
+                entry.TicketStatus = CodeMeterTicketStatus.UnknownContainer;
                 _Logger.LogInformation("Unknown CmAct Container - Ticket may be activated on another PC");
                 return;
             }
             if (CountActivatableLicenses(ticketInfo) == 0)
             {
-                entry.TicketStatus = CodeMeterTicketStatus.TicketActive;
+                entry.TicketStatus = CodeMeterTicketStatus.Ok;
                 _Logger.LogInformation("Ticket {entry} is up to date", entry.Id);
                 return;
             }
             if (!DoActivation(ticketInfo))
             {
-                entry.TicketStatus = CodeMeterTicketStatus.ConnectionError;
+                entry.TicketStatus = CodeMeterTicketStatus.Failed;
                 _Logger.LogInformation("Ticket {entry} update failed", entry.Id);
                 return;
             }
 
-            entry.TicketStatus = CodeMeterTicketStatus.TicketActive;
+            entry.TicketStatus = CodeMeterTicketStatus.Ok;
             _Logger.LogInformation("Update successful");
         }
 

@@ -298,7 +298,7 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
                     continue;
                 }
 
-                var licenseBorrowType = CodeMeterLicenseTransferType.None;
+                var licenseBorrowType = CodeMeterLicenseTransferType.StandardLicense;
                 uint borrowExpirationTime = 0;
                 var targetCmContainerIds = new string[] { };
 
