@@ -33,7 +33,8 @@ public enum LicenseType
     Normal,
     Subscription,
     Trial,
-    Free
+    Free,
+    Floating
 }
 
 /// <summary>
@@ -70,7 +71,11 @@ public enum LicenseJobState
     /// <summary>
     /// Job has been finished with an error.
     /// </summary>
-    Error
+    Error,
+    /// <summary>
+    /// Information on the running job.
+    /// </summary>
+    Information
 }
 
 /// <summary>

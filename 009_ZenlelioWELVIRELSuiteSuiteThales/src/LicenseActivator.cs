@@ -6,6 +6,7 @@ using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
+using Zenlelio.WELVIREL.UI;
 using VelvoTro.TelemetryNetCommon;
 
 namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
@@ -139,7 +140,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                 new LicenseJobContextLogEntry(
                     DateTime.Now,
                     _Activatable.Guid,
-                    LicenseJobState.InProgress,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(
                         LocalizationKey.ActivateLicenseDialogLogTextActivationInProgress)));
 
@@ -251,7 +252,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                                 ResourcesLocalization.Localize(LocalizationKey.ActivateLicenseDialogTextActivationFailed),
                                 ResourcesLocalization.Localize(LocalizationKey.ActivateLicenseDialogCaptionActivationFailed),
                                 EUIMessageBoxButton.OK,
-                                EUIMessageBoxIcon.Error);
+                                EUIMessageBoxIcon.ERROR);
 
                             CreateErrorLogs(swlConnectorWrapper.LastCallErrorMessage, swlConnectorWrapper.LastCallErrorCode!);
 
@@ -318,7 +319,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 
         /// <summary>
         /// Decides the final outcome and writes matching entries to the job log and telemetry. Only
-        /// the first invalid item is reported. The log entry state is Success, Error or NotSuccess.
+        /// the first invalid item is reported. The log entry state is Success, Error or Unknown.
         /// </summary>
         private bool HandleActivationResult(
             ILicenseJobContext context,
@@ -393,7 +394,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                     new LicenseJobContextLogEntry(
                         DateTime.Now,
                         activatable.Guid,
-                        LicenseJobState.NotSuccess,
+                        LicenseJobState.Unknown,
                         localizationData));
             }
 

@@ -49,7 +49,7 @@ internal static class LicenseRevoker
 			telemetryLogger.LogInformation(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - license type of product to be revoked: {lockCriteria}", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId), product.LockCriteria);
 			telemetryLogger.LogInformation(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - product id of product to be revoked: {productId}", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId), TelemetryHelpers.ToTelemetryString(telemetryId));
 
-			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationStarted, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryRevocationStarted)));
+			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Active, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryRevocationStarted)));
 
 			// Each product has its own try block, so one exception fails only that product and the
 			// loop moves on.
@@ -63,7 +63,7 @@ internal static class LicenseRevoker
 					product.LockCriteria != Suite.Common.Services.LicenseLockCriteria.Lease && await RevokePcDongleAsync(context, progressDeltaPerItem, swlConnectorWrapper, telemetryLogger, product, telemetryActivationId, results).ConfigureAwait(false))
 				{
 					results.Add(true);
-					context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationSucceeded, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationSuccess)));
+					context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Success, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationSuccess)));
 					telemetryLogger.LogInformation(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - revocation succeeded", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId));
 					// Progress moves by one delta per product on every path, whether it succeeds,
 					// fails or throws.
@@ -74,7 +74,7 @@ internal static class LicenseRevoker
 			}
 			catch (Exception exception)
 			{
-				context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationFailed, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationFailed)));
+				context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Error, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationFailed)));
 				logger.LogError("Revocation failed for product {product} with message {message}", product.Name, exception.Message);
 				telemetryLogger.LogError(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - revocation failed with reason {reason}", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId), exception.GetType().ToString());
 				results.Add(false);
@@ -108,7 +108,7 @@ internal static class LicenseRevoker
 		var (_, activationDataFilePath, revocationTicket) = await swlConnectorWrapper.RequestPermissionTicketAsync(product.ActivationId!).ConfigureAwait(false);
 		if (swlConnectorWrapper.LastCallErrorMessage is not null)
 		{
-			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationFailed, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
+			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Error, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
 			results.Add(false);
 			telemetryLogger.LogError(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - revocation failed", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId));
 			context.Progress += progressDeltaPerItem;
@@ -122,7 +122,7 @@ internal static class LicenseRevoker
 		// the revocation fails.
 		if (swlConnectorWrapper.LastCallErrorMessage is not null || (revocationCertificate is null && !(invalidItems?.Count > 0)))
 		{
-			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationFailed, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
+			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Error, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
 			results.Add(false);
 			telemetryLogger.LogError(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - revocation failed", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId));
 			context.Progress += progressDeltaPerItem;
@@ -132,7 +132,7 @@ internal static class LicenseRevoker
 		await swlConnectorWrapper.SubmitRevocationProofAsync(product.ActivationId!, revocationStatus, revocationFile, revocationCertificate, invalidItems).ConfigureAwait(false);
 		if (swlConnectorWrapper.LastCallErrorMessage is not null)
 		{
-			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationFailed, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
+			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Error, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryCouldNotFindActivatedProducts)));
 			results.Add(false);
 			telemetryLogger.LogError(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {activationId} - revocation failed", context.Id, TelemetryHelpers.ToTelemetryString(telemetryActivationId));
 			context.Progress += progressDeltaPerItem;
@@ -157,7 +157,7 @@ internal static class LicenseRevoker
 		if (swlConnectorWrapper.LastCallErrorMessage is not null || invalidItems?.Count > 0 || removedItems?.Count > 0)
 		{
 			telemetryLogger.LogError(TelemetryEventIds.LicenseOnlineRevocation, "{contextId} - {id} - revocation failed", context.Id, TelemetryHelpers.ToTelemetryString(telemetryProductId));
-			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.RevocationFailed, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationFailedNetwork)));
+			context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, product.Guid, LicenseJobState.Error, new ResourcesLocalizationData(LocalizationKey.LicenseDialogUninstallLogEntryProductRevocationFailedNetwork)));
 			results.Add(false);
 			context.Progress += progressDeltaPerItem;
 			return false;

@@ -113,7 +113,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 		/// <summary>
 		/// Gets the underlying license technology.
 		/// </summary>
-		public LicenseTechnology Technology => LicenseTechnology.ThalesCis;
+		public LicenseTechnology Technology => LicenseTechnology.Thales;
 
 		/// <summary>
 		/// Gets the license lock criteria.

@@ -339,8 +339,8 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
                                              {
                                                  Id = id,
                                                  ExtendedInfo = new LicenseActivatableIdExtendedInfo(items[0].EntitlementId == id
-                                                                                                         ? LicenseActivatableIdType.Entitlement
-                                                                                                         : LicenseActivatableIdType.ProductKey,
+                                                                                                         ? LicenseActivatableIdType.EntitlementId
+                                                                                                         : LicenseActivatableIdType.ProductId,
                                                                                                      itemProducts.Where(p => string.IsNullOrEmpty(p.ErrorMessage))
                                                                                                                  .Cast<ILicenseActivatableProduct>().ToList())
                                              };
@@ -693,11 +693,11 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
         _TelemetryLogger.LogInformation(TelemetryEventIds.LicenseOnlineActivation,
                                         "{contextId} - count of entered entitlement ids {count}",
                                         context.Id,
-                                        context.ActivatableIds?.Count(x => x.ExtendedInfo?.Type == LicenseActivatableIdType.Entitlement));
+                                        context.ActivatableIds?.Count(x => x.ExtendedInfo?.Type == LicenseActivatableIdType.EntitlementId));
         _TelemetryLogger.LogInformation(TelemetryEventIds.LicenseOnlineActivation,
                                         "{contextId} - count of entered product keys {keys}",
                                         context.Id,
-                                        context.ActivatableIds?.Count(x => x.ExtendedInfo?.Type == LicenseActivatableIdType.ProductKey));
+                                        context.ActivatableIds?.Count(x => x.ExtendedInfo?.Type == LicenseActivatableIdType.ProductId));
 
         // Clears the cache first so a failed activation cannot leave data from an earlier run
         // behind.
@@ -718,7 +718,7 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
                                                              // product; `SingleOrDefault` throws if more than one
                                                              // product is present. A blank result becomes an
                                                              // empty string.
-                                                             var entitlementId = activatable.ActivatableId.ExtendedInfo?.Type == LicenseActivatableIdType.Entitlement
+                                                             var entitlementId = activatable.ActivatableId.ExtendedInfo?.Type == LicenseActivatableIdType.EntitlementId
                                                                                      ? activatable.ActivatableId.Id
                                                                                      : activatable.ActivatableId.ExtendedInfo?.Products
                                                                                                   .SingleOrDefault()?.EntitlementId;
@@ -744,7 +744,7 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
         {
             foreach (var activatableId in context.ActivatableIds)
             {
-                if (activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.Entitlement)
+                if (activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.EntitlementId)
                 {
                     var productCount = activatableId.ExtendedInfo.Products.Count;
                     var productsToActivateCount = activatableId.ExtendedInfo.Products.Count(activatableProduct => activatableProduct.Activate);
@@ -769,7 +769,7 @@ internal partial class ThalesLicenseService : NotifyPropertyChanged, IThalesLice
         foreach (var item in items)
         {
             var result = await item.ActivateAsync().ConfigureAwait(false);
-            if (result.success)
+            if (result.activationSuccess)
             {
                 // A successful item is removed right away so it is not offered again.
                 item.Remove();

@@ -711,9 +711,9 @@ internal class ThreadSafeSwlConnectorWrapper : IThreadSafeSwlConnectorWrapper, I
         // A null or unrecognised environment falls back to Staging.
         return environment switch
         {
-            ApplicationEnvironment.Source => SwlEnvironment.Staging,
-            ApplicationEnvironment.BinStaging => SwlEnvironment.Staging,
-            ApplicationEnvironment.BinProduction => SwlEnvironment.Production,
+            ApplicationEnvironment.Development => SwlEnvironment.Staging,
+            ApplicationEnvironment.Staging => SwlEnvironment.Staging,
+            ApplicationEnvironment.Production => SwlEnvironment.Production,
             _ => SwlEnvironment.Staging
         };
     }

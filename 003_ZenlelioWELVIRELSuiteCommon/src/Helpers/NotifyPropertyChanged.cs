@@ -53,5 +53,26 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
 
             return false;
         }
+
+        protected static T GetObjectPropertyInterlocked<T>(ref T storage) where T : class
+        {
+            return Volatile.Read(ref storage);
+        }
+
+        /// <summary>
+        /// Swaps the reference atomically and raises PropertyChanged only when another instance was
+        /// stored before.
+        /// </summary>
+        /// <returns>true when the value changed.</returns>
+        protected bool SetObjectPropertyInterlocked<T>(ref T storage, T value, [CallerMemberName] string propertyName = null) where T : class
+        {
+            if (!ReferenceEquals(Interlocked.Exchange(ref storage, value), value))
+            {
+                OnPropertyChanged(propertyName);
+                return true;
+            }
+
+            return false;
+        }
     }
 }
