@@ -71,7 +71,7 @@ namespace Zenlelio.WELVIREL.UI
         ///     <c>+1</c> if <paramref name="x"/> greater than <paramref name="y"/>.
         ///     <c>0</c> if <paramref name="x"/> is equal to <paramref name="y"/>.
         /// </returns>
-        public static int Compare(double x, double y)
+        public static int Compare(this double x, double y)
         {
             // Boxes both values and uses Double.Equals, so two NaNs count as equal here and return
             // 0 before the NaN ordering below applies.

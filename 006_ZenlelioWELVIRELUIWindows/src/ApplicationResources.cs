@@ -1313,7 +1313,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                             return appearance[rankedValues.ColorScheme, EUILayerState.Focused];
                         }
 
-                        return appearance[rankedValues.ColorScheme, EUILayerState.Normal];
+                        return appearance[rankedValues.ColorScheme, EUILayerState.Enabled];
                 }
 
                 return Binding.DoNothing;

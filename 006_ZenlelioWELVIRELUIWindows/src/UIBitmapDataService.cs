@@ -39,7 +39,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
           {
             // The requested format is passed on, but the stream overload always writes
             // LZW-compressed TIFF.
-            Boolean result = Save(destinationStream, EBitmapFormat.TIFF_FAX4);
+            Boolean result = Save(destinationStream, EBitmapFormat.Tiff);
             destinationStream.Flush(true);
             return result;
           }

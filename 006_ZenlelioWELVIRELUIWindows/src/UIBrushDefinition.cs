@@ -1,6 +1,7 @@
 #region using
 
 using Zenlelio.WELVIREL.UI.Enumerations;
+using Zenlelio.WELVIREL.UI.Windows.Helpers;
 
 using System;
 using System.Collections.Concurrent;

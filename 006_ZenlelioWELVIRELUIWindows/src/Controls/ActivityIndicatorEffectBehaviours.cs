@@ -434,7 +434,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Each new result joins the node lists and shapes every later interpolation. The
                 // value for a given size can therefore depend on which sizes were seen before it.
                 // The lists also grow by one entry for every distinct size met.
-                double value = MathHelpers.InterpolateLagrangePolynomial(size, sizes, values);
+                double value = UI.MathHelpers.InterpolateLagrangePolynomial(size, sizes, values);
                 sizes.Add(size);
                 values.Add(value);
 

@@ -253,9 +253,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         DependencyObject retvalue;
         switch (_ContainerType.Item1)
         {
-          case EButtonBarButtonTypes.ButtonType: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : (DependencyObject) new UIButton(); break;
-          case EButtonBarButtonTypes.ToggleButtonType: retvalue = _ContainerType.Item2 ? new UIDropDownToggleButton() : (DependencyObject) new UIToggleButton(); break;
-          case EButtonBarButtonTypes.RadioButtonType: retvalue = _ContainerType.Item2 ? new UIDropDownRadioButton {GroupName = "Group" + GetHashCode()} : new UIRadioButton {GroupName = "Group" + GetHashCode()}; break;
+          case EButtonBarButtonTypes.Simple: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : (DependencyObject) new UIButton(); break;
+          case EButtonBarButtonTypes.Toggle: retvalue = _ContainerType.Item2 ? new UIDropDownToggleButton() : (DependencyObject) new UIToggleButton(); break;
+          case EButtonBarButtonTypes.Radio: retvalue = _ContainerType.Item2 ? new UIDropDownRadioButton {GroupName = "Group" + GetHashCode()} : new UIRadioButton {GroupName = "Group" + GetHashCode()}; break;
           default: return base.GetContainerForItemOverride();
         }
 

@@ -263,7 +263,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // With any alignment other than AfterLastElement, the unused part of the sector is
                 // split evenly into a gap before each item, so 360° with four 60° items gives 30°
                 // per gap; the gap never goes below zero.
-                double startAngle = CloseContourContentAlignment == EUICloseContourContentAlignment.AfterLastElement
+                double startAngle = CloseContourContentAlignment == EUICloseContourAlignment.Densely
                     ? 0
                     : Math.Max((VisibleSectorAngle - angles.Sum()) / angles.Count, 0);
                 // Left and Right alignment keep the external radius clear of the padding edge, and
@@ -281,14 +281,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // The Top orientation reverses the angle direction to -1, so items advance
                 // clockwise on screen; the 1 direction advances counter-clockwise because Y is
                 // flipped below.
-                double multiplierAngle = Orientation == Core.EOrientation.Top ? -1 : 1;
+                double multiplierAngle = Orientation == EUIPanelOrientation.Clockwise ? -1 : 1;
                 // The first edge is moved back from StartAngle by the first gap and by none, half
                 // or all of the first item's angle, so that StartAngle falls on the item's centre,
                 // or on its clockwise or counter-clockwise side.
                 double currentAngle = (double.IsNaN(StartAngle) || double.IsInfinity(StartAngle) ? 0 : (StartAngle % 360))
                                         - multiplierAngle * (startAngle + (StartAngleContentAlignment == EUIStartAngleAlignment.Center
                                         ? angles[0] / 2 : StartAngleContentAlignment == EUIStartAngleAlignment.ClockwiseSide
-                                        ? (Orientation == Core.EOrientation.Top ? angles[0] : 0) : (Orientation == Core.EOrientation.Top ? 0 : angles[0])));
+                                        ? (Orientation == EUIPanelOrientation.Clockwise ? angles[0] : 0) : (Orientation == EUIPanelOrientation.Clockwise ? 0 : angles[0])));
                 for (var i = 0; i < visibleChildren.Count; i++)
                 {
                     // Adding 360 before the modulo keeps the angle in [0, 360) even when

@@ -324,7 +324,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // entries can never be picked with the mouse either.
                 var multibinding = new MultiBinding { Converter = LogicalAnd.Instance };
                 multibinding.Bindings.Add(new Binding { Source = item, Path = new PropertyPath(nameof(IUIComboBoxItem.IsEnabled)), FallbackValue = true });
-                multibinding.Bindings.Add(new Binding { Source = item, Path = new PropertyPath(nameof(IUIHideableItem.IsHidden)), FallbackValue = false, Converter = LogicalNot.Instance });
+                multibinding.Bindings.Add(new Binding { Source = item, Path = new PropertyPath(nameof(IUIHideableItem.IsHidden)), FallbackValue = false, Converter = BoolNegation.Instance });
                 BindingOperations.SetBinding(element, IsEnabledProperty, multibinding);
 
                 // Drop-down items also bind their command, its parameter and their selection state
@@ -723,7 +723,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 // The margin order is left, top, right, bottom. The right margin is always 0, and
                 // top and bottom share the same height-based value.
-                var binding = new MultiBinding { Converter = ThicknessCreator.Instance };
+                var binding = new MultiBinding { Converter = (IMultiValueConverter)ThicknessCreator.Instance };
                 binding.Bindings.Add(new Binding { Source = frameworkElement, Path = new PropertyPath(FrameworkElement.ActualWidthProperty), Converter = Calculator.Instance, ConverterParameter = "a-" + marginWidth });
                 binding.Bindings.Add(new Binding { Source = frameworkElement, Path = new PropertyPath(FrameworkElement.ActualHeightProperty), Converter = Calculator.Instance, ConverterParameter = "(a-" + marginHeight + ")/2" });
                 binding.Bindings.Add(new Binding { Source = "0" });

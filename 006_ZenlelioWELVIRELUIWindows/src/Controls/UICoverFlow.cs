@@ -686,7 +686,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 			{
 				_MainScrollViewer.IsScrollingAnimated = false;
 				var itemsToDisplay = CalculatePossibleCountOfItemsToDisplay();
-				_PageManager.UpdatePageInformation(itemsPerPage: itemsToDisplay);
+				_PageManager.UpdatePageInformation(maxItemsPerPage: itemsToDisplay);
 				// Greater than zero, not >= 0: page 0 needs no scrolling, so a pending 0 is left
 				// for OnLoaded to clear.
 				if (_GoToPageAfterFirstLoad > 0)

@@ -2,6 +2,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
     using System;
     using System.Windows;
+    using System.Windows.Controls;
     using System.Windows.Input;
     using Zenlelio.WELVIREL.UI.Windows.Enumerations;
     using Zenlelio.WELVIREL.UI.Windows.Helpers;

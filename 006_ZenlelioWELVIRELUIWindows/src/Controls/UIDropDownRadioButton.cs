@@ -757,7 +757,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <value>
         ///     The items.
         /// </value>
-        public virtual IList Items => _ItemsContainer?.Items ?? (_CachedItems ?? (_CachedItems = new List<IUIDropDownItem>()));
+        public virtual IList Items => (IList)_ItemsContainer?.Items ?? (_CachedItems ?? (_CachedItems = new List<IUIDropDownItem>()));
 
         /// <summary>
         ///     Ruft den ausgewählten Artikel ab oder legt ihn fest.

@@ -166,7 +166,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                                                                                                                      // Only Default, DefaultLarge and PrimaryLarge are
                                                                                                                                      // accepted. Any other mode throws instead of being
                                                                                                                                      // coerced.
-                                                                                                                                     if (val != EButtonMode.Default && val != EButtonMode.DefaultLarge && val != EButtonMode.PrimaryLarge)
+                                                                                                                                     if (val != EButtonMode.DefaultSmall && val != EButtonMode.DefaultLarge && val != EButtonMode.PrimaryLarge)
                                                                                                                                          throw new InvalidOperationException($"The value {val} is not supported by this control.");
                                                                                                                                      return v;
                                                                                                                                  })));

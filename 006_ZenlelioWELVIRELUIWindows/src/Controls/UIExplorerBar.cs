@@ -104,15 +104,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 switch (_ContainerType.Item1)
                 {
-                    case EButtonBarButtonTypes.Button:
+                    case EButtonBarButtonTypes.Simple:
                         returnValue = _ContainerType.Item2 == false ? (DependencyObject)new UIButton() : new UIDropDownButton();
                         break;
 
-                    case EButtonBarButtonTypes.ToggleButton:
+                    case EButtonBarButtonTypes.Toggle:
                         returnValue = _ContainerType.Item2 == false ? (DependencyObject)new UIToggleButton() : new UIDropDownToggleButton();
                         break;
 
-                    case EButtonBarButtonTypes.RadioButton:
+                    case EButtonBarButtonTypes.Radio:
                         {
                             // A drop-down radio container is declared as UIRadioButton, so
                             // UIDropDownRadioButton derives from it and takes the same group name.

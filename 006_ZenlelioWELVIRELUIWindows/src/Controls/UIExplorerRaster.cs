@@ -88,7 +88,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         usedWidth += rowMargin;
 
         var itemHeight = new GridLength(englishHeight);
-        MeasureItem(items[i], columnRowInfoCache[i], columnLength, itemHeight, MinMaxMargin, arrange: false);
+        MeasureItem(items[i], columnRowInfoCache[i], columnLength, itemHeight, MinMaxMargin, preCalculatedWidth: false);
 
         usedWidth += items[i].DesiredSize.Height;
         englishHeight -= items[i].DesiredSize.Height;

@@ -494,10 +494,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 {
                     #region update header item
 
-                    _ = BindingOperations.ClearBinding(brushChooserItem, ItemsControl.ItemsSourceProperty);
-                    _ = BindingOperations.ClearBinding(brushChooserItem, HeaderedContentControl.HeaderProperty);
-                    _ = BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.IsExpandableProperty);
-                    _ = BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.IsExpandedProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, ItemsControl.ItemsSourceProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, HeaderedContentControl.HeaderProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.IsExpandableProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.IsExpandedProperty);
 
                     #endregion
                 }
@@ -505,18 +505,18 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 {
                     #region update no header item
 
-                    _ = BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.BrushProperty);
-                    _ = BindingOperations.ClearBinding(brushChooserItem, IsEnabledProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, UIBrushChooserItem.BrushProperty);
+                    BindingOperations.ClearBinding(brushChooserItem, IsEnabledProperty);
                     brushChooserItem.PreviewMouseUp -= OnItemPreviewMouseLeftButtonUp;
                     if (brushItem is UIGradientChooserBrushExtendedContentItem)
                     {
-                        _ = BindingOperations.ClearBinding(brushChooserItem, UIGradientChooserItem.ExtendedContentProperty);
+                        BindingOperations.ClearBinding(brushChooserItem, UIGradientChooserItem.ExtendedContentProperty);
                     }
 
                     #endregion
                 }
 
-                _ = BindingOperations.ClearBinding(brushChooserItem, ToolTipProperty);
+                BindingOperations.ClearBinding(brushChooserItem, ToolTipProperty);
             }
 
             base.ClearContainerForItemOverride(element, item);

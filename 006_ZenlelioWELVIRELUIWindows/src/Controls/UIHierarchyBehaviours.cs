@@ -26,7 +26,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         public static readonly DependencyProperty LevelProperty =
             DependencyProperty.RegisterAttached("Level", typeof(Enumerations.EUIHierarchyLevel),
-                typeof(UIHierarchyBehaviours), new FrameworkPropertyMetadata(Undefined,
+                typeof(UIHierarchyBehaviours), new FrameworkPropertyMetadata(Enumerations.EUIHierarchyLevel.Undefined,
                     FrameworkPropertyMetadataOptions.OverridesInheritanceBehavior,
                     (_, args) =>
                     {
@@ -34,9 +34,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             var oldLevel = args.OldValue as Enumerations.EUIHierarchyLevel?;
                             var newLevel = args.NewValue as Enumerations.EUIHierarchyLevel?;
-                            if (oldLevel == null || oldLevel == Undefined)
+                            if (oldLevel == null || oldLevel == Enumerations.EUIHierarchyLevel.Undefined)
                             {
-                                if (newLevel != null && newLevel != Undefined)
+                                if (newLevel != null && newLevel != Enumerations.EUIHierarchyLevel.Undefined)
                                 {
                                     // The value source is captured before SetBinding runs, because
                                     // afterwards LayoutArea would report its source as the binding
@@ -108,9 +108,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                     SetBinding(_, UISettings.LayoutAreaProperty, binding);
                                 }
                             }
-                            else if (oldLevel != null && oldLevel != Undefined)
+                            else if (oldLevel != null && oldLevel != Enumerations.EUIHierarchyLevel.Undefined)
                             {
-                                if (newLevel == null || newLevel == Undefined)
+                                if (newLevel == null || newLevel == Enumerations.EUIHierarchyLevel.Undefined)
                                 {
                                     var storedStateItem =
                                         _StoredState.Select(
@@ -209,7 +209,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     if (valueObject is Enumerations.EUILayoutAreaType layoutArea &&
                         hierarchyObject is Enumerations.EUIHierarchyLevel hierarchy)
                     {
-                        if (hierarchy == Undefined)
+                        if (hierarchy == Enumerations.EUIHierarchyLevel.Undefined)
                         {
                             return layoutArea;
                         }

@@ -1149,7 +1149,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 Dictionary<IUIMainAreaOverlay, UIRectData> overlayDataCache = area._OverlayInfoData;
 
                 // Results:
-                Object result = GetOverlayInfo(overlay)?.GetDefaultTemplateOrKey(width, height, dpi.DpiScaleX, dpi.DpiScaleY, overlayDataCache.Values, ref overlayInfoItems);
+                Object result = GetOverlayInfo(overlay)?.GetDefaultTemplateOrKey(width, height, dpi.DpiScaleX, dpi.DpiScaleY, overlayDataCache.Values, out overlayInfoItems);
 
                 // Every rectangle the overlay info reports is written under the same overlay key,
                 // so when several are returned only the last one remains in the cache.

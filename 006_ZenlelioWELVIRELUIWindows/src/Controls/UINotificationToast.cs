@@ -154,7 +154,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             // Uses the shared automation peer so UI tests can find the toast and its buttons by
             // the automation IDs above.
-            return new Helpers.UIFrameworkElementAutomationPeer(this);
+            return new UIFrameworkElementAutomationPeer(this);
         }
 
         #endregion

@@ -196,7 +196,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if(_ItemsSourceEventsHandler == null)
             {
                 _ItemsSourceEventsHandler =
-                    new UIWeakEventListenerService()
+                    ((IUIWeakEventListenerServiceExt)new UIWeakEventListenerService())
                         .CreateWeakCollectionAndPropertiesEventsHandler<IEnumerable<IUINotification>,
                             IUINotification>(OnItemsSourceTargetChanged, OnItemsSourceCollectionChanged);
                 if(ItemsSource != null)

@@ -42,7 +42,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 : base(
                       tryFindResource,
                       () => EUIToolBarMode.Default,
-                      _TemplatedTypes) { }
+                      _TemplatedTypes, null) { }
         }
 
         #region layer enumerations

@@ -219,7 +219,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // The grid's current cell is rewritten only when it differs from the requested
                 // item or column, or when the request is null or its column index is out of range.
-                if (newValue == null || newValue.Item != _DataGrid.CurrentCell.Item || newValue.ColumnIndex < 0 || newValue.ColumnIndex >= Columns.Count || !ReferenceEquals(Columns[newValue.ColumnIndex].InternalColumn, _DataGrid.CurrentCell.Column))
+                if (newValue == null || newValue.Item != _DataGrid.CurrentCell.Item || newValue.ColumnIndex < 0 || newValue.ColumnIndex >= Columns.Count || !ReferenceEquals(Columns[(int)newValue.ColumnIndex].InternalColumn, _DataGrid.CurrentCell.Column))
                 {
                     // The previous lock state is restored rather than cleared, so a caller that
                     // already holds the lock keeps it.
@@ -229,7 +229,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     // A null request moves the current cell to the first column with no item; this
                     // requires at least one column. An out-of-range index still reaches this line
                     // and is not guarded.
-                    _DataGrid.CurrentCell = new DataGridCellInfo(newValue?.Item, newValue == null ? Columns[0].InternalColumn : Columns[newValue.ColumnIndex].InternalColumn);
+                    _DataGrid.CurrentCell = new DataGridCellInfo(newValue?.Item, newValue == null ? Columns[0].InternalColumn : Columns[(int)newValue.ColumnIndex].InternalColumn);
                     _IsDataGridSelectionLocked = oldIsDataGridSelectionLocked;
                 }
             }

@@ -115,7 +115,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
             if (ItemsSource != null) {
                 // Ids follow source order under the root, so the item at position 2 gets the
                 // root's child id for 2.
-                AddItems(ItemsSource.Cast<object>().ToList().Select((item, pos) => new ItemData(this, item) { Id = ItemId.Root.GenerateChildId(pos) }).ToList());
+                AddItems(ItemsSource.Cast<object>().ToList().Select((item, pos) => new ItemData(this, item, null) { Id = ItemId.Root.GenerateChildId(pos) }).ToList());
 
                 // These locks make the selection, highlight, separator and hover handlers ignore
                 // changes while rows are rebuilt. The deferred block below then applies each state

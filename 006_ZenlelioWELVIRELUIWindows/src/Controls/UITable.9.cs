@@ -74,7 +74,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 }
 
                 // No line marker is drawn for an Inside drop.
-                if (_AdornerPosition == AdornerPosition.Inside)
+                if (_AdornerPosition == AdornerPosition.Center)
                 {
                     return;
                 }
@@ -191,7 +191,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 Action<int, int> moveAction = null;
                 // Dropping inside a row appends the items as the last children of that row.
-                if (dropInfo.ItemData != null && _AdornerPosition == AdornerPosition.Inside)
+                if (dropInfo.ItemData != null && _AdornerPosition == AdornerPosition.Center)
                 {
                     index = dropInfo.ItemData.Children.Count;
                     moveAction = (o, n) => { dropInfo.ItemData.MoveItem(o, n); };
@@ -310,7 +310,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 int index = -1;
                 Action<int, object> action = null;
                 var checkExpandParent = false;
-                if (dropInfo.ItemData != null && _AdornerPosition == AdornerPosition.Inside)
+                if (dropInfo.ItemData != null && _AdornerPosition == AdornerPosition.Center)
                 {
                     index = dropInfo.ItemData.Children.Count;
                     action = (i, o) => { dropInfo.ItemData.InsertItem(i, o); };
@@ -597,10 +597,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                             pathComponents != null)
                         {
                             pathComponents.RemoveAt(0);
-                            var valueX = itemPropertyInfo.Descriptor.GetValue(x);
+                            var valueX = (itemPropertyInfo.Descriptor as PropertyDescriptor)?.GetValue(x);
                             valueX = ReflectOnPath(valueX, pathComponents);
 
-                            var valueY = itemPropertyInfo.Descriptor.GetValue(y);
+                            var valueY = (itemPropertyInfo.Descriptor as PropertyDescriptor)?.GetValue(y);
                             valueY = ReflectOnPath(valueY, pathComponents);
 
                             // A value that is not comparable clears the column's sort direction,

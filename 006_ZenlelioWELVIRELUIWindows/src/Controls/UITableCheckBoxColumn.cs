@@ -206,7 +206,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     binding.Bindings.Add(container.IsCellReadOnly);
                     binding.Converter = LogicalOr.Instance;
                     binding.ConverterParameter = "negate";
-                    container.ApplyBinding(element, IsHitTestVisibleProperty, binding);
+                    container.ApplyBinding(element, UIElement.IsHitTestVisibleProperty, binding);
                 }
 
                 // If the column has no Binding, IsChecked is cleared, so a reused toggle drops its

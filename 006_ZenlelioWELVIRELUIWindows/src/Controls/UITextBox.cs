@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
@@ -19,9 +20,64 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public static readonly DependencyProperty EmptyLabelProperty = DependencyProperty.Register(
             nameof(EmptyLabel), typeof(string), typeof(UITextBox), new FrameworkPropertyMetadata(string.Empty));
 
+        /// <summary>
+        /// Identifies the <see cref="IsUpdateValidationOnLoad" /> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty IsUpdateValidationOnLoadProperty = DependencyProperty.Register(
+            nameof(IsUpdateValidationOnLoad), typeof(bool), typeof(UITextBox), new FrameworkPropertyMetadata(true));
+
+        /// <summary>
+        /// Identifies the <see cref="RightLabel" /> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty RightLabelProperty = DependencyProperty.Register(
+            nameof(RightLabel), typeof(object), typeof(UITextBox), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
+
         static UITextBox()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(UITextBox), new FrameworkPropertyMetadata(typeof(UITextBox)));
+        }
+
+        public UITextBox()
+        {
+            Loaded += OnLoaded;
+        }
+
+        /// <summary>
+        /// Gets or sets whether the text is validated against its source once the box is loaded.
+        /// </summary>
+        public bool IsUpdateValidationOnLoad
+        {
+            get => (bool) GetValue(IsUpdateValidationOnLoadProperty);
+            set => SetValue(IsUpdateValidationOnLoadProperty, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the label shown right of the text (a unit, for example).
+        /// </summary>
+        public object RightLabel
+        {
+            get => GetValue(RightLabelProperty);
+            set => SetValue(RightLabelProperty, value);
+        }
+
+        /// <summary>
+        /// Like <see cref="UINumericBox"/>: pushes a two-way text binding that validates through
+        /// INotifyDataErrorInfo, so source validation runs for the text shown at load.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (!IsUpdateValidationOnLoad)
+            {
+                return;
+            }
+
+            var bindingExpression = GetBindingExpression(TextProperty);
+            if (bindingExpression != null &&
+                (bindingExpression.ParentBinding.Mode == BindingMode.TwoWay || bindingExpression.ParentBinding.Mode == BindingMode.Default) &&
+                bindingExpression.ParentBinding.ValidatesOnNotifyDataErrors)
+            {
+                bindingExpression.UpdateSource();
+            }
         }
 
         /// <summary>

@@ -591,7 +591,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     return defaultThickness;
                 }
 
-                var visibleItems = ItemToThicknessHelper.GetVisibleItems(items, IsVisible);
+                var visibleItems = ItemToThicknessHelper.GetVisibleItems<IUIToolBarItem>(items, IsVisible);
                 int targetIndexInVisibleItems = visibleItems.IndexOf(targetItem);
                 if(targetIndexInVisibleItems < 0)
                 {

@@ -197,7 +197,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             }
 
             _RotationCenterPos = _IsCtrlKeyDown
-                ? MathHelpers.GetViewportCenter(ActualWidth, ActualHeight)
+                ? Helpers.MathHelpers.GetViewportCenter(ActualWidth, ActualHeight)
                 : pos;
         }
 
@@ -239,8 +239,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     {
                         SetValue(IsRotationChangingProperty, true);
                         Matrix3D rotMat = Rotation.AsMatrix();
-                        Point currentNormal = MathHelpers.ScreenToViewportCoordinates(_InputCurrentPos, ActualWidth, ActualHeight);
-                        Point newNormal = MathHelpers.ScreenToViewportCoordinates(_InputNewPos, ActualWidth, ActualHeight);
+                        Point currentNormal = Helpers.MathHelpers.ScreenToViewportCoordinates(_InputCurrentPos, ActualWidth, ActualHeight);
+                        Point newNormal = Helpers.MathHelpers.ScreenToViewportCoordinates(_InputNewPos, ActualWidth, ActualHeight);
 
                         if (_IsCtrlKeyDown)
                         {

@@ -42,56 +42,56 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Title: Enter duration of animation.<para/>
         /// Usage Description: Use this property to define the enter duration of animation.
         /// </summary>
-        public static readonly DependencyProperty EnterDurationProperty = DependencyProperty.RegisterAttached(nameof(EnterDuration), typeof(TimeSpan), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterDurationProperty)));
+        public static readonly DependencyProperty EnterDurationProperty = DependencyProperty.RegisterAttached("EnterDuration", typeof(TimeSpan), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterDurationProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Enter easing function of animation.<para/>
         /// Usage Description: Use this property to define the enter easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached(nameof(EnterEasingFunction), typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
+        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached("EnterEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Exit duration of animation.<para/>
         /// Usage Description: Use this property to define the exit duration of animation.
         /// </summary>
-        public static readonly DependencyProperty ExitDurationProperty = DependencyProperty.RegisterAttached(nameof(ExitDuration), typeof(TimeSpan), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitDurationProperty)));
+        public static readonly DependencyProperty ExitDurationProperty = DependencyProperty.RegisterAttached("ExitDuration", typeof(TimeSpan), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitDurationProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Exit easing function of animation.<para/>
         /// Usage Description: Use this property to define the exit easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached(nameof(ExitEasingFunction), typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
+        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached("ExitEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: SizeAnimationMaximum of animation.<para/>
         /// Usage Description: Use this property to define the maximum width/height before animation.
         /// </summary>
-        public static readonly DependencyProperty SizeAnimationMaximumProperty = DependencyProperty.RegisterAttached(nameof(SizeAnimationMaximum), typeof(double), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(double.NaN, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, SizeAnimationMaximumProperty)));
+        public static readonly DependencyProperty SizeAnimationMaximumProperty = DependencyProperty.RegisterAttached("SizeAnimationMaximum", typeof(double), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(double.NaN, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, SizeAnimationMaximumProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Orientation of size animation.<para/>
         /// Usage Description: Use this property to define the animation orientation for stacked <see cref="FrameworkElement.Visibility" /> is <see cref="Visibility.Collapsed" />.
         /// </summary>
-        public static readonly DependencyProperty SizeAnimationOrientationProperty = DependencyProperty.RegisterAttached(nameof(SizeAnimationOrientation), typeof(Orientation), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(Orientation.Vertical, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, SizeAnimationOrientationProperty)));
+        public static readonly DependencyProperty SizeAnimationOrientationProperty = DependencyProperty.RegisterAttached("SizeAnimationOrientation", typeof(Orientation), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(Orientation.Vertical, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, SizeAnimationOrientationProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Begin time of animation for forward.<para/>
         /// Usage Description: Use this property to define the animation begin time for forward.
         /// </summary>
-        public static readonly DependencyProperty EnterBeginTimeProperty = DependencyProperty.RegisterAttached(nameof(EnterBeginTime), typeof(TimeSpan?), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterBeginTimeProperty)));
+        public static readonly DependencyProperty EnterBeginTimeProperty = DependencyProperty.RegisterAttached("EnterBeginTime", typeof(TimeSpan?), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterBeginTimeProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
         /// Title: Begin time of animation for backward.<para/>
         /// Usage Description: Use this property to define the animation begin time for backward.
         /// </summary>
-        public static readonly DependencyProperty ExitBeginTimeProperty = DependencyProperty.RegisterAttached(nameof(ExitBeginTime), typeof(TimeSpan?), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitBeginTimeProperty)));
+        public static readonly DependencyProperty ExitBeginTimeProperty = DependencyProperty.RegisterAttached("ExitBeginTime", typeof(TimeSpan?), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(TimeSpan.Zero, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitBeginTimeProperty)));
 
         #endregion Private Members
 
@@ -273,7 +273,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             // The channel is chosen only when an animation is about to run. Idle leaves the
             // current bindings as they are.
-            if (ExecutionState != EUIAnimationBehavioursExecutionState.Idle)
+            if (ExecutionState != EUIAnimationBehavioursExecutionState.None)
             {
                 // A change to or from Collapsed changes layout, so size is animated. Visible and
                 // Hidden only differ in appearance, so opacity is animated.
@@ -411,7 +411,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                             {
                                 // An identical request is still handled while an animation runs,
                                 // so re-requesting the current target restarts or redirects it.
-                                if (newValue != oldValue || manager.ExecutionState != EUIAnimationBehavioursExecutionState.Idle)
+                                if (newValue != oldValue || manager.ExecutionState != EUIAnimationBehavioursExecutionState.None)
                                 {
                                     Transform oldLayoutTransform = element.LayoutTransform;
                                     double oldOpacity = element.Opacity;
@@ -453,7 +453,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                         // Starting from rest, the marker is set to the old state:
                                         // 1.0 for Visible, 0.0 otherwise. The animation then runs
                                         // from there.
-                                        if (manager.ExecutionState == EUIAnimationBehavioursExecutionState.Idle)
+                                        if (manager.ExecutionState == EUIAnimationBehavioursExecutionState.None)
                                         {
                                             manager._OldValue = oldValue;
                                             manager._NewValue = newValue;

@@ -481,7 +481,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             if (e.NewValue is EWindowMode windowMode)
                             {
-                                o.Dispatcher.Thread.ManagedThreadId.RegisterThreadDescription(windowMode.ToString());
+                                UILoggerExtensions.RegisterThreadDescription(o.Dispatcher.Thread.ManagedThreadId, windowMode.ToString());
                             }
                         }
                     }));
@@ -698,6 +698,24 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (IsDragMoveAllowed && e.ClickCount == 1)
             {
                 OnHeaderMouseLeftButtonDown(this, e);
+            }
+        }
+
+        /// <summary>
+        /// A double click on the header maximizes or restores a resizable window; a single click
+        /// drags the window.
+        /// </summary>
+        private void OnHeaderMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount == 2 && (ResizeMode == ResizeMode.CanResize || ResizeMode == ResizeMode.CanResizeWithGrip))
+            {
+                WindowState = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized;
+                e.Handled = true;
+            }
+            else if (e.ClickCount == 1 && e.ButtonState == MouseButtonState.Pressed)
+            {
+                DragMove();
+                e.Handled = true;
             }
         }
 

@@ -30,6 +30,30 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         public     bool IsReadOnlyNumericBox   { get; }
         public     bool IsReadOnlyCheckBox     { get; }
 
+        /// <summary>
+        /// Reads each state from the values array at the position the index map recorded; a state
+        /// with no recorded position, or with a value of another type, keeps its default (IsEnabled
+        /// defaults to true). A pressed menu item counts as pressed.
+        /// </summary>
+        public UILayerAutoStateStates(UILayerAutoState.StatesIndexes states, object[] values)
+        {
+            T Get<T>(int index, T fallback) => index >= 0 && values != null && index < values.Length && values[index] is T value ? value : fallback;
+
+            IsInit                = true;
+            LayoutArea            = Get(states.LayoutAreaIndex, EUILayoutAreaType.Undefined);
+            LayoutAreaModifiers   = Get(states.LayoutAreaModifiersIndex, EUILayoutAreaType.Undefined);
+            ColorScheme           = Get(states.ColorSchemeIndex, default(EUIColorScheme));
+            IsEnabled             = Get(states.IsEnabledIndex, true);
+            IsFocused             = Get(states.IsFocusedIndex, false);
+            IsPressed             = Get(states.IsPressedIndex, false) || Get(states.IsPressedMenuItemIndex, false);
+            IsReadOnlyTextBox     = Get(states.IsReadOnlyTextBoxIndex, false);
+            IsReadOnlyNumericBox  = Get(states.IsReadOnlyNumericBoxIndex, false);
+            IsReadOnlyCheckBox    = Get(states.IsReadOnlyCheckBoxIndex, false);
+            IsMouseOverUIElement  = Get(states.IsMouseOverUIElementIndex, false);
+            IsHoveredThumbnail    = Get(states.IsHoveredThumbnailIndex, false);
+            IsHighlightedMenuItem = Get(states.IsHighlightedMenuItemIndex, false);
+        }
+
         // Mouse Over State
         public     bool IsMouseOver            => IsMouseOverUIElement || IsHoveredThumbnail || IsHighlightedMenuItem;
         public     bool IsMouseOverUIElement   { get; }

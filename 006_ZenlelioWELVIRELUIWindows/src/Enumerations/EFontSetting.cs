@@ -56,5 +56,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Enumerations
         /// Takes font settings from style Label2, even if only FontSize will be changed.
         /// </summary>
         Label2,
+        ColorScaleEditor,
     }
 }

@@ -24,6 +24,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Enumerations
         /// Default appearance
         /// </summary>
         [Description("Default appearance")]
-        Standalone
+        Standalone,
+
+        [Description("Standalone or integrated, depending on the headers and the layout area")]
+        Auto
     }
 }

@@ -43,6 +43,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Enumerations
         /// A dialog presenting content in step items
         /// </summary>
         [Description("A dialog presenting content in step items")]
-        Wizard
+        Wizard,
+
+        [Description("No mode set; treated like an application window")]
+        Undefined
     }
 }

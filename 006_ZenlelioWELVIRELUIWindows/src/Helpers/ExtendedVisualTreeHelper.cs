@@ -29,7 +29,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// Nearest ancestor of type T.
         /// </summary>
-        public static T FindAncestor<T>(DependencyObject reference) where T : DependencyObject
+        public static T FindAncestor<T>(this DependencyObject reference) where T : DependencyObject
         {
             for (var parent = GetParent(reference); parent != null; parent = GetParent(parent))
             {
@@ -46,7 +46,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// The ancestor of the given type (or a type derived from it) at the given level: level 1 is
         /// the nearest one.
         /// </summary>
-        public static DependencyObject FindAncestor(DependencyObject reference, Type ancestorType, int level)
+        public static DependencyObject FindAncestor(this DependencyObject reference, Type ancestorType, int level = 1)
         {
             int found = 0;
             for (var parent = GetParent(reference); parent != null; parent = GetParent(parent))
@@ -63,7 +63,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// Nearest ancestor of the given type; with includeDerivedTypes false the type must match exactly.
         /// </summary>
-        public static DependencyObject FindVisualParent(DependencyObject reference, Type parentType, bool includeDerivedTypes = true)
+        public static DependencyObject FindVisualParent(this DependencyObject reference, Type parentType, bool includeDerivedTypes = true)
         {
             for (var parent = GetParent(reference); parent != null; parent = GetParent(parent))
             {
@@ -79,7 +79,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// Nearest ancestor with the given name.
         /// </summary>
-        public static DependencyObject FindVisualParent(DependencyObject reference, string name)
+        public static DependencyObject FindVisualParent(this DependencyObject reference, string name)
         {
             for (var parent = GetParent(reference); parent != null; parent = GetParent(parent))
             {
@@ -95,7 +95,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// First descendant (depth first) of the given type; with includeDerivedTypes false the type must match exactly.
         /// </summary>
-        public static DependencyObject FindVisualChild(DependencyObject reference, Type childType, bool includeDerivedTypes = false)
+        public static DependencyObject FindVisualChild(this DependencyObject reference, Type childType, bool includeDerivedTypes = false)
         {
             foreach (var child in GetDescendants(reference))
             {
@@ -111,7 +111,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// First descendant (depth first) with the given name.
         /// </summary>
-        public static DependencyObject FindVisualChild(DependencyObject reference, string name)
+        public static DependencyObject FindVisualChild(this DependencyObject reference, string name)
         {
             foreach (var child in GetDescendants(reference))
             {
@@ -127,7 +127,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// All descendants of type T, depth first.
         /// </summary>
-        public static IEnumerable<T> FindVisualChildren<T>(DependencyObject reference) where T : DependencyObject
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject reference) where T : DependencyObject
         {
             foreach (var child in GetDescendants(reference))
             {

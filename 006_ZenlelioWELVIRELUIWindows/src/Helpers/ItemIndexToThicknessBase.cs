@@ -54,7 +54,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 return DependencyProperty.UnsetValue;
             }
 
-            int count = ItemToThicknessHelper.GetVisibleItems(itemCollection, IsVisible).Count;
+            int count = ItemToThicknessHelper.GetVisibleItems<T>(itemCollection, IsVisible).Count;
             if (values[4] is ItemsControl itemsControl)
             {
                 // The visible count is written to Tag so that other bindings can react to it; Tag

@@ -6,7 +6,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 {
     internal static class ListHelper
     {
-        public static void AddItems(IList list, NotifyCollectionChangedEventArgs e)
+        public static void AddItems(this IList list, NotifyCollectionChangedEventArgs e)
         {
             var addCount = e.NewItems.Count;
             var addIndex = e.NewStartingIndex;
@@ -32,7 +32,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             }
         }
 
-        public static void RemoveItems(IList list, NotifyCollectionChangedEventArgs e)
+        public static void RemoveItems(this IList list, NotifyCollectionChangedEventArgs e)
         {
             var removeCount = e.OldItems.Count;
             var removeIndex = e.OldStartingIndex;
@@ -49,7 +49,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             }
         }
 
-        public static void MoveItems(IList list, NotifyCollectionChangedEventArgs e)
+        public static void MoveItems(this IList list, NotifyCollectionChangedEventArgs e)
         {
             // Remove must come first so the old indices are still valid when the items are taken
             // out.
@@ -57,13 +57,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             AddItems(list, e);
         }
 
-        public static void ReplaceItems(IList list, NotifyCollectionChangedEventArgs e)
+        public static void ReplaceItems(this IList list, NotifyCollectionChangedEventArgs e)
         {
             RemoveItems(list, e);
             AddItems(list, e);
         }
 
-        public static void ResetItems(IList list, NotifyCollectionChangedEventArgs e)
+        public static void ResetItems(this IList list, NotifyCollectionChangedEventArgs e)
         {
             if (list == null)
             {
@@ -73,7 +73,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             list.Clear();
         }
 
-        public static void ResetItems(IList sourceList, IList resetList)
+        public static void ResetItems(this IList sourceList, IList resetList)
         {
             if (sourceList == null)
             {

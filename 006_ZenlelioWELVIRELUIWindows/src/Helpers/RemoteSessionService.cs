@@ -102,6 +102,24 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             return true;
         }
 
+        /// <summary>
+        /// Detaches from the registered window: ends the session notification and removes the
+        /// message hook.
+        /// </summary>
+        public void Unregister()
+        {
+            if (_WindowHandle != IntPtr.Zero)
+            {
+                _NativeMethods.WTSUnRegisterSessionNotification(_WindowHandle);
+                _WindowHandle = IntPtr.Zero;
+            }
+            if (_VisualRoot != null)
+            {
+                _NativeMethods.RemoveHookFromHwndSource(_VisualRoot, VisualRootHwndCallback);
+                _VisualRoot = null;
+            }
+        }
+
         #endregion public interface
 
         #region helpers
@@ -110,7 +128,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         {
             switch (msg)
             {
-            case (int)WindowsMessages.WM_WTSSESSION_CHANGE:
+            case (int)RemoteSessionMessages.WM_WTSSESSION_CHANGE:
                 switch ((int)wParam)
                 {
                 case WTS_REMOTE_CONNECT:

@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// two decimals. Invariant formatting keeps a decimal point under cultures that use a
         /// comma.
         /// </summary>
-        public static string CreateSvgStr(string content, Size size, Rect bounds)
+        public static string CreateSvgStr(this string content, Size size, Rect bounds)
         {
             var result =
                 $"<svg xmlns='http://www.w3.org/2000/svg' width='{(int) Math.Round(size.Width)}' height='{(int) Math.Round(size.Height)}' viewBox='{string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", bounds.X)} {string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", bounds.Y)} {string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", bounds.Width)} {string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", bounds.Height)}'>" + Environment.NewLine +
@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// Returns an empty string for a null or empty geometry so callers can concatenate without
         /// checks. Width is written only together with a stroke, and the NaN default leaves it out.
         /// </summary>
-        public static string StreamGeometryToSvgPathStr(string indent, StreamGeometry geometry, string fill = null, string stroke = null, double strokeWidth = Double.NaN)
+        public static string StreamGeometryToSvgPathStr(this string indent, StreamGeometry geometry, string fill = null, string stroke = null, double strokeWidth = Double.NaN)
         {
             if (geometry == null)
                 return string.Empty;
@@ -49,13 +49,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         }
 
         // URL reference to an SVG `def` element
-        public static string DefsIdToSvgUrlStr(string id)
+        public static string DefsIdToSvgUrlStr(this string id)
         {
             // Null for a blank id, so the attribute helpers omit fill or stroke.
             return !string.IsNullOrWhiteSpace(id) ? $"url(#{id})" : null;
         }
 
-        public static string LayersToSvgDefsStr(string indent, System.Collections.Generic.IReadOnlyDictionary<string, Brush> brushes)
+        public static string LayersToSvgDefsStr(this string indent, System.Collections.Generic.IReadOnlyDictionary<string, Brush> brushes)
         {
             // The dynamic cast picks the BrushToSvgBrushStr overload from the runtime brush type.
             // A brush type with no overload throws at run time. Null brushes are skipped.
@@ -64,7 +64,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                    + indent + "</defs>" + Environment.NewLine;
         }
 
-        public static string TransformGroupToSvgTransformStr(string indent, Transform transform, string content)
+        public static string TransformGroupToSvgTransformStr(this string indent, Transform transform, string content)
         {
             var str = string.Empty;
             // WPF applies TransformGroup children first to last, and SVG applies the outermost

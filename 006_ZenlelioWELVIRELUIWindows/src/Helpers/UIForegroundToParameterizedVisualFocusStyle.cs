@@ -41,6 +41,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden;
 
 
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers

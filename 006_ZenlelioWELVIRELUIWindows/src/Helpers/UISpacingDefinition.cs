@@ -113,7 +113,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
 				if (sd != null)
 				{
-					if (sd.Area != Windows.Enumerations.EUILayoutAreaType.None)
+					if (sd.Area != Windows.Enumerations.EUILayoutAreaType.Undefined)
 					{
 						ret = string.Format("Area={0}", sd.Area);
 					}
