@@ -2,6 +2,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
     using System;
     using System.Windows;
+    using System.Windows.Controls;
     using System.Windows.Input;
     using Zenlelio.WELVIREL.UI.Windows.Enumerations;
     using Zenlelio.WELVIREL.UI.Windows.Helpers;
@@ -268,10 +269,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             set => base.IsSelected = value;
         }
 
-        void IUIItem.set_IsEnabled(bool value)
+        bool IUIItem.IsEnabled { get => IsEnabled; set
         {
             this.IsEnabled = value;
-        }
+        } }
 
         object IUIItem.ToolTip
         {
