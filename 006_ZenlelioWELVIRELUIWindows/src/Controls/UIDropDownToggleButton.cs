@@ -13,7 +13,6 @@ using System.Windows.Markup;
 using Zenlelio.WELVIREL.UI.Windows.Enumerations;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
-using Zenlelio.WELVIREL.UI.Windows.Interfaces;
 
 namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
@@ -167,7 +166,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                                                                                                                      // Only Default, DefaultLarge and PrimaryLarge are
                                                                                                                                      // accepted. Any other mode throws instead of being
                                                                                                                                      // coerced.
-                                                                                                                                     if (val != EButtonMode.Default && val != EButtonMode.DefaultLarge && val != EButtonMode.PrimaryLarge)
+                                                                                                                                     if (val != EButtonMode.DefaultSmall && val != EButtonMode.DefaultLarge && val != EButtonMode.PrimaryLarge)
                                                                                                                                          throw new InvalidOperationException($"The value {val} is not supported by this control.");
                                                                                                                                      return v;
                                                                                                                                  })));
@@ -708,10 +707,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         object IUIItem.ToolTip => base.ToolTip;
 
-        void IUIItem.set_IsEnabled(Boolean value)
+        bool IUIItem.IsEnabled { get => IsEnabled; set
         {
             base.IsEnabled = value;
-        }
+        } }
 
         #endregion
 

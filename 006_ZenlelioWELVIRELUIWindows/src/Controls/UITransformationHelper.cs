@@ -5,10 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using Zenlelio.WELVIREL.UI.Enumerations;
-using Zenlelio.WELVIREL.UI.Interfaces;
-using Zenlelio.WELVIREL.UI.Windows.Data.Commands;
-using Zenlelio.WELVIREL.UI.Windows.Data.Resources;
-using Zenlelio.WELVIREL.UI.Windows.Geometrics.Models;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
 using Point = System.Windows.Point;
@@ -201,7 +197,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             }
 
             _RotationCenterPos = _IsCtrlKeyDown
-                ? MathHelpers.GetViewportCenter(ActualWidth, ActualHeight)
+                ? Helpers.MathHelpers.GetViewportCenter(ActualWidth, ActualHeight)
                 : pos;
         }
 
@@ -243,8 +239,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     {
                         SetValue(IsRotationChangingProperty, true);
                         Matrix3D rotMat = Rotation.AsMatrix();
-                        Point currentNormal = MathHelpers.ScreenToViewportCoordinates(_InputCurrentPos, ActualWidth, ActualHeight);
-                        Point newNormal = MathHelpers.ScreenToViewportCoordinates(_InputNewPos, ActualWidth, ActualHeight);
+                        Point currentNormal = Helpers.MathHelpers.ScreenToViewportCoordinates(_InputCurrentPos, ActualWidth, ActualHeight);
+                        Point newNormal = Helpers.MathHelpers.ScreenToViewportCoordinates(_InputNewPos, ActualWidth, ActualHeight);
 
                         if (_IsCtrlKeyDown)
                         {
