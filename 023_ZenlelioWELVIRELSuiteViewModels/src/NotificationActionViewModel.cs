@@ -11,7 +11,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
     /// Wraps one notification action so the view binds to a local command whose executability
     /// follows the action's own command.
     /// </summary>
-    public class NotificationActionViewModel : UIViewModel, INotificationActionUIContract
+    public class NotificationActionViewModel : UIViewModel, INotificationActionUiContract
     {
         #region Fields
 

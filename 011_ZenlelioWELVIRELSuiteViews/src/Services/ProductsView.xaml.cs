@@ -4,7 +4,7 @@ using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.Views.Services
 {
-    [ViewExport(typeof(IProductsUIContract), 17)]
+    [ViewExport(typeof(IProductsUiContract), 17)]
     [ExcludeFromCodeCoverage]
     public partial class ProductsView
     {

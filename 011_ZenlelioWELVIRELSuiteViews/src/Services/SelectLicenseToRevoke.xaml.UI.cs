@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for SelectLicenseToRevoke.xaml
 /// </summary>
-[ViewExportAttribute(typeof(ISelectLicenseToRevokeWizardItemUIContract))]
+[ViewExportAttribute(typeof(ISelectLicenseToRevokeWizardItemUiContract))]
 [ExcludeFromCodeCoverage]
 public partial class SelectLicenseToRevoke : AutomationUserControl
 {

@@ -222,7 +222,7 @@ internal class LicenseWizardItemsProvider : ILicenseWizardItemsProvider
     private UIWizardItemViewModel CreateSelectLicenseToRevokeContract(ILicenseWizardEx licenseWizard, string activationId, string entitlementId)
     {
         return (UIWizardItemViewModel)this._SimpleComponentModelService
-                                          .GetContractedViewModelLazyInitialize<ISelectLicenseToRevokeWizardItemUIContract>()
+                                          .GetContractedViewModelLazyInitialize<ISelectLicenseToRevokeWizardItemUiContract>()
                                           .AddLazyParameter(licenseWizard)
                                           .AddLazyParameter(activationId)
                                           .AddLazyParameter(entitlementId)

@@ -18,9 +18,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 /// Wizard page that lists the products tied to one activation or entitlement and writes the ticked
 /// ones back to the parent wizard as the products to revoke.
 /// </summary>
-[ViewModelExport(typeof(ISelectLicenseToRevokeWizardItemUIContract))]
+[ViewModelExport(typeof(ISelectLicenseToRevokeWizardItemUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-internal class SelectLicenseToRevokeViewModel : UIWizardItemViewModel, ISelectLicenseToRevokeWizardItemUIContract, ISuiteDialogServiceDependency, ILazyInitialization<(ILicenseWizardEx parent, string activationId, string entitlementId)>, IDisposable
+internal class SelectLicenseToRevokeViewModel : UIWizardItemViewModel, ISelectLicenseToRevokeWizardItemUiContract, ISuiteDialogServiceDependency, ILazyInitialization<(ILicenseWizardEx parent, string activationId, string entitlementId)>, IDisposable
 {
     private readonly ILicenseServiceContract _LicenseService;
     private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;

@@ -13,7 +13,7 @@ public class CtaButtonDataTemplateSelector : System.Windows.Controls.DataTemplat
     /// </summary>
     public override System.Windows.DataTemplate SelectTemplate(object item, System.Windows.DependencyObject container)
     {
-        if (item is not INotificationActionUIContract action)
+        if (item is not INotificationActionUiContract action)
             return null;
 
         // Both templates are set from XAML; if the one chosen is unset, null is returned the same

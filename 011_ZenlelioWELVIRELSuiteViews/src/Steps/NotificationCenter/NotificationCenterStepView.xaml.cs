@@ -77,7 +77,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
         /// </summary>
         private void OnNotificationCenterItemsCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            foreach (IExtendedNotificationUIContract notification in e.OldItems?.Cast<IExtendedNotificationUIContract>() ?? [])
+            foreach (IExtendedNotificationUiContract notification in e.OldItems?.Cast<IExtendedNotificationUiContract>() ?? [])
             {
                 if (notification == this.ViewModel.SelectedNotification)
                 {

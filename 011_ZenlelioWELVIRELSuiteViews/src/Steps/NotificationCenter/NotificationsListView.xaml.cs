@@ -27,7 +27,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
         /// </summary>
         private void OnFilterNotificationViewSource(object sender, FilterEventArgs e)
         {
-            if (e.Item is IExtendedNotificationUIContract extendedNotificationUIContract)
+            if (e.Item is IExtendedNotificationUiContract extendedNotificationUIContract)
             {
                 // This cast throws if the data context is not the notification centre contract
                 // while the filter runs.

@@ -1,0 +1,11 @@
+namespace Zenlelio.WELVIREL.Suite.UiContracts
+{
+    /// <summary>
+    /// The view's side of IAvailableApplicationsStepAreaUiContract: the view hands the view model
+    /// the action that scrolls its list to the top.
+    /// </summary>
+    public interface IAvailableApplicationsStepAreaUiContractInverse : IAvailableApplicationsStepAreaUiContract
+    {
+        Action ScrollToTopFunc { set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Zenlelio.WELVIREL.Suite.UiContracts
+{
+    /// <summary>
+    /// Contract between a view and its view model (ContentConfigurationLicenseCategoryViewModel).
+    /// </summary>
+    public interface IContentConfigurationLicenseCategoryUiContract : System.ComponentModel.INotifyPropertyChanged
+    {
+        string Name { get; }
+
+        IReadOnlyList<string> Licenses { get; }
+
+        bool HasLicenses { get; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Zenlelio.WELVIREL.Suite.UiContracts
+{
+    /// <summary>
+    /// Contract between a view and its view model (LicenseFeatureViewModel).
+    /// </summary>
+    public interface ILicenseFeatureUiContract : System.ComponentModel.INotifyPropertyChanged
+    {
+        string Name { get; }
+
+        string Version { get; }
+
+        uint Quantity { get; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Zenlelio.WELVIREL.Suite.UiContracts
+{
+    /// <summary>
+    /// Contract between a view and its view model.
+    /// </summary>
+    public interface ISoftwareBundleItemUiContract : IHeaderedItems
+    {
+        ISoftwareItemUiContract SelectedItem { get; set; }
+
+        new IReadOnlyList<ISoftwareItemUiContract> Items { get; }
+
+        new string Header { get; }
+    }
+}
