@@ -7,9 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Model;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Model;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Zenlelio.WELVIREL.Suite.Data.Services;
@@ -18,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Runs a product's installer through an installation job and maps the job result onto the stage
 /// state. Starts in NotInstalled.
 /// </summary>
-internal class SetupStage : InstallationStage<SetupStage>
+internal class SetupStage : InstallationStage<SetupStage>, IInstallationStage
 {
     private readonly ISoftwareExt _Software;
     private readonly IEnvironmentServiceContract _EnvironmentService;

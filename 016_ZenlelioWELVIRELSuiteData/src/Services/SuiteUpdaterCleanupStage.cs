@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Model;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Zenlelio.WELVIREL.Suite.Data.Services;
@@ -15,7 +14,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Removes the updater's folder after a self-update and clears the stored updater path.
 /// </summary>
 [Serializable]
-internal class SuiteUpdaterCleanupStage : InstallationStage<SuiteUpdaterCleanupStage>
+internal class SuiteUpdaterCleanupStage : InstallationStage<SuiteUpdaterCleanupStage>, IInstallationStage
 {
     private readonly ISettingsServiceContract _SettingsService;
     private readonly IDirectoryServiceContract _DirectoryService;
