@@ -49,6 +49,27 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         #endregion
 
+        #region Constructors
+
+        protected BaseStepViewModel(object header, string regionName, Enum icon, StepGroup? stepGroup, ISettingsServiceContract settingsService, IUIWeakEventListenerService weakEventListenerService, ILoggerFactory loggerFactory, ITelemetryLoggerFactory telemetryLoggerFactory)
+            : base(header, icon)
+        {
+            RegionName = regionName;
+            _StepGroup = stepGroup.GetValueOrDefault();
+            _SettingsService = settingsService;
+            _Logger = new Logger<BaseStepViewModel>(loggerFactory);
+            _TelemetryLogger = new TelemetryLogger<BaseStepViewModel>(telemetryLoggerFactory);
+
+            // Header, description and tooltip are localized again when the culture changes.
+            _SettingsServiceCulturePropertyChangedListener = weakEventListenerService.CreateWeakPropertyEventListener();
+            _SettingsServiceCulturePropertyChangedListener.PropertyChanged += OnSettingsServiceCulturePropertyChanged;
+            _SettingsServiceCulturePropertyChangedListener.Register(settingsService, nameof(ISettingsServiceContract.Culture));
+
+            Command = new DelegateCommand(OnSelectedItemClickedAgain);
+        }
+
+        #endregion
+
         #region Methods
 
         public virtual bool OnInitialization(IRegion ancestorRegion, Action<string> progressObserver = null)

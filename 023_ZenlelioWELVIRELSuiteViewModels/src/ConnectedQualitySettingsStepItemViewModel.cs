@@ -16,6 +16,7 @@ using Zenlelio.WELVIREL.Suite.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
+using System.ComponentModel.Composition;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels
 {

@@ -23,7 +23,7 @@ internal abstract class HeaderedViewModel : ValidationViewModel, IHeadered
 
     #region Constructors
 
-    protected HeaderedViewModel(object header, Enum icon = null, string toolTip = null)
+    protected HeaderedViewModel(object header = null, Enum icon = null, string toolTip = null)
     {
         // The constructor accepts only null, a string or a LocalizationKey; any other value
         // throws.

@@ -22,6 +22,7 @@ using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.ZuiIcons.Enumerations;
 using Region = Zenlelio.WELVIREL.Suite.ViewModels.Helpers.Region;
+using Zenlelio.WELVIREL.UI.Windows;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;
 

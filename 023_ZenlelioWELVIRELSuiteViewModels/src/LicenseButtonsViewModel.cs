@@ -258,6 +258,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         public string FreeButtonDisplayName => GetLicenseButtonDisplayTextForSolutionLicenseType(SolutionLicenseType.Free);
 
+        public string FreeButtonTooltip => GetLicenseButtonTooltipForSolutionLicenseType(SolutionLicenseType.Free, _SettingsService.AzureAdConfig?.GetStoreFreeLicensesBaseUrl(_LoginService.User?.Country),
+                                                                                                                        SolutionLicenseType.Pro, SolutionLicenseType.Trial);
+
         public ICommand FreeButtonCommand => _FreeButtonCommand;
 
         #endregion

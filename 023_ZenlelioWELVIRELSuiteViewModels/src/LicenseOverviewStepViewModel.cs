@@ -12,6 +12,7 @@ using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.UI.ZuiIcons.Enumerations;
+using Zenlelio.WELVIREL.Suite.Base;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels
 {

@@ -642,7 +642,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         private void OnSoftwareDataServicePropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ISoftwareDataService.IsRefreshing))
+            if (e.PropertyName == nameof(ISoftwareDataServiceContract.IsRefreshing))
             {
                 _MainThreadService.CheckAccessAndInvokeAsync(_RefreshAllCommand.RaiseCanExecuteChanged);
 
@@ -703,7 +703,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         private void OnLicenseServicePropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ILicenseService.IsRefreshing))
+            if (e.PropertyName == nameof(ILicenseServiceContract.IsRefreshing))
             {
                 _MainThreadService.CheckAccessAndInvokeAsync(_RefreshAllCommand.RaiseCanExecuteChanged);
             }
@@ -743,7 +743,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         private void OnSettingsServicePropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ISettingsService.Culture))
+            if (e.PropertyName == nameof(ISettingsServiceContract.Culture))
             {
                 UpdateRefreshToolTip();
             }

@@ -1,5 +1,11 @@
 using System.ComponentModel;
 using Zenlelio.WELVIREL.Suite.Common.Services;
+using Microsoft.Extensions.Logging;
+using Zenlelio.WELVIREL.Suite.Common;
+using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI;
+using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels
 {
@@ -20,7 +26,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         [global::System.ComponentModel.Composition.ImportingConstructor]
         public SoftwareStoreStepViewModel([global::System.ComponentModel.Composition.Import] ILoginServiceContract loginService, [global::System.ComponentModel.Composition.Import] ISettingsServiceContract settingsService, [global::System.ComponentModel.Composition.Import] ISoftwareStoreSiteServiceContract softwareStoreSiteService, [global::System.ComponentModel.Composition.Import] IUIWeakEventListenerService weakEventListenerService, [global::System.ComponentModel.Composition.Import] IRegionNavigationServiceContract regionNavigationService, [global::System.ComponentModel.Composition.Import] ILoggerFactory loggerFactory, [global::System.ComponentModel.Composition.Import] ISimpleComponentModelServiceContract simpleComponentModelService, [global::System.ComponentModel.Composition.Import] INetworkStateServiceContract networkStateService, [global::System.ComponentModel.Composition.Import] ILegacyAddOnInstallerServiceContract legacyAddOnInstallerService, [global::System.ComponentModel.Composition.Import] IMainThreadServiceContract mainThreadService, [global::System.ComponentModel.Composition.Import] ITelemetryLoggerFactory telemetryLoggerFactory, [global::System.ComponentModel.Composition.Import] ISuiteDialogServiceContract suiteDialogService)
-          : base(Resources.LocalizationKey.SoftwareStore, nameof(Step.SoftwareStore), SuiteIcons.Link_32x32, StepGroup.Changeable, true, WebBrowserDownloadLocation.Home, loginService, weakEventListenerService, softwareStoreSiteService?.BaseUrl, settingsService, regionNavigationService, false, loggerFactory, simpleComponentModelService, networkStateService, mainThreadService, telemetryLoggerFactory, suiteDialogService)
+          : base(Resources.LocalizationKey.SoftwareStore, RegionConstants.SOFTWARE_STORE_NAME, SuiteIcons.Link_32x32, StepGroup.Changeable, true, WebBrowserDownloadLocation.Home, loginService, weakEventListenerService, softwareStoreSiteService?.BaseUrl, settingsService, regionNavigationService, false, loggerFactory, simpleComponentModelService, networkStateService, mainThreadService, telemetryLoggerFactory, suiteDialogService)
         {
             _LoginService = loginService;
             _SettingsService = settingsService;

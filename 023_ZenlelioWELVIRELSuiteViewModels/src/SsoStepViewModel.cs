@@ -1,6 +1,10 @@
 using System.ComponentModel;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Microsoft.Extensions.Logging;
+using Zenlelio.WELVIREL.Suite.Common;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels
 {

@@ -12,6 +12,7 @@ using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.ZuiIcons.Enumerations;
+using Zenlelio.WELVIREL.UI.Windows;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;
 

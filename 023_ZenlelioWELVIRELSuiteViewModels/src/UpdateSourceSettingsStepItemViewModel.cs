@@ -15,6 +15,7 @@ using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.Suite.ViewModels.Helpers;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
+using System.ComponentModel.Composition;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;
 

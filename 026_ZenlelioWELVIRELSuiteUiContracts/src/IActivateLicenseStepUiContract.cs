@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (ActivateLicensesViewModel).
     /// </summary>
-    public interface IActivateLicenseStepUiContract : IMainAreaItem, IStep
+    public interface IActivateLicenseStepUiContract : ILicenseItemStep, IMainAreaItem
     {
         IEnumerable<IUIMenuGenericItem> ItemsSource { get; }
 

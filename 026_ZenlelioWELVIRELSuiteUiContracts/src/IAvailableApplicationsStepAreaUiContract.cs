@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>

@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (ContentConfigurationLicenseSectionViewModel).
     /// </summary>
-    public interface IContentConfigurationLicenseSectionUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface IContentConfigurationLicenseSectionUiContract
     {
         string Name { get; }
 

@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (EditProfileStepViewModel).
     /// </summary>
-    public interface IEditProfileStepUiContract : IMainAreaItem, IStep
+    public interface IEditProfileStepUiContract : ILoginItemStep, IMainAreaItem
     {
         IWebBrowserUiContract Browser { get; }
 

@@ -1,3 +1,5 @@
+using Zenlelio.WELVIREL.UI;
+
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>

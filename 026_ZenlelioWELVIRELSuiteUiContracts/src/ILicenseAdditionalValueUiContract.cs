@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (LicenseAdditionalValueViewModel).
     /// </summary>
-    public interface ILicenseAdditionalValueUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface ILicenseAdditionalValueUiContract
     {
         ILocalizationData Name { get; }
 

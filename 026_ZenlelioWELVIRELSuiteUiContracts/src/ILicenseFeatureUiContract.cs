@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (LicenseFeatureViewModel).
     /// </summary>
-    public interface ILicenseFeatureUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface ILicenseFeatureUiContract
     {
         string Name { get; }
 

@@ -6,7 +6,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (LicenseOverviewStepViewModel).
     /// </summary>
-    public interface ILicenseOverviewStepUiContract : IMainAreaItem, IStep
+    public interface ILicenseOverviewStepUiContract : ILicenseItemStep, IMainAreaItem
     {
         void CloseLicenseDetails();
 

@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (LoginLoginStepViewModel).
     /// </summary>
-    public interface ILoginLoginStepUiContract : IMainAreaItem, IStep
+    public interface ILoginLoginStepUiContract : ILoginItemStep, IMainAreaItem
     {
         IWebBrowserUiContract Browser { get; }
 

@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (ManageLicensesViewModel).
     /// </summary>
-    public interface IManageLicenseStepUiContract : IMainAreaItem, IStep
+    public interface IManageLicenseStepUiContract : ILicenseItemStep, IMainAreaItem
     {
         IEnumerable<IUIMenuGenericItem> ItemsSource { get; }
 

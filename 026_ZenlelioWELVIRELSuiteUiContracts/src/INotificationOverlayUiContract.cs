@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (NotificationOverlayViewModel).
     /// </summary>
-    public interface INotificationOverlayUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface INotificationOverlayUiContract
     {
         INotificationsUiContract Notifications { get; }
     }

@@ -1,3 +1,5 @@
+using Zenlelio.WELVIREL.Suite.Common;
+
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>

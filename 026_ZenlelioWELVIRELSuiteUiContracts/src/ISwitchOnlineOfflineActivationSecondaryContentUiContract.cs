@@ -1,4 +1,5 @@
 using System.Windows.Input;
+using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {

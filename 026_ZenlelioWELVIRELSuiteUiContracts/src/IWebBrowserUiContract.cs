@@ -1,5 +1,4 @@
 using System.Net;
-using System.Windows.Input;
 using Zenlelio.WELVIREL.Suite.Common;
 
 namespace Zenlelio.WELVIREL.Suite.UiContracts

@@ -1,3 +1,4 @@
+using Zenlelio.WELVIREL.UI.Windows;
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 {
     using Zenlelio.WELVIREL.Suite.Common;

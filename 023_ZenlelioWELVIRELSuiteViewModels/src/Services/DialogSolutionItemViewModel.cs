@@ -9,6 +9,8 @@ using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.UI;
+using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 
@@ -130,8 +132,8 @@ internal sealed class DialogSolutionItemViewModel : HeaderedViewModel, IDialogSo
         // in the row.
         if (e.PropertyName == nameof(ISolution.HighestAvailableLicenseVariant))
         {
-            OnPropertyChanged(nameof(ISolutionUiContract.LicenseName));
-            OnPropertyChanged(nameof(ISolutionUiContract.LicenseDescription));
+            OnPropertyChanged(nameof(IDialogSolutionItemUiContract.LicenseName));
+            OnPropertyChanged(nameof(IDialogSolutionItemUiContract.LicenseDescription));
         }
     }
 
@@ -150,8 +152,8 @@ internal sealed class DialogSolutionItemViewModel : HeaderedViewModel, IDialogSo
                 // the new license data and last refresh time are available.
                 if (_LicenseService.IsRefreshing is false)
                 {
-                    OnPropertyChanged(nameof(ISolutionUiContract.LicenseDescription));
-                    OnPropertyChanged(nameof(ISolutionUiContract.LicenseName));
+                    OnPropertyChanged(nameof(IDialogSolutionItemUiContract.LicenseDescription));
+                    OnPropertyChanged(nameof(IDialogSolutionItemUiContract.LicenseName));
                 }
             }, MainThreadPriority.Background);
         }

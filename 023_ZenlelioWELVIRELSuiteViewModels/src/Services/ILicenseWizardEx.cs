@@ -50,7 +50,7 @@ internal interface ILicenseWizardEx : ILicenseWizard, IExportActivationInformati
     /// <summary>
     /// Gets or sets the import file names.
     /// </summary>
-    IReadOnlyList<(Guid activatedLicenseFileId, string fileName)> ImportFileNames { get; set; }
+    IReadOnlyList<(Guid Id, string fileName)> ImportFileNames { get; set; }
 
     /// <summary>
     /// Gets the current wizard mode.

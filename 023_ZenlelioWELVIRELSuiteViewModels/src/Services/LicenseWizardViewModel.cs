@@ -38,7 +38,7 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
     private string _ExportDirectory;
     private LicenseLockCriteria _LockCriteria;
     private IList<ILicenseProduct> _RevocableProducts;
-    private IReadOnlyList<(Guid Id, string FileName)> _ImportFileNames;
+    private IReadOnlyList<(Guid Id, string fileName)> _ImportFileNames;
     private readonly ILogger<LicenseWizardViewModel> _Logger;
     private bool _AddingActivationCode;
     #endregion
@@ -310,7 +310,7 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
         set => this.SetProperty(ref this._LockCriteria, value);
     }
 
-    public IReadOnlyList<(Guid Id, String FileName)> ImportFileNames
+    public IReadOnlyList<(Guid Id, String fileName)> ImportFileNames
     {
         get => this._ImportFileNames;
         set => this.SetProperty(ref this._ImportFileNames, value);

@@ -12,6 +12,7 @@ using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
+using JetBrains.Annotations;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 {
