@@ -1,9 +1,12 @@
+using System.ComponentModel;
+
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>
-    /// Contract between a view and its view model.
+    /// One notification of the notification center.
     /// </summary>
-    public interface IExtendedNotificationUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface IExtendedNotificationUiContract : INotifyPropertyChanged
     {
+        bool IsRead { get; }
     }
 }

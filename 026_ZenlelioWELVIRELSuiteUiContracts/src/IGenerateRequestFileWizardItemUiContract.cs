@@ -1,9 +1,12 @@
+using Zenlelio.WELVIREL.UI;
+
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>
     /// Contract between a view and its view model.
     /// </summary>
-    public interface IGenerateRequestFileWizardItemUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface IGenerateRequestFileWizardItemUiContract : IUIWizardItem
     {
+        bool OnClosing();
     }
 }

@@ -5,5 +5,8 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// </summary>
     public interface IInstallButtonUiContract : System.ComponentModel.INotifyPropertyChanged
     {
+        bool IsMajorVersionInstalled { get; }
+
+        bool IsUpdateAvailable { get; }
     }
 }

@@ -5,5 +5,8 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// </summary>
     public interface ILicenseActivatableProductUiContract : System.ComponentModel.INotifyPropertyChanged
     {
+        string Id { get; }
+
+        bool Activate { get; set; }
     }
 }
