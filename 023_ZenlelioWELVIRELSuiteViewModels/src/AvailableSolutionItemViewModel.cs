@@ -103,7 +103,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			OpenSolutionCommand = new DelegateCommand(OnOpenSolution);
 
 			_Logger = new Logger<AvailableSolutionItemViewModel>(loggerFactory);
-			_Logger.LogTrace(nameof(ViewModel) + " is created");
+			_Logger.LogTrace("ViewModel is created");
 		}
 
 		#endregion
@@ -145,7 +145,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			// Set last, so a throw above leaves the instance uninitialized and a later call tries
 			// again.
 			IsInitialized = true;
-            _Logger.LogTrace(nameof(ViewModel) + " is lazy initialized, type: {type}", GetType().Name);
+            _Logger.LogTrace("ViewModel is lazy initialized, type: {type}", GetType().Name);
         }
 
 		protected override object LocalizeHeader(object header)

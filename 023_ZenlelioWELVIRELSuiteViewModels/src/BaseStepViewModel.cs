@@ -233,9 +233,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             // other settings are ignored.
             if (e.PropertyName == nameof(ISettingsServiceContract.Culture))
             {
-                OnPropertyChanged(nameof(BaseViewModel.Description));
-                OnPropertyChanged(nameof(BaseViewModel.Header));
-                OnPropertyChanged(nameof(BaseViewModel.ToolTip));
+                OnPropertyChanged(nameof(BaseStepViewModel.Description));
+                OnPropertyChanged(nameof(BaseStepViewModel.Header));
+                OnPropertyChanged(nameof(BaseStepViewModel.ToolTip));
             }
         }
 

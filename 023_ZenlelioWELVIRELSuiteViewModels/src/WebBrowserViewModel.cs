@@ -24,6 +24,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels;
 /// </summary>
 [ViewModelExport(typeof(IWebBrowserUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
+[method: ImportingConstructor]
 internal class WebBrowserViewModel(
     IDefaultApplicationLauncherServiceContract defaultApplicationLauncher,
     IRegistryServiceContract registryService,

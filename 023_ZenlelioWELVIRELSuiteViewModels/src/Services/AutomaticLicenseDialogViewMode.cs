@@ -16,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [ExcludeFromCodeCoverage]
     [method: ImportingConstructor]
-    internal class AutomaticLicenseDialogViewMode(
+    internal class AutomaticLicenseDialogViewModel(
         [Import(AllowDefault = false)] ISuiteDialogServiceExContract suiteDialogService,
         [Import(AllowDefault = false)] IEnvironmentServiceContract environmentServiceContract,
         [Import(AllowDefault = false)] IDirectoryServiceContract directoryService,
