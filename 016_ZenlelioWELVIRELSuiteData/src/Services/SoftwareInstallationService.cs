@@ -11,7 +11,6 @@ using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Contracts;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -24,7 +23,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// </summary>
 [Export(typeof(ISoftwareInstallationServiceContract))]
 [Export(typeof(ISoftwareInstallationServiceContractExt))]
-internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISoftwareInstallationServiceContractExt
+internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareInstallationServiceContractExt
 {
     #region Fields
 
@@ -485,7 +484,7 @@ internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISof
 
             _Logger.LogInformation("Prevalidating uninstallation for {software}", software.Name);
             var uninstallerData = await _FileVerificationService.GetValidUninstallerPathAsync(xmlContent, dependencies, installationFiles).ConfigureAwait(false);
-            result = uninstallerData.Result;
+            result = uninstallerData.result;
         }
         else
         {
@@ -497,14 +496,14 @@ internal class SoftwareInstallationService : Helpers.NotifyPropertyChanged, ISof
 
             _Logger.LogInformation("Prevalidating installation for {software}", software.Name);
             var installerData = await _FileVerificationService.GetValidInstallerPathAsync(path, installationFiles).ConfigureAwait(false);
-            result = installerData.Result;
+            result = installerData.result;
         }
 
         _Logger.LogInformation("Prevalidation has result: {result}", result);
 
-        // Only FileVerificationResult.NoErrors counts as success. Every other result, including
+        // Only FileVerificationResult.Success counts as success. Every other result, including
         // warnings, returns false.
-        return result == FileVerificationResult.NoErrors;
+        return result == FileVerificationResult.Success;
     }
     /// <summary>
     /// Re-arms a job restored from disk with freshly built stages for the given software, then puts

@@ -10,9 +10,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Model;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Model;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Zenlelio.WELVIREL.Suite.Data.Services;
@@ -21,7 +19,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// Hands the self-update to a separate updater process. That process is expected to close this
 /// instance, so every path that reaches the end of the delegate reports Error.
 /// </summary>
-internal class SuiteSetupStage : InstallationStage<SetupStage>
+internal class SuiteSetupStage : InstallationStage<SetupStage>, IInstallationStage
 {
     /// <summary>
     /// Milliseconds, so 60000 is one minute to wait for the updater before the stage gives up.
