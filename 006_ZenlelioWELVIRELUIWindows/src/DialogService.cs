@@ -283,7 +283,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
             // order the enum declares them. None is skipped because its mask matches any value.
             foreach(EUIMessageBoxButton e in Enum.GetValues(typeof(EUIMessageBoxButton)))
             {
-                if(e!=EUIMessageBoxButton.None && (button & e)==e)
+                if(e!=EUIMessageBoxButton.CUSTOME && (button & e)==e)
                 {
                     messageBox.Buttons.Add(new UIMessageBoxButton(e));
                 }

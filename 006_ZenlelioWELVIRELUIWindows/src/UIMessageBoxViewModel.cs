@@ -180,20 +180,18 @@ namespace Zenlelio.WELVIREL.UI.Windows
       
       switch (result)
       {
-        case EUIMessageBoxResult.Ok:
-        case EUIMessageBoxResult.Yes: 
-        case EUIMessageBoxResult.Retry:
+        case EUIMessageBoxResult.OK:
+        case EUIMessageBoxResult.YES: 
+        case EUIMessageBoxResult.RETRY:
           if (window != null) window.DialogResult = true;
           break;
-        case EUIMessageBoxResult.No:
-        case EUIMessageBoxResult.Abort: 
-        case EUIMessageBoxResult.Ignore:
+        case EUIMessageBoxResult.NO:
           if (window != null) window.DialogResult = false;
           break;
         // None and Cancel leave DialogResult as null, which a modal ShowDialog caller also treats
         // as not confirmed. Any result not listed leaves DialogResult unchanged.
-        case EUIMessageBoxResult.None:
-        case EUIMessageBoxResult.Cancel:
+        case EUIMessageBoxResult.NONE:
+        case EUIMessageBoxResult.CANCEL:
           if (window != null) window.DialogResult = null;
           break;        
       }

@@ -48,20 +48,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 var customIcon = (Enum)values[1];
                 switch (messageIcon)
                 {
-                    case EUIMessageBoxIcon.Information:
+                    case EUIMessageBoxIcon.INFORMATION:
                         return Zenlelio.WELVIREL.UI.Enumerations.EUIIconsInternal.Information;
-                    case EUIMessageBoxIcon.Warning:
+                    case EUIMessageBoxIcon.WARNING:
                         return Zenlelio.WELVIREL.UI.Enumerations.EUIIconsInternal.Warning;
-                    case EUIMessageBoxIcon.Error:
+                    case EUIMessageBoxIcon.ERROR:
                         return Zenlelio.WELVIREL.UI.Enumerations.EUIIconsInternal.Error;
-                    case EUIMessageBoxIcon.Question:
+                    case EUIMessageBoxIcon.QUESTION:
                         return Zenlelio.WELVIREL.UI.Enumerations.EUIIconsInternal.Question;
-                    case EUIMessageBoxIcon.Success:
+                    case EUIMessageBoxIcon.SUCCESS:
                         return Zenlelio.WELVIREL.UI.Enumerations.EUIIconsInternal.Success;
-                    case EUIMessageBoxIcon.Custom:
+                    case EUIMessageBoxIcon.CUSTOM:
                         // The custom icon is passed through as given, and it may be null.
                         return customIcon;
-                    case EUIMessageBoxIcon.Default:
+                    case EUIMessageBoxIcon.NONE:
                     // Any value without a case, including an undefined number, shows the default
                     // icon.
                     default:

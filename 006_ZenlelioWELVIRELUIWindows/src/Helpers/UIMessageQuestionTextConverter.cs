@@ -61,22 +61,22 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                       string textButton = string.Empty;
                       switch (uiMessageButton)
                       {
-                          case EUIMessageBoxButton.Cancel:
+                          case EUIMessageBoxButton.CANCEL:
                               textButton = Resources.UIMessageBoxButtonCancel;
                               break;
-                          case EUIMessageBoxButton.Close:
+                          case EUIMessageBoxButton.CLOSE:
                               textButton = Resources.UIMessageBoxButtonClose;
                               break;
-                          case EUIMessageBoxButton.No:
+                          case EUIMessageBoxButton.NO:
                               textButton = Resources.UIMessageBoxButtonNo;
                               break;
-                          case EUIMessageBoxButton.Ok:
+                          case EUIMessageBoxButton.OK:
                               textButton = Resources.UIMessageBoxButtonOk;
                               break;
-                          case EUIMessageBoxButton.Retry:
+                          case EUIMessageBoxButton.RETRY:
                               textButton = Resources.UIMessageBoxButtonRetry;
                               break;
-                          case EUIMessageBoxButton.Yes:
+                          case EUIMessageBoxButton.YES:
                               textButton = Resources.UIMessageBoxButtonYes;
                               break;
                       }
