@@ -13,7 +13,15 @@ public enum PrevalidationResult
     /// </summary>
     Succeeded,
     ZqsUpdateRequiredAndAvailable,
-    ZqsUpdateRequiredAndNotAvailable
+    ZqsUpdateRequiredAndNotAvailable,
+
+    /// <summary>
+    /// Names the software model uses: Valid is the success, Incompatible means an older suite
+    /// version would fit, Invalid that none does.
+    /// </summary>
+    Valid = Succeeded,
+    Incompatible,
+    Invalid
 }
 
 /// <summary>

@@ -8,7 +8,11 @@ namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
 public enum SoftwareReleaseState
 {
     Beta,
-    Released
+    Released,
+    Unknown,
+    Public,
+    Final,
+    All
 }
 
 /// <summary>

@@ -9,7 +9,8 @@ namespace Zenlelio.WELVIREL.Suite.Contracts.Services;
 public enum SolutionType
 {
     Product,
-    Tool
+    Tool,
+    Unknown
 }
 
 /// <summary>

@@ -14,7 +14,8 @@ public enum SolutionConfigurationTemplateLicenseVisibility
     /// </summary>
     All = 0,
     Solution = 1,
-    Hybrid = 2
+    Hybrid = 2,
+    InternalUseOnly = 3
 }
 
 /// <summary>

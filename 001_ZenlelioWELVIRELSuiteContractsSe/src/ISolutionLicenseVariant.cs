@@ -20,7 +20,10 @@ public enum SolutionLicenseType
     Free,
     Trial,
     Pro,
-    Subscription
+    Subscription,
+    Invalid,
+    Unknown,
+    ViewerReferenz
 }
 
 /// <summary>
@@ -31,5 +34,16 @@ public enum SolutionLicenseState
 {
     Expired,
     Valid,
-    Invalid
+    Invalid,
+
+    /// <summary>
+    /// Names the license requirements and variants use: a requirement that holds gives Licensed,
+    /// which a variant reports as Available; a variant without a requirement is blocked.
+    /// </summary>
+    Licensed = Valid,
+    Available = Valid,
+    Unlicensed = Invalid,
+    NoLicense = Invalid,
+    IsBlocked,
+    Locked = IsBlocked
 }

@@ -32,7 +32,16 @@ public enum LicenseType
     Normal,
     Subscription,
     Trial,
-    Free
+    Free,
+
+    /// <summary>
+    /// License kinds of the software data; the license variants map them to SolutionLicenseType.
+    /// </summary>
+    Professional,
+    Referenz,
+    Evaluation,
+    Light,
+    Undefined
 }
 
 /// <summary>
@@ -116,7 +125,40 @@ public enum JobState
     /// <summary>
     /// Job has successfully finished with the request to reboot.
     /// </summary>
-    DoneWithRebootWarning
+    DoneWithRebootWarning,
+
+    /// <summary>
+    /// Names the jobs and installation stages use for the states above: a stage result of
+    /// Continue, Warning or WarningAndRebootRequired lets the installation go on, Abort stops it.
+    /// </summary>
+    NotStarted = Pending,
+    InProgress = Active,
+    Canceling = Canceled,
+    Abort = Canceled,
+    Failed = Error,
+    Warning = DoneWithWarnings,
+    SuccessfulWithWarnings = DoneWithWarnings,
+    Completed = Done,
+    Finished = Done,
+    Successful = Done,
+    Success = Done,
+    Continue = Done,
+    RebootRequired = DoneWithRebootWarning,
+    Rebooting = DoneWithRebootWarning,
+    WarningAndRebootRequired = DoneWithRebootWarning,
+    PartialSuccess = DoneWithRebootWarning,
+
+    /// <summary>
+    /// Outcomes of their own: nothing to do, download and copy failures, a refused or still
+    /// computing request.
+    /// </summary>
+    Skipped,
+    ErrorConnection,
+    Error404,
+    DownloadError,
+    ValidationError,
+    Rejected,
+    Computing
 }
 
 /// <summary>

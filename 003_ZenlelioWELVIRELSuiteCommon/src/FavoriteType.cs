@@ -13,5 +13,9 @@ public enum FavoriteType
     /// stored favorites.
     /// </summary>
     Product,
-    Configuration
+    Configuration,
+
+    // Names the solution and configuration models give their favorites.
+    App = Product,
+    SolutionConfiguration = Configuration
 }

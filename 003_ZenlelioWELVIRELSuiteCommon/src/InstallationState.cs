@@ -43,6 +43,37 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Canceled,
 
         // Abort
-        Abort
+        Abort,
+
+        // Names the installation and its stages use. Idle is the state before anything ran;
+        // each stage starts in its own pending value (Download, Validate, Uninstall, Updating,
+        // Cleanup, CopySuiteUpdater) and ends in its own result.
+        Idle = Pending,
+        Cancelling = Canceling,
+        Cancling = Canceling,
+        Download,
+        DownloadCancelling,
+        DownloadCancelled,
+        Validate,
+        Verifying,
+        InstallationPending,
+        InstallationNotNeeded,
+        InstallationNotPossible,
+        InstallationFailed,
+        Installed,
+        NotInstalled,
+        Uninstall,
+        Uninstalled,
+        UninstallFailed,
+        Updating,
+        UpdatingSoftware,
+        CleanupRunning,
+        CleaningUp,
+        CopySuiteUpdater,
+        CopySuiteUpdaterRunning,
+        Finished,
+        Completed,
+        CompletedCanled,
+        Failed
     }
 }

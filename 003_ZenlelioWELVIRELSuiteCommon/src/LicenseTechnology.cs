@@ -9,6 +9,9 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// Includes also Wibu based Licenses like Codemeter, Wibu and ZENLELIO-DONGLE-ETERNAL
 		/// </summary>
 		Wibu,
-		Thales
+		Thales,
+		Marx,
+		DongleLicense,
+		EnvelopeLicense
 	}
 }

@@ -19,5 +19,6 @@ namespace Zenlelio.WELVIREL.Suite.Common
         DataBind = (int)DispatcherPriority.DataBind,
         Normal = (int)DispatcherPriority.Normal,
         Send = (int)DispatcherPriority.Send,
+        Lowest = SystemIdle,
     }
 }

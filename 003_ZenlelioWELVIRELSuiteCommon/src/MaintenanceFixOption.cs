@@ -7,5 +7,6 @@ public enum MaintenanceFixOption
 {
     None,
     CheckUpdate,
-    ResolveByTool
+    ResolveByTool,
+    Correct
 }

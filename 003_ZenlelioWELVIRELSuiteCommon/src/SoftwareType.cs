@@ -17,5 +17,14 @@ namespace Zenlelio.WELVIREL.Suite.Common
         /// A driver installation
         /// </summary>
         Driver,
+
+        // Types the software data gives.
+        Application,
+        Program,
+        Addin,
+        Tool,
+        Component,
+        Data,
+        ThirdParty,
     }
 }

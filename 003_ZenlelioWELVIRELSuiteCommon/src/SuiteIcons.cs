@@ -7,7 +7,7 @@ namespace Zenlelio.WELVIREL.Suite.Common
 	{
 		/// <summary>
 		/// Values are explicit, so reordering members keeps each icon's number. Give a new icon the
-		/// next free number, 32.
+		/// next free number, 34.
 		/// </summary>
 		AllApps = 0,
 		AppIcon = 1,
@@ -40,6 +40,8 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		EmptyMaintenance = 28,
 		EmptyConfigurations = 29,
 		ExternalLinkDarkMode = 30,
-		EmptyDrivers = 31		
+		EmptyDrivers = 31,
+		Default = 32,
+		Mscz = 33
 	}
 }

@@ -7,5 +7,7 @@ public enum UserType
 {
     None,
     Customer,
-    Zenlelio
+    Zenlelio,
+    Admin,
+    SelfManagedUser
 }

@@ -633,12 +633,12 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
             var (invoked, canExecute) = await _MainThreadService.InvokeAsync(() =>
             {
                 IUIMessageBox uIMessageBox = _MessageBoxDialogService.CreateUIMessageBox();
-                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes));
-                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No));
+                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
+                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
                 uIMessageBox.QuestionText = UILocalization.Localize(LocalizationKey.CertificateValidationFailedQuestion);
                 uIMessageBox.Text = UILocalization.Localize(LocalizationKey.CertificateValidationFailedText);
                 uIMessageBox.Instruction = UILocalization.Localize(LocalizationKey.CertificateValidationFailedInstruction);
-                uIMessageBox.Icon = EUIMessageBoxIcon.Warning;
+                uIMessageBox.Icon = EUIMessageBoxIcon.WARNING;
                 uIMessageBox.DetailsExpandedTexts.Add(process.StartInfo.FileName);
                 if (!string.IsNullOrEmpty(process.StartInfo.Arguments))
                 {
@@ -650,7 +650,7 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
                 uIMessageBox.IsDetailsExpanded = true;
                 uIMessageBox.ShowDialog();
                 // Only an explicit No declines. Any other dialog result allows the tool to start.
-                if (uIMessageBox.Result == EUIMessageBoxResult.No)
+                if (uIMessageBox.Result == EUIMessageBoxResult.NO)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
                     return false;

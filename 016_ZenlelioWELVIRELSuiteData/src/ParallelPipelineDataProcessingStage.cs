@@ -16,7 +16,7 @@ internal abstract class ParallelPipelineDataProcessingStage : PipelineDataProces
 		var statuses = await Task.WhenAll(Stages.Select(stage => SetupAndTransformStage(stage, settings, parts, cancellationToken)).ToArray()).ConfigureAwait(false);
 
 		// Keeps the lowest status at or above WaitingToRun; e.g. Failed and RanToCompletion give
-		// Failed. Min throws when no status qualifies.
+		// RanToCompletion, as failures order after it. Min throws when no status qualifies.
 		InternalStatus = statuses.Where(status => status >= DataProcessingStatus.WaitingToRun).Min();
 	}
 

@@ -17,6 +17,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         SupportData,
         Uninstall,
         Uninstallation,
-        SecurityUpdate
+        SecurityUpdate,
+        InstalledSoftware
     }
 }

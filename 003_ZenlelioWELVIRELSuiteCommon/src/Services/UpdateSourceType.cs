@@ -14,6 +14,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         /// <summary>
         /// None disables update checks from any source.
         /// </summary>
-        None
+        None,
+        FolderLink
     }
 }
