@@ -45,6 +45,8 @@ internal abstract class BaseModel<TData> : NotifyPropertyChanged, IModel
     [ExcludeFromCodeCoverage]
     IDataComparerFactory IModel.DataComparerFactory => _DataComparerFactory;
 
+    protected IDataComparerFactory DataComparerFactory => _DataComparerFactory;
+
     public virtual void LockUpdatePropertyChanged()
     {
         _IsLocked = true;

@@ -65,6 +65,10 @@ internal abstract class DataProcessingStage
         }
     }
 
+    protected IReadOnlyList<IDataProcessingSetting> InputSettings => this._InputSettings;
+
+    protected IReadOnlyList<IDataProcessingPart> InputParts => this._InputParts;
+
     IReadOnlyList<IDataProcessingSetting> IDataProcessingStage.InputSettings
     {
         get

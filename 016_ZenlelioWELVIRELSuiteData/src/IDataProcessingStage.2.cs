@@ -13,9 +13,9 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IDataProcessingStage : IAsyncDisposable
 {
     Task SetupAsync(CancellationToken cancellationToken);
-    Task SetupAsync(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken);
+    Task SetupAsync(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken = default);
 
-    Task TransformAsync(CancellationToken cancellationToken);
+    Task TransformAsync(CancellationToken cancellationToken = default);
     Task TransformAsync(IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken);
 
     /// <summary>

@@ -76,10 +76,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
     private readonly ILogger<LicenseCategoryModel> _Logger;
 
     private static readonly string _NameChain =
-      GetPropertyChain<SoftwareDataLicenseCategory>(x => x.Name);
+      GetPropertyChain(x => x.Name);
 
     private static readonly string _DisplayNameChain =
-      GetPropertyChain<SoftwareDataLicenseCategory>(x => x.DisplayName);
+      GetPropertyChain(x => x.DisplayName);
 
     #endregion
   }

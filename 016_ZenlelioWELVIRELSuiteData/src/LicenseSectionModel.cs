@@ -76,10 +76,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
     private readonly ILogger<LicenseSectionModel> _Logger;
 
     private static readonly string _NameChain =
-      GetPropertyChain<SoftwareDataLicenseSections>(x => x.Name);
+      GetPropertyChain(x => x.Name);
 
     private static readonly string _DisplayNameChain =
-      GetPropertyChain<SoftwareDataLicenseSections>(x => x.DisplayName);
+      GetPropertyChain(x => x.DisplayName);
 
     #endregion
   }

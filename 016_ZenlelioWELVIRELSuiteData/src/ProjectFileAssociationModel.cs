@@ -369,19 +369,19 @@ namespace Zenlelio.WELVIREL.Suite.Data
     private readonly IUIWeakEnumerableEventListener _RootModelEventListener;
 
     private static readonly string _ProjectFileChain =
-      GetPropertyChain<ProjectFileAssociationData>(x => x.ProjectFile);
+      GetPropertyChain(x => x.ProjectFile);
 
     private static readonly string _DisplayNameChain =
-      GetPropertyChain<ProjectFileAssociationData>(x => x.DisplayName);
+      GetPropertyChain(x => x.DisplayName);
 
     private static readonly string _IdChain =
-      GetPropertyChain<ProjectFileAssociationData>(x => x.Id);
+      GetPropertyChain(x => x.Id);
 
     private static readonly string _MajorVersionChain =
-      GetPropertyChain<ProjectFileAssociationData>(x => x.MajorVersion);
+      GetPropertyChain(x => x.MajorVersion);
 
     private static readonly string _SoftwareNameChain =
-      GetPropertyChain<ProjectFileAssociationData>(x => x.SoftwareName);
+      GetPropertyChain(x => x.SoftwareName);
 
     #endregion
   }

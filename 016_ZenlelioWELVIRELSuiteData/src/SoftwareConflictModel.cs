@@ -150,8 +150,8 @@ internal sealed class SoftwareConflictModel
 	/// <summary>
 	/// Computed once per type; OnDataChanged compares incoming change chains against these paths.
 	/// </summary>
-	private static readonly string _NameChain = GetPropertyChain<DependenciesDataConflict>(x => x.Name!);
-	private static readonly string _VersionRangeChain = GetPropertyChain<DependenciesDataConflict>(x => x.VersionRange!);
+	private static readonly string _NameChain = GetPropertyChain(x => x.Name!);
+	private static readonly string _VersionRangeChain = GetPropertyChain(x => x.VersionRange!);
 
 	#endregion
 }

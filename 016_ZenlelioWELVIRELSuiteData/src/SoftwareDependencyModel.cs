@@ -16,10 +16,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
     {
         #region Private
 
-        private static readonly string _NameChain = GetPropertyChain<DependenciesDataSet>(x => x.Dependency.Name);
-        private static readonly string _VersionRangeChain = GetPropertyChain<DependenciesDataSet>(x => x.Dependency.VersionRange);
-        private static readonly string _PreferredVersionChain = GetPropertyChain<DependenciesDataSet>(x => x.Dependency.PreferredVersion);
-        private static readonly string _LicensesChain = GetPropertyChain<DependenciesDataSet>(x => x.Dependency.Licenses);
+        private static readonly string _NameChain = GetPropertyChain(x => x.Dependency.Name);
+        private static readonly string _VersionRangeChain = GetPropertyChain(x => x.Dependency.VersionRange);
+        private static readonly string _PreferredVersionChain = GetPropertyChain(x => x.Dependency.PreferredVersion);
+        private static readonly string _LicensesChain = GetPropertyChain(x => x.Dependency.Licenses);
 
         private readonly ISoftwareExt _ParentSoftware;
         private readonly ILoginServiceContract _LoginService;

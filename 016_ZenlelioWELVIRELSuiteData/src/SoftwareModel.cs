@@ -177,7 +177,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
       // models are always locked inside the base lock.
       base.LockUpdatePropertyChanged();
 
-      InstallationFiles?.LockUpdatePropertyChanged();
+      (InstallationFiles as IModel)?.LockUpdatePropertyChanged();
       // ReleaseNotes is null until the first release-notes change, so null is passed through here.
       LockUpdatePropertyChanged(ReleaseNotes?.Values.Cast<IModel>());
       LockUpdatePropertyChanged(_AllLicenses.Cast<IModel>());
@@ -194,7 +194,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     public override void UnlockUpdatePropertyChanged()
     {
       // Reverse order of LockUpdatePropertyChanged: children are released before the base.
-      InstallationFiles?.UnlockUpdatePropertyChanged();
+      (InstallationFiles as IModel)?.UnlockUpdatePropertyChanged();
       UnlockUpdatePropertyChanged(ReleaseNotes?.Values.Cast<IModel>());
       UnlockUpdatePropertyChanged(_AllLicenses.Cast<IModel>());
       UnlockUpdatePropertyChanged(_AvailableLicenses.Cast<IModel>());
@@ -587,7 +587,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
       if (_DefaultLicenseCategory is null)
       {
         _DefaultLicenseCategory = new LicenseCategoryModel(_LoggerFactory);
-        _DefaultLicenseCategory.SetData(new SoftwareDataLicenseCategory
+        ((IModel)_DefaultLicenseCategory).SetData(new SoftwareDataLicenseCategory
         {
           DisplayName = new DictionaryData<string>(Enum.GetValues<SuiteCulture>().ToDictionary(culture => culture.ToString(), culture => ResourcesLocalization.Localize(ResourcesLocalizationKeyConstants.APPLICATION_LICENSE_CATEGORY_COMMON, CultureInfo.GetCultureInfo(culture.ToString())))),
           Name = "Common"
@@ -945,7 +945,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
       if (Data.InstallationFiles != null)
       {
         InstallationFiles = new InstallationFilesModel(_MainThreadService, _SettingsService, _WeakEventListenerService, _LoggerFactory);
-        InstallationFiles.SetData(new InstallationFilesDataSet(Data.InstallationFiles.InstallationFiles, Data.Software, Version.ToString()), DataComparerFactory);
+        ((IModel)InstallationFiles).SetData(new InstallationFilesDataSet(Data.InstallationFiles.InstallationFiles, Data.Software, Version.ToString()), DataComparerFactory);
       }
       else
       {
@@ -976,7 +976,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             StringComparison.InvariantCultureIgnoreCase)).Key, true, out SuiteCulture culture);
           model = ReleaseNotes?.Values.OfType<ISoftwareReleaseNotesExt>().FirstOrDefault(value => value.Culture == culture)
             ?? new SoftwareReleaseNotesModel(this, culture, _DefaultApplicationLauncherService, _FileService, _DirectoryService, _EnvironmentService, _LoggerFactory);
-          model.SetData(Data.Dependencies.Dependencies.ReleaseNotes, DataComparerFactory);
+          ((IModel)model).SetData(Data.Dependencies.Dependencies.ReleaseNotes, DataComparerFactory);
 
           modelDict[pair.Value] = model;
         }
@@ -1043,7 +1043,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
       foreach (var (licenseModel, dataLicense) in licenses)
       {
-        licenseModel.SetData(new SoftwareLicenseDataSet(Data.Software.Software, dataLicense), DataComparerFactory);
+        ((IModel)licenseModel).SetData(new SoftwareLicenseDataSet(Data.Software.Software, dataLicense), DataComparerFactory);
       }
 
       // Only entries with an active licence are available. AllLicenses holds every defined entry

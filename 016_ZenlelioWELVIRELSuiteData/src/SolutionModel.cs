@@ -21,18 +21,18 @@ internal sealed class SolutionModel : BaseModel<SolutionDataSet>, ISolutionExt
     /// The property chains are built once per type and compared against the change chains in
     /// OnDataChanged to decide which properties to refresh.
     /// </summary>
-    private static readonly string _NameChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.Name);
-    private static readonly string _OneLineDisplayNameChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.DisplayName.OneLine);
-    private static readonly string _TwoLineDisplayNameChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.DisplayName.TwoLine);
-    private static readonly string _IdChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.Id);
-    private static readonly string _AddToFavoritesChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.AddToShortCutMenu);
-    private static readonly string _ShowInAvailableApplicationsChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.ShowInAvailableApplications);
-    private static readonly string _TypeChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.Type);
-    private static readonly string _LicenseTypesChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.LicenseVariants);
-    private static readonly string _NewsUrlChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.News.Url);
-    private static readonly string _ConfigurationTemplateChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.ConfigurationTemplate);
-    private static readonly string _HideProductIfExecutableIsNotFoundChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.HideProductIfExecutableIsNotFound);
-    private static readonly string _ProjectExtensionsChain = GetPropertyChain<SolutionDataSet>(x => x.Solution.ProjectExtensions);
+    private static readonly string _NameChain = GetPropertyChain(x => x.Solution.Name);
+    private static readonly string _OneLineDisplayNameChain = GetPropertyChain(x => x.Solution.DisplayName.OneLine);
+    private static readonly string _TwoLineDisplayNameChain = GetPropertyChain(x => x.Solution.DisplayName.TwoLine);
+    private static readonly string _IdChain = GetPropertyChain(x => x.Solution.Id);
+    private static readonly string _AddToFavoritesChain = GetPropertyChain(x => x.Solution.AddToShortCutMenu);
+    private static readonly string _ShowInAvailableApplicationsChain = GetPropertyChain(x => x.Solution.ShowInAvailableApplications);
+    private static readonly string _TypeChain = GetPropertyChain(x => x.Solution.Type);
+    private static readonly string _LicenseTypesChain = GetPropertyChain(x => x.Solution.LicenseVariants);
+    private static readonly string _NewsUrlChain = GetPropertyChain(x => x.Solution.News.Url);
+    private static readonly string _ConfigurationTemplateChain = GetPropertyChain(x => x.Solution.ConfigurationTemplate);
+    private static readonly string _HideProductIfExecutableIsNotFoundChain = GetPropertyChain(x => x.Solution.HideProductIfExecutableIsNotFound);
+    private static readonly string _ProjectExtensionsChain = GetPropertyChain(x => x.Solution.ProjectExtensions);
 
     private readonly List<ISolutionLicenseVariant> _LicenseVariants = [];
     private readonly IUIWeakEventListenerServiceExt _WeakEventListenerService;

@@ -9,7 +9,7 @@ using System.Threading;
 namespace Zenlelio.WELVIREL.Suite.Common.Helpers
 {
     [DebuggerDisplay("Items = {_Items}, UpdateLocked = {IsUpdateLocked}, SyncContext = {_SynchronizationContext != null}")]
-    public partial class ThreadSafeObservableCollection<T> : IThreadSafeObservableCollection<T>, Zenlelio.WELVIREL.UI.IObservableCollection<T>, IList
+    public partial class ThreadSafeObservableCollection<T> : IThreadSafeObservableCollection<T>, IReadOnlyObservableCollection<T>, Zenlelio.WELVIREL.UI.IObservableCollection<T>, IList
     {
         /// <summary>
         /// This is the property name listeners use for "some indexed value changed".
