@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.Suite.Resources;
 
-using static Zenlelio.WELVIREL.Suite.Resources.ResourcesLocalizationKeys;
+using static Zenlelio.WELVIREL.Suite.Resources.LocalizationKey;
 using static Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Resources.SetupIcons;
 
 using Process = System.Diagnostics.Process;
@@ -27,9 +27,9 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
         public FrameworkAgreementStepViewModel(IWizardUiContractEx parent) : base(parent)
         {
-            ForwardHereButtonText = new ResourcesLocalizationData(Accept);
+            ForwardHereButtonText = new ResourcesLocalizationData(SuiteSetup_Install_Button);
             ForwardHereButtonIcon = UacShield;
-            BackwardHereButtonText = new ResourcesLocalizationData(Back);
+            BackwardHereButtonText = new ResourcesLocalizationData(SuiteSetup_Back_Button);
             _OpenDataProtectionLinkCommand = new DelegateCommand(OnOpenDataProtectionLink);
             _CustomArea = new FrameworkAgreementNavigationAreaViewModel();
 

@@ -3,7 +3,7 @@ using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 using Zenlelio.WELVIREL.UI;
 
 using static Zenlelio.WELVIREL.Suite.Resources.ResourcesLocalization;
-using static Zenlelio.WELVIREL.Suite.Resources.ResourcesLocalizationKeys;
+using static Zenlelio.WELVIREL.Suite.Resources.LocalizationKey;
 using static Zenlelio.WELVIREL.UI.EUIMessageBoxIcon;
 
 using ICommand = System.Windows.Input.ICommand;
@@ -80,13 +80,13 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             // Set before the modal dialog so that CanCancel is false while the prompt is showing.
             _WizardViewModel.IsCanceling = true;
             var msg = _DialogService.CreateUIMessageBox();
-            msg.Instruction = Localize(CancelInstallationRequestedTitle);
-            msg.Text = Localize(CancelInstallationRequestedText);
+            msg.Instruction = Localize(SuiteSetup_CancelSetupMessage_Title);
+            msg.Text = Localize(SuiteSetup_CancelSetupMessage_Message);
             msg.Icon = Warning;
-            msg.QuestionText = Localize(CancelInstallationQuestionText);
+            msg.QuestionText = Localize(MessageBox_Question_Default);
             // No is added before Yes, which fixes their order in the dialog.
-            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, Localize(ButtonNoText)));
-            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, Localize(ButtonYesText)));
+            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, Localize(MessageBox_Button_No)));
+            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, Localize(MessageBox_Button_Yes)));
             msg.ShowDialog();
 
             // Any result other than Yes, including closing the dialog, leaves the setup state as

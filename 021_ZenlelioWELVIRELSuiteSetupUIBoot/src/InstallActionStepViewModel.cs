@@ -52,7 +52,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 		/// <inheritdoc />
 		public override bool OnEnter(IWizardStepUiContract leavingStep)
 		{
-			ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.SetupApply);
+			ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.SuiteSetup_Install_Button);
 			CanLeave = false;
 			// Handlers are attached on every entry and removed in OnLeave, so entering twice
 			// without leaving would attach them twice.
@@ -84,7 +84,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			// the progress callback.
 			if (e.PropertyName?.Equals(nameof(_Parent.ShouldCancelInstallation), StringComparison.InvariantCulture) == true)
 			{
-				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SetupCanceled);
+				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_Cancelling);
 
 				return;
 			}
@@ -115,18 +115,18 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
 			// A non-zero code from the process killer cancels apply and becomes the engine's
 			// HResult, so the bundle fails with that code.
-			if (applicationUseResult != ErrorCodes.ERROR_SUCCESS)
+			if (applicationUseResult != ExitCodes.SUCCESS)
 			{
 				e.Cancel = true;
 				e.HResult = applicationUseResult;
 				Log($"Execution of action {LaunchAction} not possible because ZQS is still running");
 
 				IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
-				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SetupQualificationsSoftwareIsRunning);
-				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SetupZenlelioQualificationsStillRunning);
+				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ProcessStillRunning_Title);
+				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ProcessStillRunning_Message);
 				messageBox.Icon = EUIMessageBoxIcon.Warning;
-				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxChangeSelectionQuestionText, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk));
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk)));
+				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 				messageBox.ShowDialog();
 
 				return;
@@ -137,12 +137,12 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			if (CodemeterWillBeInstalled() && IsWibuShellExtensionInstalled())
 			{
 				IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
-				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedTitle);
-				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedMessage);
+				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CloseExplorer_Title);
+				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CloseExplorer_Message);
 				messageBox.Icon = EUIMessageBoxIcon.Question;
-				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxStandardButtonTextWarningQuestion);
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonRestart)));
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonSkip)));
+				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 				messageBox.ShowDialog();
 
 				if (messageBox.Result == EUIMessageBoxResult.Cancel)
@@ -175,12 +175,12 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			if (e.PackageId == "WebView2" && e.Status == _WEB_VIEW2_INSTALL_FAILURE_STATUS)
 			{
 				long isWebView2RuntimeInstalledPerUser = _Parent.Model.Engine.GetVariableNumeric(_WEB_VIEW2_USER_RUNTIME_VAR);
-				string message = ResourcesLocalization.Localize(LocalizationKey.SetupWebView2InstallationError, packageName);
-				LocalizationKey errorLocalizationKey = LocalizationKey.SetupWebView2PerMachineInstallationErrorAdditionalData;
+				string message = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_ExecuteExePackage_DownloadFailed, packageName);
+				LocalizationKey errorLocalizationKey = LocalizationKey.SuiteSetup_InstallActionStep_ExecuteExePackage_WebView_NotInstalled;
 
 				if (isWebView2RuntimeInstalledPerUser == 1)
 				{
-					errorLocalizationKey = LocalizationKey.SetupWebView2PerUserInstallationErrorAdditionalData;
+					errorLocalizationKey = LocalizationKey.SuiteSetup_InstallActionStep_ExecuteExePackage_WebView_InstalledPerUser;
 				}
 
 				string additionalMessage = ResourcesLocalization.Localize(errorLocalizationKey, packageName);
@@ -189,10 +189,10 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				messageBox.Instruction = message;
 				messageBox.Text = additionalMessage;
 				messageBox.Icon = EUIMessageBoxIcon.Warning;
-				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxChangeSelectionQuestionText,
-					ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk));
+				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton,
+					ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
 				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK,
-					ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk)));
+					ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 				messageBox.ShowDialog();
 
 				// Returns early so the generic package error below does not overwrite this
@@ -204,7 +204,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
 			if (!ExitCodes.Succeeded(e.Status))
 			{
-				string message = ResourcesLocalization.Localize(LocalizationKey.SetupInstallationError, packageName);
+				string message = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_ExecutePackageFailed, packageName);
 				SetErrorState(e.Status, message);
 			}
 		}
@@ -248,7 +248,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 					default:
 						// Elevation failures and user-exit codes are not shown, as the user caused
 						// them.
-						if (e.ErrorType != ErrorType.Elevate && e.ErrorCode != ExitCodes.ERROR_INSTALL_USEREXIT)
+						if (e.ErrorType != ErrorType.Elevate && e.ErrorCode != ExitCodes.USER_CANCELED_ELEVATION)
 						{
 							ShowErrorDialog(e);
 						}
@@ -285,7 +285,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			bool showDefaultSuccessResult = false;
 
 			IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
-			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SetupInstallationErrorTitle);
+			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError_Title);
 			messageBox.Text = e.ErrorMessage;
 			messageBox.Icon = EUIMessageBoxIcon.Warning;
 			Result result = Result.None;
@@ -295,25 +295,25 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			switch (e.UIHint & MessageBehaviorFlags.MB_TYPE_MASK)
 			{
 				case MessageBehaviorFlags.MB_OK:
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxChangeSelectionQuestionText, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk)));
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 
 					break;
 				case MessageBehaviorFlags.MB_OKCANCEL:
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxStandardButtonTextWarningQuestion);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextCancel)));
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
 					break;
 				case MessageBehaviorFlags.MB_ABORTRETRYIGNORE:
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxStandardButtonTextWarningQuestion);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextAbort), ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextAbort), mb =>
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_AbortButton), ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_AbortButton), mb =>
 					{
 						result = Result.Abort;
 						mb.Close(EUIMessageBoxResult.Abort);
 					}));
 					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Retry));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextIgnore), ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextIgnore), mb =>
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_IgnoreButton), ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_IgnoreButton), mb =>
 					{
 						result = Result.Ignore;
 						// The Ignore button closes the box as Abort, so the Abort case below keeps
@@ -324,22 +324,22 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
 					break;
 				case MessageBehaviorFlags.MB_YESNOCANCEL:
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxStandardButtonTextWarningQuestion);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextYes)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextNo)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextCancel)));
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
 					break;
 				case MessageBehaviorFlags.MB_YESNO:
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxStandardButtonTextWarningQuestion);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextYes)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextNo)));
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
 
 					break;
 				default:
 					showDefaultSuccessResult = true;
-					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBoxChangeSelectionQuestionText, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBoxButtonTextOk)));
+					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 
 					break;
 			}
@@ -420,7 +420,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 		private void OnExecutePackageBegin(object sender, ExecutePackageBeginEventArgs e)
 		{
 			Log($"Executing {nameof(OnExecutePackageBegin)} PackageId: {e.PackageId}={_Parent.Model.Data.Bundle.Packages[e.PackageId].DisplayName}, Action: {e.Action}, ShouldExecute: {e.ShouldExecute}, Result: {e.HResult}");
-			ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SetupModuleApply, _Parent.Model.Data.Bundle.Packages[e.PackageId].DisplayName);
+			ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_Processing, _Parent.Model.Data.Bundle.Packages[e.PackageId].DisplayName);
 		}
 
 		private void OnProgress(object sender, ProgressEventArgs e)
@@ -447,11 +447,11 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				// Apply is only started after a successful plan; a failed plan goes straight to
 				// the error state and apply is never called.
 				_Parent.Model.Engine.Apply(_Parent.Model.MainWindowHandle);
-				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SetupInstallation);
+				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_Initializing);
 			}
 			else
 			{
-				SetErrorState(e.Status, ResourcesLocalization.Localize(LocalizationKey.SetupPlanError));
+				SetErrorState(e.Status, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError));
 			}
 
 			Log("Done executing OnPlanComplete");
@@ -468,14 +468,14 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			// A failed apply status reuses the plan error text as its message.
 			if (!ExitCodes.Succeeded(e.Status))
 			{
-				SetErrorState(e.Status, ResourcesLocalization.Localize(LocalizationKey.SetupPlanError));
+				SetErrorState(e.Status, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError));
 			}
 
-			// An earlier error is kept; otherwise the final state is Canceled or End depending on
+			// An earlier error is kept; otherwise the final state is Canceled or Completed depending on
 			// the cancel request.
 			if (State != SetupState.Error)
 			{
-				_Parent.State = _Parent.ShouldCancelInstallation ? SetupState.Canceled : SetupState.End;
+				_Parent.State = _Parent.ShouldCancelInstallation ? SetupState.Canceled : SetupState.Completed;
 			}
 
 			// CanLeave must be true before the forward command runs, or the wizard could not move

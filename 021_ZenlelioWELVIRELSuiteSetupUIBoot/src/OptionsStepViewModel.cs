@@ -33,7 +33,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             _DialogService = dialogService;
             _SetupVariableService = setupVariableService;
             // Label that the wizard shows on its forward button while this step is selected.
-            ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.OptionsForward);
+            ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.SuiteSetup_Next_Button);
             CanLeave = true;
             CanEnter = true;
             // Starts empty rather than null, so the whitespace checks and the path dialog have a

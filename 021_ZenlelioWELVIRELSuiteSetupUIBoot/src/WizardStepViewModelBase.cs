@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Resources;
-using Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Properties;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Windows;
 

@@ -157,17 +157,17 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
                 IsCanceling = true;
 
                 var dialog = _DialogService.CreateUIMessageBox();
-                dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.CancelDialogTitle);
-                dialog.Text = ResourcesLocalization.Localize(LocalizationKey.CancelDialogText);
+                dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CancelSetupMessage_Title);
+                dialog.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CancelSetupMessage_Message);
                 dialog.Icon = EUIMessageBoxIcon.Warning;
-                dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.CancelDialogFooter);
+                dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
 
                 dialog.Buttons.Add(
                     new UIMessageBoxButton(EUIMessageBoxButton.OK,
-                        ResourcesLocalization.Localize(LocalizationKey.CancelDialogOkButton)));
+                        ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 
                 dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel,
-                    ResourcesLocalization.Localize(LocalizationKey.CancelDialogCancelButton)));
+                    ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
                 dialog.ShowDialog();
 
@@ -200,8 +200,8 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         {
             if (!e.Status.Succeeded())
             {
-                SetError(ResourcesLocalization.Localize(LocalizationKey.InstallErrorTitle),
-                    ResourcesLocalization.Localize(LocalizationKey.InstallErrorUnknown), e.Status);
+                SetError(ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError_Title),
+                    ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError), e.Status);
             }
 
             // Any error found during detection, including downgrade and package errors, reduces
@@ -297,8 +297,8 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             if (Model.Engine.CompareVersions(BundleVersionVariableValue, e.Version) < 0)
             {
                 Log("Downgrade detected! Installed Version: " + e.Version + ", Setup Version " + BundleVersionVariableValue);
-                SetError(ResourcesLocalization.Localize(LocalizationKey.VersionErrorTitle),
-                    ResourcesLocalization.Localize(LocalizationKey.VersionError), 0);
+                SetError(ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_DowngradeDetectedTitle),
+                    ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_DowngradeDetectedMessage), 0);
 
                 return;
             }
@@ -325,8 +325,8 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
             if (!e.Status.Succeeded())
             {
-                SetError(ResourcesLocalization.Localize(LocalizationKey.InstallErrorTitle),
-                    ResourcesLocalization.Localize(LocalizationKey.InstallErrorUnknown), e.Status);
+                SetError(ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError_Title),
+                    ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError), e.Status);
             }
         }
 
@@ -550,7 +550,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         public string BundleName => Model.Data.Bundle.Name;
 
         /// <inheritdoc />
-        public string BundleVersion => ResourcesLocalization.Localize(LocalizationKey.VersionFormat, BundleVersionVariableValue);
+        public string BundleVersion => ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_Version, BundleVersionVariableValue);
 
         /// <inheritdoc />
         public bool IsCanceling
@@ -596,7 +596,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         /// </para>
         /// </summary>
         private ILocalizationData FinishForwardButtonText =>
-            new ResourcesLocalizationData(LocalizationKey.InstallForward);
+            new ResourcesLocalizationData(LocalizationKey.SuiteSetup_Close_Button);
 
         /// <summary>
         /// Unified access of proceed localization for the <see cref="InstallActionStepViewModel"/>.

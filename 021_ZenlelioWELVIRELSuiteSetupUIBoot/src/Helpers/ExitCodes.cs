@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Helpers
     /// <summary>
     /// Exit and status codes checked against setup results.
     /// </summary>
-    internal class ExitCodes
+    internal static class ExitCodes
     {
         public const uint EDGE_CONNECT_FAILED = 0x80040801;
 
@@ -11,7 +11,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Helpers
 
         public const uint SUCCESS = 0;
 
-        public static bool Succeeded(int statusCode)
+        public static bool Succeeded(this int statusCode)
         {
             return statusCode >= 0;
         }
