@@ -27,7 +27,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
         public FrameworkAgreementStepViewModel(IWizardUiContractEx parent) : base(parent)
         {
-            ForwardHereButtonText = new ResourcesLocalizationData(SuiteSetup_Install_Button);
+            ForwardHereButtonText = new ResourcesLocalizationData(Accept);
             ForwardHereButtonIcon = UacShield;
             BackwardHereButtonText = new ResourcesLocalizationData(SuiteSetup_Back_Button);
             _OpenDataProtectionLinkCommand = new DelegateCommand(OnOpenDataProtectionLink);

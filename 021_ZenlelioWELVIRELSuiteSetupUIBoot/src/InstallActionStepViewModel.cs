@@ -52,7 +52,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 		/// <inheritdoc />
 		public override bool OnEnter(IWizardStepUiContract leavingStep)
 		{
-			ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.SuiteSetup_Install_Button);
+			ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.SetupApply);
 			CanLeave = false;
 			// Handlers are attached on every entry and removed in OnLeave, so entering twice
 			// without leaving would attach them twice.
@@ -141,8 +141,8 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CloseExplorer_Message);
 				messageBox.Icon = EUIMessageBoxIcon.Question;
 				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonRestart)));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonSkip)));
 				messageBox.ShowDialog();
 
 				if (messageBox.Result == EUIMessageBoxResult.Cancel)
@@ -447,7 +447,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				// Apply is only started after a successful plan; a failed plan goes straight to
 				// the error state and apply is never called.
 				_Parent.Model.Engine.Apply(_Parent.Model.MainWindowHandle);
-				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_Initializing);
+				ProgressDescription = ResourcesLocalization.Localize(LocalizationKey.SetupInstallation);
 			}
 			else
 			{

@@ -596,7 +596,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         /// </para>
         /// </summary>
         private ILocalizationData FinishForwardButtonText =>
-            new ResourcesLocalizationData(LocalizationKey.SuiteSetup_Close_Button);
+            new ResourcesLocalizationData(LocalizationKey.InstallForward);
 
         /// <summary>
         /// Unified access of proceed localization for the <see cref="InstallActionStepViewModel"/>.
