@@ -12,6 +12,8 @@ namespace Zenlelio.WELVIREL.UI
         CANCEL  = 0x04,
         RETRY   = 0x05,
         CLOSE   = 0x06,
-        CUSTOME = 0x07
+        CUSTOME = 0x07,
+        ABORT   = 0x08,
+        IGNORE  = 0x09
     }
 }

@@ -34,7 +34,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             _CustomArea = new FrameworkAgreementNavigationAreaViewModel();
 
             // Keeps CanLeave in step with the acceptance checkbox for as long as this step lives.
-            _CustomArea.PropertyChanged += OnCustomAreaPropertyChanged;
+            ((IWizardCustomAreaUiContract)_CustomArea).PropertyChanged += OnCustomAreaPropertyChanged;
         }
 
         #region WizardStepViewModelBase

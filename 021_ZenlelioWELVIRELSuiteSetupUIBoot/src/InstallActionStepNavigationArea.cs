@@ -82,16 +82,16 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             var msg = _DialogService.CreateUIMessageBox();
             msg.Instruction = Localize(SuiteSetup_CancelSetupMessage_Title);
             msg.Text = Localize(SuiteSetup_CancelSetupMessage_Message);
-            msg.Icon = Warning;
+            msg.Icon = WARNING;
             msg.QuestionText = Localize(MessageBox_Question_Default);
             // No is added before Yes, which fixes their order in the dialog.
-            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, Localize(MessageBox_Button_No)));
-            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, Localize(MessageBox_Button_Yes)));
+            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO, Localize(MessageBox_Button_No)));
+            msg.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, Localize(MessageBox_Button_Yes)));
             msg.ShowDialog();
 
             // Any result other than Yes, including closing the dialog, leaves the setup state as
             // it was.
-            if (msg.Result == EUIMessageBoxResult.Yes)
+            if (msg.Result == EUIMessageBoxResult.YES)
             {
                 _WizardViewModel.State = SetupState.Cancelling;
             }

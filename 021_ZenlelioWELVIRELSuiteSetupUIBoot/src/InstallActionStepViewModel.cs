@@ -124,7 +124,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
 				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ProcessStillRunning_Title);
 				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ProcessStillRunning_Message);
-				messageBox.Icon = EUIMessageBoxIcon.Warning;
+				messageBox.Icon = EUIMessageBoxIcon.WARNING;
 				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
 				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 				messageBox.ShowDialog();
@@ -139,13 +139,13 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
 				messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CloseExplorer_Title);
 				messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CloseExplorer_Message);
-				messageBox.Icon = EUIMessageBoxIcon.Question;
+				messageBox.Icon = EUIMessageBoxIcon.QUESTION;
 				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
 				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonRestart)));
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonSkip)));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.SetupCodemeterShellExtensionDetectedButtonSkip)));
 				messageBox.ShowDialog();
 
-				if (messageBox.Result == EUIMessageBoxResult.Cancel)
+				if (messageBox.Result == EUIMessageBoxResult.CANCEL)
 				{
 					Log($"Execution of action {LaunchAction} was cancelled by user. Because WIBU requires a restart of Windows Explorer, where all opened Windows Explorer windows are closed");
 					// State is set to Cancelling before e.Cancel so the parent sees the user's
@@ -188,7 +188,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
 				messageBox.Instruction = message;
 				messageBox.Text = additionalMessage;
-				messageBox.Icon = EUIMessageBoxIcon.Warning;
+				messageBox.Icon = EUIMessageBoxIcon.WARNING;
 				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default_OneButton,
 					ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok));
 				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK,
@@ -287,7 +287,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 			IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
 			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_GenericError_Title);
 			messageBox.Text = e.ErrorMessage;
-			messageBox.Icon = EUIMessageBoxIcon.Warning;
+			messageBox.Icon = EUIMessageBoxIcon.WARNING;
 			Result result = Result.None;
 
 			// Only the low bits of the hint select the button set; icon and default-button flags
@@ -302,7 +302,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				case MessageBehaviorFlags.MB_OKCANCEL:
 					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
 					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
 					break;
 				case MessageBehaviorFlags.MB_ABORTRETRYIGNORE:
@@ -310,30 +310,30 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_AbortButton), ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_AbortButton), mb =>
 					{
 						result = Result.Abort;
-						mb.Close(EUIMessageBoxResult.Abort);
+						mb.Close(EUIMessageBoxResult.ABORT);
 					}));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Retry));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.RETRY));
 					messageBox.Buttons.Add(new UIMessageBoxButton(EUIZuiIcons.Warning, ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_IgnoreButton), ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_ErrorDialog_IgnoreButton), mb =>
 					{
 						result = Result.Ignore;
 						// The Ignore button closes the box as Abort, so the Abort case below keeps
 						// the Result set by the button callback; only the callback tells Abort and
 						// Ignore apart.
-						mb.Close(EUIMessageBoxResult.Abort);
+						mb.Close(EUIMessageBoxResult.ABORT);
 					}));
 
 					break;
 				case MessageBehaviorFlags.MB_YESNOCANCEL:
 					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
 					break;
 				case MessageBehaviorFlags.MB_YESNO:
 					messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
-					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Yes)));
+					messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO, ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_No)));
 
 					break;
 				default:
@@ -349,7 +349,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
 			switch (messageBox.Result)
 			{
-				case EUIMessageBoxResult.None:
+				case EUIMessageBoxResult.NONE:
 					result = Result.None;
 
 					break;
@@ -357,27 +357,27 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 					result = Result.Ok;
 
 					break;
-				case EUIMessageBoxResult.Cancel:
+				case EUIMessageBoxResult.CANCEL:
 					result = Result.Cancel;
 
 					break;
 				// No assignment here on purpose: result was already set to Abort or Ignore by the
 				// custom button callback and must survive.
-				case EUIMessageBoxResult.Abort:
+				case EUIMessageBoxResult.ABORT:
 					break;
-				case EUIMessageBoxResult.Retry:
+				case EUIMessageBoxResult.RETRY:
 					result = Result.Retry;
 
 					break;
-				case EUIMessageBoxResult.Ignore:
+				case EUIMessageBoxResult.IGNORE:
 					result = Result.Ignore;
 
 					break;
-				case EUIMessageBoxResult.Yes:
+				case EUIMessageBoxResult.YES:
 					result = Result.Yes;
 
 					break;
-				case EUIMessageBoxResult.No:
+				case EUIMessageBoxResult.NO:
 					result = Result.No;
 
 					break;

@@ -159,14 +159,14 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
                 var dialog = _DialogService.CreateUIMessageBox();
                 dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CancelSetupMessage_Title);
                 dialog.Text = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_CancelSetupMessage_Message);
-                dialog.Icon = EUIMessageBoxIcon.Warning;
+                dialog.Icon = EUIMessageBoxIcon.WARNING;
                 dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.MessageBox_Question_Default);
 
                 dialog.Buttons.Add(
                     new UIMessageBoxButton(EUIMessageBoxButton.OK,
                         ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Ok)));
 
-                dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel,
+                dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL,
                     ResourcesLocalization.Localize(LocalizationKey.MessageBox_Button_Cancel)));
 
                 dialog.ShowDialog();
@@ -456,13 +456,13 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             get => _SelectedItem;
             set
             {
-                var oldItem = _SelectedItem;
+                IWizardStepUiContract oldItem = _SelectedItem;
                 if (SetProperty(ref _SelectedItem, value as WizardStepViewModelBase))
                 {
                     // The handler moves from the old step to the new one, so only the selected
                     // step drives button updates.
                     if (oldItem != null) oldItem.PropertyChanged -= OnItemPropertyChanged;
-                    if (_SelectedItem != null) _SelectedItem.PropertyChanged += OnItemPropertyChanged;
+                    if (_SelectedItem != null) SelectedItem.PropertyChanged += OnItemPropertyChanged;
 
                     OnPropertyChanged(nameof(CustomArea));
 
