@@ -1,6 +1,6 @@
 using System;
 using Zenlelio.WELVIREL.UI;
-using Zenlelio.WELVIREL.UI.Windows.Helpers;
+using Zenlelio.WELVIREL.UI.Windows;
 using System.Windows.Input;
 using WixToolset.BootstrapperApplicationApi;
 

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.UI;
-using Zenlelio.WELVIREL.UI.Windows;
 
 namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 {
