@@ -87,7 +87,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       // The account name of the current Windows identity is stored here and only anonymised when
       // written to a file.
-      AccountId = (WindowsIdentity.GetCurrent() as ClaimsIdentity).Name;
+      AccountId = OperatingSystem.IsWindows() ? (WindowsIdentity.GetCurrent() as ClaimsIdentity).Name : Environment.UserName;
     }
 
     public void Dispose()
@@ -107,8 +107,8 @@ namespace VelvoTro.TelemetryNetWriter
       // A central setting turns telemetry off, and then a provider that discards everything is
       // returned.
       return TelemetryDefaultSettings.GetNoTelemetryDataValue() ?
-        Create(false, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel) :
-        Create(true, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel);
+        Create(true, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel) :
+        Create(false, applicationId, applicationVersion, sessionIdProvider, authenticatedUserDataProvider, logLevel);
     }
 
     /// <summary>
@@ -164,7 +164,7 @@ namespace VelvoTro.TelemetryNetWriter
     {
       long result;
 
-      using(RegistryKey subKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite\Telemetry"))
+      using(RegistryKey subKey = OperatingSystem.IsWindows() ? Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite\Telemetry") : null)
       {
         // The registry value is in megabytes; for example 50 gives 52,428,800 bytes. A missing
         // value becomes -1 and so the default; anything below 20 Mb is raised to the minimum.
