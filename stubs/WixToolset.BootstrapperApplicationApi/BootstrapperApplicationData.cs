@@ -31,8 +31,6 @@ namespace WixToolset.BootstrapperApplicationApi
 
     public interface IPackageInfo
     {
-        string Id { get; }
-
         string DisplayName { get; }
     }
 
@@ -48,7 +46,7 @@ namespace WixToolset.BootstrapperApplicationApi
 
     public class BootstrapperApplicationData : IBootstrapperApplicationData
     {
-        public const string DefaultFileName = "BootstrapperApplicationData.xml";
+        private const string DefaultFileName = "BootstrapperApplicationData.xml";
 
         public BootstrapperApplicationData()
         {

@@ -44,6 +44,7 @@ namespace WixToolset.BootstrapperApplicationApi
 
     public sealed class BootstrapperCommand : IBootstrapperCommand
     {
+        /// <param name="scope">Not kept: no caller reads it back.</param>
         public BootstrapperCommand(
             LaunchAction action,
             Display display,
@@ -60,7 +61,6 @@ namespace WixToolset.BootstrapperApplicationApi
         {
             Action = action;
             Display = display;
-            Scope = scope;
             CommandLine = commandLine;
             CmdShow = cmdShow;
             Resume = resume;
@@ -75,8 +75,6 @@ namespace WixToolset.BootstrapperApplicationApi
         public LaunchAction Action { get; }
 
         public Display Display { get; }
-
-        public BundleScope Scope { get; }
 
         public string CommandLine { get; }
 
