@@ -311,7 +311,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
 
             // Only interface contracts for which GetFromType returns null are resolved; any other
             // type returns null without taking the lock.
-            var isExportable = contractType.IsInterface && contractType.GetFromType() == null;
+            var isExportable = contractType.IsInterface && ExcludeFromUIContractsAttribute.GetFromType(contractType) == null;
             TViewModelContract? result = null;
             if (isExportable)
             {
@@ -367,7 +367,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
             {
                 WaitForSemaphore();
 
-                var viewModels = SimpleComponentModelHelper.Instance.GetContractedViewModels<TViewModelContract>(startLevel, endLevel, type => type.IsInterface && type.GetFromType() == null);
+                var viewModels = SimpleComponentModelHelper.Instance.GetContractedViewModels<TViewModelContract>(startLevel, endLevel, type => type.IsInterface && ExcludeFromUIContractsAttribute.GetFromType(type) == null);
                 // A null result from the helper turns into an empty array.
                 result = viewModels as IReadOnlyList<TViewModelContract> ?? viewModels?.ToArray() ?? [];
             }
@@ -396,7 +396,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
             {
                 WaitForSemaphore();
 
-                values = SimpleComponentModelHelper.Instance.GetAllContractedViewModelsData<TViewModelContract>(startLevel, endLevel, type => type.IsInterface && type.GetFromType() == null);
+                values = SimpleComponentModelHelper.Instance.GetAllContractedViewModelsData<TViewModelContract>(startLevel, endLevel, type => type.IsInterface && ExcludeFromUIContractsAttribute.GetFromType(type) == null);
             }
             finally
             {
