@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -54,7 +53,7 @@ internal sealed class SolutionModel : BaseModel<SolutionDataSet>, ISolutionExt
     /// </summary>
     private int _FavoriteIndex = 200;
 
-    public IReadOnlyCollection<(IReadOnlyCollection<ISoftwareLicense> LicenseCombination, SolutionLicenseType SolutionLicenseType)> LicenseCombinations { get; private set; } = [];
+    public IReadOnlyCollection<(IReadOnlyCollection<ISoftwareLicense> licenses, SolutionLicenseType solutionLicenseType)> LicenseCombinations { get; private set; } = [];
 
     public SolutionModel(ISoftwareExt parentSoftware, IMainThreadServiceContract mainThreadService, ILicenseServiceContract licenseService, IFileServiceContract fileService, ISettingsServiceContract settingsService, IProcessServiceContract processService, IUIWeakEventListenerServiceExt weakEventListenerService, ITelemetryLoggerFactory telemetryLoggerFactory, ILoggerFactory loggerFactory)
     {
