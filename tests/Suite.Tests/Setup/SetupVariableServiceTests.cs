@@ -1,6 +1,7 @@
+extern alias setup;
+using setup::Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper;
 using WixToolset.BootstrapperApplicationApi;
 using Xunit;
-using Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper;
 
 namespace Suite.Tests.Setup;
 
