@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Zenlelio.WELVIREL.Suite.Common.Resources;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -107,7 +106,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
     /// wins when the ID matches both. The flag is true only when the resolved executable file
     /// exists.
     /// </summary>
-    public (bool isProductAvailable, ISolution? product, ISolutionConfiguration? configuration) GetProductOrConfiguration()
+    public (bool isProductAvailable, ISolution? solution, ISolutionConfiguration? configuration) GetProductOrConfiguration()
     {
       var softwareList = _RootInternal.SoftwareList
         .Where(s => s.IsInstalled &&

@@ -2,9 +2,7 @@ using System.Linq.Expressions;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Extensions;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.UI;
 
@@ -137,7 +135,7 @@ internal sealed class SolutionConfigurationTemplateModel
             (preset, dataPreset) => preset.Name.Equals(dataPreset.Name, System.StringComparison.InvariantCulture));
     }
 
-    public IReadOnlyList<(ISoftwareLicense license, bool optional)> Licenses { get; private set; }
+    public IReadOnlyList<(ISoftwareLicense License, bool IsVisibleOnEndUser)> Licenses { get; private set; }
 
     public IReadOnlyObservableCollection<ISolutionConfigurationTemplatePreset> Presets => _Presets;
 

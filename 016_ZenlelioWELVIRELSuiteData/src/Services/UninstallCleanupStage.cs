@@ -6,9 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Model;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Contracts.Model;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Zenlelio.WELVIREL.Suite.Data.Services;
@@ -18,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services;
 /// product is still registered as installed.
 /// </summary>
 [Serializable]
-internal class UninstallCleanupStage : InstallationStage<UninstallCleanupStage>
+internal class UninstallCleanupStage : InstallationStage<UninstallCleanupStage>, IInstallationStage
 {
     private readonly IDirectoryServiceContract _DirectoryService;
     private readonly IFileServiceContract _FileService;
