@@ -367,12 +367,12 @@ sealed class SystemNotificationService : ISystemNotificationServiceContract, ISy
         if (string.Equals(actionId, _BODY_ACTION_ID, StringComparison.InvariantCultureIgnoreCase))
         {
             _Logger.LogTrace("System notification {id} body activated (clicked)", notificationId);
-            Activated?.Invoke(notificationId, ref preserve);
+            Activated?.Invoke(notificationId, out preserve);
         }
         else
         {
             _Logger.LogTrace("System notification {id} action (button) {actionId} activated (clicked)", notificationId, actionId);
-            ActionActivated?.Invoke(notificationId, actionId, ref preserve);
+            ActionActivated?.Invoke(notificationId, actionId, out preserve);
         }
 
         if (preserve)
@@ -381,7 +381,7 @@ sealed class SystemNotificationService : ISystemNotificationServiceContract, ISy
             // shown again from its stored XML, silently, under the same group. The timer fires
             // once (AutoReset off) and disposes itself in its handler. Any listener can set
             // preserve to false to let the notification go.
-            var preservingTimer = new Timer(500d) { AutoReset = false };
+            var preservingTimer = new System.Timers.Timer(500d) { AutoReset = false };
             preservingTimer.Elapsed += (_, _) =>
             {
                 // RemoveNotificationInt returns null when the service was disposed or the id was
