@@ -234,7 +234,7 @@ internal partial class SuiteProtocolService : ISuiteProtocolServiceContract
     }
 
     /// <inheritdoc/>
-    public bool IsZqsProtocol(string uri)
+    public bool IsSeltenixProtocol(string uri)
     {
         // This is only a case-insensitive prefix test; it does not validate the rest of the URI.
         return uri?.StartsWith("zqs", StringComparison.InvariantCultureIgnoreCase) ?? false;

@@ -276,7 +276,7 @@ internal class WebBrowserViewModel(
     {
         // Links in the suite's own protocol are handed to the protocol service and never loaded in
         // the browser, whether or not they could be executed.
-        if (_SuiteProtocolService.IsZqsProtocol(args.Uri))
+        if (_SuiteProtocolService.IsSeltenixProtocol(args.Uri))
         {
             _Logger.LogTrace("try to execute to zqs link");
 
