@@ -13,9 +13,9 @@ namespace Zenlelio.WELVIREL.Suite.Contracts.Services
         Task StartSolutionAsync(ISolution solution, string projectPath = null);
         Task StartConfigurationAsync(ISolutionConfiguration configuration, string projectPath = null);
         /// <summary>
-        /// Each entry pairs a type with a name, so two items of different types may share a name.
+        /// Each entry pairs the id of a starting solution (configuration) with the major version started.
         /// </summary>
-        IReadOnlyCollection<(string type, string name)> StartingSolutions { get; }
-        IReadOnlyCollection<(string type, string name)> StartingConfigurations { get; }
+        IReadOnlyCollection<(string SolutionId, string Version)> StartingSolutions { get; }
+        IReadOnlyCollection<(string ConfigurationId, string Version)> StartingConfigurations { get; }
     }
 }

@@ -10,9 +10,9 @@ namespace Zenlelio.WELVIREL.Suite.Contracts.Services
     public interface ICodeMeterTicketInfoServiceContract : INotifyPropertyChanged
     {
         /// <summary>
-        /// isOfflineTicket marks a ticket that was activated without an online connection.
+        /// wasSuccessful is true when the ticket was added to the ticket container.
         /// </summary>
-        Task<(ICodeMeterTicketEntry entry, bool isOfflineTicket)> ActivateAsync(string ticketId);
+        Task<(ICodeMeterTicketEntry ticket, bool wasSuccessful)> ActivateAsync(string ticketId);
         /// <summary>
         /// forceOffline decides the ticket ID without contacting the server.
         /// </summary>

@@ -8,6 +8,7 @@ using System.Net.Http.Json;
 using System.Security;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using Polly;
 using Zenlelio.WELVIREL.Suite.Common;

@@ -7,6 +7,7 @@ using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Models.Resources;
+using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services
@@ -141,9 +142,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             }
         }
 
-        public IReadOnlyCollection<(string solutionId, string majorVersion)> StartingSolutions { get; }
+        public IReadOnlyCollection<(string SolutionId, string Version)> StartingSolutions { get; }
 
-        public IReadOnlyCollection<(string configurationId, string majorVersion)> StartingConfigurations { get; }
+        public IReadOnlyCollection<(string ConfigurationId, string Version)> StartingConfigurations { get; }
 
         /// <summary>
         /// Returns true when the signature checks pass or the user chose Yes; only an explicit No

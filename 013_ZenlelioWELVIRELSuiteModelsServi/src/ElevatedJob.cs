@@ -45,7 +45,7 @@ internal sealed class ElevatedJob : IElevatedJob
     #region Methods
 
     /// <inheritdoc />
-    public async Task<(bool Success, int ProcessId)> ExecuteAndGetPidAsync()
+    public async Task<(bool isSuccessful, int PId)> ExecuteAndGetPidAsync()
     {
         // Parameters are logged as passed, so anything sensitive in them reaches the log.
         _Logger.LogInformation("Starting execution of elevated job {job} with arguments {args}", _Command, _Parameters);

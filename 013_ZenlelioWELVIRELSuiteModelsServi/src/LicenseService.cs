@@ -1005,7 +1005,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 return LicenseLockCriteria.None;
             }
 
-            public IReadOnlyList<(ILocalizationData key, string value)> AdditionalValues { get; }
+            public IReadOnlyList<(ILocalizationData DisplayName, string Value)> AdditionalValues { get; }
 
             public string Name { get; }
             public Version? Version { get; }

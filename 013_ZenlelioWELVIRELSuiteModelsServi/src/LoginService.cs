@@ -714,7 +714,7 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
 
     public OpenIdLoginData? GetLoginData() => GetLoginDataFromRegistry();
 
-    public async Task<(long UtcNow, IReadOnlyList<IAuthenticatedUserData>? List)> GetTelemetryTimestampRangeAsync(long startTimestamp)
+    public async Task<(long, IReadOnlyList<IAuthenticatedUserData>?)> GetTelemetryTimestampRangeAsync(long startTimestamp)
     {
         _Logger.LogTrace("Try to retrieve data of an authenticated user");
 

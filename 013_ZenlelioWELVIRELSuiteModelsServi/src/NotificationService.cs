@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Native;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Models.Services.NotificationPersistentRules;

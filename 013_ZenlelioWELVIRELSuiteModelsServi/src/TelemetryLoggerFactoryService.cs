@@ -1,3 +1,5 @@
+using VelvoTro.TelemetryNetCommon.Contracts;
+
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using Duende.IdentityModel.Client;
 using Duende.IdentityModel.OidcClient;
 
-using Zenlelio.WELVIREL.Suite.Common.Models;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services.OpenIdConnectService;
 
