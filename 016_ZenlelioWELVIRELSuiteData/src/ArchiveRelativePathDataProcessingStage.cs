@@ -56,7 +56,7 @@ class ArchiveRelativePathDataProcessingStage : BaseRelativePathDataProcessingSta
     InternalStatus = status;
     // Return the modified project parts.
     return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>)parts
-      .Except(new[] { part }).Concat(new[] 
+      .Except(new[] { part }).Concat(new IDataProcessingPart[] 
       { 
         new RelativePathDataProcessingPart(paths, paths.Select(_ => (string.Empty, string.Empty, string.Empty)).ToArray(), paths.Select(_ => false).ToArray())})
       .ToList(), (IReadOnlyList<ILocalizationData>)Array.Empty<ILocalizationData>()));

@@ -37,7 +37,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
             // The parser setting is always appended, whatever the caller passed; the other stage
             // types are defaulted only when absent.
-            var list = settings.Concat(new[] { new ParserStageTypeDataProcessingSetting(typeof(IConfigurationParserDataProcessingStage)) }).ToList();
+            var list = settings.Concat(new IDataProcessingSetting[] { new ParserStageTypeDataProcessingSetting(typeof(IConfigurationParserDataProcessingStage)) }).ToList();
 
             if (!list.OfType<IRelativePathStageTypeDataProcessingSetting>().Any())
             {
@@ -89,7 +89,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                 legacyPart?.DataArray.Concat(dataArray).ToArray() ?? dataArray
             );
 
-            return Task.FromResult<IReadOnlyList<IDataProcessingPart>?>(new[] { part });
+            return Task.FromResult<IReadOnlyList<IDataProcessingPart>?>(new IDataProcessingPart[] { part });
         }
     }
 }

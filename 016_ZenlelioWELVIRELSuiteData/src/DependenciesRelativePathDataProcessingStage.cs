@@ -51,7 +51,7 @@ class DependenciesRelativePathDataProcessingStage : BaseRelativePathDataProcessi
 
     // Extract relative paths
     var relativePathTuples = part.RelativePathPartsArray
-      .Zip(dataArray, (first, second) => second?.Index?.Select(index => (first.Archive, first.Dependencies, Version: index?.Version ?? string.Empty))).Where(enumerable => enumerable != null)
+      .Zip(dataArray, (first, second) => second?.Index?.Select(index => (Archive: first.Folder, Dependencies: first.FolderVersion, Version: index?.Version ?? string.Empty))).Where(enumerable => enumerable != null)
       .SelectMany(enumerable => enumerable)
       .Select(tuple => (FilePath: _RelativePathProvider!.GetDependenciesFilePath(tuple.Archive, tuple.Item2, tuple.Version), RelativePathTuple: tuple))
       .Where(tuple => !string.IsNullOrWhiteSpace(tuple.FilePath)).ToList();

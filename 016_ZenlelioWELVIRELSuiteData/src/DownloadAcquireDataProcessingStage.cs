@@ -191,7 +191,7 @@ class DownloadAcquireDataProcessingStage : DataProcessingStage, IDownloadAcquire
     // case a Computing job state gives Cancelled instead. An empty path list completes with an
     // empty array.
     InternalStatus = jobState is JobState.Rejected || absolutePathArray.Length is not 0 && !absolutePathArray.Any( static p => p is not null ) ? jobState is not JobState.Computing ? DataProcessingStatus.Faulted : DataProcessingStatus.Cancelled : DataProcessingStatus.RanToCompletion;
-    return (settings, [.. parts.Concat(new[] { new AcquireDataProcessingPart( relativePathArray, absolutePathArray ) })], Array.Empty<ILocalizationData>());
+    return (settings, [.. parts.Concat(new IDataProcessingPart[] { new AcquireDataProcessingPart( relativePathArray, absolutePathArray ) })], Array.Empty<ILocalizationData>());
   }
 
   /// <summary>

@@ -73,9 +73,9 @@ internal class EmbeddedResourceRelativePathDataProcessingStage : DataProcessingS
 		// flag, so all three arrays share one length.
 		return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>)[.. parts,
 			new RelativePathDataProcessingPart(
-				filePaths: resourcePaths,
-				relativePathsParts: [.. resourcePaths.Select(_ => (string.Empty, string.Empty, string.Empty))],
-				relativePathArray: [.. resourcePaths.Select(_ => false)])
+				RelativePathArray: resourcePaths,
+				RelativePathPartsArray: [.. resourcePaths.Select(_ => (string.Empty, string.Empty, string.Empty))],
+				OptionalityFlagArray: [.. resourcePaths.Select(_ => false)])
 		], (IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData>)dataArray));
 	}
 

@@ -29,7 +29,7 @@ namespace Zenlelio.WELVIREL.Suite.Data {
             Add(_SimpleComponentModelService.GetExportedValue<IParametrizedDataProcessingStage>());
             // A relative path stage type supplied by the caller wins over the version index
             // default.
-            var settingsList = settings.Concat(new[] { new ParserStageTypeDataProcessingSetting(typeof(IVersionIndexParserDataProcessingStage)) }).ToList();
+            var settingsList = settings.Concat(new IDataProcessingSetting[] { new ParserStageTypeDataProcessingSetting(typeof(IVersionIndexParserDataProcessingStage)) }).ToList();
             if (!settingsList.OfType<IRelativePathStageTypeDataProcessingSetting>().Any()) {
                 settingsList.Add(new RelativePathStageTypeDataProcessingSetting(typeof(IVersionIndexRelativePathDataProcessingStage)));
             }
@@ -50,8 +50,8 @@ namespace Zenlelio.WELVIREL.Suite.Data {
             // Paths and tuples pass through as parsed; data that is not a version index becomes
             // null at the same position.
             var outputPart = new VersionIndexDataProcessingPart(
-                RelativePathList: part.RelativePathArray,
-                RelativeTupleArray: part.RelativePathPartsArray,
+                RelativePathArray: part.RelativePathArray,
+                RelativePathPartsArray: part.RelativePathPartsArray,
                 DataArray: part.DataArray.Select(part => part as VersionIndexData).ToArray()
                 );
             return Task.FromResult((IReadOnlyList<IDataProcessingPart>) new IDataProcessingPart[] { outputPart });

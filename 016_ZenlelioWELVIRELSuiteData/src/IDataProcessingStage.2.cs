@@ -16,7 +16,7 @@ internal interface IDataProcessingStage : IAsyncDisposable
     Task SetupAsync(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken = default);
 
     Task TransformAsync(CancellationToken cancellationToken = default);
-    Task TransformAsync(IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken);
+    Task TransformAsync(IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Status, output lists and Errors describe the stage after its setup and transform calls.

@@ -10,6 +10,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IIconDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemFullPath, String SuiteFileRelativePath, String SuiteFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<String> IconsArray { get; }
 }

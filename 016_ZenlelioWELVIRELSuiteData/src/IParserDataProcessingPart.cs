@@ -14,6 +14,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IParserDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<IFileDataParser> ParsersArray { get; }
 }

@@ -10,6 +10,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IRelativePathDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<Boolean> OptionalityFlagArray { get; }
 }

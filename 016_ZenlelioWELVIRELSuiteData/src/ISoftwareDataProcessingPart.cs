@@ -11,6 +11,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface ISoftwareDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<SoftwareData> DataArray { get; }
 }

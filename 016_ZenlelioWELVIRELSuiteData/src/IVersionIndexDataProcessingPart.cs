@@ -13,6 +13,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IVersionIndexDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<VersionIndexData> DataArray { get; }
 }

@@ -12,6 +12,6 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IZipFileStreamProviderDataProcessingPart : IDataProcessingPart
 {
     IReadOnlyList<String> RelativePathArray { get; }
-    IReadOnlyList<(String FilesystemRootFullPath, String FilubeFileRelativePath, String FilubeFileType)> RelativePathPartsArray { get; }
+    IReadOnlyList<(String Folder, String FolderVersion, String FolderSubVersion)> RelativePathPartsArray { get; }
     IReadOnlyList<IFileStreamProvider> StreamProvidersArray { get; }
 }

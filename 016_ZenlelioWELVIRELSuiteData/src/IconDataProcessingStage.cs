@@ -100,7 +100,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // unfinished or failed run.
             if (Status != DataProcessingStatus.RanToCompletion)
             {
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new[]
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[]
                     { new IconDataProcessingPart(Array.Empty<string>(), Array.Empty<(string, string, string)>(), Array.Empty<string>()) });
             }
 
@@ -112,7 +112,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                 // Input entries come first, so indexes of parts received earlier stay valid. With
                 // 2 input icons and 3 new ones, the new ones land at indexes 2 to 4.
                 var inputData = InputParts.OfType<IIconDataProcessingPart>().FirstOrDefault();
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new[]
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[]
                 {
                     new IconDataProcessingPart(
                         (inputData?.RelativePathArray.Concat(data.RelativePathArray))?.ToArray() ?? data.RelativePathArray,
@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                 });
             }
 
-            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new[]
+            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[]
                 { new IconDataProcessingPart(Array.Empty<string>(), Array.Empty<(string, string, string)>(), Array.Empty<string>()) });
         }
     }

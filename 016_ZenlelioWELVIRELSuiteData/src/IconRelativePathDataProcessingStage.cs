@@ -46,9 +46,9 @@ internal class IconRelativePathDataProcessingStage : BaseRelativePathDataProcess
 		return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>)
 			[.. parts.Except([softwareDataProcessingPart!]),
 			new RelativePathDataProcessingPart(
-				filePaths: [.. relativePaths.Select(tuple => tuple.Item1)],
-				relativePathsParts: [.. relativePaths.Select(tuple => tuple.Item2)],
-				relativePathArray: [.. relativePaths.Select(_ => true)])
+				RelativePathArray: [.. relativePaths.Select(tuple => tuple.Item1)],
+				RelativePathPartsArray: [.. relativePaths.Select(tuple => tuple.Item2)],
+				OptionalityFlagArray: [.. relativePaths.Select(_ => true)])
 		], (IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData>)[]));
 	}
 

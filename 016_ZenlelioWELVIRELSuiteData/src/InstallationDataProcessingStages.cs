@@ -73,7 +73,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // Entries that are not InstallationFilesData become null through the as cast but keep
             // their position, so data stays aligned with the relative paths.
             IEnumerable<InstallationFilesData> installationFiles = data.DataArray.Select(data => data as InstallationFilesData).ToArray();
-            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new[]
+            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[]
             {
                 new InstallationFilesDataProcessingPart(
                     (inputData?.RelativePathArray.Concat(data.RelativePathArray))?.ToArray() ?? data.RelativePathArray, 
@@ -131,7 +131,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
             InternalStatus = DataProcessingStatus.RanToCompletion;
             return Task.FromResult((settings, 
-                (IReadOnlyList<IDataProcessingPart>)new[]
+                (IReadOnlyList<IDataProcessingPart>)new IDataProcessingPart[]
                 {
                     new InstallationFilesDataProcessingPart(
                         installationFilesDataParts.Select(tuple => tuple.relativePath).ToList(),

@@ -36,9 +36,9 @@ internal class InstallationFilesRelativePathDataProcessingStage : BaseRelativePa
 		return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>)
 		[.. parts.Except([versionIndexDataProcessingPart!]),
 			new RelativePathDataProcessingPart(
-				filePaths: [.. relativePaths.Select(tuple => tuple.Item1)],
-				relativePathsParts: [.. relativePaths.Select(tuple => tuple.Item2)],
-				relativePathArray: [.. relativePaths.Select(_ => false)])
+				RelativePathArray: [.. relativePaths.Select(tuple => tuple.Item1)],
+				RelativePathPartsArray: [.. relativePaths.Select(tuple => tuple.Item2)],
+				OptionalityFlagArray: [.. relativePaths.Select(_ => false)])
 		], (IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData>)[]));
 	}
 

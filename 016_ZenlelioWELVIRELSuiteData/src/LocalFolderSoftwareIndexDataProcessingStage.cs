@@ -62,7 +62,7 @@ namespace Zenlelio.WELVIREL.Suite.Data {
                     .Select(path => new SoftwareIndexDataIndex { FileName = Path.GetFileName(path) }))
             };
             InternalStatus = DataProcessingStatus.RanToCompletion;
-            return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>) new[] { new SoftwareIndexDataProcessingPart(relativePath, data) }, (IReadOnlyList<ILocalizationData>) Array.Empty<ILocalizationData>()));
+            return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>) new IDataProcessingPart[] { new SoftwareIndexDataProcessingPart(relativePath, data) }, (IReadOnlyList<ILocalizationData>) Array.Empty<ILocalizationData>()));
         }
     }
 }

@@ -89,6 +89,6 @@ class NoAcquireDataProcessingStage : DataProcessingStage, INoAcquireDataProcessi
     // This stage always completes even when no file is found; missing files only show up as null
     // entries.
     InternalStatus = DataProcessingStatus.RanToCompletion;
-    return Task.FromResult<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)>( (settings: settings, [.. parts.Concat( new[] { new AcquireDataProcessingPart( relativePathArray, absolutePathArray ) } )], Array.Empty<ILocalizationData>()) );
+    return Task.FromResult<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<ILocalizationData> errors)>( (settings: settings, [.. parts.Concat( new IDataProcessingPart[] { new AcquireDataProcessingPart( relativePathArray, absolutePathArray ) } )], Array.Empty<ILocalizationData>()) );
   }
 }

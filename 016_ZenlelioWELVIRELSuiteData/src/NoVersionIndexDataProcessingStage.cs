@@ -40,8 +40,8 @@ namespace Zenlelio.WELVIREL.Suite.Data {
             var dataList = pathList.Select(_ => new VersionIndexData { Index = new ListData<VersionIndexDataIndex>([new VersionIndexDataIndex { Version = string.Empty }]) }).ToList();
             InternalStatus = DataProcessingStatus.RanToCompletion;
             return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>) new IDataProcessingPart[] { new VersionIndexDataProcessingPart(
-                RelativePathList: pathList.Select(static tuple => tuple.Item1).ToList(),
-                RelativeTupleArray: pathList.Select(static tuple => tuple.Item2).ToList(),
+                RelativePathArray: pathList.Select(static tuple => tuple.Item1).ToList(),
+                RelativePathPartsArray: pathList.Select(static tuple => tuple.Item2).ToList(),
                 DataArray: dataList
             ) }
             , (IReadOnlyList<ILocalizationData>) Array.Empty<ILocalizationData>()));

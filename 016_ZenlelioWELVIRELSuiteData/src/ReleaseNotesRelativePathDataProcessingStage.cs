@@ -25,7 +25,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // stops at the shorter list. ToHashSet drops duplicate URLs within one record, a null
             // record or URL map gives nothing, and blank paths are filtered out, so output length
             // can differ from input.
-            List<(string filePath, (string softwareName, string softwareVersion, string softwareUniqueId) part)> pathsAndMetadata = dataArrayPart.RelativePathPartsArray.Zip(dataArray, (first, second) => second?.Dependencies?.ReleaseNotes?.Url?.Select(pair => pair.Value)?.ToHashSet()?.Select(url => (filePath: _RelativePathProvider.GetReleaseNotesFilePath(url, first.softwareName, first.softwareVersion, first.softwareUniqueId), part: first))?.ToList() ?? new()).SelectMany(list => list).Where(tuple => !String.IsNullOrWhiteSpace(tuple.filePath)).ToList();
+            List<(string filePath, (string softwareName, string softwareVersion, string softwareUniqueId) part)> pathsAndMetadata = dataArrayPart.RelativePathPartsArray.Zip(dataArray, (first, second) => second?.Dependencies?.ReleaseNotes?.Url?.Select(pair => pair.Value)?.ToHashSet()?.Select(url => (filePath: _RelativePathProvider.GetReleaseNotesFilePath(url, first.Folder, first.FolderVersion, first.FolderSubVersion), part: first))?.ToList() ?? new()).SelectMany(list => list).Where(tuple => !String.IsNullOrWhiteSpace(tuple.filePath)).ToList();
             InternalStatus = DataProcessingStatus.RanToCompletion;
             // The dependencies part is replaced, not kept, so later stages see only the new
             // release-notes paths.

@@ -512,11 +512,11 @@ namespace Zenlelio.WELVIREL.Suite.Data
                 .Select((pathParts, index) => (pathParts, index))
                 .Select(pair =>
                 {
-                    var relativePath = Path.GetRelativePath(Path.Combine(pair.pathParts.softwareName,
-                        pair.pathParts.majorVersion, pair.pathParts.version), releaseNotesPart.RelativePathArray[pair.index]);
+                    var relativePath = Path.GetRelativePath(Path.Combine(pair.pathParts.Folder,
+                        pair.pathParts.FolderVersion, pair.pathParts.FolderSubVersion), releaseNotesPart.RelativePathArray[pair.index]);
 
-                    return new KeyValuePair<string, byte[]>(RootDataSet.GenerateKey(pair.pathParts.softwareName,
-                            pair.pathParts.majorVersion, version, relativePath.ToUpperInvariant()),
+                    return new KeyValuePair<string, byte[]>(RootDataSet.GenerateKey(pair.pathParts.Folder,
+                            pair.pathParts.FolderVersion, version, relativePath.ToUpperInvariant()),
                         releaseNotesPart.ReleaseNotesArray[pair.index]);
                 });
         }

@@ -61,8 +61,8 @@ namespace Zenlelio.WELVIREL.Suite.Data {
             // Any incoming software part is placed ahead of the newly parsed entries, and all
             // three lists are concatenated in the same order so indexes stay aligned.
             var outputPart = new SoftwareDataProcessingPart(
-                RelativePathList: inputPart?.RelativePathArray.Concat(part.RelativePathArray).ToArray() ?? part.RelativePathArray,
-                RelativeTupleArray: inputPart?.RelativePathPartsArray.Concat(relativeTupleArray).ToArray() ?? relativeTupleArray,
+                RelativePathArray: inputPart?.RelativePathArray.Concat(part.RelativePathArray).ToArray() ?? part.RelativePathArray,
+                RelativePathPartsArray: inputPart?.RelativePathPartsArray.Concat(relativeTupleArray).ToArray() ?? relativeTupleArray,
                 DataArray: inputPart?.DataArray.Concat(dataArray).ToArray() ?? dataArray
                 );
             return Task.FromResult((IReadOnlyList<IDataProcessingPart>) new IDataProcessingPart[] { outputPart });

@@ -27,6 +27,6 @@ namespace Zenlelio.WELVIREL.Suite.Data
     [ExcludeFromCodeCoverage]
     internal readonly record struct DependenciesDataProcessingPart(
         IReadOnlyList<string> RelativePathArray,
-        IReadOnlyList<(string FilesystemRootFullPath, string FilubeFileRelativePath, string FilubeFileType)> RelativePathPartsArray,
+        IReadOnlyList<(string Folder, string FolderVersion, string FolderSubVersion)> RelativePathPartsArray,
         IReadOnlyList<DependenciesData> DataArray) : IDependenciesDataProcessingPart;
 }
