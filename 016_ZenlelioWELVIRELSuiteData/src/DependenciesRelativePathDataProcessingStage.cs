@@ -61,7 +61,7 @@ class DependenciesRelativePathDataProcessingStage : BaseRelativePathDataProcessi
     InternalStatus = status;
     // Return the modified project parts.
     return Task.FromResult((settings, (IReadOnlyList<IDataProcessingPart>)parts.Except(new[] { part })
-      .Concat(new[] { new RelativePathDataProcessingPart(relativePathTuples.Select(tuple => tuple.FilePath).ToArray(), 
+      .Concat(new IDataProcessingPart[] { new RelativePathDataProcessingPart(relativePathTuples.Select(tuple => tuple.FilePath).ToArray(), 
         relativePathTuples.Select(tuple => tuple.RelativePathTuple).ToArray(), 
         relativePathTuples.Select(_ => true).ToArray()) })
       .ToList(), (IReadOnlyList<ILocalizationData>)Array.Empty<ILocalizationData>()));

@@ -65,7 +65,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                         (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => streamProvider).ToArray())
                     ])
                     .ToList(),
-                Array.Empty<Base.ILocalizationData>()));
+                (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         /// Installation files carry a destination and an archive flag; dependencies carry
         /// prerequisite and install values as text.
         /// </summary>
-        internal record LegacyData(string MajorVersion, string Version, string ReleaseNotesPath, IReadOnlyList<(string Path, string Destination, bool Archive)> InstallationFiles, string InstallationFile, IReadOnlyList<(string Path, string Prerequisite, string Install)> Dependencies)
+        internal record LegacyData(string MajorVersion, string Version, string ReleaseNotesPath, IReadOnlyList<(string FileName, string Hash, bool IsLegacyThirdPartyDriver)> InstallationFiles, string InstallationFile, IReadOnlyList<(string Path, string Prerequisite, string Install)> Dependencies)
         {
         }
     }

@@ -18,6 +18,8 @@ namespace Zenlelio.WELVIREL.Suite.Data
         public bool Equals(SoftwareIndexData other) => Equals((object)other);
 
         public ListData<SoftwareIndexDataIndex> Index { get; set; }
+
+        public string ZipSource { get; set; }
     }
 
     [ExcludeFromCodeCoverage]

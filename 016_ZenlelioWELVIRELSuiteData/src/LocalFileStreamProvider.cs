@@ -35,7 +35,7 @@ internal class LocalFileStreamProvider : IFileStreamProvider
             return Task.FromResult<Stream>(null);
         }
 
-        return Task.FromResult(isReadOnly
+        return Task.FromResult<Stream>(isReadOnly
                                 ? _FileService.OpenRead(completeFilePath)
                                 : _FileService.OpenWrite(completeFilePath));
     }

@@ -71,7 +71,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                         (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, streamProviderArray)
                     ])
                     .ToList(),
-                Array.Empty<Base.ILocalizationData>()));
+                (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));
         }
     }
 }

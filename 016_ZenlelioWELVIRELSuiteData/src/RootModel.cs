@@ -280,7 +280,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     {
                         foreach (var tuple in solution.LicenseCombinations)
                         {
-                            if (licenseRequirements.GetSolutionLicenseState(tuple.Licenses) == SolutionLicenseState.Licensed)
+                            if (licenseRequirements.GetSolutionLicenseState(tuple.licenses) == SolutionLicenseState.Licensed)
                             {
                                 return solution.GenerateUniqueId();
                             }
@@ -716,7 +716,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             var configurationStage =
                 _SimpleComponentModelService.GetExportedValue<IConfigurationDataProcessingStage>();
 
-            await configurationStage.SetupAsync(new[]
+            await configurationStage.SetupAsync(new IDataProcessingSetting[]
             {
                 new BasePathDataProcessingSetting(_EnvironmentService.ConfigurationsDirectory)
             }).ConfigureAwait(false);
@@ -853,7 +853,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     return
                     (
                         (softwareList
-                             .FirstOrDefault(model => model.Data.GetNameMajorVersionVersionId() == dataId) ??
+                             .FirstOrDefault(model => ((SoftwareDataSet)((IModel)model).Data).GetNameMajorVersionVersionId() == dataId) ??
                          new SoftwareModel(this, _WeakEventListenerService, _LicenseService,
                              _DefaultApplicationLauncherService,
                              _FileService, _DirectoryService, _EnvironmentService, _SettingsService,

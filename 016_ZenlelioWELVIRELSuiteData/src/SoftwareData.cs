@@ -20,6 +20,8 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
         public SoftwareDataSoftware Software { get; set; }
 
+        public string CreationDate { get; set; }
+
         public string Timestamp { get; set; }
 
         public string Signature { get; set; }

@@ -364,7 +364,7 @@ internal sealed class SolutionModel : BaseModel<SolutionDataSet>, ISolutionExt
                                           // null entry in the array, so consumers must allow for
                                           // nulls.
                                           var softwareLicenses = pair.Combination.Select(name => ParentSoftware.AllLicenses.FirstOrDefault(softwareLicense => string.Equals(softwareLicense.Name, name, StringComparison.InvariantCultureIgnoreCase))).ToArray();
-                                          return (softwareLicenses, pair.SolutionLicenseType);
+                                          return ((IReadOnlyCollection<ISoftwareLicense>)softwareLicenses, pair.SolutionLicenseType);
                                       })
                                       .ToArray()
                              ?? [];

@@ -52,7 +52,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                             paths.Select(_ => false).ToArray())
                     ])
                     .ToList(),
-                Array.Empty<Base.ILocalizationData>()));
+                (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                         (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => _StreamProvider!).ToList())
                     ])
                     .ToList(),
-                Array.Empty<Base.ILocalizationData>()));
+                (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));
         }
     }
 }

@@ -19,6 +19,7 @@ internal abstract class FileDataParser
     private readonly IFileStreamProvider _FileStreamProvider;
     private readonly ILoggerFactory _LoggerFactory;
     private readonly bool _IsOptional;
+    private readonly bool _SupportJsonComment;
 
     #region Utils
 
@@ -29,8 +30,9 @@ internal abstract class FileDataParser
     /// <param name="loggerFactory">The logger factory.</param>
     /// <param name="jsonSchemaName">JSON schema name</param>
     /// <param name="isOptional">An optional property, which determines if this json file is being optional or mandatory</param>
+    /// <param name="supportJsonComment">Whether comments in the JSON are accepted</param>
     protected FileDataParser(IFileStreamProvider fileStreamProvider, ILoggerFactory loggerFactory, 
-        string jsonSchemaName, bool isOptional = false)
+        string jsonSchemaName, bool isOptional = false, bool supportJsonComment = true)
     {
         _FileStreamProvider = fileStreamProvider ?? throw new System.ArgumentNullException(nameof(fileStreamProvider));
         _LoggerFactory = loggerFactory ?? throw new System.ArgumentNullException(nameof(loggerFactory));
@@ -42,6 +44,7 @@ internal abstract class FileDataParser
         }
 
         _IsOptional = isOptional;
+        _SupportJsonComment = supportJsonComment;
     }
 
     #endregion
@@ -152,8 +155,13 @@ internal abstract class FileDataParser
                 // rewritten into DateTime form.
                 jsonReader.DateParseHandling = DateParseHandling.None;
 #pragma warning disable CC0021
-                token = await JToken.LoadAsync(jsonReader).ConfigureAwait(false);
+                token = await JToken.LoadAsync(jsonReader, new JsonLoadSettings { CommentHandling = _SupportJsonComment ? CommentHandling.Ignore : CommentHandling.Load }).ConfigureAwait(false);
 #pragma warning restore CC0021
+            }
+
+            if (!_SupportJsonComment && token.DescendantsAndSelf().Any(t => t.Type == JTokenType.Comment))
+            {
+                throw new JsonReaderException("Comments are not supported");
             }
         }
         catch (Exception ex)

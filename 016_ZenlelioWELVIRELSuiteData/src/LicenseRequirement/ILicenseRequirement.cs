@@ -10,6 +10,6 @@ namespace Zenlelio.WELVIREL.Suite.Data.LicenseRequirement
         /// Derives the solution license state from the available licenses and the required license
         /// types.
         /// </summary>
-        SolutionLicenseState GetSolutionLicenseState(IReadOnlyCollection<ISoftwareLicense> availableLicenses, IReadOnlyCollection<LicenseType> licenseTypes);
+        SolutionLicenseState GetSolutionLicenseState(IReadOnlyCollection<ISoftwareLicense> availableLicenses, IReadOnlyCollection<LicenseType> licenseTypes = null);
     }
 }

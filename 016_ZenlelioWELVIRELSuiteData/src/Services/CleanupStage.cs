@@ -71,7 +71,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                         // Unlike the other paths, a failed cleanup raises an error notification
                         // that stays open until the user closes it.
                         _NotificationService.AddNotification(new NotificationData(NotificationType.Error, new ResourcesSerializableLocalizationData(LocalizationKey.Error),
-                            new ResourcesSerializableLocalizationData(LocalizationKey.ErrorCleanup), autoClose:false), true);
+                            new ResourcesSerializableLocalizationData(LocalizationKey.ErrorCleanup)), removeAutomatically: false);
                         State = InstallationState.Failed;
 
                         return JobState.Failed;

@@ -405,7 +405,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
         {
             // Only Progress and State changes are mirrored, so the installation shows the running
             // stage's progress and state while it executes.
-            if (sender is IInstallationStage stage && e.PropertyName.IsOneOf(nameof(IInstallationStage.Progress), nameof(IInstallationStage.State)))
+            if (sender is IInstallationStage stage && e.PropertyName is nameof(IInstallationStage.Progress) or nameof(IInstallationStage.State))
             {
                 StateProgress = stage.Progress;
                 State = stage.State;

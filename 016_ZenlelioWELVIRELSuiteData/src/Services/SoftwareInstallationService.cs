@@ -174,7 +174,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                                     NotificationType.Alert,
                                     new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_LOGIN_REQUIRED_TITLE),
                                     new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_LOGIN_REQUIRED_INSTALLATION_MSG)),
-                                SuppressDoNotShowAgain: true);
+                                removeNotificationToastItemAutomatically: true);
                             return null;
                         }
                     }
@@ -367,7 +367,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_INFO_TITLE),
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_RESUMEINFO_FAIL_MSG)),
 
-                        SuppressDoNotShowAgain: true);
+                        removeNotificationToastItemAutomatically: true);
                     ClearWorkingDirectory();
                     return;
             }
@@ -383,7 +383,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                         new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_INFO_TITLE),
                         new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_RESUMEINFO_FAIL_MSG)),
 
-                    SuppressDoNotShowAgain: true);
+                    removeNotificationToastItemAutomatically: true);
                 ClearWorkingDirectory();
                 return;
             }
@@ -406,7 +406,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                     new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_INFO_TITLE),
                     new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_RESUMEINFO_FAIL_MSG)),
 
-                SuppressDoNotShowAgain: true);
+                removeNotificationToastItemAutomatically: true);
             ClearWorkingDirectory();
         }
         finally
@@ -469,7 +469,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
     public async Task<bool> PrevalidateAsync(ISoftwareExt software, bool isUninstallation)
     {
         _Logger.LogInformation("Prevalidating {software} ({application} {version}), isUninstallation: {isUninstallation}",
-                               software.InternalVersion,
+                               software.Version,
                                software.Name,
                                software.MajorVersion, isUninstallation);
 
@@ -589,7 +589,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                                     _LoggerFactory,
                                     _NotificationService,
                                     _SoftwareSerializationService,
-                                    Preserver: () => _RootModel.PreserveLocalReleaseNotesAsync(software.Name, software.MajorVersion, software.Version.ToString()),
+                                    preserveLocalReleaseNotesAsync: () => _RootModel.PreserveLocalReleaseNotesAsync(software.Name, software.MajorVersion, software.Version.ToString()),
                                     () => ((ISoftwareItemName)software).OneLineDisplayName[_SettingsService.Culture],
                                     () => software.Version.ToString(),
                                     StageExecution.Regular),
@@ -691,7 +691,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                                     _LoggerFactory,
                                     _NotificationService,
                                     _SoftwareSerializationService,
-                                    Preserver: () => software == null ? Task.CompletedTask :  _RootModel.PreserveLocalReleaseNotesAsync(software.Name, software.MajorVersion, software.Version.ToString()),
+                                    preserveLocalReleaseNotesAsync: () => software == null ? Task.CompletedTask :  _RootModel.PreserveLocalReleaseNotesAsync(software.Name, software.MajorVersion, software.Version.ToString()),
                                     () => ((ISoftwareItemName)software)?.OneLineDisplayName[_SettingsService.Culture],
                                     () => software?.Version.ToString(),
                                     StageExecution.Regular),
@@ -805,7 +805,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                             NotificationType.Warning,
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_INFO_TITLE),
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_NOK, new StringSerializableLocalizationData(softwareInstallation.Software.Name))),
-                        SuppressDoNotShowAgain: true);
+                        removeNotificationToastItemAutomatically: true);
                 }
 
                 // An AggregateException wrapping an InvalidOperationException is rethrown after
@@ -838,7 +838,7 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
                             NotificationType.Warning,
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_INFO_TITLE),
                             new ResourcesSerializableLocalizationData(LocalizationKey.KSID_NTF_INSTALLATION_NOK, new StringSerializableLocalizationData(softwareInstallation.Software.Name))),
-                        SuppressDoNotShowAgain: true);
+                        removeNotificationToastItemAutomatically: true);
                 }
             }
             finally

@@ -136,7 +136,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                             null,
                             null,
                             false),
-                            new(true));
+                            true);
                             return JobState.Failed;
                         }
 
@@ -160,7 +160,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                             },
                             null,
                             false),
-                            new(true));
+                            true);
                             return JobState.Failed;
                         }
                         else
@@ -202,7 +202,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                 null,
                 null,
                 false),
-                new(true));
+                true);
                 State = InstallationState.Failed;
                 return JobState.Failed;
             }
