@@ -17,7 +17,8 @@ public enum LicenseProcessingResult
     /// </summary>
     Succeeded,
     Failed,
-    PartiallyFailed
+    PartiallyFailed,
+    PartiallySucceeded = PartiallyFailed
 }
 
 /// <summary>
@@ -41,7 +42,8 @@ public enum LicenseType
     Referenz,
     Evaluation,
     Light,
-    Undefined
+    Undefined,
+    Floating
 }
 
 /// <summary>
@@ -78,7 +80,11 @@ public enum LicenseJobState
     /// <summary>
     /// Job has been finished with an error.
     /// </summary>
-    Error
+    Error,
+    /// <summary>
+    /// Information on the running job.
+    /// </summary>
+    Information
 }
 
 /// <summary>
