@@ -42,7 +42,8 @@ public enum LicenseType
     Referenz,
     Evaluation,
     Light,
-    Undefined
+    Undefined,
+    Floating
 }
 
 /// <summary>
@@ -79,7 +80,11 @@ public enum LicenseJobState
     /// <summary>
     /// Job has been finished with an error.
     /// </summary>
-    Error
+    Error,
+    /// <summary>
+    /// Information on the running job.
+    /// </summary>
+    Information
 }
 
 /// <summary>
