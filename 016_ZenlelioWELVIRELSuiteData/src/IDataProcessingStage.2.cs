@@ -13,10 +13,10 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 internal interface IDataProcessingStage : IAsyncDisposable
 {
     Task SetupAsync(CancellationToken cancellationToken);
-    Task SetupAsync(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken);
+    Task SetupAsync(IReadOnlyList<IDataProcessingSetting> settings, CancellationToken cancellationToken = default);
 
-    Task TransformAsync(CancellationToken cancellationToken);
-    Task TransformAsync(IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken);
+    Task TransformAsync(CancellationToken cancellationToken = default);
+    Task TransformAsync(IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// Status, output lists and Errors describe the stage after its setup and transform calls.

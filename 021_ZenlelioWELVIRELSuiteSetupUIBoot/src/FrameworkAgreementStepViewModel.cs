@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.Suite.Resources;
 
-using static Zenlelio.WELVIREL.Suite.Resources.ResourcesLocalizationKeys;
+using static Zenlelio.WELVIREL.Suite.Resources.LocalizationKey;
 using static Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.Resources.SetupIcons;
 
 using Process = System.Diagnostics.Process;
@@ -29,12 +29,12 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         {
             ForwardHereButtonText = new ResourcesLocalizationData(Accept);
             ForwardHereButtonIcon = UacShield;
-            BackwardHereButtonText = new ResourcesLocalizationData(Back);
+            BackwardHereButtonText = new ResourcesLocalizationData(SuiteSetup_Back_Button);
             _OpenDataProtectionLinkCommand = new DelegateCommand(OnOpenDataProtectionLink);
             _CustomArea = new FrameworkAgreementNavigationAreaViewModel();
 
             // Keeps CanLeave in step with the acceptance checkbox for as long as this step lives.
-            _CustomArea.PropertyChanged += OnCustomAreaPropertyChanged;
+            ((IWizardCustomAreaUiContract)_CustomArea).PropertyChanged += OnCustomAreaPropertyChanged;
         }
 
         #region WizardStepViewModelBase
