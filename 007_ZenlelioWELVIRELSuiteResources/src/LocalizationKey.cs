@@ -1721,4 +1721,5 @@ public enum LocalizationKey
     k_811_ExecuteMeasurement,
     k_812_MachineSetup,
     k_813_EvaluateMeasurementResults,
+    APPLICATION_LICENSE_CATEGORY_COMMON,
 }

@@ -191,10 +191,10 @@ internal abstract class BaseModel<TData> : NotifyPropertyChanged, IModel
     {
         // Missing values fall back to English, then German, then the given fallback; each culture
         // absent from the dictionary gets that default.
-        if (stringDictionary?.TryGetValue(SuiteCulture.English.ToString(), out var defaultValue) != true)
+        if (stringDictionary?.TryGetValue(SuiteCulture.en.ToString(), out var defaultValue) != true)
         {
             logger?.LogError("DisplayName dictionary does not contain primary default language entry");
-            if (stringDictionary?.TryGetValue(SuiteCulture.German.ToString(), out defaultValue) != true)
+            if (stringDictionary?.TryGetValue(SuiteCulture.de.ToString(), out defaultValue) != true)
             {
                 logger?.LogError("DisplayName dictionary does not contain secondary default language entry");
                 defaultValue = fallbackValue;

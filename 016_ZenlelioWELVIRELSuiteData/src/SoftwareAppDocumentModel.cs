@@ -93,13 +93,13 @@ internal sealed class SoftwareAppDocumentModel : BaseModel<SoftwareAppDataDocume
                         // writing a zero-length document.
                         if (bytes.Length == 0)
                         {
-                            _Logger.LogDebug("Could not preserve app document {appName} {documentName}", _ParentApp.DisplayName[SuiteCulture.NoAppContext], Name);
+                            _Logger.LogDebug("Could not preserve app document {appName} {documentName}", _ParentApp.DisplayName[SuiteCulture.en], Name);
                             return Task.FromResult(false);
                         }
 
                         _FileService.WriteAllBytes(localFile, bytes);
                         _IsStored = true;
-                        _Logger.LogDebug("Stored app document {appName} {documentName} in file {file}", _ParentApp.DisplayName[SuiteCulture.NoAppContext], Name, localFile);
+                        _Logger.LogDebug("Stored app document {appName} {documentName} in file {file}", _ParentApp.DisplayName[SuiteCulture.en], Name, localFile);
                     }
                     catch (UnauthorizedAccessException uae)
                     {
@@ -118,7 +118,7 @@ internal sealed class SoftwareAppDocumentModel : BaseModel<SoftwareAppDataDocume
         }
         catch (Exception e)
         {
-            _Logger.LogError(e, "Error by opening app document {appName} {documentName}", _ParentApp.DisplayName[SuiteCulture.NoAppContext], Name);
+            _Logger.LogError(e, "Error by opening app document {appName} {documentName}", _ParentApp.DisplayName[SuiteCulture.en], Name);
             return Task.FromResult(false);
         }
     }
@@ -159,7 +159,7 @@ internal sealed class SoftwareAppDocumentModel : BaseModel<SoftwareAppDataDocume
         if (CheckChain(changes, _LanguageChain))
         {
             // Parsing ignores case; an unknown or empty language falls back to NoAppContext.
-            Culture = Enum.TryParse<SuiteCulture>(Data.Language, true, out var culture) ? culture : SuiteCulture.NoAppContext;
+            Culture = Enum.TryParse<SuiteCulture>(Data.Language, true, out var culture) ? culture : SuiteCulture.en;
             OnPropertyChanged(nameof(Culture));
         }
     }

@@ -96,6 +96,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             info.InstalledVersion = GetValue(entry, versionValueName);
             info.InstallationLocation = GetValue(entry, RegistryKeys.INSTALL_LOCATION_KEY);
             info.UninstallString = GetValue(entry, RegistryKeys.UNINSTALL_STRING_KEY);
+            info.DisplayName = GetValue(entry, RegistryKeys.DISPLAY_NAME_KEY);
 
             return info;
         }

@@ -11,5 +11,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         public string InstallationLocation { get; set; }
 
         public string UninstallString { get; set; }
+
+        public string DisplayName { get; set; }
     }
 }

@@ -20,13 +20,6 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         /// <summary>
         /// Must stay "id", the code for Indonesian, although it looks like an identifier.
         /// </summary>
-        id,
-
-        // Culture names the data models use: the English and German entries are the defaults of a
-        // localized text; NoAppContext and CurrentCulture stand for no particular language.
-        English,
-        German,
-        NoAppContext,
-        CurrentCulture
+        id
     }
 }

@@ -159,7 +159,7 @@ internal abstract class FileDataParser
 #pragma warning restore CC0021
             }
 
-            if (!_SupportJsonComment && token.DescendantsAndSelf().Any(t => t.Type == JTokenType.Comment))
+            if (!_SupportJsonComment && (token.Type == JTokenType.Comment || token is JContainer container && container.Descendants().Any(t => t.Type == JTokenType.Comment)))
             {
                 throw new JsonReaderException("Comments are not supported");
             }

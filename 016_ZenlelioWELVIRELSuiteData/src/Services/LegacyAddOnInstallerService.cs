@@ -79,7 +79,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
 					return;
 				}
 
-				this._Logger.LogDebug("Loaded add-on information for '{addOnId}', '{addOnTitle}' trying to install", addOn.Id, addOn.DisplayName[SuiteCulture.CurrentCulture]);
+				this._Logger.LogDebug("Loaded add-on information for '{addOnId}', '{addOnTitle}' trying to install", addOn.Id, addOn.DisplayName[SuiteCulture.en]);
 
 				// Make sure all legacy software types share the same supported major version.
 				// This is needed because
