@@ -2,9 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 
-using Zenlelio.WELVIREL.Suite.ApplicationContext;
-using Zenlelio.WELVIREL.Suite.Implementation.Base;
-using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 

@@ -5,9 +5,6 @@ using System.Windows.Controls;
 
 using Microsoft.Extensions.Logging;
 
-using Zenlelio.WELVIREL.Suite.ApplicationContext;
-using Zenlelio.WELVIREL.Suite.Implementation.Base;
-using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 

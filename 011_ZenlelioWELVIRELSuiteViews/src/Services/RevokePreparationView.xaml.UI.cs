@@ -3,9 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using Zenlelio.WELVIREL.Suite.ApplicationContext;
-using Zenlelio.WELVIREL.Suite.Implementation.Base;
-using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI.Windows.Controls;
 using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;

@@ -1,8 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 
-using Zenlelio.WELVIREL.Suite.ApplicationContext;
-using Zenlelio.WELVIREL.Suite.Implementation.Base;
-using Zenlelio.WELVIREL.Suite.Implementation.Extensions;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 

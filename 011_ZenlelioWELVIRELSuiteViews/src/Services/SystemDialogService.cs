@@ -72,7 +72,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
         /// Returns the chosen file and index even when the dialog is cancelled; iconSource is null
         /// in that case.
         /// </summary>
-        public (BitmapSource? iconSource, string pathToIconFile, int iconIndex) OpenIconPickerDialog(string? pathToIconFile = null, int iconIndex = 0)
+        public (BitmapSource?, string, int) OpenIconPickerDialog(string? pathToIconFile = null, int iconIndex = 0)
         {
             // With no path given, the picker opens on shell32.dll in the system folder.
             var iconFile = pathToIconFile ?? _EnvironmentService.GetFolderPath(Environment.SpecialFolder.System) + "\\shell32.dll";

@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.UiContracts;

@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.LicenseManagement
     /// <summary>
     /// Interaction logic for LicenseDetailsView.xaml
     /// </summary>
-    [ViewExport(typeof(ILicenseProductUiContract), SoftwareComponent.FameExplorer)]
+    [ViewExport(typeof(ILicenseProductUiContract), ViewRegions.CONTENT_LICENSE_DETAILS)]
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public partial class LicenseDetailsView : AutomationUserControl
     {
