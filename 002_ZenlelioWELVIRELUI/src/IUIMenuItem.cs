@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.UI
     /// <summary>
     /// A menu entry that may hold sub-entries and a check mark.
     /// </summary>
-    public interface IUIMenuItem : IUIMenuGenericItem
+    public interface IUIMenuItem : IUIMenuGenericItem, IUICommandItem
     {
 
         IEnumerable<IUIMenuGenericItem> ItemsSource

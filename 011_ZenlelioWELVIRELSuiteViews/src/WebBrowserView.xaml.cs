@@ -760,12 +760,12 @@ namespace Zenlelio.WELVIREL.Suite.Views
 
     private string GetProxySettings()
     {
-      // UseIeSettings and unknown types pass no argument, so the system proxy settings apply.
+      // SYSTEM_PROXY and unknown types pass no argument, so the system proxy settings apply.
       return _SettingsService.ProxySettings.Type switch
       {
-        ProxyType.NoProxy => "--no-proxy-server",
-        ProxyType.UseIeSettings => string.Empty,
-        ProxyType.UseManualSettings => $"--proxy-server=\"{_SettingsService.ProxySettings.Address}:{_SettingsService.ProxySettings.Port}\"",
+        ProxyType.NO_PROXY => "--no-proxy-server",
+        ProxyType.SYSTEM_PROXY => string.Empty,
+        ProxyType.MANUAL_PROXY => $"--proxy-server=\"{_SettingsService.ProxySettings.Address}:{_SettingsService.ProxySettings.Port}\"",
         _ => string.Empty
       };
     }

@@ -7,6 +7,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
   using System.Diagnostics.CodeAnalysis;
   using System.Threading;
   using System.Windows;
+  using System.Windows.Threading;
   using System.Threading.Tasks;
 
   using Zenlelio.WELVIREL.Suite.Common;
@@ -57,7 +58,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
         }
         // Blocks the caller until the action has run on the UI thread. Calling this from the UI
         // thread runs the action inline. Exceptions from the action are logged and rethrown.
-        dispatcher.Invoke(action, priority);
+        dispatcher.Invoke(action, (DispatcherPriority)priority);
         return true;
       }
       catch (Exception exception)
@@ -88,7 +89,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
           return (false, default);
         }
 
-        var result = dispatcher.Invoke(func, priority);
+        var result = dispatcher.Invoke(func, (DispatcherPriority)priority);
         return (true, result);
       }
       catch (Exception exception)
@@ -117,7 +118,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
 
         // The continuation resumes on the caller's context, because ConfigureAwait is not used
         // here.
-        await dispatcher.InvokeAsync(action, priority);
+        await dispatcher.InvokeAsync(action, (DispatcherPriority)priority);
         return true;
       }
       catch (Exception exception)
@@ -146,7 +147,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
           return (false, default);
         }
 
-        var result = await dispatcher.InvokeAsync(func, priority);
+        var result = await dispatcher.InvokeAsync(func, (DispatcherPriority)priority);
         return (true, result);
       }
       catch (Exception exception)

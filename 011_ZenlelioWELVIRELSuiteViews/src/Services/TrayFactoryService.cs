@@ -76,7 +76,7 @@ internal class TrayFactoryService : ITrayFactoryServiceContract
     /// Wraps a Windows Forms NotifyIcon that is created lazily on first access to the private
     /// NotifyIcon property; until then the icon and tooltip are held in fields.
     /// </summary>
-    private class TrayService : UIViewModel, ITrayServiceContract
+    private class TrayService : UIViewModel, ITrayServiceContract, IDisposable
     {
         #region Fields
 

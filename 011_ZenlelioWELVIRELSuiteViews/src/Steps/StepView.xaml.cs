@@ -45,11 +45,11 @@ public partial class StepView
                                                                             new Binding("IsBackstage"),
                                                                             new UILayer
                                                                             {
-                                                                                Layer = UICommonLayers.Layer.Backstage
+                                                                                Layer = UICommonLayers.Layer.BackstageAreaBackground
                                                                             },
                                                                             new UILayer
                                                                             {
-                                                                                Layer = UICommonLayers.Layer.Base
+                                                                                Layer = UICommonLayers.Layer.MainAreaBackground
                                                                             },
                                                                         }
                                                                     } );

@@ -105,11 +105,11 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
         /// </summary>
         private void OnCloseNotificationDetailsButtonClick(object _1, System.Windows.RoutedEventArgs _2)
         {
-            if ((EUIAnimationBehavioursExecutionState)CloseNotificationDetailsButton.GetValue(UITargetAnimationBehaviours.ExecutionStateProperty) != EUIAnimationBehavioursExecutionState.Active)
+            if ((EUIAnimationBehavioursExecutionState)CloseNotificationDetailsButton.GetValue(UITargetAnimationBehaviours.ExecutionStateProperty) != EUIAnimationBehavioursExecutionState.Forward)
             {
-                CloseNotificationDetailsButton.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Active);
-                NotificationsGird.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Active);
-                CloseButtonBorder.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Active);
+                CloseNotificationDetailsButton.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Forward);
+                NotificationsGird.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Forward);
+                CloseButtonBorder.SetCurrentValue(UITargetAnimationBehaviours.ExecutionStateProperty, EUIAnimationBehavioursExecutionState.Forward);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
         /// </summary>
         private void CloseAnimationCompleted(string e)
         {
-            if ((EUIAnimationBehavioursExecutionState)NotificationsGird.GetValue(UITargetAnimationBehaviours.ExecutionStateProperty) == EUIAnimationBehavioursExecutionState.Active)
+            if ((EUIAnimationBehavioursExecutionState)NotificationsGird.GetValue(UITargetAnimationBehaviours.ExecutionStateProperty) == EUIAnimationBehavioursExecutionState.Forward)
             {
                 this.ViewModel.CloseDetailsCommand?.Execute(null);
             }

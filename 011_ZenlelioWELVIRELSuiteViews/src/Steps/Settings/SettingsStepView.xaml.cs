@@ -54,11 +54,11 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Settings
                             },
                             new UILayer
                             {
-                                Layer = UICommonLayers.Layer.BackstageBackground
+                                Layer = UICommonLayers.Layer.BackstageAreaBackground
                             },
                             new UILayer
                             {
-                                Layer = UICommonLayers.Layer.Background
+                                Layer = UICommonLayers.Layer.MainAreaBackground
                             }
                         }
                     });
