@@ -67,4 +67,16 @@ public enum FileVerificationResult
     /// Represents an unknown or unspecified file verification error.
     /// </summary>
     UnknownError,
+    /// <summary>
+    /// The elevation service did not start the executable because it is already running.
+    /// </summary>
+    ExecutableAlreadyRunning,
+    /// <summary>
+    /// The elevation service found no file at the given path.
+    /// </summary>
+    FileDoesNotExist,
+    /// <summary>
+    /// The elevation service found no directory at the given path.
+    /// </summary>
+    DirectoryDoesNotExist,
 }

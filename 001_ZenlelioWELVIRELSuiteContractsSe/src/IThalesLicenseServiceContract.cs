@@ -42,7 +42,10 @@ public enum LicenseType
     Referenz,
     Evaluation,
     Light,
-    Undefined
+    Undefined,
+    SubscriptionTest,
+    SubscriptionPro,
+    SubscriptionProTest
 }
 
 /// <summary>

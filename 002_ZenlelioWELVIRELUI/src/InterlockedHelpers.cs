@@ -14,7 +14,7 @@ namespace Zenlelio.WELVIREL.UI
         /// <summary>
         /// Returns the value of a 64-bit field as an atomic operation.
         /// </summary>
-        public static Int64 GetLongThreadSafe(ref Int64 field)
+        public static Int64 GetLongThreadSafe(this ref Int64 field)
         {
             return Interlocked.Read(ref field);
         }
@@ -50,7 +50,7 @@ namespace Zenlelio.WELVIREL.UI
         /// Sets a field to a new value and returns the original value as an atomic operation.
         /// </summary>
         /// <returns>The original value stored in the field.</returns>
-        public static Int64 ExchangeLongThreadSafe(ref Int64 field, Int64 newValue)
+        public static Int64 ExchangeLongThreadSafe(this ref Int64 field, Int64 newValue)
         {
             SpinWait sw = new SpinWait();
             var oldValue = field;

@@ -30,5 +30,9 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// Indicates a validation failure due to the security token not yet being valid
 		/// </summary>
 		ValidationFailedSecurityTokenNotYetValid,
+		/// <summary>
+		/// Indicates that no sign-in configuration is available from the API server
+		/// </summary>
+		ConfigError,
 	}
 }

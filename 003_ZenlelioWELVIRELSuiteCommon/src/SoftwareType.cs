@@ -26,5 +26,7 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Component,
         Data,
         ThirdParty,
+        SuiteApp,
+        Product,
     }
 }

@@ -16,6 +16,10 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// <summary>
 		/// Signals that the customer did not accept the telemetry to be recorded
 		/// </summary>
-		Declined
+		Declined,
+		/// <summary>
+		/// The consent the API server assumes when it cannot tell the customer's choice
+		/// </summary>
+		LimitedConsent
 	}
 }

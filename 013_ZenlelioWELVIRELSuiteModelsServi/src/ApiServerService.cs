@@ -554,10 +554,10 @@ internal class ApiServerService : IApiServerServiceContract
         _Logger.LogInformation("Connecting to {system} system", commandLineOptionsService.Environment);
         switch (commandLineOptionsService.Environment)
         {
-            case ApplicationEnvironment.Prod:
+            case ApplicationEnvironment.Production:
                 return "https://suite-server.vendor.example";
 
-            case ApplicationEnvironment.Stage:
+            case ApplicationEnvironment.Staging:
                 return "https://suite-api-stage.vendor.example";
         }
         // Any environment other than Prod or Stage uses the dev server.

@@ -160,13 +160,13 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 var messageBoxDialog = _MessageBoxDialogService.CreateUIMessageBox();
 
-                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes));
-                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No));
+                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
+                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
 
                 messageBoxDialog.QuestionText = ApplicationLauncherHelperResources.CertificateValidationException_QuestionText.Localize();
                 messageBoxDialog.Text = ApplicationLauncherHelperResources.CertificateValidationException_Text.Localize();
                 messageBoxDialog.Instruction = ApplicationLauncherHelperResources.CertificateValidationException_Instruction.Localize();
-                messageBoxDialog.Icon = EUIMessageBoxIcon.Warning;
+                messageBoxDialog.Icon = EUIMessageBoxIcon.WARNING;
 
                 messageBoxDialog.DetailsExpandedTexts.Add(process.StartInfo.FileName);
 
@@ -184,7 +184,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 messageBoxDialog.ShowDialog();
 
-                if (messageBoxDialog.Result == EUIMessageBoxResult.No)
+                if (messageBoxDialog.Result == EUIMessageBoxResult.NO)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
 

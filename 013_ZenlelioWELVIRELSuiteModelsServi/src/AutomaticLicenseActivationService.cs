@@ -37,7 +37,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
         public async Task ActivateAsync(string activationId, bool isRetry)
         {
-            var resolveActivatableIdResponse = await _LicenseService.ResolveActivatableIdAsync(activationId).ConfigureAwait(false);
+            var resolveActivatableIdResponse = await _LicenseService.ResolveActivatableIdAsync(activationId, false).ConfigureAwait(false);
 
             // A missing valid list or any invalid entry fails the whole activation, even when some
             // ids were valid.

@@ -96,7 +96,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 {
                     return new ConnectedQualityAuthenticationResponse()
                     {
-                        RequestResult = ConnectedQualityRequestResult.RequestInProgress,
+                        RequestResult = ConnectedQualityRequestResult.RequestAlreadyRunning,
                         ConnectionData = null
                     };
                 }
@@ -114,7 +114,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                     return new ConnectedQualityAuthenticationResponse()
                     {
-                        RequestResult = ConnectedQualityRequestResult.RequestInProgress,
+                        RequestResult = ConnectedQualityRequestResult.RequestAlreadyRunning,
                         ConnectionData = null
                     };
                 }
@@ -128,7 +128,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 return new ConnectedQualityAuthenticationResponse()
                 {
-                    RequestResult = ConnectedQualityRequestResult.ConnectionNotFound,
+                    RequestResult = ConnectedQualityRequestResult.ConnectionIdDoesNotExist,
                     ConnectionData = null
                 };
             }
@@ -150,12 +150,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         {
             _Logger.LogDebug("Request to log out connected quality connection with id {id}", id);
 
-            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(cancelPollInterval: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
+            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
 
             var connection = _SettingsService.ConnectedQualitySettings.FirstOrDefault(connection => connection.Id.Equals(id));
             if (connection == null)
             {
-                return ConnectedQualityRequestResult.ConnectionNotFound;
+                return ConnectedQualityRequestResult.ConnectionIdDoesNotExist;
             }
 
             Logout(connection);
@@ -194,7 +194,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// <inheritdoc/>
         public async Task<Tuple<ConnectedQualityEntryData, bool>> RefreshAccessTokenAsync(ConnectedQualityEntryData entry)
         {
-            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(cancelPollInterval: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
+            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
 
             return await RefreshAccessTokenAsyncInt(entry).ConfigureAwait(false);
         }
@@ -204,7 +204,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         {
             if (string.IsNullOrEmpty(url) || !Uri.TryCreate($"{url}{_URL_CONFIG_SEGMENT}", UriKind.RelativeOrAbsolute, out var urlUri))
             {
-                return ConnectionCheckResult.NoAuthority;
+                return ConnectionCheckResult.InvalidUrl;
             }
 
             return await _NetworkStateService.IsUrlReachableAsync(urlUri, true);
@@ -213,7 +213,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// <inheritdoc/>
         public async Task SetConnectionAsync(ConnectedQualityEntryData entry)
         {
-            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(cancelPollInterval: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
+            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
 
             var exists = _SettingsService.ConnectedQualitySettings.Any(item => item.Id == entry.Id);
             _SettingsService.SetConnectedQualitySettingsEntry(entry);
@@ -228,7 +228,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// <inheritdoc/>
         public async Task RemoveConnectionAsync(ConnectedQualityEntryData entry)
         {
-            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(cancelPollInterval: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
+            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
 
             var exists = _SettingsService.ConnectedQualitySettings.Any(item => item.Id == entry.Id);
             entry.Logout();
@@ -244,7 +244,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// <inheritdoc/>
         public async Task<IReadOnlyList<ConnectedQualityEntryData>> GetConnectionsAsync()
         {
-            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(cancelPollInterval: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
+            using var _ = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: _AUTHENTICATION_REQUEST_CANCEL_POLL_INTERVAL_MS).ConfigureAwait(false);
 
             return _SettingsService.ConnectedQualitySettings;
         }

@@ -236,7 +236,7 @@ internal class DirectoryService : IDirectoryServiceContract
         if (!Exists(directoryPath))
         {
             _Logger.LogWarning("The path does not exist: {path}", directoryPath);
-            return DirectoryValidationResult.FOLDER_NOT_FOUND;
+            return DirectoryValidationResult.DoesNotExist;
         }
 
         try
@@ -248,21 +248,21 @@ internal class DirectoryService : IDirectoryServiceContract
             if (!CanWrite(fileInfo))
             {
                 _Logger.LogWarning("The user has no access rights to this path: {path}", directoryPath);
-                return DirectoryValidationResult.USER_HAS_NO_ACCESS;
+                return DirectoryValidationResult.NoWriteAccess;
             }
         }
         catch (PathTooLongException e)
         {
             _Logger.LogError(e, "The path is too long: {path}", directoryPath);
-            return DirectoryValidationResult.PATH_TOO_LONG;
+            return DirectoryValidationResult.PathTooLong;
         }
         catch (Exception e)
         {
             _Logger.LogError(e, "General access error to path {path}", directoryPath);
-            return DirectoryValidationResult.GENERAL_ERROR;
+            return DirectoryValidationResult.GeneralAccessError;
         }
 
-        return DirectoryValidationResult.OK;
+        return DirectoryValidationResult.Valid;
     }
 
     /// <summary>

@@ -129,8 +129,8 @@ internal sealed class ElevationServiceClient : IDisposable
                 }
 
                 _Logger.LogDebug("Waiting for response");
-                // An unparsable status becomes Unknown, which falls through to the error result.
-                var result = Enum.TryParse<FileVerificationResult>(_IoStream.Stream.Read(), out var value) ? value : FileVerificationResult.Unknown;
+                // An unparsable status becomes UnknownError, which falls through to the error result.
+                var result = Enum.TryParse<FileVerificationResult>(_IoStream.Stream.Read(), out var value) ? value : FileVerificationResult.UnknownError;
                 // The service always sends a second message, either the pid or error details.
                 var details = _IoStream.Stream.Read();
 

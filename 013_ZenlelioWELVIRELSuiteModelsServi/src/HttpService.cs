@@ -193,17 +193,17 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
             IWebProxy webProxy = null;
             switch (proxySettings.Type)
             {
-                case ProxyType.None:
+                case ProxyType.NO_PROXY:
                     _Logger.LogDebug("Setting up no proxy");
                     // An empty WebProxy has no address, so requests go directly rather than
                     // through the system proxy.
                     webProxy = new WebProxy();
                     break;
-                case ProxyType.System:
+                case ProxyType.SYSTEM_PROXY:
                     _Logger.LogDebug("Setting up system proxy");
                     webProxy = _DefaultSystemProxy;
                     break;
-                case ProxyType.Manual:
+                case ProxyType.MANUAL_PROXY:
                     string address = proxySettings.Address.Trim();
                     if (!string.IsNullOrEmpty(address) && !ProxyRegex().IsMatch(address)) // to avoid exception make sure that the address has the schema at the start
                     {

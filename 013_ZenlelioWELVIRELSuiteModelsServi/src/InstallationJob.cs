@@ -259,7 +259,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 					.ConfigureAwait(false);
 				if (executed == false)
 				{
-					exitCode = ExitCodes.ErrorInstallFailure;
+					exitCode = ExitCodes.MsiExitCodes.ERROR_INSTALL_FAILURE;
 				}
 				else
 				{
@@ -299,7 +299,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 						// tuple slot, so that value is read as an exit code here and not as a
 						// process id. If the job could not run, the result is the same failure
 						// code that leads to the local-rights fallback.
-						exitCode = executed ? (uint)pid : ExitCodes.ErrorInstallFailure;
+						exitCode = executed ? (uint)pid : ExitCodes.MsiExitCodes.ERROR_INSTALL_FAILURE;
 					}
 				}
 			}
@@ -308,7 +308,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 			// ErrorInstallFailure here means the elevated path did not produce a result. The user
 			// is offered a retry with local rights, and Cancel ends the job as Canceled without
 			// running anything.
-			if (exitCode == ExitCodes.ErrorInstallFailure)
+			if (exitCode == ExitCodes.MsiExitCodes.ERROR_INSTALL_FAILURE)
 			{
 				var messageBox = _SuiteDialogService.CreateUIMessageBox();
 				if (_IsUninstall)
@@ -324,13 +324,13 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
 				messageBox.Instruction = ResourcesLocalization.Localize(_IsUninstall ? LocalizationKey.Key_UninstallationRequiresAdministrativeRights : LocalizationKey.Key_InstallationRequiresAdministrativeRights);
 				messageBox.Text = ResourcesLocalization.Localize(_IsUninstall ? LocalizationKey.Key_StartUninstallerForLocalPcText : LocalizationKey.Key_StartInstallerForLocalPcText);
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ok));
-				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel));
-				messageBox.Icon = EUIMessageBoxIcon.Attention;
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK));
+				messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL));
+				messageBox.Icon = EUIMessageBoxIcon.WARNING;
 				messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.Key_ProceedQuestion, CultureInfo.CurrentCulture);
 				messageBox.ShowDialog();
 
-				if (messageBox.Result == EUIMessageBoxResult.Cancel)
+				if (messageBox.Result == EUIMessageBoxResult.CANCEL)
 				{
 					JobState = JobState.Canceled;
 					return JobState;
@@ -396,8 +396,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 				_NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Warning,
 					new ResourcesSerializableLocalizationData(LocalizationKey.Key_NotificationCaption_SetupProcessInformationNotAvailable),
 					new ResourcesSerializableLocalizationData(LocalizationKey.Key_WmiServiceNotAvailableForSetupText),
-					persistenceRule: null,
-					isHtml: false),
+					persistenceRule: null),
 					false);
 				_TelemetryLogger.LogWarning(TelemetryEventIds.WmiServiceNotAvailable, "Event watcher could not be created. Process monitor will not work as expected");
 			}
@@ -480,7 +479,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 				: await _FileVerificationService.GetValidInstallerPathAsync(_BasePathToSetup, _InstallationFilesContent)
 					.ConfigureAwait(false);
 
-			if (validationResult.result != FileVerificationResult.NoError)
+			if (validationResult.result != FileVerificationResult.Success)
 			{
 				if (string.IsNullOrWhiteSpace(validationResult.fileName))
 				{
@@ -494,7 +493,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
 				_Logger.LogWarning("Certificate validation failed with {error}: {errorMessage}", validationResult.result, validationResult.signerErrorMessage);
 
-				var signerCertificateValidationSucceeded = validationResult.result is FileVerificationResult.NoCertificate
+				var signerCertificateValidationSucceeded = validationResult.result is FileVerificationResult.OldFormatError
 					? ShowOldFormatErrorMessageBox()
 					: ShowVerificationFailedMessageBox(validationResult);
 
@@ -550,7 +549,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 				return JobState.Canceled;
 			}
 
-			if (exitCode == ExitCodes.RebootRequired)
+			if (exitCode == ExitCodes.Win32ErrorCodes.ERROR_SUCCESS_REBOOT_REQUIRED)
 			{
 				if (_IsUninstall)
 				{
@@ -609,12 +608,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 		private bool ShowVerificationFailedMessageBox((string fileName, string arguments, Suite.Contracts.Services.FileVerificationResult result, string signerErrorMessage) validationResult)
 		{
 			var dialog = _SuiteDialogService.CreateUIMessageBox();
-			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No));
-			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes));
+			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
+			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
 			dialog.QuestionText = UILocalization.Localize(LocalizationKey.Key_InstallationSignerVerificationFailedMessageBoxQuestionText);
 			dialog.Text = UILocalization.Localize(LocalizationKey.Key_InstallationSignerVerificationFailedMessageBoxText);
 			dialog.Instruction = UILocalization.Localize(LocalizationKey.Key_InstallationSignerVerificationFailedMessageBoxInstructionText);
-			dialog.Icon = EUIMessageBoxIcon.Warning;
+			dialog.Icon = EUIMessageBoxIcon.WARNING;
 
 			dialog.DetailsExpandedTexts.Add(validationResult.fileName);
 			if (string.IsNullOrEmpty(validationResult.arguments) == false)
@@ -628,22 +627,22 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 			dialog.ShowDialog();
 
 			// Only an explicit Yes allows execution. Closing the dialog any other way declines.
-			return dialog.Result == EUIMessageBoxResult.Yes;
+			return dialog.Result == EUIMessageBoxResult.YES;
 		}
 
 		private bool ShowOldFormatErrorMessageBox()
 		{
 			var dialog = _SuiteDialogService.CreateUIMessageBox();
-			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No));
-			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes));
+			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
+			dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
 			dialog.Instruction = UILocalization.Localize(LocalizationKey.Key_OutdatedSignatureErrorTitle);
 			dialog.Text = UILocalization.Localize(LocalizationKey.Key_OutdatedSignatureErrorText);
 			dialog.QuestionText = UILocalization.Localize(LocalizationKey.Key_OutdatedSignatureErrorQuestionText);
-			dialog.Icon = EUIMessageBoxIcon.Warning;
+			dialog.Icon = EUIMessageBoxIcon.WARNING;
 
 			dialog.ShowDialog();
 
-			return dialog.Result == EUIMessageBoxResult.Yes;
+			return dialog.Result == EUIMessageBoxResult.YES;
 
 		}
 

@@ -58,7 +58,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                     if (activated)
                     {
                         results.Add(true);
-                        context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, activatableId.Guid, LicenseJobState.Succeeded, new ResourcesLocalizationData(LocalizationKey.KeyLogEntryImportActivatedInformationAndInstallSucceeded)));
+                        context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, activatableId.Guid, LicenseJobState.Success, new ResourcesLocalizationData(LocalizationKey.KeyLogEntryImportActivatedInformationAndInstallSucceeded)));
                     }
                     else
                     {
@@ -66,7 +66,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                         // The lambda captures ticketEntry, so the status text is read when the
                         // message is formatted, not when it is created.
                         var message = new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryActivateReturnedStatus, _ => ticketEntry.TicketStatus);
-                        context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, activatableId.Guid, LicenseJobState.Failed, message));
+                        context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, activatableId.Guid, LicenseJobState.Error, message));
                     }
                     // Progress advances once per item, activated or not, so the shares computed by
                     // the caller still add up.
@@ -222,7 +222,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         public async Task RefreshAsync(bool forceRefresh = false)
         {
             // A null context means no refresh is started here, and the method returns early.
-            var refreshContext = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(_HUNDRED_PERCENT, forceRefresh).ConfigureAwait(false);
+            var refreshContext = await _AsyncRefreshSynchronizer.GetRefreshContextAsync(getFreshAccess: forceRefresh).ConfigureAwait(false);
             if (refreshContext is null)
             {
                 // Another thread already performed this refresh
@@ -308,7 +308,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
             UpdateJobContextStatus(
                 context,
-                LicenseJobState.Running,
+                LicenseJobState.Active,
                 new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryActivateAndInstallRunning));
 
             var activatableItems = context.GetActivatableItems();
@@ -333,7 +333,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             if (!_ActivationCommands.TryGetValue(firstItem.ActivatableId.Technology, out var activationCommand))
             {
                 var message = new ResourcesLocalizationData(LocalizationKey.KeyLICExLogEntryActivatableIdNotSupported);
-                context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, firstItem.Guid, LicenseJobState.Failed, message));
+                context.Log.Add(new LicenseJobContextLogEntry(DateTime.Now, firstItem.Guid, LicenseJobState.Error, message));
 
                 return false;
             }
@@ -347,12 +347,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Running,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryOperationFinished));
 
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Running,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryRefreshAll),
                     LicenseJobContextLogIdentifiers.LicenseRefreshLogID);
 
@@ -362,7 +362,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Succeeded,
+                    LicenseJobState.Success,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryRefreshAllSucceeded),
                     LicenseJobContextLogIdentifiers.LicenseRefreshLogID);
             }
@@ -380,7 +380,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             var infoOfActivation = GetResultMessage(result);
             UpdateJobContextStatus(
                 context,
-                result is LicenseProcessingResult.Failed or LicenseProcessingResult.PartiallySucceeded ? LicenseJobState.Failed : LicenseJobState.Succeeded,
+                result is LicenseProcessingResult.Failed or LicenseProcessingResult.PartiallySucceeded ? LicenseJobState.Error : LicenseJobState.Success,
                 infoOfActivation);
 
             // Thales activation state is preserved whatever the result, while Wibu has no such
@@ -526,12 +526,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Running,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryOperationFinished));
 
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Running,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryRefreshAll),
                     LicenseJobContextLogIdentifiers.LicenseRefreshLogID);
 
@@ -540,7 +540,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 UpdateJobContextStatus(
                     context,
-                    LicenseJobState.Succeeded,
+                    LicenseJobState.Success,
                     new ResourcesLocalizationData(LocalizationKey.KeyLICParameterLogEntryRefreshAllSucceeded),
                     LicenseJobContextLogIdentifiers.LicenseRefreshLogID);
             }

@@ -68,7 +68,7 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
         // data. That can happen after the startup user restore below has already begun.
         RefreshAzureAdConfigAsync().ConfigureAwait(false);
 
-        if (_NetworkStateSettingsService.InternetConnectionState == NetworkState.Disconnected)
+        if (_NetworkStateSettingsService.InternetConnectionState == NetworkState.Unconnected)
         {
             _Logger.LogDebug("Wait for internet connection to get user info");
             _NetworkStateSettingsService.PropertyChanged += OnNetworkStateChanged;
@@ -197,7 +197,7 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
                     // leaves it Undefined, so the user is asked again at the next login.
                     if (dataAcquisitionDialog.IsResultSet)
                     {
-                        user = await ChangeTelemetryConsentAsync(dataAcquisitionDialog.Result ? TelemetryConsent.Accepted : TelemetryConsent.Rejected, user).ConfigureAwait(false);
+                        user = await ChangeTelemetryConsentAsync(dataAcquisitionDialog.Result ? TelemetryConsent.Accepted : TelemetryConsent.Declined, user).ConfigureAwait(false);
                     }
                     _Logger.LogDebug("Telemetry consent choice is: {consentChoice}", dataAcquisitionDialog.Result);
                 }
@@ -215,7 +215,7 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
             return success;
         }
 
-        await errorCallback(LoginResultType.LostConnection).ConfigureAwait(false);
+        await errorCallback(LoginResultType.NoInternet).ConfigureAwait(false);
         _Logger.LogWarning("No internet access during try to login");
         LoginExecutionState = LoginState.LoggedOut;
         return false;
@@ -324,11 +324,11 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
     {
         if (User == null)
         {
-            return UserType.NotLoggedIn;
+            return UserType.None;
         }
 
         // Any logged-in user who is not a customer counts as an employee.
-        return User.IsCustomer ? UserType.Customer : UserType.ZenlelioEmployee;
+        return User.IsCustomer ? UserType.Customer : UserType.Zenlelio;
     }
 
     public void CancelLogin()
@@ -365,12 +365,12 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
             if (User != null)
             {
                 _Logger.LogDebug("User changed: logged in");
-                _TelemetryLogger.Info(TelemetryEventIds.UserAuthenticationId, "User logged in");
+                _TelemetryLogger.LogInformation(TelemetryEventIds.UserAuthenticationId, "User logged in");
             }
             else
             {
                 _Logger.LogDebug("User changed: logged out");
-                _TelemetryLogger.Info(TelemetryEventIds.UserAuthenticationId, "User logged out");
+                _TelemetryLogger.LogInformation(TelemetryEventIds.UserAuthenticationId, "User logged out");
             }
             
 

@@ -460,10 +460,10 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             foreach (var filePath in files)
             {
                 var dataBytes = _FileService.ReadAllBytes(filePath);
-                // With allowResetData set, the call may return null instead of throwing. A null
+                // The call returns null instead of throwing. A null
                 // result means the file cannot be read, so it is deleted and reported to telemetry
                 // rather than retried on every start.
-                var decryptedData = _DataEncryptionService.Decrypt(dataBytes, allowResetData: true);
+                var decryptedData = _DataEncryptionService.Decrypt(dataBytes);
 
                 if (decryptedData == null)
                 {

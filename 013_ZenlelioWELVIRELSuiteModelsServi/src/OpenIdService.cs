@@ -204,7 +204,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = "Login was canceled",
-                ResultType = LoginResultType.UserAbort,
+                ResultType = LoginResultType.LoginCanceled,
             };
         }
         catch (Exception ex)
@@ -214,7 +214,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = "Unexpected error occured during login",
-                ResultType = LoginResultType.Failure
+                ResultType = LoginResultType.LoginFailed
             };
         }
         finally
@@ -238,7 +238,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = "Creation of Open-ID Connect client failed, during refresh",
-                ResultType = LoginResultType.Failure
+                ResultType = LoginResultType.LoginFailed
             };
         }
 
@@ -271,22 +271,22 @@ internal class OpenIdService : IOpenIdServiceContract
 
         var accessTokenValidationResult = await ValidateAccessTokenAsync(refreshResult.AccessToken, loginOptions)
             .ConfigureAwait(false);
-        if (accessTokenValidationResult != AccessTokenValidationResult.Successful)
+        if (accessTokenValidationResult != AccessTokenValidationResult.Valid)
         {
-            if (accessTokenValidationResult == AccessTokenValidationResult.TokenNotYetValid)
+            if (accessTokenValidationResult == AccessTokenValidationResult.ValidationFailedSecurityTokenNotYetValid)
             {
                 _Logger.LogWarning("Validation of access token failed during refresh, because the token is not yet valid. Access denied");
                 return new OpenIdLoginData()
                 {
                     IsError = true, Error = "Validation of access token failed during refresh, because the token is not yet valid",
-                    ResultType = LoginResultType.CausedbyAccessDeniedValidation
+                    ResultType = LoginResultType.ValidationFailedSecurityTokenNotYetValid
                 };
             }
             _Logger.LogWarning("Validation of access token failed during refresh, access denied");
             return new OpenIdLoginData()
             {
                 IsError = true, Error = "Validation of access token failed, during refresh",
-                ResultType = LoginResultType.CausedbyAccessValidation
+                ResultType = LoginResultType.ValidationFailed
             };
         }
 
@@ -323,7 +323,7 @@ internal class OpenIdService : IOpenIdServiceContract
                 {
                     IsError = true,
                     Error = "Creation of Open-ID Connect client failed, during refresh of cookies and access token",
-                    ResultType = LoginResultType.Failure
+                    ResultType = LoginResultType.LoginFailed
                 };
             }
 
@@ -347,7 +347,7 @@ internal class OpenIdService : IOpenIdServiceContract
                 {
                     IsError = true,
                     Error = loginResult.Error,
-                    ResultType = LoginResultType.Failure
+                    ResultType = LoginResultType.LoginFailed
                 };
             }
 
@@ -373,22 +373,22 @@ internal class OpenIdService : IOpenIdServiceContract
 
             var accessTokenValidationResult = await ValidateAccessTokenAsync(loginResult.AccessToken, loginOptions)
                 .ConfigureAwait(false);
-            if (accessTokenValidationResult != AccessTokenValidationResult.Successful)
+            if (accessTokenValidationResult != AccessTokenValidationResult.Valid)
             {
-                if (accessTokenValidationResult == AccessTokenValidationResult.TokenNotYetValid)
+                if (accessTokenValidationResult == AccessTokenValidationResult.ValidationFailedSecurityTokenNotYetValid)
                 {
                     _Logger.LogWarning("Validation of access token failed during refresh, because the token is not yet valid. Access denied");
                     return new OpenIdLoginData()
                     {
                         IsError = true, Error = "Validation of access token failed during refresh, because the token is not yet valid",
-                        ResultType = LoginResultType.CausedbyAccessDeniedValidation
+                        ResultType = LoginResultType.ValidationFailedSecurityTokenNotYetValid
                     };
                 }
                 _Logger.LogWarning("Validation of access token failed during refresh of cookies and access token, access denied");
                 return new OpenIdLoginData()
                 {
                     IsError = true, Error = "Validation of access token failed, during refresh of cookies and access token",
-                    ResultType = LoginResultType.CausedbyAccessValidation
+                    ResultType = LoginResultType.ValidationFailed
                 };
             }
 
@@ -461,7 +461,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = "Creation of Open-ID Connect client failed, during login",
-                ResultType = LoginResultType.Failure
+                ResultType = LoginResultType.LoginFailed
             };
         }
 
@@ -487,7 +487,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = "Validation of access token failed, because the token is not yet valid",
-                ResultType = LoginResultType.CausedbyAccessDeniedValidation
+                ResultType = LoginResultType.ValidationFailedSecurityTokenNotYetValid
             };
         }
 
@@ -504,7 +504,7 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 IsError = true,
                 Error = loginResult.Error,
-                ResultType = LoginResultType.UserAbort
+                ResultType = LoginResultType.LoginCanceled
             };
         }
 
@@ -515,14 +515,14 @@ internal class OpenIdService : IOpenIdServiceContract
             _Logger.LogInformation("Login successful, validating access token: {validateAccessToken}", loginOptions.ValidateAccessToken);
 
             var accessTokenValidationResult = await ValidateAccessTokenAsync(loginResult.AccessToken, loginOptions).ConfigureAwait(false);
-            if (accessTokenValidationResult != AccessTokenValidationResult.Successful)
+            if (accessTokenValidationResult != AccessTokenValidationResult.Valid)
             {
                 _Logger.LogWarning("Validation of access token failed, access denied");
 
                 return new OpenIdLoginData()
                 {
                     IsError = true, Error = "Validation of access token failed",
-                    ResultType = LoginResultType.CausedbyAccessValidation
+                    ResultType = LoginResultType.ValidationFailed
                 };
             }
 
@@ -551,7 +551,7 @@ internal class OpenIdService : IOpenIdServiceContract
         {
             IsError = loginResult.IsError,
             Error = loginResult.Error,
-            ResultType = loginResult.IsError ? LoginResultType.Failure : LoginResultType.Successful,
+            ResultType = loginResult.IsError ? LoginResultType.LoginFailed : LoginResultType.Success,
             AccessToken = loginResult.AccessToken,
             IdentityToken = loginResult.IdentityToken,
             RefreshToken = loginResult.RefreshToken,
@@ -566,7 +566,7 @@ internal class OpenIdService : IOpenIdServiceContract
     {
         if (!loginOptions.ValidateAccessToken)
         {
-            return AccessTokenValidationResult.Successful;
+            return AccessTokenValidationResult.Valid;
         }
 
         try
@@ -594,27 +594,27 @@ internal class OpenIdService : IOpenIdServiceContract
             if (validationResult.IsValid)
             {
                 _Logger.LogInformation("Access token successfully validated");
-                return AccessTokenValidationResult.Successful;
+                return AccessTokenValidationResult.Valid;
             }
 
             if (validationResult.Exception is SecurityTokenNotYetValidException notYetValidException)
             {
                 _Logger.LogError(notYetValidException, "Validation of access token failed. The token is not valid yet");
-                return AccessTokenValidationResult.TokenNotYetValid;
+                return AccessTokenValidationResult.ValidationFailedSecurityTokenNotYetValid;
             }
 
             _Logger.LogError(validationResult.Exception, "Validation of access token failed");
-            return AccessTokenValidationResult.Error;
+            return AccessTokenValidationResult.ValidationFailed;
         }
         catch (UriFormatException ex)
         {
             _Logger.LogError(ex, "Login Authority has an invalid format");
-            return AccessTokenValidationResult.Error;
+            return AccessTokenValidationResult.ValidationFailed;
         }
         catch (Exception ex)
         {
             _Logger.LogError(ex, "General error while validating access token");
-            return AccessTokenValidationResult.Error;
+            return AccessTokenValidationResult.ValidationFailed;
         }
     }
 

@@ -63,7 +63,7 @@ internal class OpenProjectFileService : IOpenProjectFileServiceContract
 		// false.
 		if (suppressDialog)
 		{
-			ShowMessageBox(ResourcesLocalization.Localize(LocalizationKey.II1124), ResourcesLocalization.Localize(LocalizationKey.II1125), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.Error);
+			ShowMessageBox(ResourcesLocalization.Localize(LocalizationKey.II1124), ResourcesLocalization.Localize(LocalizationKey.II1125), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.ERROR);
 			return false;
 		}
 
@@ -165,7 +165,7 @@ internal class OpenProjectFileService : IOpenProjectFileServiceContract
 
 		if (!_FileService.Exists(filePath))
 		{
-			ShowMessageBox(ResourcesLocalization.Localize(isEditMode ? LocalizationKey.II1133 : LocalizationKey.II1077), ResourcesLocalization.Localize(LocalizationKey.II1076), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.Error);
+			ShowMessageBox(ResourcesLocalization.Localize(isEditMode ? LocalizationKey.II1133 : LocalizationKey.II1077), ResourcesLocalization.Localize(LocalizationKey.II1076), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.ERROR);
 			_Logger.LogError("File {filePath} not found", filePath);
 			return false;
 		}
@@ -191,7 +191,7 @@ internal class OpenProjectFileService : IOpenProjectFileServiceContract
 		// "prj".
 		if (string.IsNullOrWhiteSpace(extension) || !availableExtensions.Contains(extension))
 		{
-			ShowMessageBox(ResourcesLocalization.Localize(LocalizationKey.II1078), ResourcesLocalization.Localize(LocalizationKey.II1079, extension), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.Warning);
+			ShowMessageBox(ResourcesLocalization.Localize(LocalizationKey.II1078), ResourcesLocalization.Localize(LocalizationKey.II1079, extension), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.WARNING);
 			_Logger.LogError("No product or configuration is associated with this file extension {extension}", extension);
 			return false;
 		}

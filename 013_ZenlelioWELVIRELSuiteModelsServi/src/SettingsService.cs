@@ -467,7 +467,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 ("DALNETROSuite.proxyUseAuthentication", "ProxyUseAuthentication", false),
                 ("DALNETROSuite.manualProxyPort", "ManualProxyPort", 80),
                 ("DALNETROSuite.manualProxyAddress", "ManualProxyAddress", string.Empty),
-                ("DALNETROSuite.proxyMode", "ProxyMode", ProxyType.Manual),
+                ("DALNETROSuite.proxyMode", "ProxyMode", ProxyType.MANUAL_PROXY),
             };
 
             foreach (var migratedSetting in migratedSettings)
@@ -497,7 +497,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 case UpdateSourceType.Internet:
                     return true;
-                case UpdateSourceType.User:
+                case UpdateSourceType.UserDefinedPath:
                     // This match is case-sensitive, while the telemetry classification ignores
                     // case.
                     return AzureAdConfig?.UpdateSources.Any(source => source.Url.Equals(UpdateSourcePath, StringComparison.InvariantCulture)) == true;
@@ -655,7 +655,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 case UpdateSourceType.Internet:
                     return "ZQSDefault";
-                case UpdateSourceType.User:
+                case UpdateSourceType.UserDefinedPath:
 
                     if (string.IsNullOrEmpty(userPath))
                     {
@@ -851,7 +851,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             (UpdateSourceType switch
             {
                 UpdateSourceType.Internet => UpdateSourceInternetPath,
-                UpdateSourceType.User => UpdateSourcePath,
+                UpdateSourceType.UserDefinedPath => UpdateSourcePath,
                 _ => string.Empty
             }).Trim().TrimEnd('/', '\\');
 

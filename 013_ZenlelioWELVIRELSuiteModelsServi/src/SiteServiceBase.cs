@@ -43,7 +43,7 @@ internal abstract class SiteServiceBase<T> : NotifyPropertyChanged, ISiteService
     {
         var urlInfo = this.GetUrlFromConfig(urlType);
         var internetConnectionState = this._NetworkStateService.InternetConnectionState;
-        if (!string.IsNullOrEmpty(urlInfo.Url) && !internetConnectionState.Equals(NetworkState.Off))
+        if (!string.IsNullOrEmpty(urlInfo.Url) && !internetConnectionState.Equals(NetworkState.Offline))
         {
             return urlInfo.Url;
         }

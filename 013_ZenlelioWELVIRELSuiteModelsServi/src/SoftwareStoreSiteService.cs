@@ -37,7 +37,7 @@ internal class SoftwareStoreSiteService : SiteServiceBase<SoftwareStoreSiteServi
         if (azureAdConfig is not null)
         {
             // When no user is signed in, a null country is passed to GetSoftwareStoreUrl.
-            return (azureAdConfig.GetSoftwareStoreUrl(this._LoginService.User?.Country), nameof(azureAdConfig.SoftwareStoreUrl));
+            return (azureAdConfig.GetSoftwareStoreUrl(this._LoginService.User?.Country), nameof(AzureAdConfig.SoftwareStoreUrl));
         }
 
         // A null URL makes GetValidUrl fall back to the local page.

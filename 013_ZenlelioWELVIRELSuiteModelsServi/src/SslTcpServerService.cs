@@ -686,7 +686,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 // server thread.
                 _MainThreadService.CheckAccessAndInvoke(() => _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.PleaseRestartTheApplicationAsAdministrator, CultureInfo.CurrentUICulture),
                     ResourcesLocalization.Localize(LocalizationKey.InstallRootCertificateFailed, CultureInfo.CurrentUICulture), EUIMessageBoxButton.OK,
-                    EUIMessageBoxIcon.Error), MainThreadPriority.ExtraHigh);
+                    EUIMessageBoxIcon.ERROR), MainThreadPriority.Send);
             }
         }
 
@@ -775,14 +775,14 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 if (_LoginService.User == null)
                 {
                     _AppService.BringToFront();
-                    _RegionNavigationService.ActivateAsync(SuiteRegionNames.LoginPage);
+                    _RegionNavigationService.ActivateAsync(RegionConstants.LOGIN_PATH);
                 }
             }
             else if (messageData.Equals(MESSAGE_LOGOUT_USER, StringComparison.OrdinalIgnoreCase))
             {
                 if (_LoginService.User != null)
                 {
-                    _RegionNavigationService.ActivateAsync(SuiteRegionNames.LoginPage);
+                    _RegionNavigationService.ActivateAsync(RegionConstants.LOGIN_PATH);
                 }
             }
             else if (messageData.Equals(MESSAGE_OPEN_TRAINING_PAGE, StringComparison.OrdinalIgnoreCase))
@@ -967,10 +967,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 }
                 else
                 {
-                    var content = new SuiteConfig();
                     // The store URL depends on the user's country; when no one is signed in, null
                     // is passed.
-                    content.SoftwareStoreApiUrl = _SettingsService.AzureAdConfig.GetSoftwareStoreApiUrl(_LoginService.User?.Country);
+                    var content = new SuiteConfig { SoftwareStoreApiUrl = _SettingsService.AzureAdConfig.GetSoftwareStoreApiUrl(_LoginService.User?.Country) };
                     result = CreateResultStructure(true, MESSAGE_GET_SUITE_CONFIGURATION_V2);
                     JObject jsonContent = JObject.FromObject(content);
                     result.Add(RESPONSE_SUITE_CONFIGURATION, jsonContent);
@@ -1038,7 +1037,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             if (_LoginService.GetLoginData() == null)
             {
                 _AppService.BringToFront();
-                await _RegionNavigationService.ActivateAsync(SuiteRegionNames.LoginPage);
+                await _RegionNavigationService.ActivateAsync(RegionConstants.LOGIN_PATH);
                 // This waits until the login started from the login view has finished or been
                 // cancelled before the result is read.
                 await _LoginService.GetLoginStateAsync(); //The login process starts in the login view model and the following process has to wait for its end.
@@ -1157,7 +1156,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                     }
 
                     _AppService.BringToFront();
-                    await _RegionNavigationService.ActivateAsync(SuiteRegionNames.SettingsConnectedQualityPage);
+                    await _RegionNavigationService.ActivateAsync(RegionConstants.CONNECTED_QUALITY_PATH);
                     var result = await _ConnectedQualityService.RequestAuthenticateConnectionAsync(id);
                     String errorDescription = null;
                     var errorCode = 0;
@@ -1166,7 +1165,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                     // only count as failures when ConnectionData is missing.
                     switch (result.RequestResult)
                     {
-                        case ConnectedQualityRequestResult.NoServerWithPassedGuidExists:
+                        case ConnectedQualityRequestResult.ConnectionIdDoesNotExist:
                             errorDescription = "Cannot authenticate. No connection found with the passed id.";
                             errorCode = _ERROR_CODE_CQD_LOGIN_CONNECTION_ID_NOT_EXISTING;
                             break;
@@ -1174,7 +1173,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                             errorDescription = "An authentication request is already being processed. Wait for it to finish and try again later.";
                             errorCode = _ERROR_CODE_CQD_LOGIN_REQUEST_ALREADY_RUNNING;
                             break;
-                        case ConnectedQualityRequestResult.ServerNotReachable:
+                        case ConnectedQualityRequestResult.ConnectionUrlNotReachable:
                             errorDescription = "Cannot authenticate. The URL of the connection is not reachable.";
                             errorCode = _ERROR_CODE_CQD_LOGIN_CONNECTION_URL_NOT_REACHABLE;
                             break;
@@ -1249,7 +1248,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 String errorDescription = null;
                 var errorCode = 0;
-                if (logoutResult == ConnectedQualityRequestResult.NoServerWithPassedGuidExists)
+                if (logoutResult == ConnectedQualityRequestResult.ConnectionIdDoesNotExist)
                 {
                     errorDescription = "Cannot log out. No connection found with the passed id.";
                     // A connection that does not exist reuses error code 1, the same code as an
@@ -1293,7 +1292,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             try
             {
                 _AppService.BringToFront();
-                await _RegionNavigationService.ActivateAsync(SuiteRegionNames.SettingsConnectedQualityPage);
+                await _RegionNavigationService.ActivateAsync(RegionConstants.CONNECTED_QUALITY_PATH);
 
                 var result = CreateResultStructure(true, MESSAGE_NAVIGATE_TO_CQD_SETTING_V2);
                 sslStream.Write(Encoding.UTF8.GetBytes(result + END_OF_FILE_TAG));
@@ -1317,7 +1316,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 {
                     _Logger.LogInformation("Telemetry data collection is disabled.");
                     var messageBox = _SuiteDialogService.CreateUIMessageBox();
-                    messageBox.Icon = EUIMessageBoxIcon.Information;
+                    messageBox.Icon = EUIMessageBoxIcon.INFORMATION;
                     messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.TelemetryNotActivated);
                     messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.TelemetryNotActivatedMessage);
                     messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK));
@@ -1328,7 +1327,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 else
                 {
                     // Navigation is not awaited, so the reply can arrive before the page is shown.
-                    _ = _RegionNavigationService.ActivateAsync(SuiteRegionNames.SettingsPrivacyPolicyPage);
+                    _ = _RegionNavigationService.ActivateAsync(RegionConstants.PRIVACY_POLICY_PATH);
                 }
                 var result = CreateResultStructure(true, MESSAGE_NAVIGATE_TO_ANALYSIS_AND_IMPROVEMENTS_V2);
                 WriteResponse(sslStream, result);
@@ -1354,7 +1353,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 }
 
                 _AppService.BringToFront();
-                await _RegionNavigationService.ActivateAsync(SuiteRegionNames.TechGuidePage);
+                await _RegionNavigationService.ActivateAsync(RegionConstants.TECHGUIDE_PATH);
             }
             catch (Exception e)
             {
@@ -1372,7 +1371,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 }
 
                 _AppService.BringToFront();
-                await _RegionNavigationService.ActivateAsync(SuiteRegionNames.TechGuidePage);
+                await _RegionNavigationService.ActivateAsync(RegionConstants.TECHGUIDE_PATH);
 
                 // The reply reports the URL the tech-guide service actually holds, which can
                 // differ from the one requested.

@@ -86,10 +86,10 @@ internal class SupportDataCollectorService : NotifyPropertyChanged, ISupportData
     /// <inheritdoc/>
     public async Task<string> CollectDataAsync(string filePath, string descriptionText, IReadOnlyList<string> additionalFilesToSave)
     {
-        // Only one collection runs at a time. The context is acquired with a 100 ms timeout and
-        // cancels concurrent refreshes; it is disposed when the method ends, after the finally
+        // Only one collection runs at a time. The context is polled for every 100 ms and taken
+        // afresh after waiting; it is disposed when the method ends, after the finally
         // block has reset the flag.
-        using var refreshContext = await _RefreshSynchronizer.GetRefreshContextAsync(millisecondsTimeout: 100, cancelConcurrentRefreshes: true);
+        using var refreshContext = await _RefreshSynchronizer.GetRefreshContextAsync(millisecondsDelay: 100, getFreshAccess: true);
 
         // The flag is set only after the context is held, so it stays false while waiting.
         IsCollectingSupportData = true;

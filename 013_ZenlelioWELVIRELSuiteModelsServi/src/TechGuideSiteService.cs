@@ -91,7 +91,7 @@ internal class TechGuideSiteService : SiteServiceBase<TechGuideSiteService>, ITe
     {
         get
         {
-            if (this._NetworkStateService.InternetConnectionState == NetworkState.On && !this.UseOfflineTechGuide)
+            if (this._NetworkStateService.InternetConnectionState == NetworkState.Online && !this.UseOfflineTechGuide)
             {
                 this.Logger.LogDebug("Online Tech Guide");
                 return this.GetValidUrl(UrlType.Base);

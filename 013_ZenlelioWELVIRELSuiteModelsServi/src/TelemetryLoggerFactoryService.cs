@@ -1,4 +1,5 @@
 using VelvoTro.TelemetryNetCommon.Contracts;
+using VelvoTro.TelemetryNetWriter;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
 

@@ -1,4 +1,7 @@
+using System.Diagnostics;
+using System.Globalization;
 using System.Management;
+using System.Text.RegularExpressions;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
 

@@ -68,7 +68,7 @@ internal static class AsyncHelpers
     ///     A value returned by func or fallbackResult.
     /// </returns>
     public static async Task<TResult> CancelTaskAfter<TResult>(Func<CancellationToken, Task<TResult>> cancellableAsyncFunc,
-        int millisecondsDelay, TResult fallbackResult)
+        int millisecondsDelay, TResult fallbackResult = default)
     {
         using var cts = new CancellationTokenSource();
 

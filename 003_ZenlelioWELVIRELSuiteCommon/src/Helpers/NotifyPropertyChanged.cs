@@ -33,6 +33,26 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             return true;
         }
 
+        protected static long GetLongPropertyInterlocked(ref long storage)
+        {
+            return Interlocked.Read(ref storage);
+        }
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged only when the stored value changed.
+        /// </summary>
+        /// <returns>true when the value changed.</returns>
+        protected bool SetLongPropertyInterlocked(ref long storage, long value, [CallerMemberName] string propertyName = null)
+        {
+            if (Interlocked.Exchange(ref storage, value) != value)
+            {
+                OnPropertyChanged(propertyName);
+                return true;
+            }
+
+            return false;
+        }
+
         protected static bool GetPropertyInterlocked(ref long storage)
         {
             return Interlocked.Read(ref storage) != 0;

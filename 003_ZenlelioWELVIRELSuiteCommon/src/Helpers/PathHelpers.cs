@@ -39,7 +39,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         /// Gives a relative path with backslashes only, single separators and no "." parts; with
         /// <paramref name="trimLeadingSeparators"/> the leading separators are removed too.
         /// </summary>
-        public static string NormalizeRelativePath(string relativePath, bool trimLeadingSeparators = true)
+        public static string NormalizeRelativePath(this string relativePath, bool trimLeadingSeparators = true)
         {
             if (string.IsNullOrEmpty(relativePath))
             {

@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Security;
 
 namespace Zenlelio.WELVIREL.Suite.Common.Helpers
@@ -20,6 +21,22 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
 
             secureString.MakeReadOnly();
             return secureString;
+        }
+
+        /// <summary>
+        /// Hands the plain text to <paramref name="func"/> and clears the unmanaged copy afterwards.
+        /// </summary>
+        public static TResult Use<TResult>(this SecureString secureString, Func<string, TResult> func)
+        {
+            IntPtr text = Marshal.SecureStringToGlobalAllocUnicode(secureString);
+            try
+            {
+                return func(Marshal.PtrToStringUni(text));
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(text);
+            }
         }
     }
 }

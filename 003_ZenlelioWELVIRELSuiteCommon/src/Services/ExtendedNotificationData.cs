@@ -16,8 +16,8 @@ public sealed class ExtendedNotificationData : BaseNotificationData
                                     ISerializableLocalizationData instruction,
                                     NotificationContext? context = null,
                                     NotificationReason? reason = null,
-                                    IReadOnlyList<NotificationAction> notificationActions = null,
-                                    NotificationPersistenceRule notificationPersistenceRule = null,
+                                    IReadOnlyList<NotificationAction> actions = null,
+                                    NotificationPersistenceRule persistenceRule = null,
                                     bool isSystem = false)
         : base(type, caption, instruction, isSystem)
     {
@@ -32,13 +32,13 @@ public sealed class ExtendedNotificationData : BaseNotificationData
 
         // At most one action may be the system default; null entries are ignored, and a null list
         // passes.
-        if (notificationActions?.Count(action => action?.IsSystemDefault ?? false) > 1)
+        if (actions?.Count(action => action?.IsSystemDefault ?? false) > 1)
         {
             throw new ArgumentException("More than one system default action defined for extended notification.");
         }
 
-        NotificationActions = notificationActions;
-        PersistenceRule = notificationPersistenceRule;
+        NotificationActions = actions;
+        PersistenceRule = persistenceRule;
     }
 
     #endregion

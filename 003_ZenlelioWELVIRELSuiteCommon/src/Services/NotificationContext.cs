@@ -18,6 +18,9 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         Uninstall,
         Uninstallation,
         SecurityUpdate,
-        InstalledSoftware
+        InstalledSoftware,
+        LicenseWizard,
+        UI,
+        Global
     }
 }

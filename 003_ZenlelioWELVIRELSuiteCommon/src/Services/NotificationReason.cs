@@ -38,6 +38,10 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         FailedGenerateLegacyDalnetroSic,
         GetWmiFailed,
         SetupFailed,
-        SecurityUpdateAvailable
+        SecurityUpdateAvailable,
+        LicenseActivationFailed,
+        StateChanged,
+        ErrorOccurred,
+        Popup
     }
 }

@@ -85,7 +85,7 @@ internal class CodeMeterLicenseInfoService : NotifyPropertyChanged, ICodeMeterLi
                 // finally block raises it again after the context is released.
                 OnPropertyChanged(nameof(IsRefreshing));
 
-                var licenses = await _CodeMeterLicenseManager.ListAllLicensesAsync(_FirmCodes).ConfigureAwait(false);
+                var licenses = await _CodeMeterLicenseManager.ListAllLicensesAsync(_FirmCodes, true).ConfigureAwait(false);
 
                 Licenses = licenses;
             }

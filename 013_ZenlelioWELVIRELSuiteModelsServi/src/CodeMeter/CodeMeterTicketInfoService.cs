@@ -53,10 +53,10 @@ internal class CodeMeterTicketInfoService : NotifyPropertyChanged, ICodeMeterTic
 
             var ticket = await Task.Run(() => _CodeMeterGatewayService.CheckLicenseTicketState(ticketId)).ConfigureAwait(false);
 
-            // Only IN_USE or ACTIVATION_PENDING tickets not already in the container are added; a
+            // Only tickets in a valid (Ok) state not already in the container are added; a
             // known ticket id returns false even with a valid state. TicketContainer is assumed
             // non-null here.
-            if ((ticket.TicketStatus == CodeMeterTicketStatus.IN_USE || ticket.TicketStatus == CodeMeterTicketStatus.ACTIVATION_PENDING)
+            if (ticket.TicketStatus == CodeMeterTicketStatus.Ok
                 && _CodeMeterGatewayService.TicketContainer!.Tickets.All(x => x.Id != ticketId)) // Check this does not duplicate an existing ticket
             {
                 _CodeMeterGatewayService.AddTicket(ticket);

@@ -73,7 +73,7 @@ internal sealed class OpenReleaseNotesNotificationAction
                     // the release notes lookup.
                     string title = ResourcesLocalization.Localize(LocalizationKey.KeyRELEASE_NOTES, settingsService.CultureInfo);
                     string noReleaseNotesAvailableMessage = ResourcesLocalization.Localize(LocalizationKey.KeyNO_RELEASE_NOTES_AVAILABLE, settingsService.CultureInfo);
-                    dialogService.ShowUIMessageBox(noReleaseNotesAvailableMessage, title, EUIMessageBoxButton.OK, EUIMessageBoxIcon.Information);
+                    dialogService.ShowUIMessageBox(noReleaseNotesAvailableMessage, title, EUIMessageBoxButton.OK, EUIMessageBoxIcon.INFORMATION);
                     logger.LogWarning("Release notes of {softwareName} {version} not accessible", SoftwareName, SoftwareVersion);
                 }
             }

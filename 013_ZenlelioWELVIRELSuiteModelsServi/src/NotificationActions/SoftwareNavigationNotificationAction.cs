@@ -72,7 +72,7 @@ internal sealed class SoftwareNavigationNotificationAction
                         // instead.
                         regionNavigationService.ActivateAsync(@"\Settings\UpdateSource").ConfigureAwait(false);
                         break;
-                    case SoftwareType.App:
+                    case SoftwareType.Application:
                         regionNavigationService.ActivateSpecificAvailableSoftwareAsync(SoftwareName, software.MajorVersion).ConfigureAwait(false);
                         break;
                     case SoftwareType.Driver:
