@@ -43,6 +43,7 @@ public enum LicenseType
     Evaluation,
     Light,
     Undefined,
+    Floating,
     SubscriptionTest,
     SubscriptionPro,
     SubscriptionProTest
@@ -82,7 +83,11 @@ public enum LicenseJobState
     /// <summary>
     /// Job has been finished with an error.
     /// </summary>
-    Error
+    Error,
+    /// <summary>
+    /// Information on the running job.
+    /// </summary>
+    Information
 }
 
 /// <summary>
