@@ -43,7 +43,10 @@ public enum LicenseType
     Evaluation,
     Light,
     Undefined,
-    Floating
+    Floating,
+    SubscriptionTest,
+    SubscriptionPro,
+    SubscriptionProTest
 }
 
 /// <summary>
