@@ -16,6 +16,7 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Input = (int)DispatcherPriority.Input,
         Loaded = (int)DispatcherPriority.Loaded,
         Render = (int)DispatcherPriority.Render,
+        ContentRendering = (int)DispatcherPriority.Render,
         DataBind = (int)DispatcherPriority.DataBind,
         Normal = (int)DispatcherPriority.Normal,
         Send = (int)DispatcherPriority.Send,

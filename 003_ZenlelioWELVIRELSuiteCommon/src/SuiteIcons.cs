@@ -42,6 +42,12 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		ExternalLinkDarkMode = 30,
 		EmptyDrivers = 31,
 		Default = 32,
-		Mscz = 33
+		Mscz = 33,
+		Globe = 34,
+		ActivateVersionLockCycle = 35,
+		ActivateTimeLockCycle = 36,
+		ActivateLockCycle = 37,
+		ActivatedTimeLockCycle = 38,
+		ActivatedLockCycle = 39
 	}
 }

@@ -373,7 +373,7 @@ namespace Zenlelio.WELVIREL.Suite.Views
                                             CoreWebView2WebErrorStatus.UnexpectedError => WebErrorState.UnexpectedError,
                                             CoreWebView2WebErrorStatus.ValidAuthenticationCredentialsRequired => WebErrorState
                                               .ValidAuthenticationCredentialsRequired,
-                                            CoreWebView2WebErrorStatus.ValidProxyAuthenticationCredentialsRequired => WebErrorState
+                                            CoreWebView2WebErrorStatus.ValidProxyAuthenticationRequired => WebErrorState
                                               .ValidProxyAuthenticationCredentialsRequired,
                                             _ => WebErrorState.None
                                           }

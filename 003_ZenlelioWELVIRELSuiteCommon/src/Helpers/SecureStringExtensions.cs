@@ -38,5 +38,17 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
                 Marshal.ZeroFreeGlobalAllocUnicode(text);
             }
         }
+
+        /// <summary>
+        /// Hands the plain text to <paramref name="action"/> and clears the unmanaged copy afterwards.
+        /// </summary>
+        public static void Use(this SecureString secureString, Action<string> action)
+        {
+            secureString.Use<object>(text =>
+            {
+                action(text);
+                return null;
+            });
+        }
     }
 }
