@@ -6,7 +6,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
     /// Registry key paths and value names for suite settings, grouped by hive and by current or
     /// legacy layout.
     /// </summary>
-    public static class SettingsKeys
+    internal static class SettingsKeys
     {
         /// <summary>
         /// Version stamp stored under the SettingsVersion value.
