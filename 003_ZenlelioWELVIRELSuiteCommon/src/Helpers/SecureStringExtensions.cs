@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Security;
 
 namespace Zenlelio.WELVIREL.Suite.Common.Helpers
@@ -20,6 +21,34 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
 
             secureString.MakeReadOnly();
             return secureString;
+        }
+
+        /// <summary>
+        /// Hands the plain text to <paramref name="func"/> and clears the unmanaged copy afterwards.
+        /// </summary>
+        public static TResult Use<TResult>(this SecureString secureString, Func<string, TResult> func)
+        {
+            IntPtr text = Marshal.SecureStringToGlobalAllocUnicode(secureString);
+            try
+            {
+                return func(Marshal.PtrToStringUni(text));
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(text);
+            }
+        }
+
+        /// <summary>
+        /// Hands the plain text to <paramref name="action"/> and clears the unmanaged copy afterwards.
+        /// </summary>
+        public static void Use(this SecureString secureString, Action<string> action)
+        {
+            secureString.Use<object>(text =>
+            {
+                action(text);
+                return null;
+            });
         }
     }
 }
