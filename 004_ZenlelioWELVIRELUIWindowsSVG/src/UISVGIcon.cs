@@ -173,7 +173,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
             }
 
             // A null result means no candidate suits the requested size.
-            KeyValuePair<Size, Tuple<List<EUIIconLayers>, DrawingGroup>>? resultDrawing = UIIcon.IconSizeHelper.GetOptimalDrawing(size: size, imageInfos: possibleDrawings);
+            KeyValuePair<Size, Tuple<List<EUIIconLayers>, DrawingGroup>>? resultDrawing = UIIcon.IconSizeHelper.GetOptimalDrawing(desiredSize: size, drawings: possibleDrawings);
             if (resultDrawing is null)
             {
                 return NoType.GetBrush(size: size, layers: layers);
@@ -187,10 +187,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                 Drawing clone = item.Clone();
                 ApplicationResources.SetColorScheme(clone, colorScheme);
 
-                foreach (GeometryDrawing geometryDrawing in UIIcon.GetGeometryDrawings(drawing: clone))
+                foreach (GeometryDrawing geometryDrawing in UIIcon.GetGeometryDrawings(src: clone))
                 {
                     EUIIconLayers layerFill = GetBrushLayer(oldBrush: geometryDrawing.Brush);
-                    if (layerFill != EUIIconLayers.Back)
+                    if (layerFill != EUIIconLayers.Background)
                     {
                         // layers is indexed directly, so a missing key throws; a key mapped to
                         // null becomes transparent.
@@ -198,7 +198,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                     }
 
                     EUIIconLayers layerBorder = GetBrushLayer(oldBrush: geometryDrawing.Pen?.Brush);
-                    if (layerBorder != EUIIconLayers.Back)
+                    if (layerBorder != EUIIconLayers.Background)
                     {
                         // A marked stroke with no pen gets a new pen one unit thick.
                         if (geometryDrawing.Pen is null)
@@ -385,19 +385,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                 UISVGItemData result = new UISVGItemData(stream: stream);
 
                 //SVG size has to be square.
-                if (result.IconSize.Height.Compare(d2: result.IconSize.Width) != 0)
+                if (result.IconSize.Height.Compare(y: result.IconSize.Width) != 0)
                 {
                     // Exactly 300 by 150 is taken to mean no width or height was given, so the
                     // view box size is used instead if present. For example, a view box of 24 by
                     // 24 yields an icon size of 24 by 24.
-                    if (result.IconSize.Width.Compare(d2: _DEFAULT_WIDTH) == 0 &&
-                        result.IconSize.Height.Compare(d2: _DEFAULT_HEIGHT) == 0)
+                    if (result.IconSize.Width.Compare(y: _DEFAULT_WIDTH) == 0 &&
+                        result.IconSize.Height.Compare(y: _DEFAULT_HEIGHT) == 0)
                     {
                         if (result.ViewBoxSize != null)
                         {
                             result.IconSize = result.ViewBoxSize.Value;
 
-                            if (result.ViewBoxSize.Value.Width.Compare(d2: result.ViewBoxSize.Value.Height) != 0)
+                            if (result.ViewBoxSize.Value.Width.Compare(y: result.ViewBoxSize.Value.Height) != 0)
                             {
                                 LoggerManager.DefaultLogger.LogWarning(message: "No Width and Height information given, ViewBox size is considered. It must have a square ratio. The ViewBox in file " +
                                     path?.OriginalString + " differs from expected value.");
@@ -434,13 +434,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
         private static EUIIconLayers GetBrushLayer(Brush oldBrush)
         {
             // Only shapes painted with this exact marker colour are recoloured, and they take the
-            // Text1 layer; the Back result means the shape is left as drawn.
+            // Foreground1 layer; the Background result means the shape is left as drawn.
             if (oldBrush?.ToString() == "#FFF251B7")
             {
-                return EUIIconLayers.Text1;
+                return EUIIconLayers.Foreground1;
             }
 
-            return EUIIconLayers.Back;
+            return EUIIconLayers.Background;
         }
         #endregion IUIIcon
 
