@@ -6,6 +6,7 @@ using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
+using Zenlelio.WELVIREL.UI;
 using VelvoTro.TelemetryNetCommon;
 
 namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
@@ -139,7 +140,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                 new LicenseJobContextLogEntry(
                     DateTime.Now,
                     _Activatable.Guid,
-                    LicenseJobState.InProgress,
+                    LicenseJobState.Active,
                     new ResourcesLocalizationData(
                         LocalizationKey.ActivateLicenseDialogLogTextActivationInProgress)));
 
@@ -182,8 +183,8 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                     // Duplicate license ids collapse into one through the HashSet. SingleOrDefault
                     // then throws if two distinct ids remain, and the catch block reports that as
                     // a failure. For example, {"A","A"} gives "A", while {"A","B"} throws.
-                    var activationIdV1 = result.createdLicenses
-                        .Select(f => f.licenseId)
+                    var activationIdV1 = result.Features
+                        .Select(f => f.ProductKeyId)
                         .ToHashSet()
                         .SingleOrDefault();
 
@@ -193,7 +194,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                         ? null
                         : [activationIdV1];
 
-                    invalidItems = result.invalidItems!;
+                    invalidItems = result.InvalidItems!;
                 }
                 else
                 {
@@ -251,7 +252,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                                 ResourcesLocalization.Localize(LocalizationKey.ActivateLicenseDialogTextActivationFailed),
                                 ResourcesLocalization.Localize(LocalizationKey.ActivateLicenseDialogCaptionActivationFailed),
                                 EUIMessageBoxButton.OK,
-                                EUIMessageBoxIcon.Error);
+                                EUIMessageBoxIcon.ERROR);
 
                             CreateErrorLogs(swlConnectorWrapper.LastCallErrorMessage, swlConnectorWrapper.LastCallErrorCode!);
 
@@ -318,7 +319,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 
         /// <summary>
         /// Decides the final outcome and writes matching entries to the job log and telemetry. Only
-        /// the first invalid item is reported. The log entry state is Success, Error or NotSuccess.
+        /// the first invalid item is reported. The log entry state is Success, Error or Unknown.
         /// </summary>
         private bool HandleActivationResult(
             ILicenseJobContext context,
@@ -393,7 +394,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
                     new LicenseJobContextLogEntry(
                         DateTime.Now,
                         activatable.Guid,
-                        LicenseJobState.NotSuccess,
+                        LicenseJobState.Unknown,
                         localizationData));
             }
 

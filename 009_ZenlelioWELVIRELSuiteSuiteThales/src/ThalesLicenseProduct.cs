@@ -88,7 +88,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 		/// <summary>
 		/// Additional values of the license product.
 		/// </summary>
-		public IReadOnlyList<(ILocalizationData Key, string Value)> AdditionalValues { get; }
+		public IReadOnlyList<(ILocalizationData DisplayName, string Value)> AdditionalValues { get; }
 
 		/// <summary>
 		/// Gets the name of the license product.
@@ -113,7 +113,7 @@ namespace Zenlelio.WELVIREL.Suite.SuiteThalesApi
 		/// <summary>
 		/// Gets the underlying license technology.
 		/// </summary>
-		public LicenseTechnology Technology => LicenseTechnology.ThalesCis;
+		public LicenseTechnology Technology => LicenseTechnology.Thales;
 
 		/// <summary>
 		/// Gets the license lock criteria.
