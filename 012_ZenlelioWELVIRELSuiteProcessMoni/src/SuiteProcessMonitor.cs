@@ -34,11 +34,10 @@ namespace Zenlelio.WELVIREL.Suite.ProcessMonitor
             // The container has to be built before any export lookup below; lookups fail silently
             // if it is missing.
             _ = SimpleComponentModelHelper.CompositionContainerInitialiser = new SimpleComponentModelContainerFactory()
-                .AddModule(SuiteModuleName.ProcessMonitor)
-                .AddModule(SuiteModuleName.WmiService)
-                .AddModule(SuiteModuleName.MessageSink)
-                .AddModule(SuiteModuleName.Services)
-                .AddModule(SuiteModuleName.IoServices)
+                .AddModule(SuiteModuleName.SuiteModels)
+                .AddModule(SuiteModuleName.SuiteCommon)
+                .AddModule(SuiteModuleName.SuiteContracts)
+                .AddModule(SuiteModuleName.SuiteBase)
                 .Create(CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
 
             var settingsService = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValueOrDefault<ILoggerFactoryServiceContract>();
