@@ -531,11 +531,11 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
         /// <inheritdoc />
         public EButtonMode ForwardButtonMode => _SelectedItem is ModifyStepViewModel
-            ? EButtonMode.Default
-            : EButtonMode.Forward;
+            ? EButtonMode.DefaultSmall
+            : EButtonMode.PrimarySmall;
 
         /// <inheritdoc />
-        public EButtonMode BackwardButtonMode => EButtonMode.Default;
+        public EButtonMode BackwardButtonMode => EButtonMode.DefaultSmall;
 
         /// <inheritdoc />
         public bool IsBackwardButtonVisible => GetPrevItem()?.CanEnter ?? false;
