@@ -387,10 +387,9 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 					break;
 			}
 
-			// The engine's error result is only set for hints outside the known button sets; for
-			// OK, OK/Cancel, Abort/Retry/Ignore and Yes/No(/Cancel) the chosen button does not
-			// reach e.Result.
-			if (showDefaultSuccessResult)
+			// The chosen button becomes the engine's error result for the known button sets; for
+			// other hints the engine keeps its own result.
+			if (!showDefaultSuccessResult)
 			{
 				e.Result = result;
 			}
