@@ -8,6 +8,7 @@ using System.Net.Http.Json;
 using System.Security;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using Polly;
 using Zenlelio.WELVIREL.Suite.Common;
@@ -553,10 +554,10 @@ internal class ApiServerService : IApiServerServiceContract
         _Logger.LogInformation("Connecting to {system} system", commandLineOptionsService.Environment);
         switch (commandLineOptionsService.Environment)
         {
-            case ApplicationEnvironment.Prod:
+            case ApplicationEnvironment.Production:
                 return "https://suite-server.vendor.example";
 
-            case ApplicationEnvironment.Stage:
+            case ApplicationEnvironment.Staging:
                 return "https://suite-api-stage.vendor.example";
         }
         // Any environment other than Prod or Stage uses the dev server.

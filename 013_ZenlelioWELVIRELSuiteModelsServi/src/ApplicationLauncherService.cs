@@ -7,6 +7,7 @@ using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Models.Resources;
+using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services
@@ -141,9 +142,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             }
         }
 
-        public IReadOnlyCollection<(string solutionId, string majorVersion)> StartingSolutions { get; }
+        public IReadOnlyCollection<(string SolutionId, string Version)> StartingSolutions { get; }
 
-        public IReadOnlyCollection<(string configurationId, string majorVersion)> StartingConfigurations { get; }
+        public IReadOnlyCollection<(string ConfigurationId, string Version)> StartingConfigurations { get; }
 
         /// <summary>
         /// Returns true when the signature checks pass or the user chose Yes; only an explicit No
@@ -159,13 +160,13 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 var messageBoxDialog = _MessageBoxDialogService.CreateUIMessageBox();
 
-                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes));
-                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No));
+                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
+                messageBoxDialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
 
                 messageBoxDialog.QuestionText = ApplicationLauncherHelperResources.CertificateValidationException_QuestionText.Localize();
                 messageBoxDialog.Text = ApplicationLauncherHelperResources.CertificateValidationException_Text.Localize();
                 messageBoxDialog.Instruction = ApplicationLauncherHelperResources.CertificateValidationException_Instruction.Localize();
-                messageBoxDialog.Icon = EUIMessageBoxIcon.Warning;
+                messageBoxDialog.Icon = EUIMessageBoxIcon.WARNING;
 
                 messageBoxDialog.DetailsExpandedTexts.Add(process.StartInfo.FileName);
 
@@ -183,7 +184,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 messageBoxDialog.ShowDialog();
 
-                if (messageBoxDialog.Result == EUIMessageBoxResult.No)
+                if (messageBoxDialog.Result == EUIMessageBoxResult.NO)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
 

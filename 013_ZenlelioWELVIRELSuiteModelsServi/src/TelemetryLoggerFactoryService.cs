@@ -1,3 +1,6 @@
+using VelvoTro.TelemetryNetCommon.Contracts;
+using VelvoTro.TelemetryNetWriter;
+
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
 
 /// <summary>
