@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
