@@ -1,0 +1,149 @@
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+using Zenlelio.WELVIREL.Suite.Common;
+using Zenlelio.WELVIREL.Suite.Common.Services;
+using Zenlelio.WELVIREL.Suite.Data;
+using Zenlelio.WELVIREL.Suite.Resources;
+
+namespace Suite.Tests.Data;
+
+/// <summary>
+/// The catalogue pipeline (root stage from the MEF container of SuiteData) on a catalogue folder the
+/// test writes: software index, software, version index, dependencies and installation files.
+/// </summary>
+public sealed class CataloguePipelineTests : IDisposable
+{
+    private readonly string _Directory = Directory.CreateTempSubdirectory().FullName;
+    private readonly CompositionContainer _Container = new(new AggregateCatalog(
+        new AssemblyCatalog(typeof(IRootDataProcessingStage).Assembly), new TypeCatalog(typeof(PassThroughAcquireStage), typeof(FolderStreamProviderStage))));
+
+    public CataloguePipelineTests()
+    {
+        _Container.ComposeExportedValue(FolderStreamProviderStage.FOLDER, _Directory);
+        _Container.ComposeExportedValue<ILoggerFactory>(NullLoggerFactory.Instance);
+        _Container.ComposeExportedValue<ISimpleComponentModelServiceContract>(new ContainerService(_Container));
+    }
+
+    public void Dispose()
+    {
+        _Container.Dispose();
+        Directory.Delete(_Directory, true);
+    }
+
+    private void Write(string relativePath, string content)
+    {
+        var path = Path.Combine(_Directory, relativePath);
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        File.WriteAllText(path, content);
+    }
+
+    private void WriteCatalogue(string softwareIndex)
+    {
+        Write("software-index.json", softwareIndex);
+        Write("Foo/software.json", """{ "software": { "name": "Foo", "majorVersion": "2", "type": "Application", "displayName": { "en": "Foo" } } }""");
+        Write("Foo/2/version-index.json", """{ "index": [ { "version": "2.1" } ] }""");
+        Write("Foo/2/2.1/dependencies.json", """{ "dependencies": { "releaseState": "Final" } }""");
+        Write("Foo/2/2.1/installation-files.json", """{ "installationFiles": { "installer": "setup.exe", "files": [ { "name": "setup.exe", "hash": "00" } ] } }""");
+    }
+
+    private async Task<IDataProcessingStage> RunAsync()
+    {
+        var root = _Container.GetExportedValue<IRootDataProcessingStage>();
+        await root.SetupAsync(
+        [
+            new AcquireStageTypeDataProcessingSetting(typeof(PassThroughAcquireStage)),
+            new BasePathDataProcessingSetting(_Directory),
+            new RelativePathProviderDataProcessingSetting(new UpdateSourceRelativePathProvider()),
+            new StreamProviderStageTypeDataProcessingSetting(typeof(FolderStreamProviderStage)),
+            new ReleaseNotesStageTypeDataProcessingSetting(typeof(INoReleaseNotesDataProcessingStage)),
+        ]);
+        await root.TransformAsync();
+        return root;
+    }
+
+    [Fact]
+    public async Task CatalogueFolderGivesSoftwareVersionDependenciesAndInstallationFiles()
+    {
+        WriteCatalogue("""{ "index": [ { "fileName": "Foo/software.json" } ] }""");
+
+        var root = await RunAsync();
+
+        Assert.Equal(DataProcessingStatus.RanToCompletion, root.Status);
+        var software = Assert.Single(root.OutputParts.OfType<ISoftwareDataProcessingPart>().Single().DataArray);
+        Assert.Equal(("Foo", "2"), (software.Software.Name, software.Software.MajorVersion));
+        Assert.Equal("2.1", root.OutputParts.OfType<IVersionIndexDataProcessingPart>().Single().DataArray.Single().Index.Single().Version);
+        Assert.Equal("final", root.OutputParts.OfType<IDependenciesDataProcessingPart>().Single().DataArray.Single().Dependencies.ReleaseState, ignoreCase: true);
+        Assert.Equal("setup.exe", root.OutputParts.OfType<IInstallationFilesDataProcessingPart>().Single().DataArray.Single().InstallationFiles.Installer);
+    }
+
+    [Fact]
+    public async Task MalformedSoftwareIndexStopsThePipelineWithTheParseError()
+    {
+        WriteCatalogue("""{ "index": [ """);
+
+        var root = await RunAsync();
+
+        Assert.NotEqual(DataProcessingStatus.RanToCompletion, root.Status);
+        Assert.Equal("Can not parse software-index.json", ResourcesLocalization.Localize(Assert.Single(root.Errors)));
+    }
+
+    // The program's acquire and stream provider stages open files through IFileServiceContract,
+    // which carries a WPF type; these two stand in for them on the test's folder.
+    [Export(typeof(PassThroughAcquireStage))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    internal sealed class PassThroughAcquireStage : DataProcessingStage, IAcquireDataProcessingStage
+    {
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        {
+            InternalStatus = DataProcessingStatus.RanToCompletion;
+            return Task.FromResult((settings, parts, (IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData>)[]));
+        }
+    }
+
+    [Export(typeof(FolderStreamProviderStage))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [method: ImportingConstructor]
+    internal sealed class FolderStreamProviderStage([Import(FolderStreamProviderStage.FOLDER)] string folder) : DataProcessingStage, IStreamProviderDataProcessingStage, IFileStreamProvider
+    {
+        public const string FOLDER = "CatalogueFolder";
+
+        // The program builds relative paths with '\\', as on Windows.
+        private string Native(string relativePath) => Path.Combine(folder, relativePath.Replace('\\', Path.DirectorySeparatorChar));
+
+        public Task<Stream> GetStreamAsync(string relativePath, bool isReadOnly) => Task.FromResult<Stream>(File.OpenRead(Native(relativePath)));
+
+        public Task<IEnumerable<string>> GetRelativePathsAsync() => throw new NotSupportedException();
+
+        protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
+        {
+            var part = parts.OfType<IRelativePathDataProcessingPart>().Single();
+            var providers = part.RelativePathArray.Select(path => !string.IsNullOrEmpty(path) && File.Exists(Native(path)) ? this : null).ToArray();
+            InternalStatus = DataProcessingStatus.RanToCompletion;
+            return Task.FromResult((settings,
+                (IReadOnlyList<IDataProcessingPart>)[.. parts.Except([part]), new StreamProviderDataProcessingPart(part.RelativePathArray, part.RelativePathPartsArray, providers)],
+                (IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData>)[]));
+        }
+    }
+
+    /// <summary>The program's container contract over the test's MEF container.</summary>
+    private sealed class ContainerService(CompositionContainer container) : ISimpleComponentModelServiceContract
+    {
+        public TContract GetExportedValue<TContract>() where TContract : class => container.GetExportedValue<TContract>();
+
+        public TResult GetExportedValue<TResult>(Type contractType) where TResult : class =>
+            (TResult)container.GetExports(contractType, null, AttributedModelServices.GetContractName(contractType)).Single().Value!;
+
+        public void ExportValue<TContract>(TContract value) where TContract : class => throw new NotSupportedException();
+        public void ExportReplaceableValue<TContract>(TContract value) where TContract : class => throw new NotSupportedException();
+        public ILazyBuilder<TContract> GetExportedValueLazyInitialize<TContract>() where TContract : class => throw new NotSupportedException();
+        public IReadOnlyList<TContract> GetExportedValues<TContract>() where TContract : class => throw new NotSupportedException();
+        public IReadOnlyList<TContract> TryGetExportedValues<TContract>() where TContract : class => throw new NotSupportedException();
+        public TViewModelContract GetContractedViewModel<TViewModelContract>() where TViewModelContract : class => throw new NotSupportedException();
+        public ILazyBuilder<TViewModelContract> GetContractedViewModelLazyInitialize<TViewModelContract>() where TViewModelContract : class => throw new NotSupportedException();
+        public IReadOnlyList<TViewModelContract> GetContractedViewModels<TViewModelContract>(ushort startLevel = ushort.MinValue, ushort endLevel = ushort.MaxValue) where TViewModelContract : class => throw new NotSupportedException();
+        public IReadOnlyList<TViewModelContract> GetContractedViewModelsWithException<TViewModelContract>(ushort startLevel = ushort.MinValue, ushort endLevel = ushort.MaxValue) where TViewModelContract : class => throw new NotSupportedException();
+    }
+}
