@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
-using Zenlelio.WELVIREL.Suite.Common.Native;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Models.Services.NotificationPersistentRules;
@@ -461,10 +460,10 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             foreach (var filePath in files)
             {
                 var dataBytes = _FileService.ReadAllBytes(filePath);
-                // With allowResetData set, the call may return null instead of throwing. A null
+                // The call returns null instead of throwing. A null
                 // result means the file cannot be read, so it is deleted and reported to telemetry
                 // rather than retried on every start.
-                var decryptedData = _DataEncryptionService.Decrypt(dataBytes, allowResetData: true);
+                var decryptedData = _DataEncryptionService.Decrypt(dataBytes);
 
                 if (decryptedData == null)
                 {
