@@ -37,4 +37,8 @@ public enum CodeMeterTicketStatus
     /// Represents an unknown or unspecified status.
     /// </summary>
     Unknown,
+    Expired,
+    OnlyExpired,
+    OnlyNotInstalled,
+    All
 }

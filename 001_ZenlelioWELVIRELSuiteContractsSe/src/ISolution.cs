@@ -10,7 +10,11 @@ public enum SolutionType
 {
     Product,
     Tool,
-    Unknown
+    Unknown,
+    Native,
+    Solution,
+    SolutionProduct,
+    Standard
 }
 
 /// <summary>

@@ -15,7 +15,13 @@ public enum SolutionConfigurationTemplateLicenseVisibility
     All = 0,
     Solution = 1,
     Hybrid = 2,
-    InternalUseOnly = 3
+    InternalUseOnly = 3,
+    Activeable = 4,
+    ConditionalExpertMode = 5,
+    ConfiguredAndInstalled = 6,
+    ConfiguredLicenses = 7,
+    Hidden = 8,
+    Visible = 9
 }
 
 /// <summary>

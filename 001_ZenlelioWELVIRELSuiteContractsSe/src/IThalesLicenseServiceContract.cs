@@ -43,7 +43,8 @@ public enum LicenseType
     Evaluation,
     Light,
     Undefined,
-    Floating
+    Floating,
+    Rental
 }
 
 /// <summary>
@@ -84,7 +85,8 @@ public enum LicenseJobState
     /// <summary>
     /// Information on the running job.
     /// </summary>
-    Information
+    Information,
+    Cancelled
 }
 
 /// <summary>

@@ -14,7 +14,8 @@ namespace Zenlelio.WELVIREL.UI
         NO      = 0x04,
         CANCEL  = 0x08,
         RETRY   = 0x10,
-        CLOSE   = 0x20
+        CLOSE   = 0x20,
+        IGNORE  = 0x40
     }
 
     /// <summary>

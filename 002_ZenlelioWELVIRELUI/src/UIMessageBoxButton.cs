@@ -183,6 +183,7 @@ namespace Zenlelio.WELVIREL.UI
                 case EUIMessageBoxButton.CANCEL:
                 case EUIMessageBoxButton.RETRY:
                 case EUIMessageBoxButton.CLOSE:
+                case EUIMessageBoxButton.IGNORE:
                     // All standard types share one generic icon.
                     return EUIIconsInternal.ListItemGeneric;
                 default:
@@ -218,6 +219,9 @@ namespace Zenlelio.WELVIREL.UI
                     break;
                 case EUIMessageBoxButton.CLOSE:
                     messageBox.Close(EUIMessageBoxResult.CLOSE);
+                    break;
+                case EUIMessageBoxButton.IGNORE:
+                    messageBox.Close(EUIMessageBoxResult.IGNORE);
                     break;
                 default:
                     throw new ArgumentException($"Wrong {nameof(UIMessageBoxButton)} type.");

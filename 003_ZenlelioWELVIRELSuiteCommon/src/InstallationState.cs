@@ -74,6 +74,7 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Finished,
         Completed,
         CompletedCanled,
-        Failed
+        Failed,
+        WaitingForRestart
     }
 }

@@ -8,6 +8,10 @@ namespace Zenlelio.WELVIREL.Suite.Common
         NotStarted,
         InProgress,
         Failed,
-        Successful
+        Successful,
+        Available,
+        Busy,
+        Unavailable,
+        Cancelled
     }
 }

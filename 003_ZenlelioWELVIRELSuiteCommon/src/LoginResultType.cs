@@ -30,5 +30,7 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// Indicates a validation failure due to the security token not yet being valid
 		/// </summary>
 		ValidationFailedSecurityTokenNotYetValid,
+		LoginPermissionDeniedTemporarilyException,
+		LoginNoNetworkManagementPermissionException
 	}
 }

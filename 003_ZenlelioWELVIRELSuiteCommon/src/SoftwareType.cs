@@ -26,5 +26,14 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Component,
         Data,
         ThirdParty,
+        SuiteApp,
+        Product,
+        App,
+        SuiteAddOn,
+        Bundle,
+        Mlb,
+        SoftwareIndex,
+        Other,
+        Unknown,
     }
 }

@@ -42,6 +42,9 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		ExternalLinkDarkMode = 30,
 		EmptyDrivers = 31,
 		Default = 32,
-		Mscz = 33
+		Mscz = 33,
+		Tick = 34,
+		Properties = 35,
+		SP2InstalledFillIcon = 36
 	}
 }

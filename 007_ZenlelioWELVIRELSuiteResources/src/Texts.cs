@@ -230,6 +230,11 @@ namespace Zenlelio.WELVIREL.Suite.Resources
         public static string KSupportDataCollectedSuccessful { get => ResourceManager.GetString("KSupportDataCollectedSuccessful", resourceCulture); }
         public static string KSupportDataCollectionFailed { get => ResourceManager.GetString("KSupportDataCollectionFailed", resourceCulture); }
         public static string Key0D09D87B2A96343E755ECA963AFAEF91 { get => ResourceManager.GetString("Key0D09D87B2A96343E755ECA963AFAEF91", resourceCulture); }
+        public static string Key0318BCBDA5E7C5C5467DE3247E2717D9 { get => ResourceManager.GetString("Key0318BCBDA5E7C5C5467DE3247E2717D9", resourceCulture); }
+        public static string Key4B4FBE6FD1362B919BD0A19E81ACE27E { get => ResourceManager.GetString("Key4B4FBE6FD1362B919BD0A19E81ACE27E", resourceCulture); }
+        public static string Key4E52E24735C4DEFB2540418CE4FC83C8 { get => ResourceManager.GetString("Key4E52E24735C4DEFB2540418CE4FC83C8", resourceCulture); }
+        public static string Key527ABFAB3D08573C70009151668F3FB0 { get => ResourceManager.GetString("Key527ABFAB3D08573C70009151668F3FB0", resourceCulture); }
+        public static string KeyA65927054CB4005CF9789151D5709E67 { get => ResourceManager.GetString("KeyA65927054CB4005CF9789151D5709E67", resourceCulture); }
         public static string Key1082 { get => ResourceManager.GetString("Key1082", resourceCulture); }
         public static string Key1083 { get => ResourceManager.GetString("Key1083", resourceCulture); }
         public static string Key1084 { get => ResourceManager.GetString("Key1084", resourceCulture); }

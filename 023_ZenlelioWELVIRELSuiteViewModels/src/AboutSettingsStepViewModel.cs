@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Common.Services.Settings;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;

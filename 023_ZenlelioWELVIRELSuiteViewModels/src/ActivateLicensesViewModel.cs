@@ -157,7 +157,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             _Logger.LogTrace("Open Wizard");
 
             // ShowDialog is modal, so this call blocks until the license wizard closes.
-            _SuiteDialogService.CreateLicenseDialog(LicenseWizardMode.License).ShowDialog();
+            _SuiteDialogService.CreateLicenseDialog(LicenseWizardMode.OnlineActivation).ShowDialog();
         }
 
         /// <inheritdoc/>

@@ -141,7 +141,7 @@ internal class ActiveSoftwareInstallationViewModel : ValidationViewModel, IActiv
 
     public InstallationState InstallationState
     {
-        get { return _SoftwareInstallationService.ActiveInstallation?.State ?? InstallationState.None; }
+        get { return _SoftwareInstallationService.ActiveInstallation?.State ?? InstallationState.Idle; }
     }
 
     public SoftwareType SoftwareType

@@ -65,7 +65,7 @@ internal class ApplicationsStepViewModel : StepViewModel<IApplicationsStepUiCont
         [ViewModelImport(typeof(IInstalledApplicationsStepAreaUiContract))]
         IInstalledApplicationsStepAreaUiContract installedIApplicationsStepArea,
         [Import] ITelemetryLoggerFactory telemetryLoggerFactory) :
-        base(LocalizationKey.AllApplications, "AllApplications", SuiteIcons.None, StepGroup.Both, settingsService,
+        base(LocalizationKey.AllApplications, "AllApplications", SuiteIcons.AllApps, StepGroup.Both, settingsService,
             weakEventListenerService, loggerFactory, telemetryLoggerFactory)
     {
         _SoftwareDataService = softwareDataService;
@@ -179,7 +179,7 @@ internal class ApplicationsStepViewModel : StepViewModel<IApplicationsStepUiCont
             _MainThreadService.CheckAccessAndInvoke(() =>
             {
                 SelectedItem.OnIsSelectedChanged();
-            }, MainThreadPriority.Low);
+            }, MainThreadPriority.Background);
         }
     }
 
@@ -214,7 +214,7 @@ internal class ApplicationsStepViewModel : StepViewModel<IApplicationsStepUiCont
             {
                 OnPropertyChanged(nameof(IsRefreshing));
             }
-        }, MainThreadPriority.Low);
+        }, MainThreadPriority.Background);
     }
 
     private void OnAreaPropertyChanged(object? sender, PropertyChangedEventArgs e)

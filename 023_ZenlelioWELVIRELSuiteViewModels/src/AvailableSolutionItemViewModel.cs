@@ -327,7 +327,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			&& _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == _Software.MajorVersion
 			&& _SoftwareInstallationService.ActiveInstallation.State switch
 		{
-			InstallationState.Download or InstallationState.PreInstallation or InstallationState.Installation => false,
+			InstallationState.Download or InstallationState.PendingInstallation or InstallationState.Installing => false,
 			_ => true,
 		};
 		public bool IsInstalled => SoftwareDataHelpers.GetIsMajorVersionInstalled(_SoftwareDataService.SoftwareList.ToArray(), _Software.Name, _Software.MajorVersion);

@@ -126,7 +126,7 @@ internal sealed class ConfigurationItemViewModel : ConfigurationItemViewModelBas
     /// </summary>
     private void OnLicenseServiceIsRefreshingPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        this._MainThreadService.CheckAccessAndInvoke(UpdateConfigurationMenu, MainThreadPriority.Loading);
+        this._MainThreadService.CheckAccessAndInvoke(UpdateConfigurationMenu, MainThreadPriority.Loaded);
     }
     /// <summary>
     /// Software-data refreshing changes IsRefreshingData directly, so that property is raised here
@@ -135,7 +135,7 @@ internal sealed class ConfigurationItemViewModel : ConfigurationItemViewModelBas
     private void OnSoftwareDataServiceIsRefreshingPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         this.OnPropertyChanged(nameof(this.IsRefreshingData));
-        this._MainThreadService.CheckAccessAndInvoke(UpdateConfigurationMenu, MainThreadPriority.Loading);
+        this._MainThreadService.CheckAccessAndInvoke(UpdateConfigurationMenu, MainThreadPriority.Loaded);
     }
 
     /// <summary>
@@ -205,7 +205,7 @@ internal sealed class ConfigurationItemViewModel : ConfigurationItemViewModelBas
         get => [
             new UIMenuItemViewModel
             {
-                Icon = SuiteIcons.Menu,
+                Icon = SuiteIcons.MoreVertical,
                 ItemsSource = (IEnumerable<IUIMenuGenericItem>)
                 [
                     new LocalizableMenuItemViewModel(this._SettingsService)

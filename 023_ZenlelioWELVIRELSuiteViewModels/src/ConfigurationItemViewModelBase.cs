@@ -14,7 +14,6 @@ using EUIMessageBoxButtonStandardAction = Zenlelio.WELVIREL.UI.EUIMessageBoxButt
 using EUIMessageBoxIcon = Zenlelio.WELVIREL.UI.EUIMessageBoxIcon;
 using EUIMessageBoxResult = Zenlelio.WELVIREL.UI.EUIMessageBoxResult;
 using UIMessageBoxButton = Zenlelio.WELVIREL.UI.UIMessageBoxButton;
-using IIcon = Zenlelio.WELVIREL.Suite.Resources.IIcon;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;
 
@@ -137,12 +136,12 @@ internal abstract class ConfigurationItemViewModelBase : HeaderedViewModel,
 	{
 		// Refresh notifications may arrive on any thread. The button and tooltip update is
 		// marshalled to the main thread at low priority.
-		_MainThreadService.CheckAccessAndInvoke(UpdateConfigurationButtons, MainThreadPriority.Low);
+		_MainThreadService.CheckAccessAndInvoke(UpdateConfigurationButtons, MainThreadPriority.Background);
 	}
 
 	private void OnSoftwareDataServiceIsRefreshingPropertyChanged( object sender, PropertyChangedEventArgs e )
 	{
-		_MainThreadService.CheckAccessAndInvoke(UpdateConfigurationButtons, MainThreadPriority.Low);
+		_MainThreadService.CheckAccessAndInvoke(UpdateConfigurationButtons, MainThreadPriority.Background);
 	}
 
 	private void UpdateConfigurationButtons()
@@ -159,24 +158,24 @@ internal abstract class ConfigurationItemViewModelBase : HeaderedViewModel,
 	private void ShowDeleteErrorMessageBox()
 	{
 		IUIMessageBox uiMessageBox = _SuiteDialogService.CreateUIMessageBox();
-		uiMessageBox.Icon = EUIMessageBoxIcon.Error;
+		uiMessageBox.Icon = EUIMessageBoxIcon.ERROR;
 		uiMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.DeleteConfigErrorMessageBox_Instruction);
 		uiMessageBox.Text = ResourcesLocalization.Localize(LocalizationKey.DeleteConfigErrorMessageBox_Text);
-		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ok, EUIMessageBoxButtonStandardAction.Confirm));
+		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, EUIMessageBoxButtonStandardAction.DEFAULT));
 		uiMessageBox.ShowDialog();
 	}
 
 	private bool ShowDeleteConfigWarningMessageBox()
 	{
 		IUIMessageBox uiMessageBox = _SuiteDialogService.CreateUIMessageBox();
-		uiMessageBox.Icon = EUIMessageBoxIcon.Warning;
+		uiMessageBox.Icon = EUIMessageBoxIcon.WARNING;
 		uiMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.DeletingUserConfigMessageBox_Instruction);
 		uiMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.DeletingUserConfigMessageBox_Question);
-		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, EUIMessageBoxButtonStandardAction.Confirm));
-		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, EUIMessageBoxButtonStandardAction.Cancel));
+		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, EUIMessageBoxButtonStandardAction.DEFAULT));
+		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, EUIMessageBoxButtonStandardAction.CANCEL));
 		uiMessageBox.ShowDialog();
 
-		return uiMessageBox.Result == EUIMessageBoxResult.Cancel;
+		return uiMessageBox.Result == EUIMessageBoxResult.CANCEL;
 	}
 
 	private void OnEdit()
@@ -186,7 +185,7 @@ internal abstract class ConfigurationItemViewModelBase : HeaderedViewModel,
 
 	private void OnDuplicate()
 	{
-		EditOrDuplicateConfiguration( ConfigurationDialogMode.Duplicate );
+		EditOrDuplicateConfiguration( ConfigurationDialogMode.DuplicateAndEdit );
 	}
 
 	private void EditOrDuplicateConfiguration(ConfigurationDialogMode mode)

@@ -12,7 +12,6 @@ using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
-using Zenlelio.WELVIREL.Suite.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
@@ -264,7 +263,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             public async Task CheckConnectivityAndTokenAsync()
             {
                 if (await CheckConnectionAsync(Url) ==
-                    ConnectionCheckResult.OK)
+                    ConnectionCheckResult.Success)
                     await RefreshAccessTokenAsync();
             }
 
@@ -360,7 +359,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                                 new ConnectedQualityAuthenticationResponse
                                 {
                                     ConnectionData = null,
-                                    RequestResult = ConnectedQualityRequestResult.ConnectionNotPossible
+                                    RequestResult = ConnectedQualityRequestResult.ConnectionUrlNotReachable
                                 });
                             return;
                         }
@@ -382,7 +381,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                             {
                                 ConnectionData = Data,
                                 RequestResult = Data.EncryptedLoginData.Length != 0
-                                    ? ConnectedQualityRequestResult.OK : ConnectedQualityRequestResult.CanceledOrInvalidData
+                                    ? ConnectedQualityRequestResult.Success : ConnectedQualityRequestResult.Canceled
                             });
                     }
                 }
@@ -412,7 +411,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     .AddLazyParameter<string>(null)
                     .AddLazyParameter(true)
                     .AddLazyParameter(true)
-                    .AddLazyParameter(WebBrowserDownloadLocation.Default)
+                    .AddLazyParameter(WebBrowserDownloadLocation.SuiteTemp)
                     .AddLazyParameter(false)
                     .AddLazyParameter(false)
                     .AddLazyParameter((IList<string>) new List<string>{$"{Data.Url}*"})
@@ -428,7 +427,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     {
                         _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Loginproblems_Hint),
                         ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Loginproblems_Caption),
-                        EUIMessageBoxButton.OK, EUIMessageBoxIcon.Error);
+                        EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
                     }
 
                     _Logger.LogDebug("Login for cq-server {id} with url {name} - {url} done with result {result}", Id,
@@ -439,7 +438,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     _Logger.LogError(ioe, "Invalid configuration entry_Data_Url={entryDataUrl}", Url);
                     _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Dataerror_Hint),
                     ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Dataerror_Caption),
-                    EUIMessageBoxButton.OK, EUIMessageBoxIcon.Error);
+                    EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
                 }
                 finally
                 {
@@ -500,7 +499,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     _Logger.LogError(ioe, "Invalid configuration entry_Data_Url={entryDataUrl}", Url);
                     _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Dataerror_Hint),
                     ResourcesLocalization.Localize(LocalizationKey.Service_Connectedquality_Dataerror_Caption),
-                    EUIMessageBoxButton.OK, EUIMessageBoxIcon.Error);
+                    EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
                 }
             }
 
@@ -571,7 +570,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                         // reports no error for a field the user has not filled in yet.
                         if (String.IsNullOrEmpty(url))
                             _ConnectedQualityUrlConnectionRule.LastConnectionCheckResult =
-                                ConnectionCheckResult.OK;
+                                ConnectionCheckResult.Success;
 
                         CheckingConnection = true;
 
@@ -590,7 +589,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                             // validates.
                             this.Validate(url, nameof(Url));
 
-                            IsUrlReachable = result == ConnectionCheckResult.OK;
+                            IsUrlReachable = result == ConnectionCheckResult.Success;
                             return result;
                         }
                         finally
@@ -640,7 +639,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 _NameNotEmptyRule.IgnoreEmptyValues = String.IsNullOrEmpty(value);
                 // The last check result belonged to the previous URL, so it is reset to OK until
                 // the new URL has been checked, avoiding a stale connection error.
-                _ConnectedQualityUrlConnectionRule.LastConnectionCheckResult = ConnectionCheckResult.OK;
+                _ConnectedQualityUrlConnectionRule.LastConnectionCheckResult = ConnectionCheckResult.Success;
                 _ConnectedQualityUrlConnectionRule.IgnoreEmptyValues = _NameNotEmptyRule.IgnoreEmptyValues;
                 var result = this.SetValidatedProperty(ref _Url, value, true, propertyName);
                 if (result)

@@ -7,7 +7,6 @@ using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
-using Zenlelio.WELVIREL.UI.DataModel;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;
 

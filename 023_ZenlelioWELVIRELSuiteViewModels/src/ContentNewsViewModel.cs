@@ -92,7 +92,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                            AddLazyParameter(url).
                            AddLazyParameter(false).
                            AddLazyParameter(true).
-                           AddLazyParameter(WebBrowserDownloadLocation.Temporary).
+                           AddLazyParameter(WebBrowserDownloadLocation.SuiteTemp).
                            AddLazyParameter(true).
                            AddLazyParameter(true).
                            AddLazyParameter((IList<string>)new List<string>()).
@@ -140,13 +140,13 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
          // Offline, the area always stays visible. Online, it is shown only while the page sits at
          // the top, which allows up to 0.1 for rounding.
-         IsApplicationAreaVisible = _NetworkStateService.InternetConnectionState != NetworkState.InternetAccess ||
+         IsApplicationAreaVisible = _NetworkStateService.InternetConnectionState != NetworkState.Online ||
                                     Browser.ScrollYOffset <= 0.1;
       }
 
       private void OnNetworkListenerPropertyChanged(object sender, PropertyChangedEventArgs e)
       {
-         if (_NetworkStateService.InternetConnectionState != NetworkState.InternetAccess)
+         if (_NetworkStateService.InternetConnectionState != NetworkState.Online)
          {
             // No scroll value
             IsApplicationAreaVisible = true;
@@ -193,7 +193,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             return null;
          }
          // No internet access show local html
-         if (_NetworkStateService.InternetConnectionState != NetworkState.InternetAccess)
+         if (_NetworkStateService.InternetConnectionState != NetworkState.Online)
          {
             // {lang} is replaced with the culture's enum name. If no file exists for that culture,
             // the English file is used instead, and that file's existence is not checked.

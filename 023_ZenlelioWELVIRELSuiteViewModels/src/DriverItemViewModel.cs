@@ -321,9 +321,9 @@ internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiCont
             var messageBox = _SuiteDialogService.CreateUIMessageBox();
             messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.Install_Driver_of_major_device_but_conflicting_driver);
             messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.Uninstall_conflicting_driver, displayName);
-            messageBox.Icon = EUIMessageBoxIcon.Warning;
+            messageBox.Icon = EUIMessageBoxIcon.WARNING;
 
-            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ok));
+            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK));
             messageBox.ShowDialog();
             return;
         }
@@ -465,7 +465,7 @@ internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiCont
                             };
         var uiMenuItemViewModel = new UIMenuItemViewModel
                                   {
-                                      Icon = SuiteIcons.BmDevice,
+                                      Icon = SuiteIcons.UsbVertically,
                                       ItemsSource = new[]
                                                     {
                                                         installMenu,
@@ -626,7 +626,7 @@ internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiCont
 
         // Attention is shown only for an installed driver; a conflict or incompatibility of a
         // driver that is not installed still shows Tick.
-        return IsInstalled && (installedConflicts.Count > 0 || !compatible) ? SuiteIcons.Attention : SuiteIcons.Tick;
+        return IsInstalled && (installedConflicts.Count > 0 || !compatible) ? SuiteIcons.WarningTriangle : SuiteIcons.Tick;
     }
 
     private void OnRegionPropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -132,7 +132,7 @@ internal class EditProfileStepViewModel : StepViewModel<IEditProfileStepUiContra
                                                  .AddLazyParameter(_SettingsService.AzureAdConfig?.LoginInformation.EditProfileUrl)
                                                  .AddLazyParameter(false)
                                                  .AddLazyParameter(true)
-                                                 .AddLazyParameter(WebBrowserDownloadLocation.TmpLocation)
+                                                 .AddLazyParameter(WebBrowserDownloadLocation.SuiteTemp)
                                                  .AddLazyParameter(false)
                                                  .AddLazyParameter(false)
                                                  .AddLazyParameter<IList<string>>(new List<string>())

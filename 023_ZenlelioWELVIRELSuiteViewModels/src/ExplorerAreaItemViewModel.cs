@@ -9,7 +9,6 @@ using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.UI.Windows.Extensions;
 
 using Zenlelio.WELVIREL.Suite.UiContracts;
-using Zenlelio.WELVIREL.Suite.UiContracts.InteractionRequests;
 using Zenlelio.WELVIREL.Suite.ViewModels.Helpers;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;

@@ -127,7 +127,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 		{
 			// Any state other than full internet access counts as offline and uses the local
 			// fallback page.
-			isOffline = _NetworkStateService.InternetConnectionState != NetworkState.InternetAccess;
+			isOffline = _NetworkStateService.InternetConnectionState != NetworkState.Online;
 
 			if (isOffline)
 			{

@@ -14,7 +14,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels;
 internal class ExternalLinkToolbarItemViewModel : BusyIndicatorToolbarItemViewModel
 {
     public ExternalLinkToolbarItemViewModel(IMainThreadServiceContract mainThreadService, ICommand command, bool isPrimary = true)
-        : base(mainThreadService, command, SuiteIcons.ExternalLink, isPrimary)
+        : base(mainThreadService, command, SuiteIcons.ExternalLinkDarkMode, isPrimary)
     {
     }
 }

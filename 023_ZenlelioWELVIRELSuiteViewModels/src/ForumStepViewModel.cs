@@ -18,7 +18,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         [global::System.ComponentModel.Composition.ImportingConstructor]
         public ForumStepViewModel([global::System.ComponentModel.Composition.Import] ISettingsServiceContract settingsService, [global::System.ComponentModel.Composition.Import] IUIWeakEventListenerService weakEventListenerService, [global::System.ComponentModel.Composition.Import] ILoggerFactory loggerFactory, [global::System.ComponentModel.Composition.Import] ITelemetryLoggerFactory telemetryLoggerFactory, [global::System.ComponentModel.Composition.Import] IDefaultApplicationLauncherServiceContract defaultApplicationLauncherService, [global::System.ComponentModel.Composition.Import] IMainThreadServiceContract mainThreadService, [global::System.ComponentModel.Composition.Import] INetworkStateServiceContract networkStateService, [global::System.ComponentModel.Composition.Import] IEnvironmentServiceContract environmentService, [global::System.ComponentModel.Composition.Import] IFileServiceContract fileService)
-          : base(Resources.LocalizationKey.Forum, RegionConstants.FORUM_NAME, SuiteIcons.Settings_Symbol, StepGroup.System, settingsService, weakEventListenerService, loggerFactory, telemetryLoggerFactory, defaultApplicationLauncherService, mainThreadService, networkStateService, environmentService, fileService)
+          : base(Resources.LocalizationKey.Forum, RegionConstants.FORUM_NAME, SuiteIcons.Forum, StepGroup.System, settingsService, weakEventListenerService, loggerFactory, telemetryLoggerFactory, defaultApplicationLauncherService, mainThreadService, networkStateService, environmentService, fileService)
         {
             _SettingsService = settingsService;
 

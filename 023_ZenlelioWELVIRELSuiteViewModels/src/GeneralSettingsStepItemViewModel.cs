@@ -130,7 +130,7 @@ internal class GeneralSettingsStepItemViewModel : SettingsStepItemViewModel<IGen
     {
         get
         {
-            return this._SettingsService.AutostartType == AutostartType.InSystemTray;
+            return this._SettingsService.AutostartType == AutostartType.SystemTray;
         }
 
         set
@@ -139,7 +139,7 @@ internal class GeneralSettingsStepItemViewModel : SettingsStepItemViewModel<IGen
             // write from overwriting the newly chosen autostart type.
             if (value)
             {
-                this._SettingsService.AutostartType = AutostartType.InSystemTray;
+                this._SettingsService.AutostartType = AutostartType.SystemTray;
             }
         }
     }
@@ -148,14 +148,14 @@ internal class GeneralSettingsStepItemViewModel : SettingsStepItemViewModel<IGen
     {
         get
         {
-            return this._SettingsService.AutostartType == AutostartType.WithWindow;
+            return this._SettingsService.AutostartType == AutostartType.Window;
         }
 
         set
         {
             if (value)
             {
-                this._SettingsService.AutostartType = AutostartType.WithWindow;
+                this._SettingsService.AutostartType = AutostartType.Window;
             }
         }
     }

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -491,7 +490,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     private void OnAddNewConfiguration()
     {
         IConfigurationCreateDialogContract configurationDialog = _SuiteDialogService.CreateConfigurationDialog(
-            ConfigurationDialogMode.Create,
+            ConfigurationDialogMode.New,
             _Software.Name,
             _Software.MajorVersion,
             string.Empty);
@@ -722,7 +721,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         // any active installation of any software blocks uninstalling here regardless of its
         // state.
         bool isActivateInstallation = _SoftwareInstallationService.ActiveInstallation != null
-                                      || _SoftwareInstallationService.ActiveInstallation?.State is not null and not (InstallationState.Starting or InstallationState.Progress);
+                                      || _SoftwareInstallationService.ActiveInstallation?.State is not null and not (InstallationState.Pending or InstallationState.Installing);
         // This runs inside CanExecute, so the tooltip is rewritten every time WPF requeries the
         // command; IsRunning below may then overwrite it when the software is running.
         _UninstallMenuItem.LocalizableToolTip = IsUninstalling || isActivateInstallation
@@ -759,14 +758,14 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
             IUIMessageBox messageBox = _SuiteDialogService.CreateUIMessageBox();
             messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallInstruction, currentCulture);
             messageBox.Text = ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallConfirmationText, currentCulture, _Software.OneLineDisplayName[_SettingsService.Culture], _Software.DisplayMajorVersion);
-            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YesButton,
-                ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallYes, currentCulture), EUIMessageBoxButtonStandardAction.Primary));
-            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NoButton,
-                ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallNo, currentCulture), EUIMessageBoxButtonStandardAction.Secondary));
-            messageBox.Icon = EUIMessageBoxIcon.Asterisk;
+            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES,
+                ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallYes, currentCulture), EUIMessageBoxButtonStandardAction.DEFAULT));
+            messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO,
+                ResourcesLocalization.Localize(LocalizationKey.IdSurfaceProcessUninstallNo, currentCulture), EUIMessageBoxButtonStandardAction.CANCEL));
+            messageBox.Icon = EUIMessageBoxIcon.INFORMATION;
             messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IdSurfaceQuestion, currentCulture);
             messageBox.ShowDialog();
-            if (messageBox.Result == EUIMessageBoxResult.NoButton)
+            if (messageBox.Result == EUIMessageBoxResult.NO)
             {
                 _Logger.LogDebug("User canceled uninstallation process");
                 IsUninstalling = false;

@@ -268,7 +268,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         public string Version => _Software.Version.ToString();
 
         /// <inheritdoc/>
-        public bool IsUpdating => _SoftwareInstallationService.ActiveInstallation != null && _SoftwareInstallationService.ActiveInstallation.SoftwareName == _Software.Name && _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == _Software.MajorVersion && _SoftwareInstallationService.ActiveInstallation.State is not InstallationState.INSTALLATION_FINISHED and not InstallationState.INSTALLATION_FAILED and not InstallationState.INSTALLATION_CANCELED;
+        public bool IsUpdating => _SoftwareInstallationService.ActiveInstallation != null && _SoftwareInstallationService.ActiveInstallation.SoftwareName == _Software.Name && _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == _Software.MajorVersion && _SoftwareInstallationService.ActiveInstallation.State is not InstallationState.Finished and not InstallationState.InstallationFailed and not InstallationState.Canceled;
 
         /// <inheritdoc/>
         public IStartButtonUiContract StartButton { get; private set; }

@@ -63,7 +63,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             [Import] ISimpleComponentModelServiceContract simpleComponentModelService,
             [Import] ISuiteDialogServiceContract dialogService,
             [Import] ICodeMeterTicketInfoServiceContract codeMeterTicketInfoService)
-            : base(ResourcesLocalization.LicenseOverview_ToolTip, "LicenseOverview", EUIZuiIcons.Licence, StepGroup.Steps, settingsService, weakEventListenerService, loggerFactory, telemetryLoggerFactory)
+            : base(LocalizationKey.LicenseOverview_Tooltip, "LicenseOverview", EUIZuiIcons.Licence, StepGroup.Steps, settingsService, weakEventListenerService, loggerFactory, telemetryLoggerFactory)
         {
             _SettingsService = settingsService;
             _LicenseService = licenseService;
@@ -86,7 +86,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             }
             , () => true);
 
-            ToolTip = ResourcesLocalization.LicenceOverview_Tooltip.Localize(_SettingsService.CultureInfo);
+            ToolTip = LocalizationKey.LicenseOverview_Tooltip.Localize(_SettingsService.CultureInfo);
 
             _ShowActivatedKeysCommand = new DelegateCommand(OpenWibuLicenseKeysDialog, CanOpenWibuLicenseKeysDialog);
             _RefreshLicenseCommand = new DelegateCommand(RefreshLicensesAsync, CanRefreshLicenses);
@@ -171,14 +171,14 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         private void OpenLicenseWizard()
         {
             _Logger.LogTrace("Open Wizard");
-            var licenseWizard = _DialogService.CreateLicenseDialog(LicenseWizardMode.Activate);
+            var licenseWizard = _DialogService.CreateLicenseDialog(LicenseWizardMode.OnlineActivation);
             licenseWizard.ShowDialog();
         }
 
         private void OpenImportLicenseWizard()
         {
             _Logger.LogTrace("Open Import Licenses Wizard");
-            var licenseWizard = _DialogService.CreateLicenseDialog(LicenseWizardMode.ImportLicense);
+            var licenseWizard = _DialogService.CreateLicenseDialog(LicenseWizardMode.OfflineActivationImport);
             licenseWizard.ShowDialog();
         }
 
@@ -186,7 +186,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         {
             if (e.PropertyName == nameof(ISettingsServiceContract.Culture))
             {
-                ToolTip = ResourcesLocalization.LicenceOverview_Tooltip.Localize(_SettingsService.CultureInfo);
+                ToolTip = LocalizationKey.LicenseOverview_Tooltip.Localize(_SettingsService.CultureInfo);
             }
         }
 
@@ -246,7 +246,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     _ImportLicenseCommand.RaiseCanExecuteChanged();
                     OnPropertyChanged(nameof(IsRefreshing));
                 }
-                , MainThreadPriority.BackgroundThread).ConfigureAwait(continueOnCapturedContext: false);
+                , MainThreadPriority.Background).ConfigureAwait(continueOnCapturedContext: false);
             }
         }
 
@@ -260,7 +260,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         {
             new()
             {
-                Icon = SuiteIcons.Webcam,
+                Icon = SuiteIcons.MoreVertical,
                 ItemsSource = new LocalizableMenuItemViewModel[]
                 {
                     new(_SettingsService)
@@ -487,7 +487,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     // ".../u?e={entitlementID}" with id "A1" becomes ".../u?e=A1".
                     _UpdateLicenseUrl = string.IsNullOrWhiteSpace(licenseUpdateUrlTemplate) ? null : licenseUpdateUrlTemplate.Trim().Replace("{entitlementID}", _Product.EntitlementId, StringComparison.InvariantCulture);
                     _UpdateLicenseCommand = new DelegateCommand(OnUpdateLicense, CanUpdateLicense);
-                    UpdateLicenseDescription = new ResourcesLocalizationData(_Product.Technology == LicenseTechnology.WIBU ? ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicenseWibu : ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicensePortal);
+                    UpdateLicenseDescription = new ResourcesLocalizationData(_Product.Technology == LicenseTechnology.Wibu ? ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicenseWibu : ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicensePortal);
                 }
 
                 IsInitialized = true;
@@ -506,7 +506,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     {
                         ((DelegateCommand)OpenLicenseManagementCommand).RaiseCanExecuteChanged();
                     }
-                    , MainThreadPriority.BackgroundThread);
+                    , MainThreadPriority.Background);
                 }
             }
 
@@ -520,7 +520,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     {
                         OnPropertyChanged(nameof(IsCollectingSupportData));
                         ((DelegateCommand)ExportLogfilesCommand).RaiseCanExecuteChanged();
-                    }, MainThreadPriority.BackgroundThread);
+                    }, MainThreadPriority.Background);
                 }
             }
 
@@ -533,7 +533,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             private void OnRevokeLicense()
             {
                 _Logger.LogTrace("Open Revoke Wizard");
-                var licenseWizard = _DialogService.CreateRevokeLicenseDialog(LicenseWizardMode.RevokeLicense, _Product!.ActivationId, _Product.EntitlementId);
+                var licenseWizard = _DialogService.CreateRevokeLicenseDialog(LicenseWizardMode.OnlineRevocation, _Product!.ActivationId, _Product.EntitlementId);
                 licenseWizard.ShowDialog();
             }
 
@@ -541,7 +541,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             {
                 // Only non-network Portal licenses can be revoked. Dongle-locked ones can be
                 // revoked only while the license service is online.
-                return _Product!.Technology == LicenseTechnology.Portal && !_Product.IsNetwork && (_Product.LockCriteria != LicenseLockCriteria.Dongle || _LicenseService.IsOnline);
+                return _Product!.Technology == LicenseTechnology.Thales && !_Product.IsNetwork && (_Product.LockCriteria != LicenseLockCriteria.Dongle || _LicenseService.IsOnline);
             }
 
             private async void OnExportLicense()
@@ -589,7 +589,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     var response = await _LicenseService.ExportActivatedInformationAsync(this).ConfigureAwait(false);
                     if (response.ErrorMessage is not null)
                     {
-                        _DialogService.ShowUIMessageBox(ResourcesLocalization.Error.Localize(), response.ErrorMessage.GetLocalizedAndFormatted());
+                        _DialogService.ShowUIMessageBox(LocalizationKey.Error.Localize(), response.ErrorMessage.GetLocalizedAndFormatted());
                     }
                 }
             }
@@ -597,7 +597,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             private bool CanExportLicense()
             {
                 // Export applies only to Portal licenses locked to the user name.
-                return _Product!.Technology == LicenseTechnology.Portal && _Product.LockCriteria == LicenseLockCriteria.UserName;
+                return _Product!.Technology == LicenseTechnology.Thales && _Product.LockCriteria == LicenseLockCriteria.UserName;
             }
 
             private async void OnExportLogfiles()
@@ -644,7 +644,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
                 if (isUpdateAvailable)
                 {
-                    if (_Product!.Technology == LicenseTechnology.WIBU)
+                    if (_Product!.Technology == LicenseTechnology.Wibu)
                     {
                         _Logger.LogInformation("Online license update form: {url}", _UpdateLicenseUrl);
                         var licenseWizard = _DialogService.CreateOnlineWibuUpdateLicenseDialog(_UpdateLicenseUrl!);
@@ -665,7 +665,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 }
                 else
                 {
-                    if (_Product!.Technology == LicenseTechnology.WIBU)
+                    if (_Product!.Technology == LicenseTechnology.Wibu)
                     {
                         _Logger.LogInformation("Offline license update form");
                         var licenseWizard = _DialogService.CreateOfflineWibuUpdateLicenseDialog();
@@ -703,7 +703,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             private bool CanOpenLicenseManagement()
             {
                 // Only Portal licenses with a non-empty management URL can open the portal.
-                if (_Product!.Technology == LicenseTechnology.Portal)
+                if (_Product!.Technology == LicenseTechnology.Thales)
                 {
                     return !string.IsNullOrEmpty(_SettingsService.AzureAdConfig?.LicenseManagementUrl);
                 }
@@ -818,7 +818,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                         _MainThreadService.InvokeAsync(() =>
                         {
                             OnPropertyChanged(nameof(IsUpdateLicenseUrlCheckRunning));
-                        }, MainThreadPriority.BackgroundThread);
+                        }, MainThreadPriority.Background);
                     }
                 }
             }
@@ -853,7 +853,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     // CanExecuteChanged.
                     if (Interlocked.Exchange(ref _UpdateLicenseCommandState, state) != state)
                     {
-                        _MainThreadService.InvokeAsync(_UpdateLicenseCommand!.RaiseCanExecuteChanged, MainThreadPriority.BackgroundThread);
+                        _MainThreadService.InvokeAsync(_UpdateLicenseCommand!.RaiseCanExecuteChanged, MainThreadPriority.Background);
                     }
                 }
             }

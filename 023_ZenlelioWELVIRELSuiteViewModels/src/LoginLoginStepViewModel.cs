@@ -184,7 +184,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 .AddLazyParameter("about:blank")
                 .AddLazyParameter(false)
                 .AddLazyParameter(true)
-                .AddLazyParameter(WebBrowserDownloadLocation.LocalUser)
+                .AddLazyParameter(WebBrowserDownloadLocation.SuiteTemp)
                 .AddLazyParameter(false)
                 .AddLazyParameter(false)
                 .AddLazyParameter<IList<string>>(new List<string>())
@@ -291,8 +291,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     await _MainThreadService.CheckAccessAndInvokeAsync(() => _SuiteDialogService.ShowUIMessageBox(
                                     ResourcesLocalization.Localize(LocalizationKey.CommonError, _SettingsService.CultureInfo),
                                         ResourcesLocalization.Localize(LocalizationKey.LoginExceptionLocksMessageId, _SettingsService.CultureInfo),
-                                        EUIMessageBoxButton.Ok,
-                                        EUIMessageBoxIcon.Error), MainThreadPriority.Highest);
+                                        EUIMessageBoxButton.OK,
+                                        EUIMessageBoxIcon.ERROR), MainThreadPriority.Send);
 
                                 // The login permission is restricted anymore so navigate to last valid region
                     await _LoginService.LogoutAsync();
@@ -304,11 +304,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     await _MainThreadService.CheckAccessAndInvokeAsync(() => _SuiteDialogService.ShowUIMessageBox(
                                                         ResourcesLocalization.Localize(LocalizationKey.CommonError, _SettingsService.CultureInfo),
                                                         ResourcesLocalization.Localize(LocalizationKey.LoginNoNetworkManagementPermissionMessageId, _SettingsService.CultureInfo),
-                                                        EUIMessageBoxButton.Ok,
-                                                        EUIMessageBoxIcon.Error), MainThreadPriority.Highest);
+                                                        EUIMessageBoxButton.OK,
+                                                        EUIMessageBoxIcon.ERROR), MainThreadPriority.Send);
                     break;
 
-                case LoginResultType.LoginException:
+                case LoginResultType.LoginFailed:
                     // Reported as a notification instead of a blocking dialog; the last argument
                     // is passed to the notification service unchanged.
                     _NotificationService.AddNotification(new ExtendedNotificationData(
@@ -319,7 +319,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                                         LocalizationKey.LoginStepLoginExceptionNotificationDescription)), true);
                     break;
 
-                case LoginResultType.NoInternetConnection:                
+                case LoginResultType.NoInternet:                
                         // Shows a local fallback page in the login browser, built from the
                         // application's base directory.
                         Browser.Url = Path.Combine(_EnvironmentService.AppBaseDirectory,

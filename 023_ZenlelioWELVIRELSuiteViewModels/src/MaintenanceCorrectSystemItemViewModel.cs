@@ -105,7 +105,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             // A null result counts as a failure and falls through to the generic retry message.
             if (result != null && result.ResultStatusOk)
             {
-                _NotificationService.AddNotification(new NotificationData(NotificationType.INFORMATION, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), new ResourcesSerializableLocalizationData(LocalizationKey.SYSTEM_STATUS_CORRECTED), false), true);
+                _NotificationService.AddNotification(new NotificationData(NotificationType.Info, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), new ResourcesSerializableLocalizationData(LocalizationKey.SYSTEM_STATUS_CORRECTED), false), true);
             }
             else
             {
@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     resultMessage = new StringSerializableLocalizationData(result.ErrorMessage);
                 }
 
-                _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.ERROR, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.ZSERVICE_UI, reason: NotificationReason.NotificationReasonAction), openCenter: true);
+                _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Error, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.Maintenance, reason: NotificationReason.CorrectSystemFailed), openCenter: true);
             }
 
             // The status is refreshed after both success and failure, before the command is

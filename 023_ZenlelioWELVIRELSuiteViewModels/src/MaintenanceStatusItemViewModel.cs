@@ -128,12 +128,12 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             switch (FixOption)
             {
-                case MaintenanceFixOption.Manual:
+                case MaintenanceFixOption.CheckUpdate:
                     // switch to applications tab
                     _InstalledSoftwareItem.SelectedTabIndex = 3;
                     break;
 
-                case MaintenanceFixOption.Tool:
+                case MaintenanceFixOption.ResolveByTool:
                     // fix with software adapter and refresh maintenance status
                     await ResolveByToolAsync().ConfigureAwait(false);
                     break;

@@ -192,7 +192,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
             CultureInfo cultureInfo = CultureInfo.GetCultureInfo("en");
             _Logger.LogInformation("Notification: {notificationType} {caption}: {instruction}", notification.Type, notification.Caption?.GetLocalizedAndFormatted(cultureInfo), notification.Instruction?.GetLocalizedAndFormatted(cultureInfo));
             _Items.Add(itemViewModel);
-        }, MainThreadPriority.MEDIUM);
+        }, MainThreadPriority.Normal);
     }
 
     private void OnNotificationServiceItemRemoved(INotification notification)
@@ -207,7 +207,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
             {
                 _Items.Remove(viewModel);
             }
-        }, MainThreadPriority.MEDIUM);
+        }, MainThreadPriority.Normal);
     }
 
     private void OnOpenCommand(IUINotification uiNotification)

@@ -98,14 +98,14 @@ internal class PrivacyPolicySettingsStepItemViewModel : SettingsStepItemViewMode
 		// even though the type allows it.
 		get => _LoginService.User?.TelemetryConsent switch
 		{
-			Common.TelemetryConsent.Consented => true,
-			Common.TelemetryConsent.Dissented => false,
+			Common.TelemetryConsent.Accepted => true,
+			Common.TelemetryConsent.Declined => false,
 			_ => false
 		};
 		set
 		{
 			var newConsent = value.HasValue
-				? value.Value ? Common.TelemetryConsent.Consented : Common.TelemetryConsent.Dissented
+				? value.Value ? Common.TelemetryConsent.Accepted : Common.TelemetryConsent.Declined
 				: Common.TelemetryConsent.Undefined;
 			// Compares with the getter, not the stored enum, so setting null while the getter
 			// reads false sends nothing.

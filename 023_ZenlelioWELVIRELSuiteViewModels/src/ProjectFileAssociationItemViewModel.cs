@@ -10,7 +10,6 @@ using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.Common.Services.Settings;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;

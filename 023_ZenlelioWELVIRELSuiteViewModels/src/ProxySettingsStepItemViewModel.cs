@@ -74,9 +74,9 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 
 		// Undefined leaves IsInternetAvailable false. Later state changes only raise notifications
 		// and do not update this stored value.
-		if (_NetworkStateService.InternetConnectionState != NetworkState.Undefined)
+		if (_NetworkStateService.InternetConnectionState != NetworkState.Pending)
 		{
-			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.RecognizedNetworkAvailable;
+			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.Online;
 		}
 
 		AddValidationRules(nameof(ProxyAddress), _UriValidationRule);
@@ -118,11 +118,11 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 			proxySettings = _SettingsService.ProxySettings;
 		}
 
-		_UriValidationRule.IgnoreEmptyValues = proxyType != ProxyType.Manual;
-		_PortRangeValidationRule.IgnoreEmptyValues = proxyType != ProxyType.Manual;
+		_UriValidationRule.IgnoreEmptyValues = proxyType != ProxyType.MANUAL_PROXY;
+		_PortRangeValidationRule.IgnoreEmptyValues = proxyType != ProxyType.MANUAL_PROXY;
 		// Always gives the same value as proxyType; the with expression only copies the other
 		// settings unchanged.
-		proxySettings = proxySettings with { Type = proxyType is ProxyType.Manual ? ProxyType.Manual : proxyType };
+		proxySettings = proxySettings with { Type = proxyType is ProxyType.MANUAL_PROXY ? ProxyType.MANUAL_PROXY : proxyType };
 		// Writing ProxySettings raises the settings service event, which clears field errors and
 		// refreshes the proxy fields.
 		_SettingsService.ProxySettings = proxySettings;
@@ -161,14 +161,14 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 	/// </summary>
 	public bool IsNoProxy
 	{
-		get => _SettingsService.ProxySettings.Type == ProxyType.None;
+		get => _SettingsService.ProxySettings.Type == ProxyType.NO_PROXY;
 		set
 		{
 			// Radio buttons also send false to the option being cleared; ignoring false keeps that
 			// from overwriting the type just chosen.
 			if (value)
 			{
-				SetProxyType(ProxyType.None);
+				SetProxyType(ProxyType.NO_PROXY);
 			}
 		}
 	}
@@ -178,12 +178,12 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 	/// </summary>
 	public bool IsSystemProxy
 	{
-		get => _SettingsService.ProxySettings.Type == ProxyType.System;
+		get => _SettingsService.ProxySettings.Type == ProxyType.SYSTEM_PROXY;
 		set
 		{
 			if (value)
 			{
-				SetProxyType(ProxyType.System);
+				SetProxyType(ProxyType.SYSTEM_PROXY);
 			}
 		}
 	}
@@ -193,12 +193,12 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 	/// </summary>
 	public bool IsManualProxy
 	{
-		get => _SettingsService.ProxySettings.Type == ProxyType.Manual;
+		get => _SettingsService.ProxySettings.Type == ProxyType.MANUAL_PROXY;
 		set
 		{
 			if (value)
 			{
-				SetProxyType(ProxyType.Manual);
+				SetProxyType(ProxyType.MANUAL_PROXY);
 			}
 		}
 	}

@@ -12,7 +12,6 @@ using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
-using Zenlelio.WELVIREL.UI.DataModel;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels;

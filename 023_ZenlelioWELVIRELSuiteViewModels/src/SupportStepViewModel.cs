@@ -186,7 +186,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 return _WmiService.PcSystemType switch
                 {
                     ComputerSystemType.Desktop => ResourcesLocalization.Localize(LocalizationKey.COMMON_UNKNOWN),
-                    ComputerSystemType.Laptop => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_LAPTOP),
+                    ComputerSystemType.MobileDevice => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_LAPTOP),
                     _ => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_MOBILE)
                 };
             }

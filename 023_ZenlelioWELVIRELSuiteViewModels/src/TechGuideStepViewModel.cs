@@ -52,7 +52,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                    SuiteIcons.TechGuide,
                    StepGroup.Support,
                    true,
-                   WebBrowserDownloadLocation.UserPublicDownloads,
+                   WebBrowserDownloadLocation.Download,
                    loginService,
                    weakEventListenerService,
                    techGuideSiteService.BaseUrl,

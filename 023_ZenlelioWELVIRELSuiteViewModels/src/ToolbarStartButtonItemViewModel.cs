@@ -42,7 +42,7 @@ internal class ToolbarStartButtonItemViewModel : UIToolBarPrimarySmallButtonItem
 
         // The indicator is a WPF element, so it and the command assignment are done on the main
         // thread; the button has no command until this runs.
-        mainThreadService.Invoke(() => { CreateBusyIndicator(); }, MainThreadPriority.MEDIUM);
+        mainThreadService.Invoke(() => { CreateBusyIndicator(); }, MainThreadPriority.Normal);
     }
 
     #endregion
@@ -101,7 +101,7 @@ internal class ToolbarStartButtonItemViewModel : UIToolBarPrimarySmallButtonItem
                 Icon = _StartButton.StartIcon;
                 Content = null;
             }
-        }, MainThreadPriority.MEDIUM);
+        }, MainThreadPriority.Normal);
     }
 
     #endregion

@@ -263,13 +263,13 @@ internal class UpdateSourceSettingsStepItemViewModel : SettingsStepItemViewModel
     {
         get
         {
-            return _SettingsService.UpdateSourceType == UpdateSourceType.UserDefined;
+            return _SettingsService.UpdateSourceType == UpdateSourceType.UserDefinedPath;
         }
         set
         {
             if (value == true)
             {
-                _SettingsService.UpdateSourceType = UpdateSourceType.UserDefined;
+                _SettingsService.UpdateSourceType = UpdateSourceType.UserDefinedPath;
                 UpdateLinkedUpdateSourceProperties();
             }
         }
@@ -350,7 +350,7 @@ internal class UpdateSourceSettingsStepItemViewModel : SettingsStepItemViewModel
         // async void, so failures surface only as the message box below.
         if (!await TryOpenReleaseNotesAsync(useInstalledReleaseNotes))
         {
-            _ = _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.Common_Ui_ReleaseNotes_Failed_ErrorMessageText), ResourcesLocalization.Localize(LocalizationKey.Common_Ui_ReleaseNotes_Failed_ErrorMessageTitle), EUIMessageBoxButton.OK, EUIMessageBoxIcon.Error);
+            _ = _SuiteDialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.Common_Ui_ReleaseNotes_Failed_ErrorMessageText), ResourcesLocalization.Localize(LocalizationKey.Common_Ui_ReleaseNotes_Failed_ErrorMessageTitle), EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
         }
     }
 
@@ -445,7 +445,7 @@ internal class UpdateSourceSettingsStepItemViewModel : SettingsStepItemViewModel
         // Installing is allowed when nothing is starting and no refresh is running. An active
         // installation blocks it unless it is the app itself and has either not started or
         // finished successfully.
-        return _SuiteStartingInstall == false && _SoftwareInstallationService.ActiveInstallation is null or ({ SoftwareIndexType: SoftwareType.App } and ({ State: InstallationState.NotInstalled or InstallationState.Finished_Success })) && _SoftwareDataService.IsRefreshing == false;
+        return _SuiteStartingInstall == false && _SoftwareInstallationService.ActiveInstallation is null or ({ SoftwareIndexType: SoftwareType.App } and ({ State: InstallationState.NotInstalled or InstallationState.Finished })) && _SoftwareDataService.IsRefreshing == false;
     }
 
     private async void OnInstallSuite()

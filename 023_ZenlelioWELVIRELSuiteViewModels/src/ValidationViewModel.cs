@@ -319,6 +319,33 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
       }
 
       #endregion
+
+      // ---
+
+      #region METHODS
+
+      public ValidationResult Validate<T>(T value)
+      {
+        var text = Convert.ToString(value, CultureInfo.InvariantCulture);
+
+        // An unset port (0) counts as empty.
+        if (this.IgnoreEmptyValues && (String.IsNullOrEmpty(text) || Equals(value, default(T))))
+        {
+          return ValidationResult.SuccessResult;
+        }
+
+        if (UInt16.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out var number) == false
+            || number < this._MinValue || number > this._MaxValue)
+        {
+          return new ValidationResult(false,
+            new UIPropertyErrorInfoViewModel(resources.ResourcesLocalization.Localize(resources.LocalizationKey.UnsignedShortIntegerValidationRule_Header),
+              resources.ResourcesLocalization.Localize(resources.LocalizationKey.UnsignedShortIntegerValidationRule_Message, this._MinValue, this._MaxValue)));
+        }
+
+        return ValidationResult.SuccessResult;
+      }
+
+      #endregion
     }
 
     internal class UriValidationRule : IValidationRule

@@ -501,7 +501,7 @@ internal class WebBrowserViewModel(
         string path;
         switch (DownloadFileLocation)
         {
-            case WebBrowserDownloadLocation.UserTransfer:
+            case WebBrowserDownloadLocation.Download:
                 var downloadsDirectory = _EnvironmentService.UserDownloadsDirectory;
                 if (downloadsDirectory == null)
                 {
@@ -515,7 +515,7 @@ internal class WebBrowserViewModel(
                 }
 
                 break;
-            case WebBrowserDownloadLocation.CustomDirectory:
+            case WebBrowserDownloadLocation.Custom:
                 // This location is rejected, so LazyInitialize throws before IsInitialized is set.
                 throw new NotSupportedException("Custom download locations feature is currently not implemented.");
             default:

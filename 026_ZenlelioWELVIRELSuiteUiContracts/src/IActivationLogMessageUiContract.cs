@@ -5,7 +5,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (LogMessage).
     /// </summary>
-    public interface IActivationLogMessageUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface IActivationLogMessageUiContract
     {
         DateTime Time { get; }
 

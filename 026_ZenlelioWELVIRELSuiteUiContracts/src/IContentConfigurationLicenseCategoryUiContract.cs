@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model (ContentConfigurationLicenseCategoryViewModel).
     /// </summary>
-    public interface IContentConfigurationLicenseCategoryUiContract : System.ComponentModel.INotifyPropertyChanged
+    public interface IContentConfigurationLicenseCategoryUiContract
     {
         string Name { get; }
 

@@ -3,5 +3,5 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
     /// <summary>
     /// Backed by long; Pending means no check has completed yet.
     /// </summary>
-    public enum NetworkState: long { Pending, Offline, Online, Connected = Online, Unconnected = Offline }
+    public enum NetworkState: long { Pending, Offline, Online, Connected = Online, Unconnected = Offline, ServiceConnectionOnly = 3 }
 }

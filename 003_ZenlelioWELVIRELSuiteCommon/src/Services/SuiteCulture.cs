@@ -27,6 +27,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         English,
         German,
         NoAppContext,
-        CurrentCulture
+        CurrentCulture,
+        Neutral
     }
 }

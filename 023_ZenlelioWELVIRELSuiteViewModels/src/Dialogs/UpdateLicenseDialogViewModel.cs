@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
-using Zenlelio.WELVIREL.Suite.Base.ViewModels;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;

@@ -5,7 +5,6 @@ using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
-using Zenlelio.WELVIREL.UI.Interfaces;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels.FrameworkAgreement;
 

@@ -1,7 +1,6 @@
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -116,7 +115,7 @@ internal class ActivatableProductViewModel : UIViewModel, IActivatedProductUiCon
         {
             LicenseJobState.Error => LicenseActionState.Unavailable,
             LicenseJobState.Success => LicenseActionState.Available,
-            LicenseJobState.Running => LicenseActionState.Busy,
+            LicenseJobState.Active => LicenseActionState.Busy,
             LicenseJobState.Cancelled => LicenseActionState.Cancelled,
             _ => LicenseActionState.Unavailable,
         };

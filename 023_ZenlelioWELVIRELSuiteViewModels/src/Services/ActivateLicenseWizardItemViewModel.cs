@@ -62,7 +62,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         _WeakEventListenerService = weakEventListenerService;
 
         Header = new ResourcesLocalizationData(LocalizationKey.Activation);
-        ForwardHereButtonMode = EUIWizardButtonMode.ImmediatelyForwardOnSelect;
+        ForwardHereButtonMode = EUIWizardButtonMode.Default;
         RetryActivationCommand = new DelegateCommand(OnRetryActivationCommand);
 
         _Logger = new Logger<ActivateLicenseWizardItemViewModel>(loggerFactory);
@@ -95,14 +95,14 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
 
         // Hide the header tab panel if we are in active, revoke or timelimit mode
         if (_Parent.LicenseWizardMode is LicenseWizardMode.Active
-            or LicenseWizardMode.Revoke
+            or LicenseWizardMode.OnlineRevocation
             or LicenseWizardMode.TimeLimit)
         {
             IsTabPanelVisible = false;
         }
 
         // Set the text of the forward here button
-        ForwardHereButtonText = _Parent.LicenseWizardMode == LicenseWizardMode.Revoke
+        ForwardHereButtonText = _Parent.LicenseWizardMode == LicenseWizardMode.OnlineRevocation
             ? new ResourcesLocalizationData(LocalizationKey.Revoke)
             : new ResourcesLocalizationData(LocalizationKey.Activate);
         // This flag is set last, so a call that throws before this point can be retried.
@@ -134,8 +134,8 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         var result = base.OnSelectAsync(deselectedItem, navigationType);
 
         // If the user navigates here with the-forward-here button or via the navigation panel, start the activation
-        if (navigationType == EUIWizardNavigationType.ForwardHereButton ||
-            navigationType == EUIWizardNavigationType.NavigationPanel)
+        if (navigationType == EUIWizardNavigationType.Forward ||
+            navigationType == EUIWizardNavigationType.Direct)
         {
             _Logger.LogDebug("Entered license activation page");
             InitializeProductList();
@@ -154,11 +154,11 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         var result = base.OnDeselectAsync(selectedItem, navigationType);
 
         // Set the corresponding action state to NotAttempted, so on re-entry a new activation will be started
-        if (navigationType == EUIWizardNavigationType.BackButton)
+        if (navigationType == EUIWizardNavigationType.Backward)
         {
             // Only leaving through the back button resets the state. Other ways of leaving keep
             // Succeeded or Failed.
-            _Parent!.ActionState = LicenseActionState.NotAttempted;
+            _Parent!.ActionState = LicenseActionState.NotStarted;
         }
 
         return result;
@@ -262,7 +262,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
                         break;
                 }
             },
-            MainThreadPriority.Application);
+            MainThreadPriority.ApplicationIdle);
 
     private async Task StartActivationAsync()
     {
@@ -275,7 +275,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
             _Parent.Log.Clear();
 
             _Parent.ActionState = LicenseActionState.InProgress;
-        }, MainThreadPriority.Application);
+        }, MainThreadPriority.ApplicationIdle);
 
         // Disposing this scope when the method ends logs the completion message with the elapsed
         // time.
@@ -287,14 +287,14 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         // Cleanup called functions from the main thread
         await _MainThreadService.InvokeAsync(() =>
         {
-            _Parent!.ActionState = result ? LicenseActionState.Succeeded : LicenseActionState.Failed;
+            _Parent!.ActionState = result ? LicenseActionState.Successful : LicenseActionState.Failed;
             CurrentlyActivatedItem = null;
             CurrentStep = null;
             // Support content is shown only after a failure. On success it is cleared.
             SecondaryContent = _Parent.ActionState == LicenseActionState.Failed
                 ? _SimpleComponentModelService.GetContractedViewModel<ISupportSecondaryContentUiContract>()
                 : null;
-        }, MainThreadPriority.Application);
+        }, MainThreadPriority.ApplicationIdle);
     }
 
     /// <summary>
@@ -303,7 +303,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
     /// </summary>
     private ResourcesLocalizationData GetActivationStateMessage()
     {
-        if (_Parent!.LicenseWizardMode == LicenseWizardMode.Revoke)
+        if (_Parent!.LicenseWizardMode == LicenseWizardMode.OnlineRevocation)
         {
             return GetRevocationStateText();
         }
@@ -316,7 +316,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
     /// </summary>
     private ResourcesLocalizationData? GetTitle()
     {
-        if (_Parent!.LicenseWizardMode == LicenseWizardMode.Revoke)
+        if (_Parent!.LicenseWizardMode == LicenseWizardMode.OnlineRevocation)
         {
             return new ResourcesLocalizationData(LocalizationKey.RevokeLicenseInProgress);
         }
@@ -330,7 +330,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         {
             LicenseActionState.InProgress => new ResourcesLocalizationData(LocalizationKey.LicenseActivationInformationInProgress),
             LicenseActionState.Failed => new ResourcesLocalizationData(LocalizationKey.LicenseActivationInformationFailed),
-            LicenseActionState.Succeeded => new ResourcesLocalizationData(LocalizationKey.LicenseActivationInformationSucceeded),
+            LicenseActionState.Successful => new ResourcesLocalizationData(LocalizationKey.LicenseActivationInformationSucceeded),
             _ => null
         };
     }
@@ -341,7 +341,7 @@ internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActi
         {
             LicenseActionState.InProgress => new ResourcesLocalizationData(LocalizationKey.RevokeLicenseInProgressText),
             LicenseActionState.Failed => new ResourcesLocalizationData(LocalizationKey.RevokeLicenseFailedText),
-            LicenseActionState.Succeeded => new ResourcesLocalizationData(LocalizationKey.RevokeLicenseSucceededText),
+            LicenseActionState.Successful => new ResourcesLocalizationData(LocalizationKey.RevokeLicenseSucceededText),
             _ => null
         };
     }

@@ -90,7 +90,7 @@ internal class AssignLicenseActivatableIdViewModel : UIViewModel, IAssignLicense
                     OnPropertyChanged(nameof(ActivationSourceIcon));
                 }
             },
-            MainThreadPriority.Application);
+            MainThreadPriority.ApplicationIdle);
 
     /// <summary>
     /// Only the Dongle criterion can fail, and a null criterion is treated as valid. A dongle
@@ -120,11 +120,11 @@ internal class AssignLicenseActivatableIdViewModel : UIViewModel, IAssignLicense
         // In case the activation criteria is not Dongle we use the machine name for the license
         if (LockCriteria != LicenseLockCriteria.Dongle)
         {
-            return SuiteIcons.Image16;
+            return SuiteIcons.Pc;
         }
 
         // Dongle is not yet selected
-        return string.IsNullOrWhiteSpace(_Parent.DongleLockCriteriaTargetId) ? SuiteIcons.Warning16 : SuiteIcons.CheckMark16;
+        return string.IsNullOrWhiteSpace(_Parent.DongleLockCriteriaTargetId) ? SuiteIcons.WarningRound : SuiteIcons.Tick;
     }
 
     private string GetActivationSource()

@@ -61,7 +61,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             BackwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.B_BACKWARD_LICENSE_ASSIGNMENT_BUTTON);
 
             ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.B_ACTIVATE_LICENSE_MANUALLY);
-            ForwardHereButtonMode = EUIWizardButtonMode.Attention;
+            ForwardHereButtonMode = EUIWizardButtonMode.Highlight;
 
             CanSelect = true;
 
@@ -135,7 +135,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             // Auto-selecting a lone dongle happens only on the first forward entry; returning to
             // the step keeps whatever target the parent already holds.
-            if (navigationType == EUIWizardNavigationType.ForwardHere && _IsFirstEntry && ShouldSetActiveDongle())
+            if (navigationType == EUIWizardNavigationType.Forward && _IsFirstEntry && ShouldSetActiveDongle())
             {
                 UpdateDongleAndPcBoundSetting(SelectedDongle);
             }
@@ -260,11 +260,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 case nameof(ILicenseWizardEx.LicenseWizardMode):
                     OnPropertyChanged(nameof(IsOnline));
                     // Offline mode, or a retry state, shows the backward button.
-                    IsBackwardHereButtonVisible = !IsOnline || _Parent!.ActionState == LicenseActionState.Retry;
+                    IsBackwardHereButtonVisible = !IsOnline || _Parent!.ActionState == LicenseActionState.Failed;
                     break;
 
                 case nameof(ILicenseWizardEx.ActionState):
-                    IsBackwardHereButtonVisible = _Parent!.ActionState == LicenseActionState.Retry;
+                    IsBackwardHereButtonVisible = _Parent!.ActionState == LicenseActionState.Failed;
                     break;
 
                 case nameof(ILicenseWizardEx.DongleLockCriteriaTargetId):
@@ -324,7 +324,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
         public bool IsInitialized { get; private set; }
 
-        public bool IsOnline => _Parent!.LicenseWizardMode == LicenseWizardMode.Online;
+        public bool IsOnline => _Parent!.LicenseWizardMode == LicenseWizardMode.OnlineActivation;
 
         public bool HasExtendedInfoItems => _Parent!.ActivatableIds?.All(id => id.ExtendedInfo != null) ?? false;
 

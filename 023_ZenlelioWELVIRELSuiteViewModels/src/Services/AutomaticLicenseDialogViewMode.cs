@@ -68,7 +68,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         /// The wizard is built in automatic mode with the resolved ids, which are null if
         /// initialization never succeeded, and with the service's current online state.
         /// </summary>
-        protected override ILicenseWizard CreateWizard() => new LicenseWizardViewModel(LicenseWizardMode.Automatic, _SuiteDialogService, _EnvironmentServiceContract,
+        protected override ILicenseWizard CreateWizard() => new LicenseWizardViewModel(LicenseWizardMode.OnlineAutomaticActivation, _SuiteDialogService, _EnvironmentServiceContract,
             _LicenseActivationWizardItemsProvider, _LoggerFactory, _LicenseServiceContract.IsOnline, automaticActivatableIds: _AutomaticActivatableIds);
 
         #endregion LicenseDialogBaseViewModel

@@ -206,11 +206,11 @@ internal sealed class CollectSupportDataDialogViewModel
     private bool ShowShouldOverwriteExistingFileMessageBox()
     {
         var button = _SuiteDialogService.CreateUIMessageBox();
-        button.Icon = EUIMessageBoxIcon.Warning;
+        button.Icon = EUIMessageBoxIcon.WARNING;
         button.Instruction = ResourcesLocalization.Localize(LocalizationKey.ShouldOverwriteFileQuestion);
         button.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SelectTraceFilesDialogFileCreationAlreadyExistsWarning);
-        button.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, EUIMessageBoxButtonStandardAction.OK));
-        button.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, EUIMessageBoxButtonStandardAction.Cancel));
+        button.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, EUIMessageBoxButtonStandardAction.DEFAULT));
+        button.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO, EUIMessageBoxButtonStandardAction.CANCEL));
 
         // IsEnabled is dropped around each nested ShowDialog so that Cancel and closing stay
         // blocked until it returns. If ShowDialog throws, IsEnabled stays false.
@@ -218,7 +218,7 @@ internal sealed class CollectSupportDataDialogViewModel
         button.ShowDialog();
         IsEnabled = true;
 
-        return button.Result == EUIMessageBoxResult.Yes;
+        return button.Result == EUIMessageBoxResult.YES;
     }
 
     private void OnAddAdditionalFilesDialog()
@@ -265,7 +265,7 @@ internal sealed class CollectSupportDataDialogViewModel
                 // One warning box is shown for each clashing file, so dropping several clashing
                 // files shows several boxes in a row.
                 var button = _SuiteDialogService.CreateUIMessageBox();
-                button.Icon = EUIMessageBoxIcon.Critical;
+                button.Icon = EUIMessageBoxIcon.ERROR;
                 button.Instruction = ResourcesLocalization.Localize(LocalizationKey.SelectTraceFilesDialogFileNameExistsWarning);
                 button.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SelectTraceFilesDialogFileNameExistsWarningPleaseRename);
                 button.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK));

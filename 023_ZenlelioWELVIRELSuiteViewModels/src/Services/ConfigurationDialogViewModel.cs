@@ -208,7 +208,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		{
 			ConfigurationDialogMode dialogMode = _DialogMode;
 			// Any mode other than Create, Edit or Copy gets an empty caption.
-			return (dialogMode == ConfigurationDialogMode.Create) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode != ConfigurationDialogMode.Copy) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>())));
+			return (dialogMode == ConfigurationDialogMode.New) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode != ConfigurationDialogMode.DuplicateAndEdit) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>())));
 		}
 	}
 
@@ -287,7 +287,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			// The list is snapshotted with ToArray before searching. Only installed software
 			// counts, and name and major version must both match.
 			_Software = _SoftwareDataService.SoftwareList.ToArray().FirstOrDefault((ISoftware s) => s.IsInstalled && s.Name.Equals(parameters.softwareName, StringComparison.InvariantCulture) && s.MajorVersion.Equals(parameters.majorVersion, StringComparison.InvariantCulture));
-			if (parameters.dialogMode != ConfigurationDialogMode.Create && string.IsNullOrEmpty(parameters.configurationId))
+			if (parameters.dialogMode != ConfigurationDialogMode.New && string.IsNullOrEmpty(parameters.configurationId))
 			{
 				throw new ArgumentException("ConfigurationId");
 			}
@@ -308,10 +308,10 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			_Solutions = list.Select((ISolution solution) => new ConfigurationSolutionViewModel(solution, _SettingsService)).ToList();
 			switch (parameters.dialogMode)
 			{
-			case ConfigurationDialogMode.Create:
+			case ConfigurationDialogMode.New:
 				break;
 			case ConfigurationDialogMode.Edit:
-			case ConfigurationDialogMode.Copy:
+			case ConfigurationDialogMode.DuplicateAndEdit:
 			{
 				ISolutionConfiguration configuration = _Software.Configurations.FirstOrDefault((ISolutionConfiguration configuration) => configuration.Id == parameters.configurationId) ?? throw new InvalidOperationException("The configuration with the passed id must be part of the selected software.");
 				// This must run before SelectedSolution is set. While IsInitialized is still
@@ -320,7 +320,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				// iterates LicenseSelection.AvailableLicenses.
 				SetConfiguration(configuration, _DialogMode);
 				ConfigurationName = configuration.DisplayName;
-				if (_DialogMode == ConfigurationDialogMode.Copy)
+				if (_DialogMode == ConfigurationDialogMode.DuplicateAndEdit)
 				{
 					// A configuration named "Setup A" becomes "Setup A (" + localized suffix +
 					// ")".
@@ -493,7 +493,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		{
 			// Copy creates a new configuration just like Create. Only Edit updates the existing
 			// one.
-			if (_DialogMode == ConfigurationDialogMode.Create || _DialogMode == ConfigurationDialogMode.Copy)
+			if (_DialogMode == ConfigurationDialogMode.New || _DialogMode == ConfigurationDialogMode.DuplicateAndEdit)
 			{
 				await _Software.CreateConfigurationAsync(_Solution.Id, ConfigurationName, licenses, addOnIds).ConfigureAwait(continueOnCapturedContext: false);
 			}
@@ -527,13 +527,13 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		else if (_IsInExpertMode && IsExpertModeNecessary(_SelectedSolution?.Solution))
 		{
 			IUIMessageBox iUIMessageBox = _DialogService.CreateUIMessageBox();
-			iUIMessageBox.Icon = EUIMessageBoxIcon.Question;
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ok, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.ResultOk));
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.ResultCancel));
+			iUIMessageBox.Icon = EUIMessageBoxIcon.QUESTION;
+			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.DEFAULT));
+			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.CANCEL));
 			iUIMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo, Array.Empty<object>());
 			iUIMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo, Array.Empty<object>());
 			iUIMessageBox.ShowDialog();
-			if (iUIMessageBox.Result == EUIMessageBoxResult.Ok)
+			if (iUIMessageBox.Result == EUIMessageBoxResult.OK)
 			{
 				// Only Ok leaves expert mode. Cancel keeps the current mode and the license
 				// selection.

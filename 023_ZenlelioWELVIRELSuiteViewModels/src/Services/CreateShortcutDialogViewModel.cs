@@ -302,7 +302,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 : null;
 
             _NotificationService.AddNotification(new ExtendedNotificationData(
-                success ? NotificationType.DebugMessage : NotificationType.ErrorMessage,
+                success ? NotificationType.Success : NotificationType.Error,
                 message,
                 messageArg,
                 actions: actions),

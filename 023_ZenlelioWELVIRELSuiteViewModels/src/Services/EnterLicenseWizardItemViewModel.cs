@@ -12,7 +12,6 @@ using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
-using Zenlelio.WELVIREL.Suite.ComponentModel;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.UiContracts;
@@ -74,14 +73,14 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             _Parent = parameters.Item1;
 
             ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.GoToInstalllation);
-            ForwardHereButtonMode = EUIWizardButtonMode.Activated;
+            ForwardHereButtonMode = EUIWizardButtonMode.Primary;
             // Matches the unsubscribe in Dispose; without it the parent would keep this non-shared
             // instance alive through the handler.
             _Parent.PropertyChanged += OnParentPropertyChanged;
 
             // The online/offline switch is only offered in online mode; in offline mode the
             // secondary content is null.
-            SetSecondaryContent((_Parent.LicenseWizardMode == LicenseWizardMode.Online));
+            SetSecondaryContent((_Parent.LicenseWizardMode == LicenseWizardMode.OnlineActivation));
 
             IsInitialized = true;
             _Logger.LogTrace(@"ViewModel is initialized");
@@ -111,7 +110,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             if (e.PropertyName == nameof(ILicenseWizardEx.LicenseWizardMode))
             {
-                SetSecondaryContent((_Parent!.LicenseWizardMode == LicenseWizardMode.Online));
+                SetSecondaryContent((_Parent!.LicenseWizardMode == LicenseWizardMode.OnlineActivation));
                 OnPropertyChanged(nameof(IsOnline));
             }
         }
@@ -131,7 +130,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             ILicenseActivatableId? parentActivatableId = _Parent!.ActivatableIds.SingleOrDefault(activatableId => activatableId.Id == item.Id);
 
-            if (parentActivatableId is not null && parentActivatableId.ExtendedInfo?.Type != LicenseActivatableIdType.Product)
+            if (parentActivatableId is not null && parentActivatableId.ExtendedInfo?.Type != LicenseActivatableIdType.ProductId)
             {
                 _Logger.LogDebug(@"Deleted wibu or offline key");
                 _Parent.ActivatableIds.Remove(parentActivatableId);
@@ -140,7 +139,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             {
                 (ILicenseActivatableId id, ILicenseActivatableProduct? product) productPairToRemove
                     = parentActivatableId is null
-                    ? _Parent!.ActivatableIds.Where(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.Entitlement)
+                    ? _Parent!.ActivatableIds.Where(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.EntitlementId)
                     .Select(activatableId => (activatableId, activatableId.ExtendedInfo?.Products.SingleOrDefault(p => p.Id == item.Id)!))
                         .Where(pair => pair.Item2 is not null).Single()
                     : (parentActivatableId, parentActivatableId.ExtendedInfo!.Products[0]);
@@ -161,11 +160,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 if (productsToRemove.Count > 1)
                 {
                     IUIMessageBox controlledMessageBox = _DialogService.CreateUIMessageBox();
-                    controlledMessageBox.Icon = EUIMessageBoxIcon.Information;
+                    controlledMessageBox.Icon = EUIMessageBoxIcon.INFORMATION;
                     controlledMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementInstruction);
                     controlledMessageBox.Text = ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementText, productPairToRemove.product!.EntitlementId);
-                    controlledMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementYes), EUIMessageBoxButtonStandardAction.SetDialogResult));
-                    controlledMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementNo), EUIMessageBoxButtonStandardAction.Cancel));
+                    controlledMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementYes), EUIMessageBoxButtonStandardAction.DEFAULT));
+                    controlledMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO, ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementNo), EUIMessageBoxButtonStandardAction.CANCEL));
                     controlledMessageBox.Caption = string.Empty;
                     controlledMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementQuestion);
                     controlledMessageBox.IsDetailsExpanded = true;
@@ -185,7 +184,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                     }
 
                     controlledMessageBox.ShowDialog();
-                    if (controlledMessageBox.Result != EUIMessageBoxResult.Yes)
+                    if (controlledMessageBox.Result != EUIMessageBoxResult.YES)
                     {
                         productsToRemove = [productPairToRemove];
                         _Logger.LogDebug(@"Delete single product key not whole entitlement");
@@ -230,7 +229,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                         ? LocalizationKey.ActivateAndInstall
                         : LocalizationKey.GoToInstalllation);
                 },
-                MainThreadPriority.High);
+                MainThreadPriority.Render);
         }
 
         private bool CanAddActivationCode()
@@ -247,7 +246,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             AddingActivationCode = true;
             _AddActivationCodeCommand.RaiseCanExecuteChanged();
             // With ConfigureAwait(false), the code after this line may run off the UI thread.
-            ActivatableIdResponse response = await _LicenseService.ResolveActivatableIdAsync(ActivationCode.Trim(), _Parent!.LicenseWizardMode == LicenseWizardMode.Offline).ConfigureAwait(false);
+            ActivatableIdResponse response = await _LicenseService.ResolveActivatableIdAsync(ActivationCode.Trim(), _Parent!.LicenseWizardMode == LicenseWizardMode.OfflineActivationExport).ConfigureAwait(false);
 
             InvalidActivationCodeMessage = null;
             // Only the first invalid entry's message is shown. Valid entries in the same response
@@ -301,9 +300,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             {
                 // Re-entering a product or key that is already present changes nothing. Only
                 // offline mode reports it.
-                if (validId.ExtendedInfo?.Type != LicenseActivatableIdType.Entitlement)
+                if (validId.ExtendedInfo?.Type != LicenseActivatableIdType.EntitlementId)
                 {
-                    if (_Parent!.LicenseWizardMode == LicenseWizardMode.Offline)
+                    if (_Parent!.LicenseWizardMode == LicenseWizardMode.OfflineActivationExport)
                     {
                         InvalidActivationCodeMessage = new ResourcesLocalizationData(LocalizationKey.DuplicateOfflineKey);
                         _Logger.LogDebug(@"Duplicate offline key: {message}", InvalidActivationCodeMessage);
@@ -330,11 +329,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             {
                 // Product keys already entered for this entitlement are folded into it, keeping
                 // their Activate choice, and then dropped as separate ids.
-                if (validId.ExtendedInfo.Type == LicenseActivatableIdType.Entitlement)
+                if (validId.ExtendedInfo.Type == LicenseActivatableIdType.EntitlementId)
                 {
                     // ToList snapshots the matches so removing from ActivatableIds during the loop
                     // is allowed.
-                    foreach (ILicenseActivatableId productIdToActivate in _Parent!.ActivatableIds.Where(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.Product && activatableId.ExtendedInfo.Products.Count == 1 && activatableId.ExtendedInfo.Products[0].EntitlementId == validId.Id).ToList())
+                    foreach (ILicenseActivatableId productIdToActivate in _Parent!.ActivatableIds.Where(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.ProductId && activatableId.ExtendedInfo.Products.Count == 1 && activatableId.ExtendedInfo.Products[0].EntitlementId == validId.Id).ToList())
                     {
                         ILicenseActivatableProduct? productToDelete = productIdToActivate.ExtendedInfo!.Products[0];
                         validId.ExtendedInfo.Products.Single(product => product.Id == productToDelete.Id).Activate = productToDelete.Activate;
@@ -348,7 +347,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                     // A product entered by its own key is always marked for activation, including
                     // when folded into an existing entitlement.
                     validId.ExtendedInfo.Products[0].Activate = true;
-                    ILicenseActivatableId? sameEntitlementId = _Parent!.ActivatableIds.SingleOrDefault(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.Entitlement && activatableId.Id == validId.ExtendedInfo.Products[0].EntitlementId && activatableId.ExtendedInfo is not null);
+                    ILicenseActivatableId? sameEntitlementId = _Parent!.ActivatableIds.SingleOrDefault(activatableId => activatableId.ExtendedInfo?.Type == LicenseActivatableIdType.EntitlementId && activatableId.Id == validId.ExtendedInfo.Products[0].EntitlementId && activatableId.ExtendedInfo is not null);
                     if (sameEntitlementId is not null)
                     {
                         ILicenseActivatableProduct? product = sameEntitlementId.ExtendedInfo!.Products.SingleOrDefault(product => product.Id == validId.Id);
@@ -443,7 +442,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 }
                 // Any edit clears the pending flag, which re-enables the command for the new text.
                 AddingActivationCode = false;
-                _MainThreadService.InvokeAsync(_AddActivationCodeCommand.RaiseCanExecuteChanged, MainThreadPriority.High);
+                _MainThreadService.InvokeAsync(_AddActivationCodeCommand.RaiseCanExecuteChanged, MainThreadPriority.Render);
             }
         }
 
@@ -520,7 +519,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             get
             {
-                return _Parent!.LicenseWizardMode == LicenseWizardMode.Online;
+                return _Parent!.LicenseWizardMode == LicenseWizardMode.OnlineActivation;
             }
         }
     }

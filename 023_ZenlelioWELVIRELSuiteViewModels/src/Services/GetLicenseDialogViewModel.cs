@@ -69,7 +69,7 @@ internal class GetLicenseDialogViewModel : SuiteModalDialogViewModel<string>, IG
             .AddLazyParameter("about:blank") // Url
             .AddLazyParameter(false) // EnableScriptErrorsDialog
             .AddLazyParameter(true) // EnableCloseButton
-            .AddLazyParameter(WebBrowserDownloadLocation.Local) // DownloadLocation
+            .AddLazyParameter(WebBrowserDownloadLocation.SuiteTemp) // DownloadLocation
             .AddLazyParameter(false) // IsFallbackEnabled
             .AddLazyParameter(false) // IsPreFetcherEnabled
             .AddLazyParameter<IList<string>>(new List<string>()) // AdditionalSchemas

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Microsoft.Extensions.Logging;
 
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Extensions;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -168,7 +167,7 @@ internal class LicenseKeysDialogViewModel : SuiteModalDialogViewModel<bool>, ILi
     /// <summary>
     /// Gets the caption text for the license keys dialog.
     /// </summary>
-    public override string Caption => ResourcesLocalization.Key0318BCBDA5E7C5C5467DE3247E2717D9;
+    public override string Caption => Texts.Key0318BCBDA5E7C5C5467DE3247E2717D9;
 
     /// <inheritdoc/>
     public IEnumerable<ILicenseTicket> Licenses => _Licenses ?? [];
@@ -238,7 +237,7 @@ internal class LicenseKeysDialogViewModel : SuiteModalDialogViewModel<bool>, ILi
             // which are the field defaults.
             switch (_Ticket.TicketStatus)
             {
-                case CodeMeterTicketStatus.Valid:
+                case CodeMeterTicketStatus.Ok:
                     {
                         IsValid = true;
                         ErrorMessage = null;
@@ -246,8 +245,8 @@ internal class LicenseKeysDialogViewModel : SuiteModalDialogViewModel<bool>, ILi
                     }
 
                 case CodeMeterTicketStatus.OnlyExpired:
-                case CodeMeterTicketStatus.Expirerd:
-                case CodeMeterTicketStatus.NotFound:
+                case CodeMeterTicketStatus.Expired:
+                case CodeMeterTicketStatus.TicketNotExisting:
                 // All is treated as invalid and shares the NotFound message in
                 // GetTranslatedErrorInt.
                 case CodeMeterTicketStatus.All:
@@ -277,23 +276,23 @@ internal class LicenseKeysDialogViewModel : SuiteModalDialogViewModel<bool>, ILi
         {
             switch (_Ticket.TicketStatus)
             {
-                case CodeMeterTicketStatus.NotFound:
+                case CodeMeterTicketStatus.TicketNotExisting:
                 case CodeMeterTicketStatus.All:
                     {
-                        return ResourcesLocalization.Key4B4FBE6FD1362B919BD0A19E81ACE27E;
+                        return Texts.Key4B4FBE6FD1362B919BD0A19E81ACE27E;
                     }
 
                 case CodeMeterTicketStatus.OnlyExpired:
                     {
-                        return ResourcesLocalization.KeyA65927054CB4005CF9789151D5709E67;
+                        return Texts.KeyA65927054CB4005CF9789151D5709E67;
                     }
-                case CodeMeterTicketStatus.Expirerd:
+                case CodeMeterTicketStatus.Expired:
                     {
-                        return ResourcesLocalization.Key527ABFAB3D08573C70009151668F3FB0;
+                        return Texts.Key527ABFAB3D08573C70009151668F3FB0;
                     }
                 case CodeMeterTicketStatus.OnlyNotInstalled:
                     {
-                        return ResourcesLocalization.Key4E52E24735C4DEFB2540418CE4FC83C8;
+                        return Texts.Key4E52E24735C4DEFB2540418CE4FC83C8;
                     }
             }
 

@@ -5,7 +5,6 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
-using Zenlelio.WELVIREL.UI.Extensions.Windows;
 using Zenlelio.WELVIREL.UI.Windows.Extensions;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
@@ -65,13 +64,13 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
             : new ResourcesLocalizationData(LocalizationKey.String598);
         this.IsFinishForwardButtonVisible = true;
         IsOnline = isOnline;
-        if (mode == LicenseWizardMode.Online && !isOnline)
+        if (mode == LicenseWizardMode.OnlineActivation && !isOnline)
         {
-            mode = LicenseWizardMode.Offline;
+            mode = LicenseWizardMode.OfflineActivationExport;
         }
-        else if (mode == LicenseWizardMode.OnlineRevoke && !isOnline)
+        else if (mode == LicenseWizardMode.OnlineRevocation && !isOnline)
         {
-            mode = LicenseWizardMode.OfflineRevoke;
+            mode = LicenseWizardMode.OfflineRevocation;
         }
         this._ActivationId = activationId;
         this._EntitlementId = entitlementId;
@@ -93,9 +92,9 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
         }
         // Closing is blocked while a licence action runs; the message box only informs the user
         // and offers no way to close anyway.
-        if (ActionState == LicenseActionState.LicenseActionRunning)
+        if (ActionState == LicenseActionState.InProgress)
         {
-            _DialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.CloseLicenseWizardText), ResourcesLocalization.Localize(LocalizationKey.CloseLicenseWizardText), EUIMessageBoxButton.Okay, EUIMessageBoxIcon.Exclamation);
+            _DialogService.ShowUIMessageBox(ResourcesLocalization.Localize(LocalizationKey.CloseLicenseWizardText), ResourcesLocalization.Localize(LocalizationKey.CloseLicenseWizardText), EUIMessageBoxButton.OK, EUIMessageBoxIcon.WARNING);
             return false;
         }
         return base.OnClosing();
@@ -128,7 +127,7 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
 
                 }
 
-                return activatable.Technology == LicenseTechnology.Hasp ? [new Activatable(Guid.NewGuid(), activatable, activatable.Id, activatable.Id, null, this.LockCriteria)] : [new Activatable(Guid.NewGuid(), activatable, activatable.Id, activatable.Id, null, LicenseLockCriteria.None)];
+                return activatable.Technology == LicenseTechnology.Thales ? [new Activatable(Guid.NewGuid(), activatable, activatable.Id, activatable.Id, null, this.LockCriteria)] : [new Activatable(Guid.NewGuid(), activatable, activatable.Id, activatable.Id, null, LicenseLockCriteria.None)];
             })
             .ToList();
 
@@ -155,27 +154,27 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
         IReadOnlyList<UIWizardItemViewModel> items;
         switch (newWizardMode)
         {
-            case LicenseWizardMode.Online:
+            case LicenseWizardMode.OnlineActivation:
                 items = this._LicenseActivationWizardItemsProvider.ProvideOnlineActivationWizardItems(this).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.String514);
                 break;
-            case LicenseWizardMode.Offline:
+            case LicenseWizardMode.OfflineActivationExport:
                 items = this._LicenseActivationWizardItemsProvider.ProvideOfflineActivationExportWizardItems(this).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.String598);
                 break;
-            case LicenseWizardMode.ImportOnline:
+            case LicenseWizardMode.OfflineActivationImport:
                 items = this._LicenseActivationWizardItemsProvider.ProvideResponseFileImportWizardItems(this).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.ResponseFileImport);
                 break;
-            case LicenseWizardMode.OnlineRevoke:
+            case LicenseWizardMode.OnlineRevocation:
                 items = this._LicenseActivationWizardItemsProvider.ProvideOnlineRevocationWizardItems(this, this._ActivationId, this._EntitlementId).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.String704);
                 break;
-            case LicenseWizardMode.OfflineRevoke:
+            case LicenseWizardMode.OfflineRevocation:
                 items = this._LicenseActivationWizardItemsProvider.ProvideOfflineRevocationWizardItems(this, this._ActivationId).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.String839);
                 break;
-            case LicenseWizardMode.OnlineAutomatic:
+            case LicenseWizardMode.OnlineAutomaticActivation:
                 items = this._LicenseActivationWizardItemsProvider.ProvideOnlineAutomaticActivationWizardItems(this).ToArray();
                 this.Title = new ResourcesLocalizationData(LocalizationKey.String514);
                 // Throws if the wizard was constructed without automaticActivatableIds and this
@@ -212,7 +211,7 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
     {
         this._Logger.LogDebug("Resetting license wizard settings");
 
-        ActionState = LicenseActionState.Ready;
+        ActionState = LicenseActionState.NotStarted;
         Progress = 0;
         Log.Clear();
         ActivatableIds.Clear();
@@ -235,11 +234,11 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
     /// </summary>
     private ResourcesLocalizationData GetFinishButtonText()
     {
-        if (ActionState == LicenseActionState.LicenseActionComplete)
+        if (ActionState == LicenseActionState.Successful)
         {
             return new ResourcesLocalizationData(LocalizationKey.String491);
         }
-        if (_LicenseWizardMode is LicenseWizardMode.Offline or LicenseWizardMode.OfflineRevoke)
+        if (_LicenseWizardMode is LicenseWizardMode.OfflineActivationExport or LicenseWizardMode.OfflineRevocation)
         {
             return new ResourcesLocalizationData(LocalizationKey.String654);
         }
@@ -327,5 +326,5 @@ internal class LicenseWizardViewModel : UIWizardViewModel<UIWizardItemViewModel>
     /// Finishing is allowed only after an action has left Ready and is no longer running, which
     /// covers both complete and any other end state.
     /// </summary>
-    protected override Boolean GetCanFinish() => ActionState != LicenseActionState.Ready && ActionState != LicenseActionState.LicenseActionRunning;
+    protected override Boolean GetCanFinish() => ActionState != LicenseActionState.NotStarted && ActionState != LicenseActionState.InProgress;
 }

@@ -82,7 +82,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             // Edit mode needs the full stored association to find and preselect it; OpenFile mode
             // accepts these values as null.
-            if (_DialogMode == OpenProjectFileDialogMode.EditAssociation)
+            if (_DialogMode == OpenProjectFileDialogMode.Edit)
             {
                 ArgumentException.ThrowIfNullOrWhiteSpace(_AssociationSoftwareName);
                 ArgumentException.ThrowIfNullOrWhiteSpace(_AssociationMajorVersion);
@@ -127,11 +127,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             switch (dialogMode)
             {
-                case OpenProjectFileDialogMode.OpenFile:
+                case OpenProjectFileDialogMode.Open:
                     _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1082, CultureInfo.CurrentUICulture), _OpenCommand));
                     _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1084, CultureInfo.CurrentUICulture), _SaveAndOpenCommand, isDefault: true));
                     break;
-                case OpenProjectFileDialogMode.EditAssociation:
+                case OpenProjectFileDialogMode.Edit:
                     _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1127, CultureInfo.CurrentUICulture), _SaveCommand, isDefault: true));
                     break;
                 default:
@@ -145,7 +145,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             // OpenFile preselects the first entry; edit mode tries to restore the saved
             // association and shows the info panel when it is no longer found.
-            if (_DialogMode == OpenProjectFileDialogMode.OpenFile)
+            if (_DialogMode == OpenProjectFileDialogMode.Open)
             {
                 SelectFirstItem();
             }

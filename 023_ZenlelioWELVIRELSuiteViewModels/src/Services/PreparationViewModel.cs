@@ -1,9 +1,7 @@
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
-using Zenlelio.WELVIREL.UI.Extensions.Windows;
 using Zenlelio.WELVIREL.UI.Windows.Extensions;
-using Zenlelio.WELVIREL.UI.Interfaces;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
@@ -56,7 +54,7 @@ internal class PreparationViewModel : UIWizardItemViewModel, IPreparationWizardI
         if (IsInitialized) return;
 
         this.ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.String843);
-        this.ForwardHereButtonMode = EUIWizardButtonMode.SecondaryContent;
+        this.ForwardHereButtonMode = EUIWizardButtonMode.Default;
         // The secondary content receives the wizard, true and the wizard's online flag, in that
         // order.
         this.SecondaryContent = this._SimpleComponentModelService.GetContractedViewModelLazyInitialize<ISwitchOnlineOfflineActivationSecondaryContentUiContract>().AddLazyParameter(parameters.Item1).AddLazyParameter(true).AddLazyParameter(parameters.Item1.IsOnline).LazyInitialize();

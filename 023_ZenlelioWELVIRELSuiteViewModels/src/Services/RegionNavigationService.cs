@@ -82,7 +82,7 @@ internal class RegionNavigationService : IRegionNavigationServiceContract
                 // activated only after the list region has been activated.
                 var path = RegionConstants.CreateAvailableSoftwarePath(softwareName, softwareMajorVersion);
                 await this.ActivateAsync(path).ConfigureAwait(false);
-            }, MainThreadPriority.Low);
+            }, MainThreadPriority.Background);
         }).ConfigureAwait(false);
     }
 }

@@ -58,7 +58,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             // The STAGE environment gets the first address and every other environment the second,
             // so the mapping follows this comparison and not the address names.
-            ZenlelioPortalLicenseActivationUrl = commandLineOptionsService.Environment == ApplicationEnvironment.STAGE
+            ZenlelioPortalLicenseActivationUrl = commandLineOptionsService.Environment == ApplicationEnvironment.Staging
                 ? "https://offline-license.example/" :
                   "https://portal-stage.example/software-license/activation";
 

@@ -57,7 +57,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             Header = new ResourcesLocalizationData(LocalizationKey.SelectActivateTransferLocationViewModel_Header);
             ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.FinishText);
-            ForwardHereButtonMode = EUIWizardButtonMode.Forward;
+            ForwardHereButtonMode = EUIWizardButtonMode.Primary;
             IsBackwardHereButtonVisible = false;
 
             _Logger = new Microsoft.Extensions.Logging.Logger<SelectActivateTransferLocationViewModel>(loggerFactory);

@@ -218,7 +218,7 @@ internal class SelectLicenseToRevokeViewModel : UIWizardItemViewModel, ISelectLi
     /// Reads the parent on each call; OnParentPropertyChanged raises the change when the wizard
     /// mode switches.
     /// </summary>
-    public bool IsOnline => _Parent.LicenseWizardMode == LicenseWizardMode.Online;
+    public bool IsOnline => _Parent.LicenseWizardMode == LicenseWizardMode.OnlineActivation;
 
     /// <summary>
     /// Both lists are new instances built on each read, so bindings must not expect the same

@@ -48,7 +48,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.DeactivateButtonText);
             // The forward button uses the Active mode instead of Forward, and its text is the
             // deactivate label, since leaving this step starts the revocation.
-            ForwardHereButtonMode = EUIWizardButtonMode.Active;
+            ForwardHereButtonMode = EUIWizardButtonMode.Primary;
             IsBackwardHereButtonVisible = false;
 
             _Logger = new Microsoft.Extensions.Logging.Logger<SelectRevokeTransferLocationViewModel>(loggerFactory);

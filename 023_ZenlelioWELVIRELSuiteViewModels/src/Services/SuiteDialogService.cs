@@ -284,7 +284,7 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 			? throw new InvalidOperationException(nameof(DialogService))
 			: _SimpleComponentModelServiceEx.GetContractedViewModelLazyInitialize<IOpenProjectFileDialogUiContract>()
 											.AddLazyParameter(projectFilePath)
-											.AddLazyParameter(OpenProjectFileDialogMode.OpenProjectFile)
+											.AddLazyParameter(OpenProjectFileDialogMode.Open)
 											.AddLazyParameter(string.Empty)
 											.AddLazyParameter(string.Empty)
 											.AddLazyParameter(string.Empty)
@@ -311,7 +311,7 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 
 		return _SimpleComponentModelServiceEx.GetContractedViewModelLazyInitialize<IOpenProjectFileDialogUiContract>()
 										 .AddLazyParameter(projectFilePath)
-										 .AddLazyParameter(OpenProjectFileDialogMode.EditAssociation)
+										 .AddLazyParameter(OpenProjectFileDialogMode.Edit)
 										 .AddLazyParameter(softwareName)
 										 .AddLazyParameter(majorVersion)
 										 .AddLazyParameter(id)
@@ -495,7 +495,7 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 
 			_SplashScreen = _DialogService.CreateUISplashScreen();
 
-			_SplashScreen.Icon = SuiteIcons.Suite1;
+			_SplashScreen.Icon = SuiteIcons.SplashScreenIcon;
 			_SplashScreen.Header = header ?? applicationService.Name;
 			_SplashScreen.IsShowAnimation = true;
 			_SplashScreen.IsUserCanClose = false;
@@ -564,9 +564,9 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 
 			// A box still Empty never got a result; closing it with Escape ends it before the host
 			// window closes.
-			if (_MessageBox.Result is EUIMessageBoxResult.Empty)
+			if (_MessageBox.Result is EUIMessageBoxResult.NONE)
 			{
-				_MessageBox.Close(EUIMessageBoxResult.Escape);
+				_MessageBox.Close(EUIMessageBoxResult.CLOSE);
 			}
 			_MessageBox = null;
 

@@ -65,7 +65,7 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
         // lets the operation proceed at once.
         switch (validationResult.PrevalidationResult)
         {
-            case PrevalidationResult.SoftwareNeedsUpdateAndIsOnline:
+            case PrevalidationResult.ZqsUpdateRequiredAndAvailable:
                 // The installed version is taken from the first installed suite add-on entry and
                 // may be null, which is passed on to the dialog text.
                 var installedVersion = _SoftwareDataService.SoftwareList.ToArray().FirstOrDefault(s => s.IsInstalled && s.Type == SoftwareType.SuiteAddOn)?.Version;
@@ -75,7 +75,7 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
                 // can go on without updating.
                 dialogResult = GenerateUpdateRequestDialog(installedVersion, validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
                 break;
-            case PrevalidationResult.SoftwareNeedsUpdateAndIsOffline:
+            case PrevalidationResult.ZqsUpdateRequiredAndNotAvailable:
                 _Logger.LogInformation("ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
                 _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
                 dialogResult = GenerateOfflineUpdateRequestDialog(validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
@@ -86,7 +86,7 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
 
         // Any dialog result other than Cancel or Yes, such as Ignore, falls through and continues
         // the operation.
-        if (dialogResult == EUIMessageBoxResult.Cancel)
+        if (dialogResult == EUIMessageBoxResult.CANCEL)
         {
             if (uninstall)
             {
@@ -100,7 +100,7 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
             }
             return false;
         }
-        else if (dialogResult == EUIMessageBoxResult.Yes)
+        else if (dialogResult == EUIMessageBoxResult.YES)
         {
             _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
             _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
@@ -153,16 +153,16 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private EUIMessageBoxResult GenerateUpdateRequestDialog(Version? installedVersion, Version requiredVersion, bool extended, bool uninstall)
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.None;
+        dialog.Icon = EUIMessageBoxIcon.NONE;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateRequest);
         dialog.Text = ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUpgradeRequiredForUninstallDetails : LocalizationKey.SuiteUpgradeRequiredForInstallDetails, installedVersion, requiredVersion);
         dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateQuestion);
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButton), ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButtonMoreInformation), EUIMessageBoxButtonStandardAction.Default));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButton), ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButtonMoreInformation), EUIMessageBoxButtonStandardAction.DEFAULT));
         if (extended)
         {
-            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ignore, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
+            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.IGNORE, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
         }
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.Cancel));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.CANCEL));
         _ = dialog.ShowDialog();
         return dialog.Result;
     }
@@ -174,16 +174,16 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private EUIMessageBoxResult GenerateOfflineUpdateRequestDialog(Version minimalSuiteVersion, bool isMandatory, bool uninstall)
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.None;
+        dialog.Icon = EUIMessageBoxIcon.NONE;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateRequest);
         dialog.Text = ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUpdateNeededOfflineForUninstallDetails : LocalizationKey.SuiteUpdateNeededOfflineForInstallDetails, minimalSuiteVersion);
         if (isMandatory)
         {
             dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateNeededOfflineForInstallQuestion);
-            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ignore, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
+            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.IGNORE, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
         }
 
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.Cancel));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.CANCEL));
         dialog.Content = new SuiteUpdateNeededMessageBoxContentViewModel(new ResourcesLocalizationData(LocalizationKey.DownloadSuite),
                                                                          "https://downloads.example/suite-download",
                                                                          _DefaultApplicationLauncherService);
@@ -194,10 +194,10 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private void ShowUpdateNotPossibleError()
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.Warning;
+        dialog.Icon = EUIMessageBoxIcon.WARNING;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.UnableToDownloadSuiteUpdate);
         dialog.Text = ResourcesLocalization.Localize(LocalizationKey.UnableToDownloadSuiteUpdateDetails);
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, EUIMessageBoxButtonStandardAction.Default));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, EUIMessageBoxButtonStandardAction.DEFAULT));
         _ = dialog.ShowDialog();
     }
 

@@ -54,7 +54,7 @@ internal class SwitchOnlineOfflineActivationSecondaryContentViewModel : UIViewMo
     
     private void OnImportLicenseFile()
     {
-        this._LicenseWizard.SwitchWizardTo(LicenseWizardMode.LicenseFileImport);
+        this._LicenseWizard.SwitchWizardTo(LicenseWizardMode.OfflineActivationImport);
     }
 
     private void OnActivatableIdsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
@@ -83,7 +83,7 @@ internal class SwitchOnlineOfflineActivationSecondaryContentViewModel : UIViewMo
     {
         // Toggles to the opposite activation mode; the new IsOnline value arrives through the
         // LicenseWizardMode change, not here.
-        this._LicenseWizard.SwitchWizardTo(this.IsOnline ? LicenseWizardMode.OfflineActivation : LicenseWizardMode.OnlineActivation);
+        this._LicenseWizard.SwitchWizardTo(this.IsOnline ? LicenseWizardMode.OfflineActivationExport : LicenseWizardMode.OnlineActivation);
     }
 
     private void OnLicenseWizardPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -108,7 +108,7 @@ internal class SwitchOnlineOfflineActivationSecondaryContentViewModel : UIViewMo
         this.IsOnline = this._LicenseWizard.LicenseWizardMode switch
         {
             LicenseWizardMode.OnlineActivation => true,
-            LicenseWizardMode.OfflineActivation => false,
+            LicenseWizardMode.OfflineActivationExport => false,
             _ => this.IsOnline,
         };
     }
