@@ -44,7 +44,10 @@ public enum LicenseType
     Light,
     Undefined,
     Floating,
-    Rental
+    Rental,
+    SubscriptionTest,
+    SubscriptionPro,
+    SubscriptionProTest
 }
 
 /// <summary>

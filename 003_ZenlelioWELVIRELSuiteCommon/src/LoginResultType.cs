@@ -31,6 +31,10 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// </summary>
 		ValidationFailedSecurityTokenNotYetValid,
 		LoginPermissionDeniedTemporarilyException,
-		LoginNoNetworkManagementPermissionException
+		LoginNoNetworkManagementPermissionException,
+		/// <summary>
+		/// Indicates that no sign-in configuration is available from the API server
+		/// </summary>
+		ConfigError,
 	}
 }
