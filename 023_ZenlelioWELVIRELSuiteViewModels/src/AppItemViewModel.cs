@@ -137,7 +137,7 @@ internal class AppItemViewModel : AppItemViewModelBase, UiContracts.ISoftwareApp
     {
         switch (e.PropertyName)
         {
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_INVALIDATE_SOLUTION_AND_CONFIGURATIONS:
+            case nameof(Contracts.Services.ISoftwareApp.InvalidateSolutionsAndConfigurations):
                 {
                     // Only this case invalidates the cached solutions; the minimal-version case
                     // below just re-raises, and the solution lists are re-read from the current
@@ -147,33 +147,33 @@ internal class AppItemViewModel : AppItemViewModelBase, UiContracts.ISoftwareApp
                     OnPropertyChanged(nameof(SolutionIcons));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_MINIMAL_SOFTWARE_MAJOR_VERSION:
+            case nameof(Contracts.Services.ISoftwareApp.MinimalSoftwareMajorVersion):
                 {
                     OnPropertyChanged(nameof(SolutionNames));
                     OnPropertyChanged(nameof(SolutionIcons));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_DISPLAY_NAME:
+            case nameof(Contracts.Services.ISoftwareApp.DisplayName):
                 {
                     OnPropertyChanged(nameof(Name));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_DESCRIPTION:
+            case nameof(Contracts.Services.ISoftwareApp.Description):
                 {
                     OnPropertyChanged(nameof(Description));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_ALL_REQUIRED_LICENSES_AVAILABLE:
+            case nameof(Contracts.Services.ISoftwareApp.AllRequiredLicensesAvailable):
                 {
                     OnPropertyChanged(nameof(AllRequiredLicensesAvailable));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_VERSION:
+            case nameof(Contracts.Services.ISoftwareApp.Version):
                 {
                     OnPropertyChanged(nameof(Version));
                     break;
                 }
-            case Contracts.Services.ISoftwareApp.PROPERTY_NAME_MESSAGE:
+            case nameof(Contracts.Services.ISoftwareApp.Message):
                 {
                     OnPropertyChanged(nameof(AdditionalInformation));
                     break;
@@ -220,7 +220,7 @@ internal class AppItemViewModel : AppItemViewModelBase, UiContracts.ISoftwareApp
     {
         // Keeps documents of the current culture plus culture-neutral ones; a null Documents
         // collection yields an empty list, so HasDocuments is false rather than throwing.
-        _Documents ??= _App.Documents?.Where(d => d.Culture == _SettingsService.Culture || d.Culture == Common.Services.SuiteCulture.Neutral)?.ToList() ?? [];
+        _Documents ??= _App.Documents?.Where(d => d.Culture == _SettingsService.Culture || d.Culture == Common.Services.SuiteCulture.en)?.ToList() ?? [];
         return _Documents.Count > 0;
     }
 

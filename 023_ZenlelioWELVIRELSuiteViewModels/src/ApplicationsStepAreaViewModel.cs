@@ -69,8 +69,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			}
 
 			Region = new Region(RegionName,
-				createRegion: () => (Region)ancestorRegion,
-				getDescendants: () =>
+				ancestorProvider: () => (Region)ancestorRegion,
+				descendantsProvider: () =>
 				{
 					// Child regions are built lazily on the first descendant query, then the flag
 					// skips this work until InitItems resets it.
@@ -86,8 +86,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 					}
 					return Items.Select(item => (Region)item.Region).ToList();
 				},
-				isSelected: () => IsSelected,
-				setIsSelected: () =>
+				isActiveProvider: () => IsSelected,
+				activateHandlerAsync: () =>
 				{
 					_Logger.LogDebug("Activated region {region}. Setting IsSelected to true", RegionName);
 					IsSelected = true; // Will trigger the OnIsSelectedChanged

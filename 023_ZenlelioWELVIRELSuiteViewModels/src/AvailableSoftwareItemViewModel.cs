@@ -295,7 +295,7 @@ internal class AvailableSoftwareItemViewModel : HeaderedItemsViewModel
         {
             _ = this._SuiteDialogService.ShowUIMessageBox(
                     ResourcesLocalization.Localize(LocalizationKey.ReleaseNotesOpenError, this._SettingsService.CultureInfo),
-                    ResourcesLocalization.Localize(LocalizationKey.Attention, this._SettingsService.CultureInfo));
+                    ResourcesLocalization.Localize(LocalizationKey.Attention, this._SettingsService.CultureInfo), EUIMessageBoxButton.OK, EUIMessageBoxIcon.WARNING);
         }
     }
 

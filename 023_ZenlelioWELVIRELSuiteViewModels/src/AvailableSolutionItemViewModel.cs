@@ -174,14 +174,14 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 					break;
 				// A Name change re-raises Header and ToolTip together, since both texts come from
 				// the solution's naming.
-				case nameof(ISoftwareBase.Name):
+				case nameof(ISoftwareItemName.Name):
 					OnPropertyChanged(nameof(Header));
 					OnPropertyChanged(nameof(ToolTip));
 					break;
-				case nameof(ISoftwareBase.OneLineDisplayName):
+				case nameof(ISoftwareItemName.OneLineDisplayName):
 					OnPropertyChanged(nameof(Header));
 					break;
-				case nameof(ISoftwareBase.DisplayName):
+				case nameof(ISoftwareItemName.DisplayName):
 					OnPropertyChanged(nameof(ToolTip));
 					break;
 				case nameof(ISolution.Icon):
@@ -268,11 +268,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			// with no effect.
 			switch (e.PropertyName)
 			{
-				case nameof(ISoftwareInstallationContract.State):
-				case nameof(ISoftwareInstallationContract.InstalledMajorVersion):
+				case nameof(ISoftwareInstallation.State):
+				case nameof(ISoftwareInstallation.InstalledMajorVersion):
 					OnPropertyChanged(nameof(IsUpdating));
 					break;
-				case nameof(ISoftwareInstallationContract.StateProgress):
+				case nameof(ISoftwareInstallation.StateProgress):
 					OnPropertyChanged(nameof(UpdateProgress));
 					break;
 			}
@@ -288,7 +288,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 				if (_SoftwareInstallationService.ActiveInstallation?.SoftwareName == _Software.Name
 					&& _SoftwareInstallationService.ActiveInstallation?.InstalledMajorVersion == _Software.MajorVersion)
 				{
-					_ActiveInstallationListener.Register(new[] { _SoftwareInstallationService.ActiveInstallation }, nameof(ISoftwareInstallationContract.State), nameof(ISoftwareInstallationContract.OverallProgress), nameof(ISoftwareInstallationContract.StateProgress));
+					_ActiveInstallationListener.Register(new[] { _SoftwareInstallationService.ActiveInstallation }, nameof(ISoftwareInstallation.State), nameof(ISoftwareInstallation.OverallProgress), nameof(ISoftwareInstallation.StateProgress));
 				}
 				else
 				{

@@ -92,8 +92,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
       {
          var documents = _App.Documents;
          var currentCulture = _SettingsService.Culture;
-         var sharedDocuments = documents.Where(d => d.Culture == SuiteCulture.English);
-         if (currentCulture != SuiteCulture.English)
+         var sharedDocuments = documents.Where(d => d.Culture == SuiteCulture.en);
+         if (currentCulture != SuiteCulture.en)
          {
             sharedDocuments = documents.Where(d => d.Culture == currentCulture).Concat(sharedDocuments);
          }
@@ -137,32 +137,32 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             case nameof(ISolution.DisplayName):
                Header = GetDisplayName();
                break;
-            case nameof(ISolution.Author):
+            case nameof(ISoftwareApp.Author):
                OnPropertyChanged(nameof(Author));
                break;
-            case nameof(ISolution.Version):
+            case nameof(ISoftwareApp.Version):
                OnPropertyChanged(nameof(Version));
                break;
-            case nameof(ISolution.Description):
+            case nameof(ISoftwareApp.Description):
                OnPropertyChanged(nameof(Description));
                break;
-            case nameof(ISolution.Message):
+            case nameof(ISoftwareApp.Message):
                OnPropertyChanged(nameof(AdditionalInformation));
                break;
-            case nameof(ISolution.Documents):
+            case nameof(ISoftwareApp.Documents):
                OnPropertyChanged(nameof(Documents));
                break;
             // Clearing _Solutions forces the solution list to be computed again before
             // SolutionNames is re-read. A change of the minimal major version only re-raises the
             // names without clearing it.
-            case nameof(ISolution.InvalidateSolutionsAndConfigurations):
+            case nameof(ISoftwareApp.InvalidateSolutionsAndConfigurations):
                _Solutions = null;
                OnPropertyChanged(nameof(SolutionNames));
                break;
-            case nameof(ISolution.MinimalSoftwareMajorVersion):
+            case nameof(ISoftwareApp.MinimalSoftwareMajorVersion):
                OnPropertyChanged(nameof(SolutionNames));
                break;
-            case nameof(ISolution.RequiredAppLicenses):
+            case nameof(ISoftwareApp.RequiredAppLicenses):
                OnPropertyChanged(nameof(RequiredAppLicenses));
                break;
          }

@@ -409,7 +409,7 @@ internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiCont
                 string.Equals(_SoftwareInstallationService.ActiveInstallation.SoftwareName, _Driver!.Name, StringComparison.InvariantCulture) &&
                 string.Equals(_SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion, _Driver.MajorVersion, StringComparison.InvariantCulture))
             {
-                _SoftwareInstallationListener.Register(_SoftwareInstallationService.ActiveInstallation, nameof(ISoftwareInstallationContract.State));
+                _SoftwareInstallationListener.Register(_SoftwareInstallationService.ActiveInstallation, nameof(ISoftwareInstallation.State));
             }
             else
             {

@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
@@ -54,7 +55,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			_OpenExternalCommand = new DelegateCommand(ExecuteOpenExternal, CanExecuteOpenExternal);
 
 			Command = _OpenExternalCommand;
-			ToolBarItems = [new ExternalLinkToolbarItemViewModel(_MainThreadService, _OpenExternalCommand, authenticate: true)];
+			ToolBarItems = [new ExternalLinkToolbarItemViewModel(_MainThreadService, _OpenExternalCommand, isPrimary: true)];
 		}
 
 		/// <summary>

@@ -24,7 +24,7 @@ internal abstract class HeaderedItemsViewModel<TItem> : HeaderedViewModel, IHead
     /// </summary>
     protected abstract IReadOnlyList<TItem> InitItems();
 
-    protected HeaderedItemsViewModel(object header, Enum icon = null, string toolTip = null)
+    protected HeaderedItemsViewModel(object header = null, Enum icon = null, string toolTip = null)
         : base(header, icon, toolTip)
     {
 

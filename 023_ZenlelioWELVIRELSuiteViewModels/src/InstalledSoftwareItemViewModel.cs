@@ -196,7 +196,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         // Dots are replaced so the major version can serve as a region name, e.g. "2.1" becomes
         // "2_1".
         RegionName = _Software.MajorVersion.Replace('.', '_');
-        _SoftwareListener.Register(_Software);
+        _SoftwareListener.Register(_Software, string.Empty);
         _SolutionListListener.Register(_Software.Solutions);
         _SoftwareLicenseCollectionListener.Register(_Software.AvailableLicenses);
         _LicenseRefreshingEventListener.Register(_LicenseService, nameof(ILicenseServiceContract.IsRefreshing));

@@ -108,7 +108,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             _DataServiceEventListener.Register(_SoftwareDataService, nameof(ISoftwareDataServiceContract.IsRefreshing));
             _LicenseServiceEventListener.Register(_LicenseService, nameof(ILicenseServiceContract.IsRefreshing));
             _LoginServiceEventListener.Register(_LoginService, nameof(ILoginServiceContract.User));
-            _SolutionListener.Register(_Solution);
+            _SolutionListener.Register(_Solution, string.Empty);
 
             IsInitialized = true;
             _Logger.LogTrace("ViewModel is lazy initialized, type: {type}", GetType().Name);

@@ -197,9 +197,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         private async void RefreshLicensesAsync()
         {
             using var _ = _Logger.LogInformationStopwatch("license update");
-            // cached: false forces a real query instead of reusing the last result. Nothing after
+            // forceRefresh: true forces a real query instead of reusing the last result. Nothing after
             // the await touches the UI, so resuming off the UI thread is harmless here.
-            await _LicenseService.RefreshAsync(cached: false).ConfigureAwait(continueOnCapturedContext: false);
+            await _LicenseService.RefreshAsync(forceRefresh: true).ConfigureAwait(continueOnCapturedContext: false);
         }
 
         private bool CanRefreshLicenses()
@@ -265,7 +265,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 {
                     new(_SettingsService)
                     {
-                        LocalizableHeader = new ResourcesLocalizationData(ResourcesStaticLocalization.LicenseOverviewMenu_OpenLicenceKeys),
+                        LocalizableHeader = new ResourcesLocalizationData(LocalizationKey.LicenseOverviewMenu_OpenLicenceKeys),
                         Command = _ShowActivatedKeysCommand,
                     }
                 },
@@ -487,7 +487,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     // ".../u?e={entitlementID}" with id "A1" becomes ".../u?e=A1".
                     _UpdateLicenseUrl = string.IsNullOrWhiteSpace(licenseUpdateUrlTemplate) ? null : licenseUpdateUrlTemplate.Trim().Replace("{entitlementID}", _Product.EntitlementId, StringComparison.InvariantCulture);
                     _UpdateLicenseCommand = new DelegateCommand(OnUpdateLicense, CanUpdateLicense);
-                    UpdateLicenseDescription = new ResourcesLocalizationData(_Product.Technology == LicenseTechnology.Wibu ? ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicenseWibu : ResourcesStaticLocalization.LicenseOverviewDetails_DescriptionLicensePortal);
+                    UpdateLicenseDescription = new ResourcesLocalizationData(_Product.Technology == LicenseTechnology.Wibu ? LocalizationKey.LicenseOverviewDetails_DescriptionLicenseWibu : LocalizationKey.LicenseOverviewDetails_DescriptionLicensePortal);
                 }
 
                 IsInitialized = true;
@@ -589,7 +589,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     var response = await _LicenseService.ExportActivatedInformationAsync(this).ConfigureAwait(false);
                     if (response.ErrorMessage is not null)
                     {
-                        _DialogService.ShowUIMessageBox(LocalizationKey.Error.Localize(), response.ErrorMessage.GetLocalizedAndFormatted());
+                        _DialogService.ShowUIMessageBox(LocalizationKey.Error.Localize(), response.ErrorMessage.GetLocalizedAndFormatted(), EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
                     }
                 }
             }
@@ -612,11 +612,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     // instead of a success notice.
                     if (support != null)
                     {
-                        _NotificationService.AddNotification(new NotificationData(NotificationType.Success, new ResourcesSerializableLocalizationData(ResourcesStaticLocalization.GenareteReport_NotificationTitle)));
+                        _NotificationService.AddNotification(new NotificationData(NotificationType.Success, new ResourcesSerializableLocalizationData(LocalizationKey.GenareteReport_NotificationTitle), null));
                     }
                     else
                     {
-                        _NotificationService.AddNotification(new NotificationData(NotificationType.Warning, new ResourcesSerializableLocalizationData(ResourcesStaticLocalization.GenareteReport_NotificationTitleNoFile)));
+                        _NotificationService.AddNotification(new NotificationData(NotificationType.Warning, new ResourcesSerializableLocalizationData(LocalizationKey.GenareteReport_NotificationTitleNoFile), null));
                     }
                 }
             }
@@ -720,11 +720,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             private ILocalizationData GetExpirationContent()
             {
                 if (_ExpirationDate == null || _ExpirationDate == DateTime.MinValue)
-                    return new StringLocalizationData(value: string.Empty);
+                    return new StringLocalizationData(text: string.Empty);
                 if (_ExpirationDate == DateTime.MaxValue)
-                    return new ResourcesLocalizationData(ResourcesStaticLocalization.LicenseOverview_Unlimited);
+                    return new ResourcesLocalizationData(LocalizationKey.LicenseOverview_Unlimited);
                 if (_ExpirationDate < DateTime.Now)
-                    return new ResourcesLocalizationData(ResourcesStaticLocalization.LicenseOverview_Expired);
+                    return new ResourcesLocalizationData(LocalizationKey.LicenseOverview_Expired);
                 return new StringLocalizationData(_ExpirationDate.Value.ToShortDateString());
             }
 

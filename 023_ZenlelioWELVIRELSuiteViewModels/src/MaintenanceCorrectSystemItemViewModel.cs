@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     resultMessage = new StringSerializableLocalizationData(result.ErrorMessage);
                 }
 
-                _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Error, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.Maintenance, reason: NotificationReason.CorrectSystemFailed), openCenter: true);
+                _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Error, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.Maintenance, reason: NotificationReason.CorrectSystemFailed), removeNotificationToastItemAutomatically: true);
             }
 
             // The status is refreshed after both success and failure, before the command is

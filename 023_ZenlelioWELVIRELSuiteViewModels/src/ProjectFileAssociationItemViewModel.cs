@@ -58,7 +58,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                                                    [Import] IUIWeakEventListenerService weakEventListenerService,
                                                    [Import] INotificationServiceContract notificationService,
                                                    [Import] Microsoft.Extensions.Logging.ILoggerFactory loggerFactory)
-            : base(settingsService: null, resourceManagerProvider: null, mainThreadService: null)
+            : base(header: null, icon: null, toolTip: null)
         {
             _SettingsService = settingsService;
             _MainThreadService = mainThreadService;
@@ -256,7 +256,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             // One-shot timer that clears the flag after the blocking time and disposes itself from
             // its own callback.
-            Timer isStartingTimer = new Timer(ApplicationStartupBlockingTime) { AutoReset = false };
+            System.Timers.Timer isStartingTimer = new System.Timers.Timer(ApplicationStartupBlockingTime) { AutoReset = false };
             isStartingTimer.Elapsed += delegate
                                        {
                                            isStartingTimer.Dispose();
@@ -275,7 +275,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             {
                 // Forces an online refresh first so the edit dialog works on current software
                 // data.
-                await _SoftwareDataService.RefreshAsync(forceOnline: true);
+                await _SoftwareDataService.RefreshAsync(forceRefresh: true);
                 // A false result is treated as the user cancelling, not as an error.
                 if (!_Association.Edit())
                 {

@@ -1,3 +1,4 @@
+using System.IO;
 using System.ComponentModel;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;

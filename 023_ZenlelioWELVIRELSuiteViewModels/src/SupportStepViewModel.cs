@@ -133,13 +133,13 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 {
                     _NotificationService.AddNotification(new NotificationData(
                                                           NotificationType.Success,
-                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_MESSAGE)), true);
+                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_MESSAGE), null), true);
                 }
                 else
                 {
                     _NotificationService.AddNotification(new NotificationData(
                                                           NotificationType.Error,
-                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_FAILED_MESSAGE)), true);
+                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_FAILED_MESSAGE), null), true);
                 }
             }
         }

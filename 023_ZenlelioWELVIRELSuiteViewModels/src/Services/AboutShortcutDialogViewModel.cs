@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // though the command also calls Close.
             Buttons =
             [
-                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_CANCEL, CultureInfo.CurrentCulture), _ => Close(), createAutomaticCloseHandler: true)
+                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_CANCEL, CultureInfo.CurrentCulture), _ => Close())
             ];
         }
 

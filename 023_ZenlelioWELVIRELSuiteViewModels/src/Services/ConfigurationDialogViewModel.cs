@@ -186,7 +186,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			// The old selection is captured before assignment so its PropertyChanged handler can
 			// be detached in OnSelectedSolutionChanged.
 			ConfigurationSolutionViewModel selectedSolution = _SelectedSolution;
-			if (SetValidatedProperty(ref _SelectedSolution, (ConfigurationSolutionViewModel)value, validate: true))
+			if (SetValidatedProperty(ref _SelectedSolution, (ConfigurationSolutionViewModel)value, setInvalidValue: true))
 			{
 				OnSelectedSolutionChanged(selectedSolution);
 			}
@@ -222,7 +222,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		set
 		{
-			SetValidatedProperty(ref _ConfigurationName, value, validate: true);
+			SetValidatedProperty(ref _ConfigurationName, value, setInvalidValue: true);
 			_SaveCommand.RaiseCanExecuteChanged();
 		}
 	}
@@ -255,13 +255,13 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}, (IDialogButtonViewModel _) => IsEnabled);
 		Buttons = new List<IUIDialogButton>
 		{
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo, Array.Empty<object>()), _SaveCommand, isDefault: false, isPrimary: true),
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo, Array.Empty<object>()), _CancelCommand, isDefault: true)
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo, Array.Empty<object>()), _SaveCommand, isCancel: false, isDefault: false),
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo, Array.Empty<object>()), _CancelCommand, isCancel: false, isDefault: true)
 		};
 		_RefreshCommand = new DelegateCommand(OnRefreshAsync, CanRefresh);
 		ToolBarItems = new List<IUIToolBarItem>
 		{
-			new RefreshToolbarItemViewModel(_MainThreadService, _RefreshCommand, LocalizationKey.IDS_APPLY, validationRequired: true)
+			new RefreshToolbarItemViewModel(_MainThreadService, _RefreshCommand, LocalizationKey.IDS_APPLY, isPrimary: true)
 		};
 		AddValidationRules("ConfigurationName", new StringNotEmptyRule());
 		AddValidationRules("SelectedSolution", new NotNullRule());

@@ -103,7 +103,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             OpenAboutShortcutDialog = new DelegateCommand(OnOpenShortcutInformationDialog);
             Buttons =
             [
-                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_OK, _SettingsService.CultureInfo), new RelayCommand<IDialogButtonViewModel>(OnCreateShortcut, CanCreateShortcut), createAutomaticCloseHandler: true)
+                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_OK, _SettingsService.CultureInfo), new RelayCommand<IDialogButtonViewModel>(OnCreateShortcut, CanCreateShortcut))
             ];
              _ToolBarItems = [
                 new UIToolBarButtonItemViewModel {

@@ -65,7 +65,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // Only changes to IsRefreshing on the license service reach
             // OnIsRefreshingPropertyChanged.
             _LicenseServiceListener.Register(_LicenseService, nameof(ILicenseServiceContract.IsRefreshing));
-            _ConfigurationListener.Register(Configuration);
+            _ConfigurationListener.Register(Configuration, string.Empty);
             // Set before loading starts so a second LazyInitialize call during the load does
             // nothing.
             IsInitialized = true;

@@ -73,7 +73,7 @@ internal sealed class DialogSolutionItemViewModel : HeaderedViewModel, IDialogSo
         _Parent = parameters.Parent;
         Icon = _Solution.Icon;
 
-        _SolutionListener.Register(_Solution);
+        _SolutionListener.Register(_Solution, string.Empty);
         _LicenseServiceListener.Register(_LicenseService, nameof(ILicenseServiceContract.IsRefreshing));
 
         IsInitialized = true;

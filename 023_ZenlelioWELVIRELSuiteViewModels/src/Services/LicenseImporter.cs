@@ -1,6 +1,8 @@
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 
 using System.Collections.Generic;
+using System.IO;
+using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 internal class LicenseImporter : ILicenseManipulator
@@ -26,7 +28,7 @@ internal class LicenseImporter : ILicenseManipulator
             // Only the file name is shown, so two files with the same name in different folders
             // look the same and are told apart only by their Guid.
             var filename = Path.GetFileName(stub.Item2);
-            result.Add(new Activatable(stub.Item1, null, stub.Item2, filename));
+            result.Add(new Activatable(stub.Item1, null, stub.Item2, filename, null, LicenseLockCriteria.None));
         }
 
         return result;

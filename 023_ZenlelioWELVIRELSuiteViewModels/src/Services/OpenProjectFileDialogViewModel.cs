@@ -123,16 +123,16 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // before any other state is built.
             _Buttons.Clear();
 
-            _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1083, CultureInfo.CurrentUICulture), _CancelCommand, isCancel: true));
+            _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1083, CultureInfo.CurrentUICulture), _CancelCommand, isCancel: true, isDefault: false));
 
             switch (dialogMode)
             {
                 case OpenProjectFileDialogMode.Open:
                     _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1082, CultureInfo.CurrentUICulture), _OpenCommand));
-                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1084, CultureInfo.CurrentUICulture), _SaveAndOpenCommand, isDefault: true));
+                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1084, CultureInfo.CurrentUICulture), _SaveAndOpenCommand, isCancel: false, isDefault: true));
                     break;
                 case OpenProjectFileDialogMode.Edit:
-                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1127, CultureInfo.CurrentUICulture), _SaveCommand, isDefault: true));
+                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1127, CultureInfo.CurrentUICulture), _SaveCommand, isCancel: false, isDefault: true));
                     break;
                 default:
                     throw new NotSupportedException();
