@@ -16,12 +16,12 @@ public enum PrevalidationResult
     ZqsUpdateRequiredAndNotAvailable,
 
     /// <summary>
-    /// Names the software model uses: Valid is the success, Incompatible means an older suite
-    /// version would fit, Invalid that none does.
+    /// Names the software model uses: Valid is the success, Incompatible means a suite update that
+    /// fits is available, Invalid that none is.
     /// </summary>
     Valid = Succeeded,
-    Incompatible,
-    Invalid
+    Incompatible = ZqsUpdateRequiredAndAvailable,
+    Invalid = ZqsUpdateRequiredAndNotAvailable
 }
 
 /// <summary>

@@ -489,7 +489,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
 
     private void OnAddNewConfiguration()
     {
-        IConfigurationCreateDialogContract configurationDialog = _SuiteDialogService.CreateConfigurationDialog(
+        IConfigurationDialog configurationDialog = _SuiteDialogService.CreateConfigurationDialog(
             ConfigurationDialogMode.New,
             _Software.Name,
             _Software.MajorVersion,

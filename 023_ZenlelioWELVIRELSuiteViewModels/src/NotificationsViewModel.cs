@@ -224,7 +224,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
         {
             // Only the resource keys are logged, with "no_key" when the text is not key-based, to
             // identify the notification without its localized text.
-            _Logger.LogDebug("Can not select notification in notification center: {captionKey} {instructionKey}", (viewModel.Notification.Caption as ResourcesSerializableLocalizationData)?.TextFormatKey ?? "no_key", (viewModel.Notification.Instruction as ResourcesSerializableLocalizationData)?.TextFormatKey ?? "no_key");
+            _Logger.LogDebug("Can not select notification in notification center: {captionKey} {instructionKey}", (viewModel.Notification.Caption as ResourcesSerializableLocalizationData)?.TextFormatKey.ToString() ?? "no_key", (viewModel.Notification.Instruction as ResourcesSerializableLocalizationData)?.TextFormatKey.ToString() ?? "no_key");
         }
     }
 

@@ -546,7 +546,7 @@ internal class WebBrowserViewModel(
         {
             _Logger.LogDebug("Check access for download directory");
             // Checks if the path exists and if the user has the authorization to save the content here.
-            DirectoryHelpers.CheckDirectoryAccess(path, FileSystemRights.Modify, ref iLevelOfAccess);
+            DirectoryHelpers.CheckDirectoryAccess(path, FileSystemRights.Modify, out iLevelOfAccess);
         }
         catch (Exception exc)
         {

@@ -8,6 +8,7 @@ using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.Suite.ViewModels.Helpers;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;

@@ -63,22 +63,22 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
         EUIMessageBoxResult dialogResult;
         // Only the two "needs update" results lead to a dialog; every other prevalidation result
         // lets the operation proceed at once.
-        switch (validationResult.PrevalidationResult)
+        switch (validationResult.prevalidationResult)
         {
             case PrevalidationResult.ZqsUpdateRequiredAndAvailable:
                 // The installed version is taken from the first installed suite add-on entry and
                 // may be null, which is passed on to the dialog text.
                 var installedVersion = _SoftwareDataService.SoftwareList.ToArray().FirstOrDefault(s => s.IsInstalled && s.Type == SoftwareType.SuiteAddOn)?.Version;
-                _Logger.LogInformation("ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.RequiredVersion);
-                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.RequiredVersion);
+                _Logger.LogInformation("ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.suiteVersion);
+                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.suiteVersion);
                 // The Ignore button is offered only when the result is not updatable, so the user
                 // can go on without updating.
-                dialogResult = GenerateUpdateRequestDialog(installedVersion, validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
+                dialogResult = GenerateUpdateRequestDialog(installedVersion, validationResult.suiteVersion, !validationResult.force, uninstall);
                 break;
             case PrevalidationResult.ZqsUpdateRequiredAndNotAvailable:
-                _Logger.LogInformation("ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
-                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
-                dialogResult = GenerateOfflineUpdateRequestDialog(validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
+                _Logger.LogInformation("ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.suiteVersion);
+                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.suiteVersion);
+                dialogResult = GenerateOfflineUpdateRequestDialog(validationResult.suiteVersion, !validationResult.force, uninstall);
                 break;
             default:
                 return true;
@@ -102,12 +102,12 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
         }
         else if (dialogResult == EUIMessageBoxResult.YES)
         {
-            _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
-            _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
+            _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
+            _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
             // Candidates must equal the minimum required version exactly, so MaxBy only picks
             // among equal versions; if none matches the result is null despite the null-forgiving
             // operator.
-            var softwareToUpdate = _SoftwareDataService.SoftwareList.ToArray().Where(s => s.Type == SoftwareType.SuiteAddOn && s.Version == validationResult.MinimumSuiteRequired).MaxBy(s => s.Version);
+            var softwareToUpdate = _SoftwareDataService.SoftwareList.ToArray().Where(s => s.Type == SoftwareType.SuiteAddOn && s.Version == validationResult.newSoftwareVersion).MaxBy(s => s.Version);
             await UpdateSuite(softwareToUpdate!).ConfigureAwait(false);
             // Returns false after starting the update so the original install or uninstall does
             // not run alongside it.
