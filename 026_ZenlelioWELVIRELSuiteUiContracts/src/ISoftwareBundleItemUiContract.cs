@@ -3,7 +3,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     /// <summary>
     /// Contract between a view and its view model.
     /// </summary>
-    public interface ISoftwareBundleItemUiContract : IHeaderedItems
+    public interface ISoftwareBundleItemUiContract : IHeaderedItems, IRegionLifecycleManagement
     {
         ISoftwareItemUiContract SelectedItem { get; set; }
 

@@ -589,9 +589,9 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		if (oldSelectedConfigurationSolutionUiContract != null)
 		{
-			oldSelectedConfigurationSolutionUiContract.PropertyChanged -= OnSolutionConfigurationPropertyChanged;
+			((INotifyPropertyChanged)oldSelectedConfigurationSolutionUiContract).PropertyChanged -= OnSolutionConfigurationPropertyChanged;
 		}
-		configurationSolutionUiContract.PropertyChanged += OnSolutionConfigurationPropertyChanged;
+		((INotifyPropertyChanged)configurationSolutionUiContract).PropertyChanged += OnSolutionConfigurationPropertyChanged;
 		foreach (IConfigurationLicenseUiContract availableLicense in LicenseSelection.AvailableLicenses)
 		{
 			availableLicense.PropertyChanged -= OnLicensePropertyChanged;

@@ -113,7 +113,7 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
     // instance.
     foreach(var license in _AvailableLicenses)
     {
-      license.PropertyChanged -= OnLicensePropertyChanged;
+      ((INotifyPropertyChanged)license).PropertyChanged -= OnLicensePropertyChanged;
       license.IsSelected = false;
     }
     // Raised now because the old licenses were cleared while still exposed.
@@ -150,7 +150,7 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
 
     // Rebuilt from scratch, so missing saved licenses must be appended again and sections
     // regenerated afterwards.
-    _AvailableLicenses = [.. licensesList.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, solutionConfiguration.Solution.Software, isAvailableInEnvironment: true))];
+    _AvailableLicenses = [.. licensesList.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, solutionConfiguration.Solution.Software, isLicensed: true))];
 
     // Must follow the assignment above, since it skips any saved license already present in
     // _AvailableLicenses.
@@ -174,18 +174,18 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
     {
       case SolutionConfigurationTemplateLicenseVisibility.ConfiguredLicenses:
         // Lists every available license of the software.
-        _AvailableLicenses = [.. _Solution.Software.AvailableLicenses.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isAvailableInEnvironment: true))];
+        _AvailableLicenses = [.. _Solution.Software.AvailableLicenses.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isLicensed: true))];
         break;
 
       case SolutionConfigurationTemplateLicenseVisibility.ConditionalExpertMode:
         var licensesList = GetConditionalExpertLicenseList(isInExpertMode);
         
-        _AvailableLicenses = [.. licensesList.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isAvailableInEnvironment: true))];
+        _AvailableLicenses = [.. licensesList.Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isLicensed: true))];
         break;
 
       case SolutionConfigurationTemplateLicenseVisibility.ConfiguredAndInstalled:
         // Lists only installed licenses that also appear in the template, matched by exact name.
-        _AvailableLicenses = [.. _Solution.Software.AvailableLicenses.Where(license => _Solution.ConfigurationTemplate.Licenses.Any(templateLicense => templateLicense.License.Name == license.Name)).Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isAvailableInEnvironment: true))];
+        _AvailableLicenses = [.. _Solution.Software.AvailableLicenses.Where(license => _Solution.ConfigurationTemplate.Licenses.Any(templateLicense => templateLicense.License.Name == license.Name)).Select(license => new ConfigurationLicenseUiContractViewModel(license, _SettingsService, _Solution.Software, isLicensed: true))];
         break;
 
       default:
@@ -218,7 +218,7 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
         // A saved name unknown to the software is dropped silently.
         if (missingLicense is not null)
         {
-          _AvailableLicenses.Add(new ConfigurationLicenseUiContractViewModel(missingLicense, _SettingsService, _Solution.Software, isAvailableInEnvironment: false));
+          _AvailableLicenses.Add(new ConfigurationLicenseUiContractViewModel(missingLicense, _SettingsService, _Solution.Software, isLicensed: false));
         }
       }
     }
@@ -261,7 +261,7 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
       configurationLicense.IsExpertLicense = templateLicenses is not null && templateLicenses.All(lic => lic.Name != configurationLicense.Name);
       // Handlers are attached on every call; OnSelectedSolutionChanged detaches them from the old
       // list before the rebuild.
-      configurationLicense.PropertyChanged += OnLicensePropertyChanged;
+      ((INotifyPropertyChanged)configurationLicense).PropertyChanged += OnLicensePropertyChanged;
     }
   }
 

@@ -259,7 +259,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             // Disables OK while any validation error exists, so creation only runs with a name
             // that passed validation.
-            return HasErrors == false;
+            return ((System.ComponentModel.INotifyDataErrorInfo)this).HasErrors == false;
         }
 
         private void OnCreateShortcut(IDialogButtonViewModel viewModel)
@@ -306,7 +306,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 message,
                 messageArg,
                 actions: actions),
-            isRead: false);
+            removeNotificationToastItemAutomatically: false);
         }
 
         /// <summary>
