@@ -44,6 +44,7 @@ public enum LicenseType
     Light,
     Undefined,
     Floating,
+    Rental,
     SubscriptionTest,
     SubscriptionPro,
     SubscriptionProTest
@@ -87,7 +88,8 @@ public enum LicenseJobState
     /// <summary>
     /// Information on the running job.
     /// </summary>
-    Information
+    Information,
+    Cancelled
 }
 
 /// <summary>

@@ -48,6 +48,9 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		ActivateTimeLockCycle = 36,
 		ActivateLockCycle = 37,
 		ActivatedTimeLockCycle = 38,
-		ActivatedLockCycle = 39
+		ActivatedLockCycle = 39,
+		Tick = 40,
+		Properties = 41,
+		SP2InstalledFillIcon = 42
 	}
 }

@@ -192,7 +192,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
             CultureInfo cultureInfo = CultureInfo.GetCultureInfo("en");
             _Logger.LogInformation("Notification: {notificationType} {caption}: {instruction}", notification.Type, notification.Caption?.GetLocalizedAndFormatted(cultureInfo), notification.Instruction?.GetLocalizedAndFormatted(cultureInfo));
             _Items.Add(itemViewModel);
-        }, MainThreadPriority.MEDIUM);
+        }, MainThreadPriority.Normal);
     }
 
     private void OnNotificationServiceItemRemoved(INotification notification)
@@ -207,7 +207,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
             {
                 _Items.Remove(viewModel);
             }
-        }, MainThreadPriority.MEDIUM);
+        }, MainThreadPriority.Normal);
     }
 
     private void OnOpenCommand(IUINotification uiNotification)
@@ -224,7 +224,7 @@ internal class NotificationsViewModel : UIViewModel, INotificationsUiContract
         {
             // Only the resource keys are logged, with "no_key" when the text is not key-based, to
             // identify the notification without its localized text.
-            _Logger.LogDebug("Can not select notification in notification center: {captionKey} {instructionKey}", (viewModel.Notification.Caption as ResourcesSerializableLocalizationData)?.TextFormatKey ?? "no_key", (viewModel.Notification.Instruction as ResourcesSerializableLocalizationData)?.TextFormatKey ?? "no_key");
+            _Logger.LogDebug("Can not select notification in notification center: {captionKey} {instructionKey}", (viewModel.Notification.Caption as ResourcesSerializableLocalizationData)?.TextFormatKey.ToString() ?? "no_key", (viewModel.Notification.Instruction as ResourcesSerializableLocalizationData)?.TextFormatKey.ToString() ?? "no_key");
         }
     }
 

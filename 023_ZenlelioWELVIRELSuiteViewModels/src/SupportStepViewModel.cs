@@ -133,13 +133,13 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 {
                     _NotificationService.AddNotification(new NotificationData(
                                                           NotificationType.Success,
-                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_MESSAGE)), true);
+                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_MESSAGE), null), true);
                 }
                 else
                 {
                     _NotificationService.AddNotification(new NotificationData(
                                                           NotificationType.Error,
-                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_FAILED_MESSAGE)), true);
+                                                          new ResourcesSerializableLocalizationData(LocalizationKey.PCU_EC_COLLECT_FAILED_MESSAGE), null), true);
                 }
             }
         }
@@ -186,7 +186,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 return _WmiService.PcSystemType switch
                 {
                     ComputerSystemType.Desktop => ResourcesLocalization.Localize(LocalizationKey.COMMON_UNKNOWN),
-                    ComputerSystemType.Laptop => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_LAPTOP),
+                    ComputerSystemType.MobileDevice => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_LAPTOP),
                     _ => ResourcesLocalization.Localize(LocalizationKey.PCU_EC_SUPPORT_STEP_MOBILE)
                 };
             }

@@ -501,7 +501,7 @@ internal class WebBrowserViewModel(
         string path;
         switch (DownloadFileLocation)
         {
-            case WebBrowserDownloadLocation.UserTransfer:
+            case WebBrowserDownloadLocation.Download:
                 var downloadsDirectory = _EnvironmentService.UserDownloadsDirectory;
                 if (downloadsDirectory == null)
                 {
@@ -515,7 +515,7 @@ internal class WebBrowserViewModel(
                 }
 
                 break;
-            case WebBrowserDownloadLocation.CustomDirectory:
+            case WebBrowserDownloadLocation.Custom:
                 // This location is rejected, so LazyInitialize throws before IsInitialized is set.
                 throw new NotSupportedException("Custom download locations feature is currently not implemented.");
             default:
@@ -546,7 +546,7 @@ internal class WebBrowserViewModel(
         {
             _Logger.LogDebug("Check access for download directory");
             // Checks if the path exists and if the user has the authorization to save the content here.
-            DirectoryHelpers.CheckDirectoryAccess(path, FileSystemRights.Modify, ref iLevelOfAccess);
+            DirectoryHelpers.CheckDirectoryAccess(path, FileSystemRights.Modify, out iLevelOfAccess);
         }
         catch (Exception exc)
         {

@@ -82,7 +82,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             // Edit mode needs the full stored association to find and preselect it; OpenFile mode
             // accepts these values as null.
-            if (_DialogMode == OpenProjectFileDialogMode.EditAssociation)
+            if (_DialogMode == OpenProjectFileDialogMode.Edit)
             {
                 ArgumentException.ThrowIfNullOrWhiteSpace(_AssociationSoftwareName);
                 ArgumentException.ThrowIfNullOrWhiteSpace(_AssociationMajorVersion);
@@ -123,16 +123,16 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // before any other state is built.
             _Buttons.Clear();
 
-            _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1083, CultureInfo.CurrentUICulture), _CancelCommand, isCancel: true));
+            _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1083, CultureInfo.CurrentUICulture), _CancelCommand, isCancel: true, isDefault: false));
 
             switch (dialogMode)
             {
-                case OpenProjectFileDialogMode.OpenFile:
+                case OpenProjectFileDialogMode.Open:
                     _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1082, CultureInfo.CurrentUICulture), _OpenCommand));
-                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1084, CultureInfo.CurrentUICulture), _SaveAndOpenCommand, isDefault: true));
+                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1084, CultureInfo.CurrentUICulture), _SaveAndOpenCommand, isCancel: false, isDefault: true));
                     break;
-                case OpenProjectFileDialogMode.EditAssociation:
-                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1127, CultureInfo.CurrentUICulture), _SaveCommand, isDefault: true));
+                case OpenProjectFileDialogMode.Edit:
+                    _Buttons.Add(new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.Key1127, CultureInfo.CurrentUICulture), _SaveCommand, isCancel: false, isDefault: true));
                     break;
                 default:
                     throw new NotSupportedException();
@@ -145,7 +145,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             // OpenFile preselects the first entry; edit mode tries to restore the saved
             // association and shows the info panel when it is no longer found.
-            if (_DialogMode == OpenProjectFileDialogMode.OpenFile)
+            if (_DialogMode == OpenProjectFileDialogMode.Open)
             {
                 SelectFirstItem();
             }

@@ -63,22 +63,22 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
         EUIMessageBoxResult dialogResult;
         // Only the two "needs update" results lead to a dialog; every other prevalidation result
         // lets the operation proceed at once.
-        switch (validationResult.PrevalidationResult)
+        switch (validationResult.prevalidationResult)
         {
-            case PrevalidationResult.SoftwareNeedsUpdateAndIsOnline:
+            case PrevalidationResult.ZqsUpdateRequiredAndAvailable:
                 // The installed version is taken from the first installed suite add-on entry and
                 // may be null, which is passed on to the dialog text.
                 var installedVersion = _SoftwareDataService.SoftwareList.ToArray().FirstOrDefault(s => s.IsInstalled && s.Type == SoftwareType.SuiteAddOn)?.Version;
-                _Logger.LogInformation("ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.RequiredVersion);
-                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.RequiredVersion);
+                _Logger.LogInformation("ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.suiteVersion);
+                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and available. Installed version {installedVersion}, required version {requiredVersion}", installedVersion, validationResult.suiteVersion);
                 // The Ignore button is offered only when the result is not updatable, so the user
                 // can go on without updating.
-                dialogResult = GenerateUpdateRequestDialog(installedVersion, validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
+                dialogResult = GenerateUpdateRequestDialog(installedVersion, validationResult.suiteVersion, !validationResult.force, uninstall);
                 break;
-            case PrevalidationResult.SoftwareNeedsUpdateAndIsOffline:
-                _Logger.LogInformation("ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
-                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.RequiredVersion);
-                dialogResult = GenerateOfflineUpdateRequestDialog(validationResult.RequiredVersion, !validationResult.IsUpdatable, uninstall);
+            case PrevalidationResult.ZqsUpdateRequiredAndNotAvailable:
+                _Logger.LogInformation("ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.suiteVersion);
+                _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required but not available on the update source. Required version {requiredVersion}", validationResult.suiteVersion);
+                dialogResult = GenerateOfflineUpdateRequestDialog(validationResult.suiteVersion, !validationResult.force, uninstall);
                 break;
             default:
                 return true;
@@ -86,7 +86,7 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
 
         // Any dialog result other than Cancel or Yes, such as Ignore, falls through and continues
         // the operation.
-        if (dialogResult == EUIMessageBoxResult.Cancel)
+        if (dialogResult == EUIMessageBoxResult.CANCEL)
         {
             if (uninstall)
             {
@@ -100,14 +100,14 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
             }
             return false;
         }
-        else if (dialogResult == EUIMessageBoxResult.Yes)
+        else if (dialogResult == EUIMessageBoxResult.YES)
         {
-            _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
-            _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.MinimumSuiteRequired);
+            _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
+            _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
             // Candidates must equal the minimum required version exactly, so MaxBy only picks
             // among equal versions; if none matches the result is null despite the null-forgiving
             // operator.
-            var softwareToUpdate = _SoftwareDataService.SoftwareList.ToArray().Where(s => s.Type == SoftwareType.SuiteAddOn && s.Version == validationResult.MinimumSuiteRequired).MaxBy(s => s.Version);
+            var softwareToUpdate = _SoftwareDataService.SoftwareList.ToArray().Where(s => s.Type == SoftwareType.SuiteAddOn && s.Version == validationResult.newSoftwareVersion).MaxBy(s => s.Version);
             await UpdateSuite(softwareToUpdate!).ConfigureAwait(false);
             // Returns false after starting the update so the original install or uninstall does
             // not run alongside it.
@@ -153,16 +153,16 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private EUIMessageBoxResult GenerateUpdateRequestDialog(Version? installedVersion, Version requiredVersion, bool extended, bool uninstall)
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.None;
+        dialog.Icon = EUIMessageBoxIcon.NONE;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateRequest);
         dialog.Text = ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUpgradeRequiredForUninstallDetails : LocalizationKey.SuiteUpgradeRequiredForInstallDetails, installedVersion, requiredVersion);
         dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateQuestion);
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButton), ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButtonMoreInformation), EUIMessageBoxButtonStandardAction.Default));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButton), ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateButtonMoreInformation), EUIMessageBoxButtonStandardAction.DEFAULT));
         if (extended)
         {
-            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ignore, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
+            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.IGNORE, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
         }
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.Cancel));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.CANCEL));
         _ = dialog.ShowDialog();
         return dialog.Result;
     }
@@ -174,16 +174,16 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private EUIMessageBoxResult GenerateOfflineUpdateRequestDialog(Version minimalSuiteVersion, bool isMandatory, bool uninstall)
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.None;
+        dialog.Icon = EUIMessageBoxIcon.NONE;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateRequest);
         dialog.Text = ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUpdateNeededOfflineForUninstallDetails : LocalizationKey.SuiteUpdateNeededOfflineForInstallDetails, minimalSuiteVersion);
         if (isMandatory)
         {
             dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateNeededOfflineForInstallQuestion);
-            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Ignore, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
+            dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.IGNORE, ResourcesLocalization.Localize(LocalizationKey.SuiteUpdateIgnoreButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallWithoutUpdateButtonMoreInformation : LocalizationKey.SuiteInstallWithoutUpdateButtonMoreInformation)));
         }
 
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.Cancel, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.Cancel));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.ContinueCancelButton), ResourcesLocalization.Localize(uninstall ? LocalizationKey.SuiteUninstallCancelButtonMoreInformation : LocalizationKey.SuiteInstallCancelButtonMoreInformation), EUIMessageBoxButtonStandardAction.CANCEL));
         dialog.Content = new SuiteUpdateNeededMessageBoxContentViewModel(new ResourcesLocalizationData(LocalizationKey.DownloadSuite),
                                                                          "https://downloads.example/suite-download",
                                                                          _DefaultApplicationLauncherService);
@@ -194,10 +194,10 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
     private void ShowUpdateNotPossibleError()
     {
         var dialog = _SuiteDialogService.CreateUIMessageBox();
-        dialog.Icon = EUIMessageBoxIcon.Warning;
+        dialog.Icon = EUIMessageBoxIcon.WARNING;
         dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.UnableToDownloadSuiteUpdate);
         dialog.Text = ResourcesLocalization.Localize(LocalizationKey.UnableToDownloadSuiteUpdateDetails);
-        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, EUIMessageBoxButtonStandardAction.Default));
+        dialog.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, EUIMessageBoxButtonStandardAction.DEFAULT));
         _ = dialog.ShowDialog();
     }
 
