@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Zenlelio.WELVIREL.Suite.Base;
 
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
@@ -8,5 +9,13 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
     public interface IExtendedNotificationUiContract : INotifyPropertyChanged
     {
         bool IsRead { get; }
+
+        ILocalizationData Caption { get; }
+
+        ILocalizationData Instruction { get; }
+
+        DateTime Timestamp { get; }
+
+        IReadOnlyList<INotificationActionUiContract> NotificationActions { get; }
     }
 }

@@ -1,9 +1,11 @@
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>
-    /// Contract between a view and its view model.
+    /// Contract between the products view (region 17, the plain list beside the extended one of
+    /// region 18) and the assign-license page (AssignLicenseWizardItemViewModel).
     /// </summary>
     public interface IProductsUiContract : System.ComponentModel.INotifyPropertyChanged
     {
+        IReadOnlyList<IAssignLicenseProductUiContract>? ActivatableIdsToAssign { get; }
     }
 }

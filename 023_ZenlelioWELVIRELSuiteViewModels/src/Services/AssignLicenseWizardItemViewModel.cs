@@ -17,7 +17,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 {
     [ViewModelExport(typeof(IAssignLicenseWizardItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal class AssignLicenseWizardItemViewModel : UIWizardItemViewModel, IAssignLicenseWizardItemUiContract, ILazyInitialization<ValueTuple<ILicenseWizardEx>>, IDisposable
+    internal class AssignLicenseWizardItemViewModel : UIWizardItemViewModel, IAssignLicenseWizardItemUiContract, IProductsUiContract, ILazyInitialization<ValueTuple<ILicenseWizardEx>>, IDisposable
     {
         #region Private Fields
 

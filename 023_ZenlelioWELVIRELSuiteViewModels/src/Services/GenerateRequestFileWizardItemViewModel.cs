@@ -21,14 +21,16 @@ using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 internal class GenerateRequestFileWizardItemViewModel : UIWizardItemViewModel, IGenerateRequestFileWizardItemUiContract, ILazyInitialization<(ILicenseWizardEx Parent, ILicenseRequestGenerator Generator)>
 {
     private readonly ISuiteDialogServiceContract _SuiteDialogService;
+    private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;
     private readonly ILogger<GenerateRequestFileWizardItemViewModel> _Logger;
     private ILicenseWizardEx _Parent;
     private ILicenseRequestGenerator _Generator;
 
     [ImportingConstructor]
-    public GenerateRequestFileWizardItemViewModel([Import] ISuiteDialogServiceContract suiteDialogService, [Import] ILoggerFactory loggerFactory)
+    public GenerateRequestFileWizardItemViewModel([Import] ISuiteDialogServiceContract suiteDialogService, [Import] ISimpleComponentModelServiceContract simpleComponentModelService, [Import] ILoggerFactory loggerFactory)
     {
         _SuiteDialogService = suiteDialogService ?? throw new ArgumentNullException(nameof(suiteDialogService));
+        _SimpleComponentModelService = simpleComponentModelService ?? throw new ArgumentNullException(nameof(simpleComponentModelService));
         _Logger = new Logger<GenerateRequestFileWizardItemViewModel>(loggerFactory);
         Header = new ResourcesLocalizationData(LocalizationKey.ActivateLicenseWizard_OfflineActivation_GenerateRequestFile_Header);
         ForwardHereButtonText = new ResourcesLocalizationData(LocalizationKey.ActivateLicenseWizard_GenerateRequestFile_ForwardHereButtonText);
@@ -70,6 +72,7 @@ internal class GenerateRequestFileWizardItemViewModel : UIWizardItemViewModel, I
         while (true)
         {
             _Parent.ActionState = LicenseActionState.InProgress;
+            SecondaryContent = null;
 
             var response = await _Generator.GenerateRequestAsync();
             if (response.IsSuccessful)
@@ -77,6 +80,11 @@ internal class GenerateRequestFileWizardItemViewModel : UIWizardItemViewModel, I
                 _Logger.LogInformation("Request file {fileName} written to {directory}", response.FileName, _Parent.ExportDirectory);
                 _Parent.ActionState = LicenseActionState.Successful;
                 CanDeselectForward = true;
+                // The side panel shows where the file went and opens the explorer on it.
+                SecondaryContent = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IGenerateRequestFileSecondaryContentUiContract>()
+                                                               .AddLazyParameter(_Parent.ExportDirectory)
+                                                               .AddLazyParameter(response.FileName)
+                                                               .LazyInitialize();
                 return;
             }
 
