@@ -1,4 +1,11 @@
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using NSubstitute;
 using Zenlelio.WELVIREL.Suite.Common;
+using Zenlelio.WELVIREL.Suite.Common.Services;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.Suite.ViewModels.Services;
+using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.Suite.ViewModels;
 using Zenlelio.WELVIREL.Suite.ViewModels.Helpers;
 using Xunit;
@@ -27,5 +34,19 @@ public class ViewModelRulesTests
         var rule = new ValidationViewModel.UnsignedShortIntegerValidationRule(65535, 1) { IgnoreEmptyValues = ignoreEmptyValues };
 
         Assert.Equal(valid, rule.Validate(port).IsValid);
+    }
+
+    [Fact]
+    public void RequestFilePanelFromTheContainerOpensTheExplorerOnTheWrittenFile()
+    {
+        var launcher = Substitute.For<IDefaultApplicationLauncherServiceContract>();
+        using var container = new CompositionContainer(new TypeCatalog(typeof(GenerateRequestFileSecondaryContentViewModel)));
+        container.ComposeExportedValue(launcher);
+
+        var panel = (IGenerateRequestFileSecondaryContentUiContract)container.GetExportedValue<object>(ViewModelExportAttribute.GetViewModelContractName(typeof(IGenerateRequestFileSecondaryContentUiContract)));
+        ((ILazyInitialization<(string, string)>)panel).LazyInitialize(("exports", "ActivationRequest_20250101_140509.json"));
+        panel.GoToFileCommand.Execute(null);
+
+        launcher.Received(1).OpenWindowsExplorer(Path.Combine("exports", "ActivationRequest_20250101_140509.json"));
     }
 }
