@@ -58,14 +58,13 @@ namespace Zenlelio.WELVIREL.Suite.Updater
             // Initialize the dependency injection components.
             SimpleComponentModelHelper.CompositionContainerInitialiser = new SimpleComponentModelContainerFactory()
                     .AddAssembly(typeof(App).Assembly)
-                    .AddModule(SuiteModuleName.Common)
-                    .AddModule(SuiteModuleName.Contracts)
-                    .AddModule(SuiteModuleName.Models)
-                    .AddModule(SuiteModuleName.Services)
-                    .AddModule(SuiteModuleName.UICommon)
-                    .AddModule(SuiteModuleName.Updater)
-                    .AddModule(SuiteModuleName.Resources)
-                    .AddModule(SuiteModuleName.Installation)
+                    .AddModule(SuiteModuleName.SuiteCommon)
+                    .AddModule(SuiteModuleName.SuiteContracts)
+                    .AddModule(SuiteModuleName.SuiteModels)
+                    .AddModule(SuiteModuleName.SuiteFileVerification)
+                    .AddModule(SuiteModuleName.SuiteViews)
+                    .AddModule(SuiteModuleName.SuiteResources)
+                    .AddModule(SuiteModuleName.SuiteData)
                     .Create(CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
 
             // Logging is set up before the try block, so a missing logger factory service surfaces

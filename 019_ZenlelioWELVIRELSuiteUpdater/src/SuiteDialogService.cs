@@ -77,12 +77,12 @@ namespace Zenlelio.WELVIREL.Suite.Updater
 
         public void ShowErrorMessage(string title, string message)
         {
-            _DialogService.ShowUIMessageBox(title, message, EUIMessageBoxButton.OK, EUIMessageBoxIcon.Error);
+            _DialogService.ShowUIMessageBox(title, message, EUIMessageBoxButton.OK, EUIMessageBoxIcon.ERROR);
         }
 
         public void ShowInformationMessage(string title, string message)
         {
-            _DialogService.ShowUIMessageBox(title, message, EUIMessageBoxButton.OK, EUIMessageBoxIcon.Information);
+            _DialogService.ShowUIMessageBox(title, message, EUIMessageBoxButton.OK, EUIMessageBoxIcon.INFORMATION);
         }
 
         #endregion

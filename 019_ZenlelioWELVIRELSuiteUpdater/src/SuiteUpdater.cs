@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 
@@ -106,7 +107,7 @@ internal class SuiteUpdater
         {
             _Logger.LogInformation("Restarting Suite at location {pathToSuite}", pathToSuite);
 
-            var processInformation = _ProcessService.Create(new()
+            var processInformation = _ProcessService.Create(new ProcessStartInfo()
                                                            {
                                                                FileName = pathToSuite
                                                            });
@@ -245,16 +246,16 @@ internal class SuiteUpdater
 
             // PartialSuccess means a reboot is needed. It gets its own state and message so the
             // caller can tell it apart from a failure.
-            if (job.JobState is not JobState.Success)
+            if (job.JobState is not JobState.Done)
             {
                 return new()
                        {
                            Message = job.JobState switch
                                      {
-                                         JobState.PartialSuccess => Texts.Notification_Installation_RebootRequired_Text,
+                                         JobState.DoneWithRebootWarning => Texts.Notification_Installation_RebootRequired_Text,
                                          _ => Texts.SuiteUpdater_ErrorMessage_UpdateFailed
                                      },
-                           Success = job.JobState == JobState.PartialSuccess
+                           Success = job.JobState == JobState.DoneWithRebootWarning
                                          ? UpdateState.PartiallySuccessful
                                          : UpdateState.Failed
                        };

@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
+using System.IO;
 
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
