@@ -20,5 +20,6 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Normal = (int)DispatcherPriority.Normal,
         Send = (int)DispatcherPriority.Send,
         Lowest = SystemIdle,
+        StaAccess = Normal,
     }
 }

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common;
-using Zenlelio.WELVIREL.Suite.Common.Contracts;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
@@ -22,6 +21,8 @@ using Zenlelio.WELVIREL.UI.Logging;
 using Zenlelio.WELVIREL.UI.Windows;
 using VelvoTro.TelemetryNetCommon.Contracts;
 using VelvoTro.TelemetryNetReader;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Zenlelio.WELVIREL.Suite
 {
@@ -75,19 +76,19 @@ namespace Zenlelio.WELVIREL.Suite
 			// create the container (Composition) first
 			var componentModelContainerFactory = new SimpleComponentModelContainerFactory()
 				// the following may get added and they are only used at runtime
-				.AddModule(SuiteModuleName.Common)
-				.AddModule(SuiteModuleName.Suite)
-				.AddModule(SuiteModuleName.Application)
-				.AddModule(SuiteModuleName.Models)
-				.AddModule(SuiteModuleName.ViewModels)
-				.AddModule(SuiteModuleName.Services)
-				.AddModule(SuiteModuleName.Resources)
-				.AddModule(SuiteModuleName.Helpers)
-				.AddModule(SuiteModuleName.ExtensionsPackages)
-				.AddModule(SuiteModuleName.Providers)
-				.AddModule(SuiteModuleName.ExtensionsServices)
-				.AddModule(SuiteModuleName.Views)
-				.AddModule(SuiteModuleName.Contracts);
+				.AddModule(SuiteModuleName.SuiteBase)
+				.AddModule(SuiteModuleName.SuiteCodeMeterApi)
+				.AddModule(SuiteModuleName.SuiteCommon)
+				.AddModule(SuiteModuleName.SuiteContracts)
+				.AddModule(SuiteModuleName.SuiteData)
+				.AddModule(SuiteModuleName.SuiteFileVerification)
+				.AddModule(SuiteModuleName.SuiteModels)
+				.AddModule(SuiteModuleName.SuiteResources)
+				.AddModule(SuiteModuleName.SuiteThalesApi)
+				.AddModule(SuiteModuleName.SuiteUiContracts)
+				.AddModule(SuiteModuleName.SuiteViewModels)
+				.AddModule(SuiteModuleName.SuiteViews)
+				.AddModule(SuiteModuleName.SuiteSystemNotifications);
 
 			// Test hooks must change the container factory before Create is called; after that the
 			// container is fixed.

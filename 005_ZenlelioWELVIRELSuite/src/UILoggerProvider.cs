@@ -68,14 +68,14 @@ namespace Zenlelio.WELVIREL.Suite
 
             public bool IsEnabled(LogLevel logLevel)
             {
-                return _Logger.IsEnabled(logLevel);
+                return _Logger.IsEnabled((Microsoft.Extensions.Logging.LogLevel)logLevel);
             }
 
             public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
             {
                 // The UI EventId is a different type from the Microsoft.Extensions.Logging one, so
                 // it is rebuilt field by field from its Id and Name.
-                _Logger.Log(logLevel, new Microsoft.Extensions.Logging.EventId(eventId.Id, eventId.Name), state, exception, formatter);
+                _Logger.Log((Microsoft.Extensions.Logging.LogLevel)logLevel, new Microsoft.Extensions.Logging.EventId(eventId.Id, eventId.Name), state, exception, formatter);
             }
 
             #endregion

@@ -1,6 +1,7 @@
 namespace Zenlelio.WELVIREL.Suite;
 
 using System;
+using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -135,9 +136,9 @@ public partial class App : Application
                                 using var dialogService = suiteDialogService.CreateUIMessageBoxStandalone();
                                 dialogService.Instruction = Texts.ApplicationExecuteError_Title;
                                 dialogService.Text = Texts.ApplicationExecuteError_Description;
-                                dialogService.Icon = EUIMessageBoxIcon.Info;
-                                _ = dialogService.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, Texts.Common_Button_Ok));
-                                _ = dialogService.ShowDialog();
+                                dialogService.Icon = EUIMessageBoxIcon.INFORMATION;
+                                dialogService.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, Texts.Common_Button_Ok));
+                                dialogService.ShowDialog();
                             }, Common.MainThreadPriority.StaAccess);
                         }
 
@@ -206,8 +207,8 @@ public partial class App : Application
         // straight from the extended dialog contract. The texts are localized with the current UI
         // culture, which OnStartup has already set from the settings.
         codeMeterMsgDialog.Text = ResourcesLocalization.Localize(LocalizationKey.CodeMeter_Text, CultureInfo.CurrentUICulture);
-        _ = codeMeterMsgDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
-        codeMeterMsgDialog.Icon = EUIMessageBoxIcon.Info;
+        codeMeterMsgDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
+        codeMeterMsgDialog.Icon = EUIMessageBoxIcon.INFORMATION;
         codeMeterMsgDialog.ShowDialog();
 
         // Without the licence runtime the suite cannot run, so the process exits with -1 as soon
@@ -231,18 +232,18 @@ public partial class App : Application
             {
                 dialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_Title, CultureInfo.CurrentUICulture);
                 dialog.Text = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_Text, CultureInfo.CurrentUICulture);
-                dialog.Icon = EUIMessageBoxIcon.Info;
+                dialog.Icon = EUIMessageBoxIcon.INFORMATION;
                 dialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_QuestionText, CultureInfo.CurrentUICulture);
-                _ = dialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.Yes, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Yes, CultureInfo.CurrentUICulture), ResourcesLocalization.Localize(LocalizationKey.ApplicationSplashScreenDialog_Persistence_Yes, CultureInfo.CurrentUICulture)));
-                _ = dialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.No, ResourcesLocalization.Localize(LocalizationKey.Common_Button_No, CultureInfo.CurrentUICulture), ResourcesLocalization.Localize(LocalizationKey.ApplicationSplashScreenDialog_Persistence_No, CultureInfo.CurrentUICulture)));
+                dialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.YES, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Yes, CultureInfo.CurrentUICulture), ResourcesLocalization.Localize(LocalizationKey.ApplicationSplashScreenDialog_Persistence_Yes, CultureInfo.CurrentUICulture)));
+                dialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.NO, ResourcesLocalization.Localize(LocalizationKey.Common_Button_No, CultureInfo.CurrentUICulture), ResourcesLocalization.Localize(LocalizationKey.ApplicationSplashScreenDialog_Persistence_No, CultureInfo.CurrentUICulture)));
                 if (splash != null)
                 {
                     // The splash is closed first so the modal question is not hidden behind it.
                     splash.Close();
                 }
 
-                _ = dialog.ShowDialog();
-                if (dialog.Result == EUIMessageBoxResult.No)
+                dialog.ShowDialog();
+                if (dialog.Result == EUIMessageBoxResult.NO)
                 {
                     logger.LogDebug("User denied to start persistence process");
                     Environment.Exit(-1);
@@ -261,7 +262,7 @@ public partial class App : Application
             // The "runas" verb with UseShellExecute requests elevation. If the user declines the
             // prompt, StartUnsafe normally throws, and that is caught below, which leaves started
             // false.
-            var su = processService.Create(new()
+            var su = processService.Create(new ProcessStartInfo()
             {
                 FileName = exePath,
                 Arguments = "--persistlicensing",
@@ -296,9 +297,9 @@ public partial class App : Application
             using var notPossibleDialog = dialogService.CreateUIMessageBoxStandalone();
             notPossibleDialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_NotPossible_Title, CultureInfo.CurrentUICulture);
             notPossibleDialog.Text = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_NotPossible_Text, CultureInfo.CurrentUICulture);
-            notPossibleDialog.Icon = EUIMessageBoxIcon.Info;
+            notPossibleDialog.Icon = EUIMessageBoxIcon.INFORMATION;
             notPossibleDialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.Common_QuestionText_TryAgainOrCancel, CultureInfo.CurrentUICulture, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture));
-            _ = notPossibleDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
+            notPossibleDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
 
             if (started)
             {
@@ -315,7 +316,7 @@ public partial class App : Application
                         splash.Close();
                     }
 
-                    _ = notPossibleDialog.ShowDialog();
+                    notPossibleDialog.ShowDialog();
 
                     Environment.Exit(-1);
                 }
@@ -324,20 +325,20 @@ public partial class App : Application
                     using var persistenceCreatedDialog = dialogService.CreateUIMessageBoxStandalone();
                     persistenceCreatedDialog.Instruction = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_Created_Title, CultureInfo.CurrentUICulture);
                     persistenceCreatedDialog.Text = ResourcesLocalization.Localize(LocalizationKey.ThalesPersistence_Created_Text, CultureInfo.CurrentUICulture);
-                    persistenceCreatedDialog.Icon = EUIMessageBoxIcon.Success;
+                    persistenceCreatedDialog.Icon = EUIMessageBoxIcon.SUCCESS;
                     persistenceCreatedDialog.QuestionText = ResourcesLocalization.Localize(LocalizationKey.Common_QuestionText_TryAgainOrCancel, CultureInfo.CurrentUICulture, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture));
-                    _ = persistenceCreatedDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
+                    persistenceCreatedDialog.AddButton(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.Common_Button_Ok, CultureInfo.CurrentUICulture)));
 
                     if (splash != null)
                     {
                         splash.Close();
                     }
 
-                    _ = persistenceCreatedDialog.ShowDialog();
+                    persistenceCreatedDialog.ShowDialog();
 
                     // After success the current process exits and a fresh, non-elevated instance
                     // starts with --forcerestart, so the new licence state is picked up on start.
-                    processService.Create(new() { FileName = exePath, Arguments = "--forcerestart", UseShellExecute = true }).StartUnsafe();
+                    processService.Create(new ProcessStartInfo() { FileName = exePath, Arguments = "--forcerestart", UseShellExecute = true }).StartUnsafe();
                     Environment.Exit(0);
                 }
             }
@@ -348,7 +349,7 @@ public partial class App : Application
                     splash.Close();
                 }
 
-                _ = notPossibleDialog.ShowDialog();
+                notPossibleDialog.ShowDialog();
                 Environment.Exit(-1);
             }
         }
@@ -424,9 +425,9 @@ public partial class App : Application
         // The notification service is initialized only after the software data refresh has
         // finished, whether or not that refresh succeeded, and then the security-update check
         // runs.
-        _ = softwareDataService.RefreshAsync(refreshUserApps: true, refreshUserPlatforms: true).ContinueWith(t =>
+        _ = softwareDataService.RefreshAsync(forceRefresh: true, downloadUpdateSource: true).ContinueWith(t =>
           {
-              _ = simpleComponentModelService.GetExportedValue<INotificationServiceExContract>().Initialize();
+              simpleComponentModelService.GetExportedValue<INotificationServiceExContract>().Initialize();
               softwareDataService.CheckForSecurityUpdates();
           });
 

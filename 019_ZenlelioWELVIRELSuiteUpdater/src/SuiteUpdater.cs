@@ -246,16 +246,16 @@ internal class SuiteUpdater
 
             // PartialSuccess means a reboot is needed. It gets its own state and message so the
             // caller can tell it apart from a failure.
-            if (job.JobState is not JobState.Done)
+            if (job.JobState is not JobState.Success)
             {
                 return new()
                        {
                            Message = job.JobState switch
                                      {
-                                         JobState.DoneWithRebootWarning => Texts.Notification_Installation_RebootRequired_Text,
+                                         JobState.PartialSuccess => Texts.Notification_Installation_RebootRequired_Text,
                                          _ => Texts.SuiteUpdater_ErrorMessage_UpdateFailed
                                      },
-                           Success = job.JobState == JobState.DoneWithRebootWarning
+                           Success = job.JobState == JobState.PartialSuccess
                                          ? UpdateState.PartiallySuccessful
                                          : UpdateState.Failed
                        };
