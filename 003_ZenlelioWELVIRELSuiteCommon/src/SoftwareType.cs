@@ -28,5 +28,12 @@ namespace Zenlelio.WELVIREL.Suite.Common
         ThirdParty,
         SuiteApp,
         Product,
+        App,
+        SuiteAddOn,
+        Bundle,
+        Mlb,
+        SoftwareIndex,
+        Other,
+        Unknown,
     }
 }
