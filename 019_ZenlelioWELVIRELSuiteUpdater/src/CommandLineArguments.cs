@@ -32,7 +32,7 @@ namespace Zenlelio.WELVIREL.Suite.Updater
         public string Culture { get; init; } = "en";
 
         [Option("useElevationService", Required = false, HelpText = "Flag whether to use the elevation service", Default = true)]
-        public bool UseElevationService { get; init; } = true;
+        public bool? UseElevationService { get; init; } = true;
 
         /// <summary>
         /// -1 is only the initial value, because the option is required.

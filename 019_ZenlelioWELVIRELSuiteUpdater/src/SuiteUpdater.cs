@@ -235,7 +235,7 @@ internal class SuiteUpdater
 
             var job = _InstallJobFactoryService.CreateInstallationJob(
                                                                       "Suite updater",
-                                                                      _Options.UseElevationService,
+                                                                      _Options.UseElevationService == true,
                                                                       _Options.BasePathToSetup.Trim('"'),
                                                                       setupData,
                                                                       isSigned);
