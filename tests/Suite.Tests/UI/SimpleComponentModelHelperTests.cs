@@ -15,6 +15,7 @@ public interface ITestUiContract { }
 [ViewModelExport(typeof(ITestUiContract))]
 public class TestViewModel : ITestUiContract { }
 
+[Collection(nameof(SimpleComponentModelHelper))]
 public class SimpleComponentModelHelperTests
 {
     [Fact]
