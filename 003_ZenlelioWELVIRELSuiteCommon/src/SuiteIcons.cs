@@ -43,8 +43,14 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		EmptyDrivers = 31,
 		Default = 32,
 		Mscz = 33,
-		Tick = 34,
-		Properties = 35,
-		SP2InstalledFillIcon = 36
+		Globe = 34,
+		ActivateVersionLockCycle = 35,
+		ActivateTimeLockCycle = 36,
+		ActivateLockCycle = 37,
+		ActivatedTimeLockCycle = 38,
+		ActivatedLockCycle = 39,
+		Tick = 40,
+		Properties = 41,
+		SP2InstalledFillIcon = 42
 	}
 }

@@ -103,7 +103,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             OpenAboutShortcutDialog = new DelegateCommand(OnOpenShortcutInformationDialog);
             Buttons =
             [
-                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_OK, _SettingsService.CultureInfo), new RelayCommand<IDialogButtonViewModel>(OnCreateShortcut, CanCreateShortcut), createAutomaticCloseHandler: true)
+                new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.STRINGS_OK, _SettingsService.CultureInfo), new RelayCommand<IDialogButtonViewModel>(OnCreateShortcut, CanCreateShortcut))
             ];
              _ToolBarItems = [
                 new UIToolBarButtonItemViewModel {
@@ -259,7 +259,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
         {
             // Disables OK while any validation error exists, so creation only runs with a name
             // that passed validation.
-            return HasErrors == false;
+            return ((System.ComponentModel.INotifyDataErrorInfo)this).HasErrors == false;
         }
 
         private void OnCreateShortcut(IDialogButtonViewModel viewModel)
@@ -306,7 +306,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                 message,
                 messageArg,
                 actions: actions),
-            isRead: false);
+            removeNotificationToastItemAutomatically: false);
         }
 
         /// <summary>
