@@ -44,6 +44,11 @@ public partial class MainView : UIWindow
 		if (e.NewValue is IMainUiContract newViewModel)
 		{
 			((INotifyPropertyChanged)newViewModel).PropertyChanged += OnViewModelPropertyChanged;
+			// The saved display: the window is placed on it when its handle is made.
+			if (!string.IsNullOrEmpty(newViewModel.DisplayId))
+			{
+				MonitorId = newViewModel.DisplayId;
+			}
 			ApplyViewBounds(newViewModel.ViewBounds);
 		}
 	}
@@ -73,6 +78,17 @@ public partial class MainView : UIWindow
 					Activate();
 				}
 				break;
+		}
+	}
+
+	protected override void OnLocationChanged(EventArgs e)
+	{
+		// The base refreshes MonitorId first. The view model restores the saved bounds on the
+		// first report, when it names the saved display.
+		base.OnLocationChanged(e);
+		if (ViewModel is { } viewModel)
+		{
+			viewModel.DisplayId = MonitorId;
 		}
 	}
 
