@@ -21,5 +21,6 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Normal = (int)DispatcherPriority.Normal,
         Send = (int)DispatcherPriority.Send,
         Lowest = SystemIdle,
+        StaAccess = Normal,
     }
 }

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 
@@ -106,7 +107,7 @@ internal class SuiteUpdater
         {
             _Logger.LogInformation("Restarting Suite at location {pathToSuite}", pathToSuite);
 
-            var processInformation = _ProcessService.Create(new()
+            var processInformation = _ProcessService.Create(new ProcessStartInfo()
                                                            {
                                                                FileName = pathToSuite
                                                            });
@@ -234,7 +235,7 @@ internal class SuiteUpdater
 
             var job = _InstallJobFactoryService.CreateInstallationJob(
                                                                       "Suite updater",
-                                                                      _Options.UseElevationService,
+                                                                      _Options.UseElevationService == true,
                                                                       _Options.BasePathToSetup.Trim('"'),
                                                                       setupData,
                                                                       isSigned);
