@@ -12,6 +12,7 @@ internal interface IPersistFileAndShellLink
     void Save(string pszFileName, bool fRemember);
     void SetPath(string pszFile);
     void SetWorkingDirectory(string pszDir);
+    void SetArguments(string pszArgs);
     void SetIconLocation(string pszIconPath, int iIconIndex);
     void SetPropValue(Guid id, uint pid, string strValue);
     void CommitProp();
