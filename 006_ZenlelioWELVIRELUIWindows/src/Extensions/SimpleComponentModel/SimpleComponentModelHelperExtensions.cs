@@ -29,10 +29,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel
                                          .Distinct();
             var regions = regionIds == null || regionIds.Length == 0 ? new object[] { null } : regionIds;
 
-            foreach (var contract in contracts)
+            var contractExports = contracts.Select(contract => helper.ExportProvider.GetExports<object, IDictionary<string, object>>(ViewExportAttribute.GetViewContractName(contract)).ToList()).ToList();
+            foreach (var region in regions)
             {
-                var exports = helper.ExportProvider.GetExports<object, IDictionary<string, object>>(ViewExportAttribute.GetViewContractName(contract)).ToList();
-                foreach (var region in regions)
+                foreach (var exports in contractExports)
                 {
                     var export = exports.Where(item => Equals(GetMetadata(item.Metadata, nameof(ViewExportAttribute.RegionId)), region))
                                         .OrderBy(item => GetMetadata(item.Metadata, nameof(ViewExportAttribute.SortOrder)) as int? ?? 0)
