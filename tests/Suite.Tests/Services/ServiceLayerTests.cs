@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition.Hosting;
 using System.IO.Pipes;
 using System.Reflection;
 using Microsoft.Extensions.Logging;
@@ -10,7 +11,11 @@ using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Models.Helpers;
 using Zenlelio.WELVIREL.Suite.Models.Services;
 using Zenlelio.WELVIREL.Suite.Models.Services.NotificationPersistentRules;
+using Zenlelio.WELVIREL.Suite.Models.Services.NotificationActions;
 using Zenlelio.WELVIREL.Suite.Resources;
+using Zenlelio.WELVIREL.Suite.Base;
+using Zenlelio.WELVIREL.Suite.Common.Helpers;
+using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 
 namespace Suite.Tests.Services;
 
@@ -21,23 +26,103 @@ public class ServiceLayer { }
 [Collection(nameof(ServiceLayer))]
 public class ServiceLayerTests
 {
-    [Fact]
-    public void Notifications_PersistenceRulesDropWhatTheyNoLongerKeep()
+    private static readonly NotificationPersistenceRuleFactoryService rules = new();
+
+    private static (NotificationService, IEnvironmentServiceContract, ISimpleComponentModelServiceContract) CreateNotificationService(ISystemNotificationServiceContract toasts)
     {
         var environment = Substitute.For<IEnvironmentServiceContract>();
         var componentModel = Substitute.For<ISimpleComponentModelServiceContract>();
-        componentModel.GetExportedValue<ISystemNotificationServiceContract>().Returns((ISystemNotificationServiceContract)null!);
+        componentModel.GetExportedValue<ISystemNotificationServiceContract>().Returns(toasts);
         componentModel.GetExportedValue<IEnvironmentServiceContract>().Returns(environment);
-        var rules = new NotificationPersistenceRuleFactoryService();
+        componentModel.GetExportedValue<ILoggerFactory>().Returns(NullLoggerFactory.Instance);
         // No file service: implementations of its contract load WPF types, which Linux lacks; persisting is logged as failed.
         var service = new NotificationService(NullLoggerFactory.Instance, componentModel, Substitute.For<IDirectoryServiceContract>(),
             null!, environment, Substitute.For<IDataEncryptionServiceContract>(), rules,
             Substitute.For<IApplicationServiceContract>(), Substitute.For<ITelemetryLoggerFactory>());
+        return (service, environment, componentModel);
+    }
 
-        ExtendedNotificationData Data(NotificationPersistenceRule rule) => new(NotificationType.Info,
-            new ResourcesSerializableLocalizationData(LocalizationKey.KEY_SUITE_PROTOCOL_ACTIVATION_NOT_POSSIBLE_HEADER),
-            new ResourcesSerializableLocalizationData(LocalizationKey.KEY_SUITE_PROTOCOL_ACTIVATION_NOT_POSSIBLE_DESCRIPTION),
-            persistenceRule: rule);
+    private static ExtendedNotificationData Data(NotificationPersistenceRule? rule, params NotificationAction[] actions) => new(NotificationType.Info,
+        new ResourcesSerializableLocalizationData(LocalizationKey.KEY_SUITE_PROTOCOL_ACTIVATION_NOT_POSSIBLE_HEADER),
+        new ResourcesSerializableLocalizationData(LocalizationKey.KEY_SUITE_PROTOCOL_ACTIVATION_NOT_POSSIBLE_DESCRIPTION),
+        actions: actions, persistenceRule: rule!);
+
+    /// <summary>Windows toasts as the notification service sees them: clicks and buttons come back as events.</summary>
+    private sealed class Toasts : ISystemNotificationServiceContract
+    {
+        public event ISystemNotificationServiceContract.SystemNotificationActivatedDelegate? Activated;
+        public event ISystemNotificationServiceContract.SystemNotificationActionActivatedDelegate? ActionActivated;
+        public event ISystemNotificationServiceContract.SystemToastNotificationDismissedDelegate? Dismissed { add { } remove { } }
+        public bool Click(Guid id) { Activated!(id.ToString(), out var keep); return keep; }
+        public bool Press(Guid id, Guid action) { ActionActivated!(id.ToString(), action.ToString(), out var keep); return keep; }
+        public void AddNotification(string id, string group, NotificationType type, ILocalizationData caption, ILocalizationData instruction, bool isSilent, params ISystemNotificationServiceContract.SystemNotificationActionData[] actions) { }
+        public void RemoveNotification(string id) { }
+        public void RemoveNotificationGroup(string group) { }
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void Notifications_ClearingUnreadHidesOrDropsOnlyOlderUnreadOnes()
+    {
+        var (service, environment, _) = CreateNotificationService(null!);
+        environment.TickCount64.Returns(3_600_000L);  // booted an hour ago
+        IExtendedNotification Add(NotificationPersistenceRule rule, bool minuteOld)
+        {
+            var id = service.AddNotification(Data(rule));
+            var item = service.NotificationCenterItems.Single(n => n.Id == id);
+            if (minuteOld) item.GetType().GetProperty(nameof(item.Timestamp))!.SetValue(item, DateTime.UtcNow.AddMinutes(-1));
+            return item;
+        }
+        var perpetual = Add(rules.CreatePerpetualNotificationPersistentRule(), true);
+        var unread = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), true);
+        var read = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), true);
+        read.IsRead = true;
+        var recent = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), false);
+
+        service.RemoveAllNotificationCenterItems(onlyUnread: true);
+
+        Assert.DoesNotContain(perpetual, service.NotificationCenterItems);  // a perpetual one cannot hide: it goes
+        Assert.True(unread.IsHidden && unread.IsRead);
+        Assert.False(read.IsHidden);
+        Assert.False(recent.IsHidden);  // younger than five seconds
+        Assert.Equal(3, service.NotificationCenterItems.Count);
+    }
+
+    [Fact]
+    public void Notifications_ToastClicksAndButtonsRunTheNotificationsActions()
+    {
+        var toasts = new Toasts();
+        var (service, _, componentModel) = CreateNotificationService(toasts);
+        var navigation = componentModel.GetExportedValue<IRegionNavigationServiceContract>();
+        var actions = new NotificationActionFactoryService();
+        var support = actions.CreateNavigateToSupportNotificationAction();
+        var withButton = service.AddNotification(Data(null, support));
+        var withDefault = service.AddNotification(Data(null, actions.CreateSoftwareNavigationNotificationAction("Tool", new Version(1, 0))));
+        var highlighted = new List<Guid>();
+        service.NotificationCenterItemHighlighted += item => highlighted.Add(item.Id);
+
+        Assert.True(toasts.Press(withButton, support.Id));
+        navigation.Received(1).ActivateAsync(@"\Support");
+
+        Assert.True(toasts.Click(withButton));  // no default action: the item is shown in the center
+        Assert.True(toasts.Click(withDefault));  // its default action runs instead: the software is unknown, so all applications
+        navigation.Received(1).ActivateAsync(@"\AllApplications\AvailableApplications");
+        Assert.Equal(withButton, Assert.Single(highlighted));
+
+        Assert.False(toasts.Click(Guid.NewGuid()));
+    }
+
+    [Fact]
+    public void Downloads_FileWithNeitherFullPathNorUriIsRefused()
+    {
+        // Every download job needs the file service, whose contract returns a WPF image: no type can implement it on Linux.
+        var downloads = new DownloadJobService(NullLoggerFactory.Instance, null!, null!, null!, null!, null!, null!, null!);
+        Assert.Null(downloads.CreateDownloadJob("tests", "setups/tool.exe", Path.Combine(Path.GetTempPath(), "tool.exe")));
+    }
+    [Fact]
+    public void Notifications_PersistenceRulesDropWhatTheyNoLongerKeep()
+    {
+        var (service, environment, _) = CreateNotificationService(null!);
         var kept = service.AddNotification(Data(rules.CreatePerpetualNotificationPersistentRule()));
         var untilReboot = service.AddNotification(Data(rules.CreateSystemRebootedNotificationPersistenceRule()));
 
@@ -77,5 +162,41 @@ public class ServiceLayerTests
 
         pipe.WriteString("#EXIT#");
         await run.WaitAsync(TimeSpan.FromSeconds(30));
+    }
+}
+
+/// <summary>
+/// The container as the process monitor (012) builds it, the program that composes SuiteModels without WPF: SuiteModels
+/// comes in as the types that load on Linux (its file and settings services hold WPF types).
+/// </summary>
+[Collection(nameof(SimpleComponentModelHelper))]
+public class ServiceContainerTests
+{
+    [Fact]
+    public void ProcessMonitorContainer_PublishesTheLoggerFactoryAndHandsOutTheServicesItWatchesWith()
+    {
+        var models = typeof(NotificationService).Assembly;
+        Type[] loadable;
+        try { loadable = models.GetTypes(); }
+        catch (ReflectionTypeLoadException e) { loadable = e.Types.OfType<Type>().ToArray(); }
+        var catalog = new AggregateCatalog(new[] { SuiteModuleName.SuiteCommon, SuiteModuleName.SuiteContracts, SuiteModuleName.SuiteBase }
+            .Select(module => new AssemblyCatalog(Path.Combine(AppContext.BaseDirectory, $"{module}.dll"))));
+        catalog.Catalogs.Add(new TypeCatalog(loadable));
+        SimpleComponentModelHelper.CompositionContainerInitialiser = () => new CompositionContainer(catalog, CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
+        try
+        {
+            var loggerFactory = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValue<ILoggerFactoryServiceContract>()
+                .ExportLoggerFactory(LogLevel.Critical, "SuiteTests.log");
+            var services = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValue<ISimpleComponentModelServiceContract>();
+
+            Assert.Same(loggerFactory, services.GetExportedValue<ILoggerFactory>());
+            Assert.NotNull(services.GetExportedValue<IProcessServiceContract>());
+            Assert.NotNull(services.GetExportedValue<IWmiServiceContract>());
+            Assert.NotNull(services.GetExportedValue<INamedPipeServiceContract>());
+        }
+        finally
+        {
+            SimpleComponentModelHelper.Instance.Dispose();
+        }
     }
 }
