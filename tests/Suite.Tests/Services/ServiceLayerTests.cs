@@ -19,14 +19,14 @@ using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 
 namespace Suite.Tests.Services;
 
-/// <summary>The service tests share the process-wide component model helper, so they run alone.</summary>
+/// <summary>The admin registry tool test sets the tool's static fields and holds its pipe name, so these tests run alone.</summary>
 [CollectionDefinition(nameof(ServiceLayer), DisableParallelization = true)]
 public class ServiceLayer { }
 
 [Collection(nameof(ServiceLayer))]
 public class ServiceLayerTests
 {
-    private static readonly NotificationPersistenceRuleFactoryService rules = new();
+    private static readonly NotificationPersistenceRuleFactoryService _Rules = new();
 
     private static (NotificationService, IEnvironmentServiceContract, ISimpleComponentModelServiceContract) CreateNotificationService(ISystemNotificationServiceContract toasts)
     {
@@ -37,7 +37,7 @@ public class ServiceLayerTests
         componentModel.GetExportedValue<ILoggerFactory>().Returns(NullLoggerFactory.Instance);
         // No file service: implementations of its contract load WPF types, which Linux lacks; persisting is logged as failed.
         var service = new NotificationService(NullLoggerFactory.Instance, componentModel, Substitute.For<IDirectoryServiceContract>(),
-            null!, environment, Substitute.For<IDataEncryptionServiceContract>(), rules,
+            null!, environment, Substitute.For<IDataEncryptionServiceContract>(), _Rules,
             Substitute.For<IApplicationServiceContract>(), Substitute.For<ITelemetryLoggerFactory>());
         return (service, environment, componentModel);
     }
@@ -73,11 +73,11 @@ public class ServiceLayerTests
             if (minuteOld) item.GetType().GetProperty(nameof(item.Timestamp))!.SetValue(item, DateTime.UtcNow.AddMinutes(-1));
             return item;
         }
-        var perpetual = Add(rules.CreatePerpetualNotificationPersistentRule(), true);
-        var unread = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), true);
-        var read = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), true);
+        var perpetual = Add(_Rules.CreatePerpetualNotificationPersistentRule(), true);
+        var unread = Add(_Rules.CreateSystemRebootedNotificationPersistenceRule(), true);
+        var read = Add(_Rules.CreateSystemRebootedNotificationPersistenceRule(), true);
         read.IsRead = true;
-        var recent = Add(rules.CreateSystemRebootedNotificationPersistenceRule(), false);
+        var recent = Add(_Rules.CreateSystemRebootedNotificationPersistenceRule(), false);
 
         service.RemoveAllNotificationCenterItems(onlyUnread: true);
 
@@ -123,8 +123,8 @@ public class ServiceLayerTests
     public void Notifications_PersistenceRulesDropWhatTheyNoLongerKeep()
     {
         var (service, environment, _) = CreateNotificationService(null!);
-        var kept = service.AddNotification(Data(rules.CreatePerpetualNotificationPersistentRule()));
-        var untilReboot = service.AddNotification(Data(rules.CreateSystemRebootedNotificationPersistenceRule()));
+        var kept = service.AddNotification(Data(_Rules.CreatePerpetualNotificationPersistentRule()));
+        var untilReboot = service.AddNotification(Data(_Rules.CreateSystemRebootedNotificationPersistenceRule()));
 
         environment.TickCount64.Returns(3_600_000L);  // booted an hour before the notifications
         service.RefreshPersistenceRules();
