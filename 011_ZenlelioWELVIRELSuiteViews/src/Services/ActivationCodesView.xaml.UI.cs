@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for ActivationCodesView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), sortOrder: 14)]
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), 14)]
 [ExcludeFromCodeCoverage]
 public partial class ActivationCodesView : AutomationUserControl
 {
@@ -20,8 +20,8 @@ public partial class ActivationCodesView : AutomationUserControl
     public ActivationCodesView()
     {
         // Builds the visual tree from the XAML; it must run before any code that touches named
-        // elements. The sortOrder of 14 places this view before the extended codes view, which
-        // uses 15.
+        // elements. Region 14 (ViewRegions.ENTER_LICENSE_ACTIVATION_CODES_VIEW) of the enter-license
+        // page; the extended codes view takes region 15.
         InitializeComponent();
     }
 }

@@ -19,8 +19,8 @@ public partial class EnterLicenseWizardItemView : AutomationUserControl
     /// </summary>
     public EnterLicenseWizardItemView()
     {
-        // Loads the markup for this view. The export gives no sortOrder, so its place among the
-        // other enter-license wizard items falls to whatever default the export attribute uses.
+        // Loads the markup for this view, exported with no region: the page that hosts the
+        // activation codes views of regions 14 and 15.
         InitializeComponent();
     }
 }

@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for ExtendedActivationCodesView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), sortOrder: 15)]
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), 15)]
 [ExcludeFromCodeCoverage]
 public partial class ExtendedActivationCodesView : AutomationUserControl
 {
@@ -20,7 +20,7 @@ public partial class ExtendedActivationCodesView : AutomationUserControl
     public ExtendedActivationCodesView()
     {
         // Loads the markup for this view. It shares its contract with the plain activation codes
-        // view, and its sortOrder of 15 puts it directly after that one, which uses 14.
+        // view (region 14) and is shown in region 15 (ENTER_LICENSE_EXTENDED_ACTIVATION_CODES_VIEW).
         InitializeComponent();
     }
 }

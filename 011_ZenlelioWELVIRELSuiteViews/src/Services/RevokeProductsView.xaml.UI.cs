@@ -8,7 +8,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for RevokeProductsView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(ISelectRevokeTransferLocationWizardItemUiContract), sortOrder: 19)]
+[ViewExportAttribute(typeof(ISelectRevokeTransferLocationWizardItemUiContract), 19)]
 [ExcludeFromCodeCoverage]
 public partial class RevokeProductsView : AutomationUserControl
 {
@@ -17,8 +17,8 @@ public partial class RevokeProductsView : AutomationUserControl
     /// </summary>
     public RevokeProductsView()
     {
-        // This view is exported under the revoke transfer location contract with a sortOrder of
-        // 19, so it appears alongside the revoke transfer location view in that ordered set.
+        // This view is exported under the revoke transfer location contract for region 19
+        // (REVOKE_LICENSE_EXTENDED_PRODUCTS_VIEW), which the revoke transfer location view hosts.
         InitializeComponent();
     }
 }

@@ -17,8 +17,7 @@ public partial class SelectRevokeTransferLocationView : AutomationUserControl
     /// </summary>
     public SelectRevokeTransferLocationView()
     {
-        // Loads the markup. No sortOrder is given, so this view's order relative to the products
-        // view, which uses 19, depends on the attribute's default.
+        // Loads the markup. Exported with no region; it hosts the products view of region 19.
         InitializeComponent();
     }
 }
