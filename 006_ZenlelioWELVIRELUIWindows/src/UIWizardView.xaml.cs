@@ -11,8 +11,8 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
         public UIWizardView()
         {
-            // The view has no content of its own; InitializeComponent loads the empty XAML on top
-            // of the UIUserControl base.
+            // The XAML shows the wizard's title, the view of its selected item and its
+            // backward/forward commands.
             this.InitializeComponent();
         }
 
