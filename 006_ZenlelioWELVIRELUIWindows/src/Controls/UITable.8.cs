@@ -35,7 +35,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// from editor completion but stay public so that they can be referenced from bindings.
         /// </summary>
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public static IMultiValueConverter DataGridRowMouseOverConverter { get; } = new UITableValueConverterGroup(new InverseBooleanConverter(), new MouseOverConverterBase());
+        public static IMultiValueConverter DataGridRowMouseOverConverter { get; } = new UITableValueConverterGroup(BoolNegation.Instance, new MouseOverConverterBase());
 
         #endregion
 

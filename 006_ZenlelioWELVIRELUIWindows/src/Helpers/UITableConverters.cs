@@ -69,11 +69,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
 
-    internal sealed class InverseBooleanConverter : UITableOneWayConverter
-    {
-        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is bool b ? !b : Binding.DoNothing;
-    }
-
     /// <summary>Gives the mouse-over state it gets, false for anything that is not a bool.</summary>
     internal sealed class MouseOverConverterBase : UITableOneWayConverter
     {
