@@ -40,9 +40,10 @@ namespace VelvoTro.TelemetryNetReader
 
                     if (exceptionType != null)
                     {
-                        ExceptionDetailsInfo details = new ExceptionDetailsInfo(0, -1, exceptionType, (string)log["ExceptionMessage"], true, (string)log["ExceptionStackTrace"], null);
+                        ExceptionDetailsInfo details = new ExceptionDetailsInfo(0, -1, exceptionType, (string)log["ExceptionMessage"], true, (string)log["ExceptionStackTrace"], Array.Empty<StackFrame>());
                         ExceptionTelemetry telemetry = new ExceptionTelemetry(new[] { details }, severityLevel, null, new Dictionary<string, string>(), new Dictionary<string, double>());
-                        telemetry.Message = (string)log["Message"];
+                        // Built from details, the telemetry's Message cannot be set: the entry's message goes with its properties.
+                        telemetry.Properties["Message"] = (string)log["Message"];
                         SetContext(telemetry, telemetry.Properties, telemetryData, log);
                         tracker.TrackException(telemetry);
                     }

@@ -133,8 +133,8 @@ namespace Zenlelio.WELVIREL.Suite.Updater
                             ?? throw new InvalidOperationException($"{typeof(ICommandLineOptionsFactoryServiceContract)} is not available at this point");
                         var settingsService = compositionContainer.GetExportedValue<ISuiteUpdaterSettingsServiceContract>();
 
-                        // The chosen log level is passed on as a "loglevel=<level>" option string.
-                        optionsFactoryService.ExportService([$"loglevel={cmdLineArgs.LogLevel}"]);
+                        // The chosen log level is passed on as a "--loglevel=<level>" option string.
+                        optionsFactoryService.ExportService([$"--loglevel={cmdLineArgs.LogLevel}"]);
 
                         var jobFactoryService = compositionContainer.GetExportedValue<IInstallationJobFactoryServiceContract>();
                         updater = new SuiteUpdater(loggerFactory, splash, suiteProcessService, jobFactoryService, rpcService, settingsService, cmdLineArgs);

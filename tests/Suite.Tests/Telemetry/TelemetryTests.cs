@@ -1,8 +1,11 @@
+using Microsoft.ApplicationInsights.Channel;
+using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using VelvoTro.TelemetryNetCommon;
 using VelvoTro.TelemetryNetCommon.Contracts;
 using VelvoTro.TelemetryNetReader;
+using VelvoTro.TelemetryNetReader.Contracts;
 using VelvoTro.TelemetryNetWriter;
 using Xunit;
 
@@ -16,6 +19,15 @@ public class TelemetryTests
     {
         public List<JObject> Files { get; } = new();
         public void Process(JObject telemetryData) => Files.Add(telemetryData);
+    }
+
+    /// <summary>Stands for the network tracker that the Application Insights processor sends through.</summary>
+    private sealed class RecordingTracker : ITelemetryTracker
+    {
+        public List<ITelemetry> Tracked { get; } = new();
+        public void TrackTrace(TraceTelemetry telemetry) => Tracked.Add(telemetry);
+        public void TrackException(ExceptionTelemetry telemetry) => Tracked.Add(telemetry);
+        public void Dispose() { }
     }
 
     private static readonly Guid _AppId = Guid.NewGuid();
@@ -36,11 +48,16 @@ public class TelemetryTests
     private static List<JObject> Read(string dir, int minutesToWait = 0)
     {
         var processor = new RecordingProcessor();
+        Read(dir, processor, minutesToWait);
+        return processor.Files;
+    }
+
+    private static void Read(string dir, ITelemetryProcessor processor, int minutesToWait = 0)
+    {
         ITelemetryReader reader = TelemetryReader.Create(processor, new TelemetryReaderConfiguration(dir, minutesToWait));
         Task run = reader.RunAsync();
         Assert.False(run.IsFaulted);
         reader.StopAsync(TimeSpan.FromSeconds(5)).Wait();
-        return processor.Files;
     }
 
     [Fact]
@@ -72,6 +89,25 @@ public class TelemetryTests
         Assert.NotEqual("me@example.com", (string)logs[0]["AuthenticatedUserId"]);
         Assert.Equal("System.InvalidOperationException", (string)logs[1]["ExceptionType"]);
         Assert.Empty(Directory.GetFiles(dir));
+    }
+
+    [Fact]
+    public void TheApplicationInsightsProcessorTracksEntriesWithAndWithoutException()
+    {
+        string dir = Write((logger, _) =>
+        {
+            logger.LogError(new InvalidOperationException("boom"), "Failed");
+            logger.LogInformation("After the failure");
+        }, new AuthenticatedUserData(0));
+        var tracker = new RecordingTracker();
+
+        Read(dir, new ApplicationInsightsTelemetryProcessor(new Dictionary<string, string> { [_AppId.ToString()] = "key" }, _ => tracker));
+
+        Assert.Equal(2, tracker.Tracked.Count);
+        var exception = Assert.IsType<ExceptionTelemetry>(tracker.Tracked[0]);
+        Assert.Equal(("System.InvalidOperationException", "boom", SeverityLevel.Error, "Failed"),
+            (exception.ExceptionDetailsInfoList[0].TypeName, exception.ExceptionDetailsInfoList[0].Message, exception.SeverityLevel, exception.Properties["Message"]));
+        Assert.Equal("After the failure", Assert.IsType<TraceTelemetry>(tracker.Tracked[1]).Message);
     }
 
     [Fact]

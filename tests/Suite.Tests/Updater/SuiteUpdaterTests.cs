@@ -7,6 +7,7 @@ using NSubstitute;
 using Xunit;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Zenlelio.WELVIREL.Suite.Models.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.Updater;
 using Zenlelio.WELVIREL.Suite.Updater.Services;
@@ -42,6 +43,18 @@ public class CommandLineArgumentsTests
 
         Assert.Equal(("de", 4711, "\"C:\\Setup\"", "e30=", "\"C:\\Logs\\setup.log\"", (bool?)false, true, LogLevel.Debug),
             (args.Culture, args.ProcessId, args.BasePathToSetup, args.InstallationFileContent, args.InstallerLogFile, args.UseElevationService, args.StopSuite, args.LogLevel));
+    }
+
+    [Fact]
+    public void TheLogLevelReachesTheServicesOptions()
+    {
+        var args = Assert.IsType<Parsed<CommandLineArguments>>(Parse(UpdateCommandLine("{}"))).Value;
+        var componentModel = Substitute.For<ISimpleComponentModelServiceContract>();
+
+        // The option string as the updater's App hands it to the options factory service.
+        new CommandLineOptionsFactoryService(componentModel, NullLoggerFactory.Instance).ExportService([$"--loglevel={args.LogLevel}"]);
+
+        componentModel.Received().ExportReplaceableValue(Arg.Is<ICommandLineOptionsServiceContract>(options => options.LogLevel == LogLevel.Debug));
     }
 
     [Fact]
