@@ -101,6 +101,61 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
         #endregion fields
 
+        #region construction
+
+        [ImportingConstructor]
+        public SettingsService(
+            [Import] ISimpleComponentModelServiceContract simpleComponentModelService,
+            [Import] IRegistryServiceContract registryService,
+            [Import] IDataEncryptionServiceContract dataEncryptionService,
+            [Import] IEnvironmentServiceContract environmentService,
+            [Import] IFileServiceContract fileService,
+            [Import] IApplicationServiceContract applicationService,
+            [Import] ICommandLineOptionsServiceContract commandLineOptionsService,
+            [Import] ILoggerFactory loggerFactory,
+            [Import] ITelemetryLoggerFactory telemetryLoggerFactory)
+        {
+            _SimpleComponentModelService = simpleComponentModelService;
+            _RegistryService = registryService;
+            _DataEncryptionService = dataEncryptionService;
+            _EnvironmentService = environmentService;
+            _FileService = fileService;
+            _Logger = new Logger<SettingsService>(loggerFactory);
+            _TelemetryLogger = new TelemetryLogger<SettingsService>(telemetryLoggerFactory);
+
+            // The Run entry is named after the application and starts its executable (quoted, as
+            // the path may hold spaces), followed by the tray option for SystemTray; None writes
+            // an empty command.
+            _ApplicationName = applicationService.Name;
+            _AutostartPathToExecutable = $"\"{applicationService.PathToExecutable}\"";
+            _AutostartCommandLineTrayOption = " " + COMMANDLINE_TRAY_OPTION;
+            _AutostartCommandLineNoneOption = string.Empty;
+
+            // Every culture the language choice offers (GeneralSettingsStepItem_Language_*); id is
+            // only set through the environment override (IsIdCulture) and never stored.
+            AvailableCultures = Enum.GetValues<SuiteCulture>().Where(culture => culture != SuiteCulture.id).ToArray();
+
+            // A missing rate, or one below the minimum of the environment (a minute in development,
+            // an hour otherwise), is replaced with the default of six hours.
+            var minUpdateSourceRefreshRate = commandLineOptionsService.Environment is ApplicationEnvironment.Development
+                ? _DEV_MIN_UPDATE_SOURCE_REFRESH_RATE
+                : _PROD_MIN_UPDATE_SOURCE_REFRESH_RATE;
+
+            if (UpdateSourceRefreshRate < minUpdateSourceRefreshRate)
+            {
+                UpdateSourceRefreshRate = _DEFAULT_UPDATE_SOURCE_REFRESH_RATE;
+            }
+
+            // The ConnectedQuality key is created here, so the entries can be read and later only
+            // opened.
+            _RegistryService.CurrentUser.CreateSubKey(@"SOFTWARE\Zenlelio\QualitySuite\ConnectedQuality")?.Dispose();
+            _ConnectedQualityEntries = GetConnectedQualitySettings();
+
+            _Logger.LogTrace("Service is started");
+        }
+
+        #endregion construction
+
         #region public interface
 
         #region ISettingsService

@@ -273,9 +273,19 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
             var thread = new Thread(() =>
             {
-                RunServer();
-                // The task completes after RunServer returns, including an early return when no
-                // port was found.
+                try
+                {
+                    RunServer();
+                }
+                catch (Exception ex)
+                {
+                    // A failure, for example a certificate that cannot be loaded, ends only the
+                    // server thread; the application goes on without the server.
+                    _Logger.LogError(ex, "SslTcpServer failed");
+                }
+
+                // The task completes after RunServer returns or fails, including an early return
+                // when no port was found.
                 myTcs.SetResult();
             })
             {

@@ -12,7 +12,7 @@ internal class TelemetryLoggerFactoryService : ITelemetryLoggerFactoryServiceCon
 {
     #region Fields
 
-    private static readonly Guid _ApplicationId = Guid.Parse(Common.TelemetryKeys.Suite.Item3);
+    private static readonly Guid _ApplicationId = Guid.TryParse(Common.TelemetryKeys.Suite.Item3, out var applicationId) ? applicationId : Guid.Empty;
 
     private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;
     private readonly ILogger<ITelemetryLoggerFactoryServiceContract> _Logger;

@@ -24,25 +24,46 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels;
 /// </summary>
 [ViewModelExport(typeof(IWebBrowserUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-[method: ImportingConstructor]
-internal class WebBrowserViewModel(
-    IDefaultApplicationLauncherServiceContract defaultApplicationLauncher,
-    IRegistryServiceContract registryService,
-    ILogger<WebBrowserViewModel> logger,
-    IEnvironmentServiceContract environmentService,
-    ISettingsServiceContract settingsService,
-    ISuiteProtocolServiceContract suiteProtocolService,
-    INetworkStateServiceContract networkStateService,
-    IFileServiceContract fileService) : ValidationViewModel, IWebBrowserInverse, IWebBrowserUiContract
+internal class WebBrowserViewModel : ValidationViewModel, IWebBrowserInverse, IWebBrowserUiContract,
+    ILazyInitialization<(string baseUrl, bool areCleanupCookiesAfterwards, bool deleteCookiesOnInitialization,
+        WebBrowserDownloadLocation downloadFileLocation, bool isGoBackContextMenuEntryAvailable,
+        bool isGoForwardContextMenuEntryAvailable, IList<string> extraParams)>
 {
-    private readonly IDefaultApplicationLauncherServiceContract _DefaultApplicationLauncher = defaultApplicationLauncher;
-    private readonly IRegistryServiceContract _RegistryService = registryService;
-    private readonly ILogger<WebBrowserViewModel> _Logger = logger;
-    private readonly IEnvironmentServiceContract _EnvironmentService = environmentService;
-    private readonly ISettingsServiceContract _SettingsService = settingsService;
-    private readonly ISuiteProtocolServiceContract _SuiteProtocolService = suiteProtocolService;
-    private readonly INetworkStateServiceContract _NetworkStateService = networkStateService;
-    private readonly IFileServiceContract _FileService = fileService;
+    private readonly IDefaultApplicationLauncherServiceContract _DefaultApplicationLauncher;
+    private readonly IRegistryServiceContract _RegistryService;
+    private readonly ILogger<WebBrowserViewModel> _Logger;
+    private readonly IEnvironmentServiceContract _EnvironmentService;
+    private readonly ISettingsServiceContract _SettingsService;
+    private readonly ISuiteProtocolServiceContract _SuiteProtocolService;
+    private readonly INetworkStateServiceContract _NetworkStateService;
+    private readonly IFileServiceContract _FileService;
+
+    [ImportingConstructor]
+    public WebBrowserViewModel(
+        IDefaultApplicationLauncherServiceContract defaultApplicationLauncher,
+        IRegistryServiceContract registryService,
+        ILoggerFactory loggerFactory,
+        IEnvironmentServiceContract environmentService,
+        ISettingsServiceContract settingsService,
+        ISuiteProtocolServiceContract suiteProtocolService,
+        INetworkStateServiceContract networkStateService,
+        IFileServiceContract fileService)
+    {
+        _DefaultApplicationLauncher = defaultApplicationLauncher;
+        _RegistryService = registryService;
+        _Logger = new Logger<WebBrowserViewModel>(loggerFactory);
+        _EnvironmentService = environmentService;
+        _SettingsService = settingsService;
+        _SuiteProtocolService = suiteProtocolService;
+        _NetworkStateService = networkStateService;
+        _FileService = fileService;
+
+        _GoBackCommand = new DelegateCommand(OnGoBack, CanGoBack);
+        _GoForwardCommand = new DelegateCommand(OnGoForward, CanGoForward);
+        NavigateHomeCommand = new DelegateCommand(NavigateToBaseUrl);
+        CopyUrlToClipboardCommand = new DelegateCommand(CopyUrlToClipboard);
+        OpenUrlInBrowserCommand = new DelegateCommand(OpenUrlInBrowser, CanOpenUrlInBrowser);
+    }
 
     private Task _InitTask;
     private string _Url;
