@@ -51,7 +51,9 @@ public class StartupContainerTests : IDisposable
     public void ContainerHandsOutTheServicesStartupFetchesBeforeTheApplication()
     {
         Assert.NotNull(SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValueOrDefault<ILoggerFactoryServiceContract>());
-        Assert.NotNull(Services.GetExportedValue<ITelemetryLoggerFactoryServiceContract>());
+        // Startup exports the telemetry logger factory that the services import.
+        var telemetryLoggerFactory = Services.GetExportedValue<ITelemetryLoggerFactoryServiceContract>().ExportLoggerFactory(LogLevel.Information);
+        Assert.Same(telemetryLoggerFactory, Services.GetExportedValue<ITelemetryLoggerFactory>());
         Assert.Equal(-1, Services.GetExportedValue<ICommandLineOptionsFactoryServiceContract>().ExportService(["--tray"]));
         Assert.True(Services.GetExportedValue<ICommandLineOptionsServiceContract>().StartInTrayMode);
     }

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Microsoft.Extensions.Logging.Abstractions;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common;
@@ -18,6 +19,34 @@ public class LocalizationDataTests
         Assert.Equal("Security update 2.1 is available for Tool 2.", data.GetLocalizedAndFormatted(CultureInfo.InvariantCulture));
         // A key without a text in the resource shows its own name.
         Assert.Equal(nameof(LocalizationKey.About_Header), new ResourcesLocalizationData(LocalizationKey.About_Header).GetLocalizedAndFormatted());
+    }
+
+    [Fact]
+    public void TextsReadDirectlyHaveTheFormatItemsTheirCallersPass()
+    {
+        // The splash screen, the add-on parser and the updater format these with one argument.
+        string[] withOneItem = [nameof(Texts.About_Copyright), nameof(Texts.About_Version_WithNumber), nameof(Texts.AddOnParse_File_DeserializeFailed),
+            nameof(Texts.AddOnParse_File_NotFound), nameof(Texts.AddOnParse_File_OpenFailed), nameof(Texts.AddOnParse_File_ReadFailed),
+            nameof(Texts.AddOnParse_File_ValidationFailed), nameof(Texts.SuiteUpdater_ErrorMessage_CouldNotCloseSuite), nameof(Texts.SuiteUpdater_ErrorMessage_CouldNotRestartSuite)];
+        string[] withoutItems = [nameof(Texts.About_NoApiVersion), nameof(Texts.ApplicationExecuteError_Description), nameof(Texts.ApplicationExecuteError_Title),
+            nameof(Texts.ApplicationName), nameof(Texts.Common_Button_Ok), nameof(Texts.ConnectedQualityUrlConnectionRule_CertificateError_Message),
+            nameof(Texts.ConnectedQualityUrlConnectionRule_Error_Header), nameof(Texts.ConnectedQualityUrlConnectionRule_InvalidUrlError_Message),
+            nameof(Texts.ConnectedQualityUrlConnectionRule_NotReachableError_Message), nameof(Texts.ConnectedQualityUrlConnectionRule_OfflineError_Message),
+            nameof(Texts.ConnectedQualityUrlConnectionRule_UnknownError_Message), nameof(Texts.NotNullRule_Error_Header), nameof(Texts.NotNullRule_Error_Message),
+            nameof(Texts.Notification_Installation_RebootRequired_Text), nameof(Texts.SplashScreen_Message_CheckLicenseTickets), nameof(Texts.StringNotEmptyRule_Error_Header),
+            nameof(Texts.StringNotEmptyRule_Error_Message), nameof(Texts.SuiteUpdater_ErrorMessage_TooManySuiteInstances), nameof(Texts.SuiteUpdater_ErrorMessage_UpdateFailed),
+            nameof(Texts.SuiteUpdater_Header_UpdateSuccess), nameof(Texts.SuiteUpdater_Message_ClosingApp), nameof(Texts.SuiteUpdater_Message_ErrorTitle),
+            nameof(Texts.SuiteUpdater_Message_InitializingUpdate), nameof(Texts.SuiteUpdater_Message_InstallingUpdate), nameof(Texts.SuiteUpdater_Message_UpdateSuccess),
+            nameof(Texts.UriValidationRule_UriParseError_Header), nameof(Texts.UriValidationRule_UriParseError_Message), nameof(Texts.UrlValidationRule_UrlParseError_Header),
+            nameof(Texts.UrlValidationRule_UrlParseError_Message), nameof(Texts.UrlValidationRule_UrlTrailingSlashError_Message), nameof(Texts.ValidationActionRule_Error_Header),
+            nameof(Texts.ValidationActionRule_Error_Message)];
+
+        foreach (var name in withOneItem.Concat(withoutItems))
+        {
+            var text = (string)typeof(Texts).GetProperty(name)!.GetValue(null);
+            Assert.False(string.IsNullOrWhiteSpace(text), name);
+            Assert.Equal(withOneItem.Contains(name) ? new[] { "{0}" } : [], Regex.Matches(text, @"\{\d+\}").Select(item => item.Value).Distinct());
+        }
     }
 
     [Fact]
