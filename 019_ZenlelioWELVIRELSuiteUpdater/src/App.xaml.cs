@@ -18,6 +18,7 @@ using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.Updater.Services;
 using Zenlelio.WELVIREL.UI;
+using Zenlelio.WELVIREL.UI.Enumerations;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.UI.Windows;
 
@@ -54,6 +55,10 @@ namespace Zenlelio.WELVIREL.Suite.Updater
         {
             // Call the base method.
             base.OnStartup(e);
+
+            // The theme (006 styles, templates and the dialogs' DataTemplates) reaches the updater's
+            // windows through the application resources, as in the main program (app.cs).
+            Resources = new ApplicationResources { ColorScheme = EUIColorScheme.Blue, SpacingScheme = EUISpacingScheme.Small };
 
             // Initialize the dependency injection components.
             SimpleComponentModelHelper.CompositionContainerInitialiser = new SimpleComponentModelContainerFactory()

@@ -86,6 +86,12 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
         private WizardMainView InitializeWizardMainView(ISuiteSetupModel model)
         {
+            // The theme reaches the wizard through the application resources, as in the main
+            // program (app.cs); with no Application yet, ApplicationResources makes one whose
+            // resources it is. That has to happen before the window is made, since the UIWindow
+            // constructor looks its style up there.
+            _ = ApplicationResources.Instance;
+
             WizardMainView mainWizardView = new WizardMainView();
             WizardViewModel mainViewModel = new WizardViewModel(model, new DialogService(mainWizardView), _SetupVariableService);
             mainWizardView.DataContext = mainViewModel;

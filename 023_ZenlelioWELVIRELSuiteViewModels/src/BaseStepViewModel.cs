@@ -350,8 +350,12 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         [ExcludeFromCodeCoverage]
         bool IUINavigationBarItem.IsBackstage => _StepGroup == StepGroup.System;
 
+        /// <summary>
+        /// A step is selected when chosen in the navigation bar; steps that only act through their
+        /// command (ExternalLinkBaseStepViewModel) are not.
+        /// </summary>
         [ExcludeFromCodeCoverage]
-        bool IUINavigationBarItem.IsSelectable { get; }
+        bool IUINavigationBarItem.IsSelectable { get; } = true;
 
         #endregion
     }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Primitives;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -17,7 +19,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel
         /// sets the view model as its data context. The contracts are the ones the view model's class is
         /// exported for with <see cref="ViewModelExportAttribute"/>, then its interfaces. Without region ids
         /// the view exported with no region is taken; otherwise the first region id that has a view wins.
-        /// Among views of one contract and region the lowest sort order wins.
+        /// Among views of one contract and region the lowest sort order wins. Each call makes a new view
+        /// (non-shared lookup), since a view can stand in one host only.
         /// </summary>
         /// <exception cref="InvalidOperationException">Thrown when no view is exported for the view model.</exception>
         public static FrameworkElement GetView(this SimpleComponentModelHelper helper, object viewModel, params object[] regionIds)
@@ -29,7 +32,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel
                                          .Distinct();
             var regions = regionIds == null || regionIds.Length == 0 ? new object[] { null } : regionIds;
 
-            var contractExports = contracts.Select(contract => helper.ExportProvider.GetExports<object, IDictionary<string, object>>(ViewExportAttribute.GetViewContractName(contract)).ToList()).ToList();
+            var contractExports = contracts.Select(contract => helper.ExportProvider.GetExports(new ContractBasedImportDefinition(ViewExportAttribute.GetViewContractName(contract), null, null, ImportCardinality.ZeroOrMore, false, false, CreationPolicy.NonShared)).ToList()).ToList();
             foreach (var region in regions)
             {
                 foreach (var exports in contractExports)
