@@ -23,7 +23,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 	/// </summary>
 	[ViewModelExport(typeof(IAvailableSolutionUiContract))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
-	internal sealed class AvailableSolutionItemViewModel : HeaderedViewModel, IAvailableSolutionUiContract
+	internal sealed class AvailableSolutionItemViewModel : HeaderedViewModel, IAvailableSolutionUiContract, ILazyInitialization<ValueTuple<ISolution>>
 	{
 		#region fields
 

@@ -21,7 +21,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels;
 
 [ViewModelExport(typeof(IDriverItemUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiContract
+internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiContract,
+    ILazyInitialization<(ISoftware Root, ISoftware? InstalledDriver, ISoftware? AvailableDriver, IInstalledSoftwareItemUiContract ItemModel)>
 {
     private readonly ISettingsServiceContract _SettingsService;
     private readonly ISuiteDialogServiceContract _SuiteDialogService;

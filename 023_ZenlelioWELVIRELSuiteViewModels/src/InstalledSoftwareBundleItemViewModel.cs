@@ -25,7 +25,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
     [ViewModelExport(typeof(IInstalledSoftwareBundleItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     internal sealed class InstalledSoftwareBundleItemViewModel :
-        HeaderedItemsViewModel<IInstalledSoftwareItemUiContract>, IInstalledSoftwareBundleItemUiContract
+        HeaderedItemsViewModel<IInstalledSoftwareItemUiContract>, IInstalledSoftwareBundleItemUiContract,
+        ILazyInitialization<(IEnumerable<ISoftware>, IInstalledApplicationsStepAreaUiContract)>
     {
         private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;
         private readonly ISettingsServiceContract _SettingsService;

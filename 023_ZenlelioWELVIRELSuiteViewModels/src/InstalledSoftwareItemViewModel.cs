@@ -31,7 +31,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels;
 [SuppressMessage("ReSharper", "RedundantTypeArgumentsOfMethod")]
 [SuppressMessage("Style", "IDE0058:Expression value is never used")]
 internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalledSolutionUiContract>,
-    IInstalledSoftwareItemUiContract
+    IInstalledSoftwareItemUiContract, ILazyInitialization<(ISoftware, IInstalledSoftwareBundleItemUiContract)>
 {
     #region fields
 

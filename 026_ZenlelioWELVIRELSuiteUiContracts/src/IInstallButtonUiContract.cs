@@ -8,5 +8,7 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
         bool IsMajorVersionInstalled { get; }
 
         bool IsUpdateAvailable { get; }
+
+        System.Windows.Input.ICommand InstallCommand { get; }
     }
 }

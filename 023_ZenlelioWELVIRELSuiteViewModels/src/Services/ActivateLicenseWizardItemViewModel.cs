@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 /// </summary>
 [ViewModelExport(typeof(IActivateLicenseWizardItemUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActivateLicenseWizardItemUiContract
+internal class ActivateLicenseWizardItemViewModel : UIWizardItemViewModel, IActivateLicenseWizardItemUiContract, ILazyInitialization<(ILicenseWizardEx, ILicenseManipulator)>
 {
     #region Fields
 

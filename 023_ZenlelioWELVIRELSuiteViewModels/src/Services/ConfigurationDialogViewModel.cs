@@ -23,7 +23,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 /// </summary>
 [ViewModelExport(typeof(IConfigurationDialogUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<bool>, IConfigurationDialogUiContract
+internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<bool>, IConfigurationDialogUiContract,
+	ILazyInitialization<(ConfigurationDialogMode dialogMode, string softwareName, string majorVersion, string configurationId)>
 {
 	private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;
 

@@ -27,7 +27,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
     /// </summary>
     [ViewModelExport(typeof(ICreateShortcutDialogUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class CreateShortcutDialogViewModel : SuiteModalDialogViewModel<bool>, ICreateShortcutDialogUiContract
+    internal sealed class CreateShortcutDialogViewModel : SuiteModalDialogViewModel<bool>, ICreateShortcutDialogUiContract,
+        ILazyInitialization<(string ProductId, string ProductName, string ProductMajorVersion, string ProductDisplayMajorVersion, string ProductPathToExecutable)>
     {
         /// <summary>
         /// Appended to user-typed names both when building the path and when checking uniqueness,

@@ -16,7 +16,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
     /// </summary>
     [ViewModelExport(typeof(IDialogConfigurationItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class DialogConfigurationItemViewModel : HeaderedViewModel, IDialogConfigurationItemUiContract
+    internal sealed class DialogConfigurationItemViewModel : HeaderedViewModel, IDialogConfigurationItemUiContract,
+        ILazyInitialization<(ISolutionConfiguration Configuration, IOpenProjectFileDialogUiContract Parent)>
     {
         private readonly ISettingsServiceContract _SettingsService;
         private readonly IUIWeakEventListenerService _WeakEventListenerService;

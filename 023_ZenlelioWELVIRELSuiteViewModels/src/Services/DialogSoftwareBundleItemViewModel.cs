@@ -13,7 +13,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
     /// </summary>
     [ViewModelExport(typeof(IDialogSoftwareBundleItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class DialogSoftwareBundleItemViewModel : HeaderedItemsViewModel<IDialogSoftwareItemUiContract>, IDialogSoftwareBundleItemUiContract
+    internal sealed class DialogSoftwareBundleItemViewModel : HeaderedItemsViewModel<IDialogSoftwareItemUiContract>, IDialogSoftwareBundleItemUiContract,
+        ILazyInitialization<(IEnumerable<ISoftware> Software, string ProjectExtension, IOpenProjectFileDialogUiContract Parent)>
     {
         private readonly ISimpleComponentModelServiceContract _SimpleComponentModelService;
         private readonly ISettingsServiceContract _SettingsService;

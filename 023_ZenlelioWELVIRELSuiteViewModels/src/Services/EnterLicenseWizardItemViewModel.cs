@@ -23,7 +23,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 {
     [ViewModelExport(typeof(IEnterLicenseWizardItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal class EnterLicenseWizardItemViewModel : UIWizardItemViewModel, IEnterLicenseWizardItemUiContract
+    internal class EnterLicenseWizardItemViewModel : UIWizardItemViewModel, IEnterLicenseWizardItemUiContract, ILazyInitialization<ValueTuple<ILicenseWizardEx>>
     {
         private readonly ILicenseServiceContract _LicenseService;
         private readonly ISuiteDialogServiceContract _DialogService;

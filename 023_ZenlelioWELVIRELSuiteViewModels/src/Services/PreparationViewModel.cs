@@ -18,7 +18,7 @@ using System.Windows.Input;
 /// </summary>
 [ViewModelExport(typeof(IPreparationWizardItemUiContract))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-internal class PreparationViewModel : UIWizardItemViewModel, IPreparationWizardItemUiContract
+internal class PreparationViewModel : UIWizardItemViewModel, IPreparationWizardItemUiContract, ILazyInitialization<ValueTuple<ILicenseWizardEx>>
 {
     #region Private Fields
     private readonly IDefaultApplicationLauncherServiceContract _DefaultApplicationLauncher;

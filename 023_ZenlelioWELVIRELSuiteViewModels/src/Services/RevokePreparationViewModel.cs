@@ -22,7 +22,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
     /// </summary>
     [ViewModelExport(typeof(IRevokePreparationWizardItemUiContract))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal class RevokePreparationViewModel : UIWizardItemViewModel, IRevokePreparationWizardItemUiContract
+    internal class RevokePreparationViewModel : UIWizardItemViewModel, IRevokePreparationWizardItemUiContract, ILazyInitialization<(ILicenseWizardEx License, string ActivationId)>
     {
         #region ...fields...
 

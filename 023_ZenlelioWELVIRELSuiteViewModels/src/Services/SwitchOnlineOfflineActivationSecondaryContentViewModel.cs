@@ -15,7 +15,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 /// </summary>
 [ViewModelExport(typeof(ISwitchOnlineOfflineActivationSecondaryContentUiContract))]
 [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
-internal class SwitchOnlineOfflineActivationSecondaryContentViewModel : UIViewModel, ISwitchOnlineOfflineActivationSecondaryContentUiContract
+internal class SwitchOnlineOfflineActivationSecondaryContentViewModel : UIViewModel, ISwitchOnlineOfflineActivationSecondaryContentUiContract,
+    ILazyInitialization<(ILicenseWizardEx LicenseWizard, bool IsImportButtonVisible, bool IsSwitchVisible)>
 {
     private bool _IsEnabled = true;
     

@@ -13,7 +13,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services;
 /// </summary>
 [ViewModelExport(typeof(ISwitchOnlineOfflineRevocationSecondaryContentUiContract))]
 [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
-internal class SwitchOnlineOfflineRevocationSecondaryContentViewModel : UIViewModel, ISwitchOnlineOfflineRevocationSecondaryContentUiContract
+internal class SwitchOnlineOfflineRevocationSecondaryContentViewModel : UIViewModel, ISwitchOnlineOfflineRevocationSecondaryContentUiContract,
+    ILazyInitialization<(ILicenseWizardEx LicenseWizard, string ActivationId)>
 {
     private bool _IsEnabled = true;
 
