@@ -1,6 +1,8 @@
 using System.ComponentModel;
+using System.Windows.Input;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common.Services;
+using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 
@@ -8,7 +10,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 {
     /// <summary>
     /// One item of the notification center: wraps an <see cref="IExtendedNotification"/> of the
-    /// notification service, follows its read state, and offers its actions as buttons.
+    /// notification service, follows its read state, offers its actions as buttons, and marks it
+    /// read or unread and deletes it through the service.
     /// </summary>
     internal class ExtendedNotificationViewModel : UIViewModel, IExtendedNotificationUiContract
     {
@@ -23,6 +26,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         public ExtendedNotificationViewModel(
             IExtendedNotification notification,
             INotificationCenterStepUiContract notificationCenter,
+            INotificationServiceExContract notificationService,
             ISimpleComponentModelServiceContract simpleComponentModelService,
             IUIWeakEventListenerService weakEventListenerService)
         {
@@ -30,6 +34,10 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             NotificationActions = (notification.NotificationActions ?? [])
                 .Select(action => new NotificationActionViewModel(action, notificationCenter, simpleComponentModelService))
                 .ToArray();
+            // The service saves the changed read state; deleting hides a notification whose rule
+            // keeps it and drops any other, and the center follows the service's removal event.
+            ToggleReadCommand = new DelegateCommand(() => notification.IsRead = !notification.IsRead);
+            DeleteCommand = new DelegateCommand(() => notificationService.HideOrDeleteNotificationCenterItem(notification.Id));
 
             // Weak, so the notification kept by the service does not keep a removed item alive.
             _IsReadListener = weakEventListenerService.CreateWeakPropertyEventListener();
@@ -61,6 +69,10 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         public DateTime Timestamp => Notification.Timestamp;
 
         public IReadOnlyList<INotificationActionUiContract> NotificationActions { get; }
+
+        public ICommand ToggleReadCommand { get; }
+
+        public ICommand DeleteCommand { get; }
 
         #endregion Properties
     }

@@ -15,8 +15,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 {
     /// <summary>
     /// Notification center of the main window's secondary menu: the notification service's center
-    /// items, newest first, the one shown in detail, and the pop-up that shows them. Hidden items
-    /// are left out, as the service raises no added event for them.
+    /// items, newest first, the one shown in detail, the pop-up that shows them, and the commands on
+    /// the whole list. Hidden items are left out, as the service raises no added event for them.
     /// </summary>
     [ViewModelExport(typeof(INotificationCenterStepUiContract))]
     internal class NotificationCenterStepViewModel : StepViewModel<INotificationCenterStepUiContract>, INotificationCenterStepUiContract
@@ -67,6 +67,16 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             // Clicking the menu entry opens the pop-up.
             Command = new DelegateCommand(() => IsPopupOpen = true);
             CloseDetailsCommand = new DelegateCommand(() => SelectedNotification = null);
+            ShowOnlyUnreadCommand = new DelegateCommand(() => _SettingsService.ShowOnlyUnreadNotifications = !ShowOnlyUnread);
+            MarkAllAsReadCommand = new DelegateCommand(() =>
+            {
+                foreach (IExtendedNotification notification in _NotificationService.NotificationCenterItems)
+                {
+                    notification.IsRead = true;
+                }
+            });
+            // While only unread notifications are shown, only those are deleted.
+            DeleteAllNotificationsCommand = new DelegateCommand(() => _NotificationService.RemoveAllNotificationCenterItems(ShowOnlyUnread));
 
             _ShowOnlyUnreadListener = weakEventListenerService.CreateWeakPropertyEventListener();
             _ShowOnlyUnreadListener.PropertyChanged += OnShowOnlyUnreadNotificationsChanged;
@@ -111,7 +121,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             _ = _MainThreadService.CheckAccessAndInvokeAsync(() =>
             {
                 // The service is newest first too.
-                _Items.Insert(0, new ExtendedNotificationViewModel(notification, this, _SimpleComponentModelService, _WeakEventListenerService));
+                _Items.Insert(0, new ExtendedNotificationViewModel(notification, this, _NotificationService, _SimpleComponentModelService, _WeakEventListenerService));
             }, MainThreadPriority.Normal);
         }
 
@@ -157,7 +167,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         public IExtendedNotificationUiContract SelectedNotification
         {
             get => _SelectedNotification;
-            private set => SetProperty(ref _SelectedNotification, (ExtendedNotificationViewModel)value);
+            // Set by the list's selection as well as by SelectNotification and CloseDetailsCommand.
+            set => SetProperty(ref _SelectedNotification, (ExtendedNotificationViewModel)value);
         }
 
         public bool ShowOnlyUnread => _SettingsService.ShowOnlyUnreadNotifications;
@@ -169,6 +180,12 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         }
 
         public ICommand CloseDetailsCommand { get; }
+
+        public ICommand ShowOnlyUnreadCommand { get; }
+
+        public ICommand MarkAllAsReadCommand { get; }
+
+        public ICommand DeleteAllNotificationsCommand { get; }
 
         #endregion Properties
     }

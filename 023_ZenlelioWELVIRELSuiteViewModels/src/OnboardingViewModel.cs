@@ -132,7 +132,14 @@ internal class OnboardingViewModel : UIViewModel, IOnboardingUiContract, ILazyIn
     public int SelectedPageIndex
     {
         get { return _SelectedPageIndex; }
-        set { SetProperty(ref _SelectedPageIndex, value); }
+        set
+        {
+            // Back is possible from the second page on, so its button asks again on each page change.
+            if (SetProperty(ref _SelectedPageIndex, value))
+            {
+                ((DelegateCommand<int>)BackCommand).RaiseCanExecuteChanged();
+            }
+        }
     }
 
     public ICommand<int> NextCommand

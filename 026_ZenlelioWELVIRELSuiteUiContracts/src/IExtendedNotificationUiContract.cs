@@ -4,7 +4,8 @@ using Zenlelio.WELVIREL.Suite.Base;
 namespace Zenlelio.WELVIREL.Suite.UiContracts
 {
     /// <summary>
-    /// One notification of the notification center.
+    /// One notification of the notification center, with its commands (mark read or unread,
+    /// delete).
     /// </summary>
     public interface IExtendedNotificationUiContract : INotifyPropertyChanged
     {
@@ -17,5 +18,9 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
         DateTime Timestamp { get; }
 
         IReadOnlyList<INotificationActionUiContract> NotificationActions { get; }
+
+        System.Windows.Input.ICommand ToggleReadCommand { get; }
+
+        System.Windows.Input.ICommand DeleteCommand { get; }
     }
 }

@@ -16,6 +16,9 @@ using Zenlelio.WELVIREL.Suite.Resources;
 using Zenlelio.WELVIREL.Suite.Base;
 using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
+using Zenlelio.WELVIREL.Suite.UiContracts;
+using Zenlelio.WELVIREL.Suite.ViewModels;
+using Zenlelio.WELVIREL.UI;
 
 namespace Suite.Tests.Services;
 
@@ -86,6 +89,37 @@ public class ServiceLayerTests
         Assert.False(read.IsHidden);
         Assert.False(recent.IsHidden);  // younger than five seconds
         Assert.Equal(3, service.NotificationCenterItems.Count);
+    }
+
+    [Fact]
+    public void NotificationCenter_ItemsMarkReadOrUnreadAndDeleteThroughTheService()
+    {
+        // The center's rows as NotificationCenterStepViewModel makes them; the step itself (an IStep, which names WPF's
+        // Visibility) does not load here.
+        var (service, environment, componentModel) = CreateNotificationService(null!);
+        environment.TickCount64.Returns(3_600_000L);  // booted an hour ago: an until-reboot notification persists, so deleting hides it
+        IExtendedNotificationUiContract Row(NotificationPersistenceRule rule)
+        {
+            var id = service.AddNotification(Data(rule));
+            return new ExtendedNotificationViewModel(service.NotificationCenterItems.Single(n => n.Id == id), null!, service, componentModel,
+                Substitute.For<IUIWeakEventListenerService>());
+        }
+        var perpetual = Row(_Rules.CreatePerpetualNotificationPersistentRule());
+        var untilReboot = Row(_Rules.CreateSystemRebootedNotificationPersistenceRule());
+        var leftTheCenter = new List<Guid>();
+        service.NotificationCenterItemRemoved += n => leftTheCenter.Add(n.Id);
+
+        untilReboot.ToggleReadCommand.Execute(null);
+        Assert.True(untilReboot.IsRead);
+        untilReboot.ToggleReadCommand.Execute(null);
+        Assert.False(untilReboot.IsRead);
+
+        perpetual.DeleteCommand.Execute(null);  // a perpetual one cannot hide: it goes
+        untilReboot.DeleteCommand.Execute(null);
+        var hidden = Assert.Single(service.NotificationCenterItems);
+        Assert.Same(((ExtendedNotificationViewModel)untilReboot).Notification, hidden);
+        Assert.True(hidden.IsHidden && untilReboot.IsRead);
+        Assert.Equal(2, leftTheCenter.Count);
     }
 
     [Fact]

@@ -40,6 +40,8 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
             // event can reach them.
             InitializeComponent();
 
+            // The details close once the grid's close animation has played.
+            UIAnimationBehaviours.SetCompletedCallback(NotificationsGird, CloseAnimationCompleted);
             MouseDown += OnMouseDown;
             // The view follows each new data context so the collection subscription moves with it
             // rather than staying on a replaced view model.

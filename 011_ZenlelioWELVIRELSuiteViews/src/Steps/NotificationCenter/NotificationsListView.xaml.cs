@@ -1,5 +1,6 @@
 namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
 {
+    using System.ComponentModel;
     using System.Windows.Data;
 
     using Zenlelio.WELVIREL.Suite.UiContracts;
@@ -16,10 +17,35 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.NotificationCenter
         public NotificationsListView()
         {
             InitializeComponent();
+            DataContextChanged += OnDataContextChanged;
         }
         #endregion
 
         #region Private
+
+        /// <summary>
+        /// Follows the view model, so the unread-only switch filters the list again.
+        /// </summary>
+        private void OnDataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is INotifyPropertyChanged oldValue)
+            {
+                oldValue.PropertyChanged -= OnViewModelPropertyChanged;
+            }
+
+            if (e.NewValue is INotifyPropertyChanged newValue)
+            {
+                newValue.PropertyChanged += OnViewModelPropertyChanged;
+            }
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(INotificationCenterStepUiContract.ShowOnlyUnread))
+            {
+                ((CollectionViewSource)Resources["NotificationViewSource"]).View?.Refresh();
+            }
+        }
 
         /// <summary>
         /// Filter for the notification list's collection view source. Notifications pass when the
