@@ -11,8 +11,8 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
         public UIWizardView()
         {
-            // The XAML shows the wizard's title, the view of its selected item and its
-            // backward/forward commands.
+            // The XAML shows the wizard's title, the view of its selected item, the view of that
+            // item's secondary content and the backward/forward commands.
             this.InitializeComponent();
         }
 

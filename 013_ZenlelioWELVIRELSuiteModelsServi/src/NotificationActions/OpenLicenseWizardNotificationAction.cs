@@ -30,7 +30,7 @@ internal sealed class OpenLicenseWizardNotificationAction
 			logger.LogInformation("Open wizard");
 			ISuiteDialogServiceContract suiteDialogService = simpleComponentModelService.GetExportedValue<ISuiteDialogServiceContract>();
 			// ShowDialog blocks until the wizard closes, so this must run on the UI thread.
-			suiteDialogService.CreateLicenseDialog(LicenseWizardMode.Manage).ShowDialog();
+			suiteDialogService.CreateLicenseDialog(LicenseWizardMode.OnlineActivation).ShowDialog();
 		}
 		catch (Exception exception)
 		{
