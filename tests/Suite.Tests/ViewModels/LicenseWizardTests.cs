@@ -23,8 +23,9 @@ namespace Suite.Tests.ViewModels;
 /// <summary>
 /// The licence wizard over the program's container: its pages come from the items provider through
 /// the component model service, the licence service over the SWL runtime's refusing stand-in. The
-/// wizard is built as the licence dialogs build it (their keyboard check loads WPF). Main thread,
-/// weak listeners and dialogs are WPF services in the program: here they run inline or do nothing.
+/// wizard is built as the licence dialogs' CreateWizard builds it (the activation dialog's keyboard
+/// check loads WPF; the automatic one first resolves its id through the refusing runtime). Main
+/// thread, weak listeners and dialogs are WPF services in the program: here they run inline or do nothing.
 /// </summary>
 [Collection(nameof(SimpleComponentModelHelper))]
 public sealed class LicenseWizardTests : IDisposable
