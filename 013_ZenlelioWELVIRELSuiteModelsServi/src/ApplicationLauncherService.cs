@@ -58,11 +58,11 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 await WaitForSemaphoreAsync().ConfigureAwait(false);
 
                 var process = solution.CreateStartProcess(projectPath);
-                var (signingError, signingInvalid) = await solution.Software.ValidateMetadataAsync().ConfigureAwait(false);
+                var (isSigned, isValid) = await solution.Software.ValidateMetadataAsync().ConfigureAwait(false);
 
-                // Both a signing error and an invalid signature count as a failure; the user is
-                // then asked whether to start anyway.
-                if (!CanExecuteFile(solution.Name, process, signingError || signingInvalid))
+                // Only signed metadata that fails validation counts as a failure; the user is then
+                // asked whether to start anyway.
+                if (!CanExecuteFile(solution.Name, process, isSigned && !isValid))
                 {
                     return;
                 }
@@ -111,9 +111,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 await WaitForSemaphoreAsync().ConfigureAwait(false);
 
                 var process = configuration.CreateStartProcess(projectPath);
-                var (signingError, signingInvalid) = await configuration.Software.ValidateMetadataAsync().ConfigureAwait(false);
+                var (isSigned, isValid) = await configuration.Software.ValidateMetadataAsync().ConfigureAwait(false);
 
-                if (!CanExecuteFile(configuration.DisplayName, process, signingError || signingInvalid))
+                if (!CanExecuteFile(configuration.DisplayName, process, isSigned && !isValid))
                 {
                     return;
                 }
