@@ -98,10 +98,10 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // empty string.
             _ProjectExtension = Path.GetExtension(_FilePath).TrimStart('.');
 
-            // Only installed Suite software whose solutions or configuration template list this
-            // extension is offered. Entries sharing a Name form one bundle, ordered by the
-            // culture-specific one-line name of its highest version.
-            var softwareBundles = _SoftwareDataService.SoftwareList.Where(s => s.IsInstalled && s.Type == SoftwareType.Suite)
+            // Only installed products whose solutions or configuration template list this extension
+            // are offered, as the file check accepted them. Entries sharing a Name form one bundle,
+            // ordered by the culture-specific one-line name of its highest version.
+            var softwareBundles = _SoftwareDataService.SoftwareList.Where(s => s.IsInstalled && s.Type == SoftwareType.Product)
                 .Where(s => s.Solutions != null && s.Solutions.Any(sol =>
                     sol.ProjectExtensions != null && sol.ProjectExtensions.Contains(_ProjectExtension) ||
                     sol.ConfigurationTemplate?.ProjectExtensions != null && sol.ConfigurationTemplate.ProjectExtensions.Contains(_ProjectExtension)))
