@@ -26,11 +26,14 @@ namespace SuiteSetupExample
             ["UPDATE_SERVER"] = string.Empty,
             ["WixBundleVersion"] = "1.0.0.0",
         };
+        private readonly RegistrationType _Registration;
         private LaunchAction _PlannedAction;
 
-        public ExampleEngine(IBootstrapperApplication application)
+        public ExampleEngine(IBootstrapperApplication application, LaunchAction action)
         {
             _Application = application;
+            // Repair and uninstall are run on an installed bundle, which detect reports as registered.
+            _Registration = action is LaunchAction.Repair or LaunchAction.Uninstall ? RegistrationType.Full : RegistrationType.None;
         }
 
         public int ExitCode { get; private set; }
@@ -54,7 +57,7 @@ namespace SuiteSetupExample
         public void Detect() => Task.Run(() =>
         {
             Console.WriteLine("engine: detect");
-            _Application.OnDetectBegin(new DetectBeginEventArgs(false, RegistrationType.None, _Packages.Length, false));
+            _Application.OnDetectBegin(new DetectBeginEventArgs(false, _Registration, _Packages.Length, false));
             foreach (var package in _Packages)
             {
                 _Application.OnDetectPackageComplete(new DetectPackageCompleteEventArgs(package, 0, PackageState.Absent));

@@ -19,7 +19,7 @@ namespace SuiteSetupExample
             var commandLine = string.Join(" ", args.Skip(2));
 
             var application = new SuiteSetupBootstrapper();
-            var engine = new ExampleEngine(application);
+            var engine = new ExampleEngine(application, action);
             var command = new BootstrapperCommand(action, display, BundleScope.PerMachine, commandLine, 0, ResumeType.None, IntPtr.Zero,
                 RelationType.None, false, null, AppContext.BaseDirectory, AppContext.BaseDirectory);
 
