@@ -87,6 +87,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             base.PrepareContainerForItemOverride(element, item);
             AddLogicalChild(element);
+            PrepareItemContainer(this, element, item);
+        }
+
+        /// <summary>
+        /// Binds an entry's container to its view model: the root entries here, the sub-entries in
+        /// <see cref="UIMenuItem"/>. The owner is the menu or menu item that holds the entry.
+        /// </summary>
+        internal static void PrepareItemContainer(ItemsControl owner, DependencyObject element, object item)
+        {
             // An item that supplies its own automation id wins. Otherwise the container's own id
             // is used, and only when no automation id has been set yet.
             var automationId = item as IUIAutomationId;
@@ -145,13 +154,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     ConverterParameter = "negate"
                 });
 
-            // Color, spacing and culture are bound from this menu to each item container.
+            // Color, spacing and culture are bound from the owner to each item container.
             BindingOperations.SetBinding(
                 element,
                 ApplicationResources.ColorSchemeProperty,
                 new Binding
                 {
-                    Source = this,
+                    Source = owner,
                     Path = new PropertyPath(ApplicationResources.ColorSchemeProperty)
                 });
 
@@ -160,7 +169,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 ApplicationResources.SpacingSchemeProperty,
                 new Binding
                 {
-                    Source = this,
+                    Source = owner,
                     Path = new PropertyPath(ApplicationResources.SpacingSchemeProperty)
                 });
 
@@ -169,7 +178,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 ApplicationResources.CultureProperty,
                 new Binding
                 {
-                    Source = this,
+                    Source = owner,
                     Path = new PropertyPath(ApplicationResources.CultureProperty)
                 });
 
@@ -315,7 +324,17 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             // _ContainerType is reset on every IsItemItsOwnContainerOverride call. Whether the
             // bindings are cleared depends on that last check, not on this element's item.
-            if (_ContainerType != null && element is FrameworkElement)
+            ClearItemContainer(_ContainerType, element);
+            base.ClearContainerForItemOverride(element, item);
+        }
+
+        /// <summary>
+        /// Removes the bindings <see cref="PrepareItemContainer"/> made, when the owner's last
+        /// container check mapped an item to a container type.
+        /// </summary>
+        internal static void ClearItemContainer(Type containerType, DependencyObject element)
+        {
+            if (containerType != null && element is FrameworkElement)
             {
                 BindingOperations.ClearBinding(element, ToolTipProperty);
                 BindingOperations.ClearBinding(element, IsEnabledProperty);
@@ -333,7 +352,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     BindingOperations.ClearBinding(element, ItemsControl.ItemsSourceProperty);
                 }
             }
-            base.ClearContainerForItemOverride(element, item);
         }
 
         /// <summary>
@@ -346,13 +364,22 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             // This relies on IsItemItsOwnContainerOverride having just run for the same item,
             // since the container kind is read from the shared _ContainerType field.
-            if (_ContainerType == typeof(UIMenuItem))
+            return CreateItemContainer(this, _ContainerType) ?? base.GetContainerForItemOverride();
+        }
+
+        /// <summary>
+        /// The container of the given type that <see cref="GetItemContainerType"/> chose, or null
+        /// when the owner's base container is wanted.
+        /// </summary>
+        internal static DependencyObject CreateItemContainer(FrameworkElement owner, Type containerType)
+        {
+            if (containerType == typeof(UIMenuItem))
             {
                 return new UIMenuItem();
             }
-            if (_ContainerType == typeof(Separator))
+            if (containerType == typeof(Separator))
             {
-                if (TryFindResource(MenuItem.SeparatorStyleKey) is Style style)
+                if (owner.TryFindResource(MenuItem.SeparatorStyleKey) is Style style)
                 {
                     return new Separator {Style = style};
                 }
@@ -362,7 +389,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 return new Separator {Margin = new Thickness(5, 0, 5, 1)};
             }
 
-            return base.GetContainerForItemOverride();
+            return null;
         }
 
         /// <summary>
@@ -374,22 +401,29 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <param name="item">The item to check.</param>
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
-            // The field is reset first, so a MenuItem, which is used as its own container, never
-            // leaves a stale container kind behind.
-            _ContainerType = null;
+            // The field is set on every call, so a MenuItem, which the base check takes as its own
+            // container, never leaves a stale container kind behind.
+            _ContainerType = GetItemContainerType(item);
+            return _ContainerType == null && base.IsItemItsOwnContainerOverride(item);
+        }
+
+        /// <summary>
+        /// IUIMenuItem view models get a UIMenuItem and separator view models get a Separator; a
+        /// MenuItem and any other item get null. Any other item then uses the base check, and
+        /// mapped items are never their own container.
+        /// </summary>
+        internal static Type GetItemContainerType(object item)
+        {
             if (item is MenuItem)
             {
-                return true;
+                return null;
             }
 
-            // IUIMenuItem view models get a UIMenuItem and separator view models get a Separator.
-            // Any other item uses the base check, and mapped items are never their own container.
-            _ContainerType = item is IUIMenuItem
+            return item is IUIMenuItem
                 ? typeof(UIMenuItem)
                 : item is UIMenuSeparatorViewModel
                     ? typeof(Separator)
                     : null;
-            return _ContainerType == null && base.IsItemItsOwnContainerOverride(item);
         }
         #endregion
 

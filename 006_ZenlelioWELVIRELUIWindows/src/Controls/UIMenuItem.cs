@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -26,6 +27,38 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             get => GetValue(ActiveIconProperty);
             set => SetValue(ActiveIconProperty, value);
+        }
+
+        /// <summary>
+        /// Container kind chosen by the last <see cref="IsItemItsOwnContainerOverride"/> call.
+        /// </summary>
+        private Type _ContainerType;
+
+        /// <summary>
+        /// Sub-entries are prepared as <see cref="UIMenu"/> prepares its root entries.
+        /// </summary>
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            AddLogicalChild(element);
+            UIMenu.PrepareItemContainer(this, element, item);
+        }
+
+        protected override void ClearContainerForItemOverride(DependencyObject element, object item)
+        {
+            UIMenu.ClearItemContainer(_ContainerType, element);
+            base.ClearContainerForItemOverride(element, item);
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return UIMenu.CreateItemContainer(this, _ContainerType) ?? base.GetContainerForItemOverride();
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            _ContainerType = UIMenu.GetItemContainerType(item);
+            return _ContainerType == null && base.IsItemItsOwnContainerOverride(item);
         }
 
         /// <summary>
