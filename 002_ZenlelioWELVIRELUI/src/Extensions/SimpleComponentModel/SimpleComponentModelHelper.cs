@@ -111,9 +111,9 @@ namespace Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel
         }
 
         /// <summary>
-        /// Returns the view models of every contract that derives from TViewModelContract (level 0
-        /// is the contract itself, 1 its direct sub contracts, ...) between the two levels and that
-        /// passes the filter, deepest level first.
+        /// Returns the view models of every contract that derives from TViewModelContract (level 1
+        /// is its direct sub contracts, 2 theirs, ...; the contract itself is not one of them)
+        /// between the two levels and that passes the filter, deepest level first.
         /// </summary>
         public IReadOnlyList<TViewModelContract> GetContractedViewModels<TViewModelContract>(ushort startLevel, ushort endLevel, Func<Type, bool> contractFilter) where TViewModelContract : class
         {
@@ -161,7 +161,7 @@ namespace Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel
                    .Where(partType => partType != null)
                    .SelectMany(partType => partType.GetCustomAttributes(typeof(ViewModelExportAttribute), false).Cast<ViewModelExportAttribute>())
                    .Select(attribute => attribute.ViewModelContractType)
-                   .Where(contract => baseContract.IsAssignableFrom(contract) && (contractFilter == null || contractFilter(contract)))
+                   .Where(contract => contract != baseContract && baseContract.IsAssignableFrom(contract) && (contractFilter == null || contractFilter(contract)))
                    .Distinct()
                    .Select(contract => new { Contract = contract, Level = contract.GetInterfaces().Count(baseContract.IsAssignableFrom) })
                    .Where(item => item.Level >= startLevel && item.Level <= endLevel)
