@@ -90,6 +90,10 @@ public partial class MainView : UIWindow
 				MonitorId = newViewModel.DisplayId;
 			}
 			ApplyViewBounds(newViewModel.ViewBounds);
+			// The handle is made now, on the saved display, even when the window stays hidden (a
+			// tray start), so SourceInitialized adds the request hook either way; it fires once,
+			// as a later Show keeps the handle.
+			new WindowInteropHelper(this).EnsureHandle();
 		}
 	}
 
