@@ -10,9 +10,9 @@ public enum SoftwareReleaseState
     Beta,
     Released,
     Unknown,
-    Public,
-    Final,
-    All
+    Public = Released,
+    Final = Released,
+    All = 5
 }
 
 /// <summary>

@@ -11,10 +11,10 @@ public enum SolutionType
     Product,
     Tool,
     Unknown,
-    Native,
-    Solution,
-    SolutionProduct,
-    Standard
+    Native = Product,
+    Solution = Product,
+    SolutionProduct = Product,
+    Standard = Product
 }
 
 /// <summary>

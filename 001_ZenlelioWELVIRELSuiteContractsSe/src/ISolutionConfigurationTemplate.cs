@@ -16,12 +16,12 @@ public enum SolutionConfigurationTemplateLicenseVisibility
     Solution = 1,
     Hybrid = 2,
     InternalUseOnly = 3,
-    Activeable = 4,
-    ConditionalExpertMode = 5,
-    ConfiguredAndInstalled = 6,
-    ConfiguredLicenses = 7,
-    Hidden = 8,
-    Visible = 9
+    Activeable = Hybrid,
+    ConditionalExpertMode = Hybrid,
+    ConfiguredAndInstalled = Solution,
+    ConfiguredLicenses = All,
+    Hidden = Solution,
+    Visible = All
 }
 
 /// <summary>

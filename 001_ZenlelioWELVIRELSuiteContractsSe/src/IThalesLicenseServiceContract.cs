@@ -38,11 +38,11 @@ public enum LicenseType
     /// <summary>
     /// License kinds of the software data; the license variants map them to SolutionLicenseType.
     /// </summary>
-    Professional,
-    Referenz,
-    Evaluation,
-    Light,
-    Undefined,
+    Professional = Normal,
+    Referenz = 5,
+    Evaluation = Trial,
+    Light = Free,
+    Undefined = 8,
     Floating,
     Rental,
     SubscriptionTest,

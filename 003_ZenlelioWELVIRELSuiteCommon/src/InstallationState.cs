@@ -48,14 +48,10 @@ namespace Zenlelio.WELVIREL.Suite.Common
         // Names the installation and its stages use. Idle is the state before anything ran;
         // each stage starts in its own pending value (Download, Validate, Uninstall, Updating,
         // Cleanup, CopySuiteUpdater) and ends in its own result.
-        Idle = Pending,
-        Cancelling = Canceling,
-        Cancling = Canceling,
         Download,
         DownloadCancelling,
         DownloadCancelled,
         Validate,
-        Verifying,
         InstallationPending,
         InstallationNotNeeded,
         InstallationNotPossible,
@@ -75,6 +71,13 @@ namespace Zenlelio.WELVIREL.Suite.Common
         Completed,
         CompletedCanled,
         Failed,
-        WaitingForRestart
+        WaitingForRestart,
+
+        // Other names of the values above. They come last, as a member after an alias would
+        // continue from the alias's value.
+        Idle = Pending,
+        Cancelling = Canceling,
+        Cancling = Canceling,
+        Verifying = Validating
     }
 }

@@ -10,8 +10,8 @@ namespace Zenlelio.WELVIREL.Suite.Common
 		/// </summary>
 		Wibu,
 		Thales,
-		Marx,
-		DongleLicense,
+		Marx = Wibu,
+		DongleLicense = 3,
 		EnvelopeLicense
 	}
 }

@@ -8,5 +8,5 @@ public enum MaintenanceFixOption
     None,
     CheckUpdate,
     ResolveByTool,
-    Correct
+    Correct = ResolveByTool
 }

@@ -18,22 +18,23 @@ namespace Zenlelio.WELVIREL.Suite.Common
         /// </summary>
         Driver,
 
-        // Types the software data gives.
-        Application,
-        Program,
-        Addin,
-        Tool,
-        Component,
-        Data,
-        ThirdParty,
-        SuiteApp,
-        Product,
-        App,
-        SuiteAddOn,
-        Bundle,
-        Mlb,
-        SoftwareIndex,
-        Other,
-        Unknown,
+        // Names the callers use for the three types above. Addin, ThirdParty, Other and Unknown
+        // are types of their own and keep their numbers.
+        Application = Software,
+        Program = Software,
+        Addin = 5,
+        Tool = Software,
+        Component = Driver,
+        Data = Software,
+        ThirdParty = 9,
+        SuiteApp = Suite,
+        Product = Software,
+        App = Suite,
+        SuiteAddOn = Suite,
+        Bundle = Software,
+        Mlb = Software,
+        SoftwareIndex = Software,
+        Other = 17,
+        Unknown = 18,
     }
 }
