@@ -144,6 +144,23 @@ public class ServiceLayerTests
         Assert.Equal(withButton, Assert.Single(highlighted));
 
         Assert.False(toasts.Click(Guid.NewGuid()));
+
+        // Entries the catalogue types Software and Suite: the software's page among the available ones, the suite's update source page.
+        ISoftware Entry(string name, SoftwareType type)
+        {
+            var software = Substitute.For<ISoftware>();
+            software.Name.Returns(name);
+            software.MajorVersion.Returns("7");
+            software.Version.Returns(new Version(7, 1));
+            software.Type.Returns(type);
+            return software;
+        }
+        var catalogue = new ThreadSafeObservableCollection<ISoftware>([Entry("Inspect", SoftwareType.Software), Entry("ZQS", SoftwareType.Suite)]);
+        componentModel.GetExportedValue<ISoftwareDataServiceContract>().SoftwareList.Returns(catalogue);
+        Assert.True(toasts.Click(service.AddNotification(Data(null, actions.CreateSoftwareNavigationNotificationAction("Inspect", new Version(7, 1))))));
+        Assert.True(toasts.Click(service.AddNotification(Data(null, actions.CreateSoftwareNavigationNotificationAction("ZQS", new Version(7, 1))))));
+        navigation.Received(1).ActivateSpecificAvailableSoftwareAsync("Inspect", "7");
+        navigation.Received(1).ActivateAsync(@"\Settings\UpdateSource");
     }
 
     [Fact]

@@ -21,7 +21,8 @@ namespace Suite.Tests.ViewModels;
 /// <summary>
 /// Item view models of the Applications step's installed and available lists, made by the component model service
 /// and lazily initialised with the tuples their list view models pass, over a software list the test makes: one
-/// installed major version with an update, and the available version of it with a solution. The view models, the
+/// installed major version with an update, the available version of it with a solution, and the installed and the
+/// offered suite (the suite update the available version needs goes to the offered one). The view models, the
 /// component model service and the suite update coordinator are the program's own; the other services they import
 /// are stand-ins (the settings and file services none, nor the installed list as the bundle's parent: their contracts
 /// hold WPF types). The software item and area view models implement contracts with WPF members, so they do not load
@@ -33,25 +34,32 @@ public class ApplicationsStepTests : IDisposable
     private static readonly Type[] _Parts =
     [
         typeof(SimpleComponentModelService), typeof(SuiteUpdateCoordinatorService), typeof(InstalledSoftwareBundleItemViewModel),
-        typeof(AvailableSolutionItemViewModel), typeof(LicenseButtonsViewModel), typeof(InstallButtonViewModel)
+        typeof(AvailableSolutionItemViewModel), typeof(LicenseButtonsViewModel), typeof(InstallButtonViewModel),
+        typeof(InstalledSolutionItemViewModel), typeof(StartSolutionButtonViewModel)
     ];
 
     private readonly ISoftware _Installed = Software(installed: true);
     private readonly ISoftware _Available = Software(installed: false);
+    private readonly ISoftware _InstalledSuite = Suite(installed: true, new Version(7, 0));
+    private readonly ISoftware _OfferedSuite = Suite(installed: false, new Version(7, 1));
+    private readonly ISoftwareInstallationServiceContract _Installations = Substitute.For<ISoftwareInstallationServiceContract>();
+    private readonly IUIMessageBox _Dialog = Substitute.For<IUIMessageBox>();
 
     public ApplicationsStepTests()
     {
         _Installed.IsMinorUpdateAvailable.Returns(true);
         var softwareData = Substitute.For<ISoftwareDataServiceContract>();
-        softwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available]));
+        softwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
         softwareData.IsRefreshing.Returns(false);
-        var installations = Substitute.For<ISoftwareInstallationServiceContract>();
-        installations.ActiveInstallation.Returns((ISoftwareInstallation?)null);
+        _Installations.ActiveInstallation.Returns((ISoftwareInstallation?)null);
+        var dialogs = Substitute.For<ISuiteMessageBoxDialogServiceContract>();
+        dialogs.CreateUIMessageBox().Returns(_Dialog);
         var values = new Dictionary<Type, object?>
         {
             [typeof(ILoggerFactory)] = NullLoggerFactory.Instance,
             [typeof(ISoftwareDataServiceContract)] = softwareData,
-            [typeof(ISoftwareInstallationServiceContract)] = installations,
+            [typeof(ISoftwareInstallationServiceContract)] = _Installations,
+            [typeof(ISuiteMessageBoxDialogServiceContract)] = dialogs,
             [typeof(ISettingsServiceContract)] = null,
             [typeof(IFileServiceContract)] = null,
             [typeof(IUICursorService)] = Substitute.For<IUICursorService>(),  // exported at run time by the application
@@ -93,6 +101,18 @@ public class ApplicationsStepTests : IDisposable
         return software;
     }
 
+    // A suite entry as the catalogue gives it: its type is Suite, whatever name a caller filters it under.
+    private static ISoftware Suite(bool installed, Version version)
+    {
+        var suite = Substitute.For<ISoftware>();
+        suite.Name.Returns("ZQS");
+        suite.Type.Returns(SoftwareType.Suite);
+        suite.Version.Returns(version);
+        suite.IsInstalled.Returns(installed);
+        suite.IsAvailableInUpdateSource.Returns(!installed);
+        return suite;
+    }
+
     [Fact]
     public void InstalledBundleAndAvailableSolutionInitialiseFromTheirListsParameters()
     {
@@ -117,5 +137,28 @@ public class ApplicationsStepTests : IDisposable
 
         _Available.Received(1).InstallAsync();
         _Installed.DidNotReceive().InstallAsync();
+    }
+
+    [Fact]
+    public async Task SuiteUpdateTheAvailableSoftwareNeedsInstallsTheOfferedSuite()
+    {
+        _Available.PrevalidateInstallationConditionsAsync(false).Returns((PrevalidationResult.ZqsUpdateRequiredAndAvailable, new Version(7, 1), new Version(7, 1), false));
+        _Dialog.Result.Returns(EUIMessageBoxResult.YES);
+
+        Assert.False(await Services.GetExportedValue<ISuiteUpdateCoordinatorServiceContract>().ValidateAndUpdateSuiteAsync(_Available, false));
+
+        await _OfferedSuite.Received(1).InstallAsync();
+    }
+
+    [Fact]
+    public void InstalledSolutionIsUpdatingWhileItsSoftwareIsInItsDownloadStage()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Inspect");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Download);  // the state the download stage starts in
+        _Installations.ActiveInstallation.Returns(installation);
+        var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
+        Assert.True(solution.IsUpdating);
     }
 }
