@@ -765,7 +765,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     var weakEventListenerServiceExt = _SimpleComponentModelService.GetExportedValue<IUIWeakEventListenerServiceExt>();
                     // The primary view shows every step that is neither secondary nor final; the
                     // source collection is locked so changes flow only from Items into the view.
-                    _PrimaryItemsSynchronizer = new CollectionSynchronizationHelper<IStep, IStep>(mainThreadServiceExt, weakEventListenerServiceExt, firstCollectionFilter: step => step.StepGroup is not StepGroup.Secondary and not StepGroup.Final);
+                    _PrimaryItemsSynchronizer = new CollectionSynchronizationHelper<IStep, IStep>(mainThreadServiceExt, weakEventListenerServiceExt, secondCollectionFilter: step => step.StepGroup is not StepGroup.Secondary and not StepGroup.Final);
                     _PrimaryItemsSynchronizer.SecondCollection = new ThreadSafeObservableCollection<IStep>();
                     _PrimaryItemsSynchronizer.FirstCollection = Items;
                     _PrimaryItemsSynchronizer.LockUpdateOfFirstCollection();
@@ -783,7 +783,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                 {
                     var mainThreadServiceExt = _SimpleComponentModelService.GetExportedValue<IMainThreadServiceContract>();
                     var weakEventListenerServiceExt = _SimpleComponentModelService.GetExportedValue<IUIWeakEventListenerServiceExt>();
-                    _SecondaryItemsSynchronizer = new CollectionSynchronizationHelper<IStep, IStep>(mainThreadServiceExt, weakEventListenerServiceExt, firstCollectionFilter: step => step.StepGroup == StepGroup.Secondary);
+                    _SecondaryItemsSynchronizer = new CollectionSynchronizationHelper<IStep, IStep>(mainThreadServiceExt, weakEventListenerServiceExt, secondCollectionFilter: step => step.StepGroup == StepGroup.Secondary);
                     _SecondaryItemsSynchronizer.SecondCollection = new ThreadSafeObservableCollection<IStep>();
                     _SecondaryItemsSynchronizer.FirstCollection = Items;
                     _SecondaryItemsSynchronizer.LockUpdateOfFirstCollection();

@@ -10,19 +10,23 @@ namespace Zenlelio.WELVIREL.Suite.UiContracts
         First,
         Second,
         Third,
-        StartPage,
-        Steps,
+        Steps = 4,
         ALL,
         Both,
         Changeable,
         Favorites,
-        Management,
-        Login,
+        Login = 10,
         Account,
         Settings,
         Support,
         Secondary,
         System,
         Final,
+
+        // Other names of Secondary: the login step (StartPage) and the licence step (Management)
+        // show in the secondary list through their IHeadered views. They come last, as a member
+        // after an alias would continue from the alias's value.
+        StartPage = Secondary,
+        Management = Secondary,
     }
 }

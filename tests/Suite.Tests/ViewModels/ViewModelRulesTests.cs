@@ -2,12 +2,14 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using NSubstitute;
 using Zenlelio.WELVIREL.Suite.Common;
+using Zenlelio.WELVIREL.Suite.Common.Helpers;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.Suite.ViewModels.Services;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.Suite.ViewModels;
 using Zenlelio.WELVIREL.Suite.ViewModels.Helpers;
+using Zenlelio.WELVIREL.UI;
 using Xunit;
 
 namespace Suite.Tests.ViewModels;
@@ -48,5 +50,34 @@ public class ViewModelRulesTests
         panel.GoToFileCommand.Execute(null);
 
         launcher.Received(1).OpenWindowsExplorer(Path.Combine("exports", "ActivationRequest_20250101_140509.json"));
+    }
+
+    private sealed record GroupedStep(StepGroup StepGroup);
+
+    /// <summary>
+    /// The main window's step lists as MainViewModel.PrimaryItems and SecondaryItems build them over its Items (the
+    /// view model itself does not load on Linux, nor does any IStep: IStep.BadgeVisibility is a WPF type, so the steps
+    /// here are of a type of their own). The login (StartPage) and licence (Management) steps go with the secondary
+    /// steps, final steps in neither list.
+    /// </summary>
+    [Fact]
+    public void MainWindowStepListsHoldOnlyTheStepsOfTheirGroup()
+    {
+        var mainThread = Substitute.For<IMainThreadServiceContract>();
+        mainThread.When(service => service.CheckAccessAndInvoke(Arg.Any<Action>(), Arg.Any<MainThreadPriority>())).Do(call => call.Arg<Action>()());
+        var items = new ThreadSafeObservableCollection<GroupedStep>(new[] { StepGroup.Both, StepGroup.StartPage, StepGroup.ALL, StepGroup.Management, StepGroup.Secondary, StepGroup.Final }
+            .Select(group => new GroupedStep(group)));
+
+        IEnumerable<GroupedStep> List(Predicate<GroupedStep> filter)
+        {
+            var synchronizer = new CollectionSynchronizationHelper<GroupedStep, GroupedStep>(mainThread, Substitute.For<IUIWeakEventListenerServiceExt>(), secondCollectionFilter: filter);
+            synchronizer.SecondCollection = new ThreadSafeObservableCollection<GroupedStep>();
+            synchronizer.FirstCollection = items;
+            synchronizer.LockUpdateOfFirstCollection();
+            return synchronizer.SecondCollection;
+        }
+
+        Assert.Equal([items[0], items[2]], List(step => step.StepGroup is not StepGroup.Secondary and not StepGroup.Final));
+        Assert.Equal([items[1], items[3], items[4]], List(step => step.StepGroup == StepGroup.Secondary));
     }
 }
