@@ -39,7 +39,7 @@ internal class FileVerificationService : IFileVerificationServiceContract
     public async Task<(string fileName, string arguments, FileVerificationResult result, string signerErrorMessage)> GetValidInstallerPathAsync(string basePath, string installationFilesContent)
     {
         var (installationFiles, result, details) = await ValidateInstallationFilesAsync(installationFilesContent).ConfigureAwait(false);
-        if (result != FileVerificationResult.Success)
+        if (installationFiles is null)
             return (null, null, result, details);
 
         var installer = installationFiles["installer"]?.GetValue<string>();
@@ -55,6 +55,10 @@ internal class FileVerificationService : IFileVerificationServiceContract
 
         if (!File.Exists(path))
             return (null, null, FileVerificationResult.FileAvailabilityError, $"The installer '{path}' does not exist.");
+
+        // An unsigned or unverified document has no hash to trust; the file goes back with the failure for the user to decide.
+        if (result != FileVerificationResult.Success)
+            return (path, arguments, result, details);
 
         var expectedHash = (installationFiles["files"] as JsonArray)?
             .FirstOrDefault(file => string.Equals(file?["name"]?.GetValue<string>(), installer, StringComparison.InvariantCulture))?["hash"]?.GetValue<string>();
@@ -89,11 +93,13 @@ internal class FileVerificationService : IFileVerificationServiceContract
             return (null, null, FileVerificationResult.WrongFormatError, "The software content has no software entry.");
 
         var uninstallerArguments = string.Empty;
+        var (verificationResult, verificationDetails) = (FileVerificationResult.Success, (string)null);
         if (!string.IsNullOrWhiteSpace(installationFilesContent))
         {
             var (installationFiles, result, details) = await ValidateInstallationFilesAsync(installationFilesContent).ConfigureAwait(false);
-            if (result != FileVerificationResult.Success)
+            if (installationFiles is null)
                 return (null, null, result, details);
+            (verificationResult, verificationDetails) = (result, details);
             uninstallerArguments = installationFiles["uninstallerCommandLineOptions"]?.GetValue<string>() ?? string.Empty;
         }
 
@@ -114,7 +120,7 @@ internal class FileVerificationService : IFileVerificationServiceContract
         if (!File.Exists(fileName))
             return (null, null, FileVerificationResult.FileAvailabilityError, $"The uninstaller '{fileName}' does not exist.");
 
-        return (fileName, string.Join(' ', new[] { arguments, uninstallerArguments }.Where(s => !string.IsNullOrWhiteSpace(s))), FileVerificationResult.Success, null);
+        return (fileName, string.Join(' ', new[] { arguments, uninstallerArguments }.Where(s => !string.IsNullOrWhiteSpace(s))), verificationResult, verificationDetails);
     }
 
     public async Task<(string fileName, string arguments, FileVerificationResult result, string signerErrorMessage)> GetValidToolPathAsync(string toolFileName, string toolArguments)
@@ -139,7 +145,8 @@ internal class FileVerificationService : IFileVerificationServiceContract
 
     /// <summary>
     /// Returns the "installationFiles" object of a signed installation files document; unsigned
-    /// documents are the old format.
+    /// documents are the old format. For the old format and an invalid signature the object still
+    /// comes back with that result, so the caller can name the file it refuses.
     /// </summary>
     private async Task<(JsonObject installationFiles, FileVerificationResult result, string details)> ValidateInstallationFilesAsync(string installationFilesContent)
     {
@@ -158,7 +165,7 @@ internal class FileVerificationService : IFileVerificationServiceContract
             return (null, FileVerificationResult.WrongFormatError, "The installation files have no installationFiles entry.");
 
         if (!root.ContainsKey(SignedJsonHelpers.SIGNATURE_NAME) || !root.ContainsKey(SignedJsonHelpers.TIMESTAMP_NAME))
-            return (null, FileVerificationResult.OldFormatError, "The installation files are not signed.");
+            return (installationFiles, FileVerificationResult.OldFormatError, "The installation files are not signed.");
 
         var certificates = await _PublicSigningCertificateService.CreatePublicSigningCertificateListAsync().ConfigureAwait(false);
         var schemaStream = _EmbeddedResourceFactoryService.CreateManifestResourceStream(typeof(FileVerificationService), _INSTALLATION_FILES_SCHEMA);
@@ -176,7 +183,7 @@ internal class FileVerificationService : IFileVerificationServiceContract
         if (!isValid)
         {
             _Logger.LogError("Signature of installation files is not valid: {error}", errorMessage);
-            return (null, FileVerificationResult.SignatureValidationError, errorMessage);
+            return (installationFiles, FileVerificationResult.SignatureValidationError, errorMessage);
         }
 
         return (installationFiles, FileVerificationResult.Success, null);

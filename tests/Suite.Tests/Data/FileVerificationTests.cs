@@ -105,6 +105,19 @@ public sealed class FileVerificationTests : IDisposable
     }
 
     [Fact]
+    public async Task GetValidInstallerPath_UnsignedDocument_GivesInstallerWithOldFormatError()
+    {
+        var installer = Path.Combine(_Directory, "setup.exe");
+        await File.WriteAllTextAsync(installer, "installer");
+
+        var (fileName, arguments, result, _) = await Service.GetValidInstallerPathAsync(_Directory, InstallationFiles("setup.exe", "00").ToJsonString());
+
+        Assert.Equal(FileVerificationResult.OldFormatError, result);
+        Assert.Equal(installer, fileName);
+        Assert.Equal("/quiet", arguments);
+    }
+
+    [Fact]
     public async Task GetValidToolPath_RefusesMissingAndUnsignedTools()
     {
         var tool = Path.Combine(_Directory, "tool.exe");
