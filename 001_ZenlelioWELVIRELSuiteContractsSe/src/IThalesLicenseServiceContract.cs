@@ -160,16 +160,18 @@ public enum JobState
     PartialSuccess = DoneWithRebootWarning,
 
     /// <summary>
-    /// Outcomes of their own: nothing to do, download and copy failures, a refused or still
-    /// computing request.
+    /// Download and copy failures are failures like any other, so DownloadStage reads them as Failed.
     /// </summary>
-    Skipped,
-    ErrorConnection,
-    Error404,
-    DownloadError,
-    ValidationError,
-    Rejected,
-    Computing
+    ErrorConnection = Error,
+    ValidationError = Error,
+
+    /// <summary>
+    /// Outcomes of their own: nothing to do, a missing file, a refused or still computing request.
+    /// </summary>
+    Skipped = 8,
+    Error404 = 10,
+    Rejected = 13,
+    Computing = 14
 }
 
 /// <summary>

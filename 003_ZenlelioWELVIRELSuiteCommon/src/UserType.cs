@@ -8,6 +8,10 @@ public enum UserType
     None,
     Customer,
     Zenlelio,
-    Admin,
-    SelfManagedUser
+
+    /// <summary>
+    /// The company's own users: the names the catalogue rules read for a Zenlelio user.
+    /// </summary>
+    Admin = Zenlelio,
+    SelfManagedUser = Zenlelio
 }

@@ -94,8 +94,9 @@ internal class FileCopyJob : NotifyPropertyChanged, IDownloadJob
   {
     JobState = JobState.InProgress;
     Progress = 0;
-    // Starts as DownloadError and is only set to Canceled or an error state inside the loop.
-    var endState = JobState.DownloadError;
+    // Starts as Completed, the value a finished HttpClientDownloadJob ends in, and is only set to
+    // Canceled, Warning or an error state inside the loop.
+    var endState = JobState.Completed;
 
     _Logger.LogInformation("{requestingServiceName}: File copy job started with {fileCount} files to copy", _RequestingServiceName, FileCount);
 

@@ -19,7 +19,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
     /// Class that represents an installation of a given <see cref="SoftwareType"/>
     /// </summary>
     [Serializable]
-    internal class SoftwareInstallation : NotifyPropertyChanged, ISoftwareInstallation
+    internal class SoftwareInstallation : NotifyPropertyChanged, ISoftwareInstallation, ISerializable
     {
         #region fields
 

@@ -170,6 +170,19 @@ public class ServiceLayerTests
         var downloads = new DownloadJobService(NullLoggerFactory.Instance, null!, null!, null!, null!, null!, null!, null!);
         Assert.Null(downloads.CreateDownloadJob("tests", "setups/tool.exe", Path.Combine(Path.GetTempPath(), "tool.exe")));
     }
+
+    [Fact]
+    public async Task Downloads_FileCopyEndsInWhatTheInstallationReads()
+    {
+        // No file service here (see above), so no file can be copied: the job DownloadStage gets when every file is
+        // already in place (none to copy) ends as a finished copy does, and a copy that throws, as one from a missing
+        // source does, ends as a failure when the caller fails on file errors.
+        var downloads = new DownloadJobService(NullLoggerFactory.Instance, null!, null!, Substitute.For<IDirectoryServiceContract>(), null!, null!, null!, null!);
+        var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "tool.exe");
+
+        Assert.Equal(JobState.Continue, await downloads.CreateDownloadJob("tests", true, null).DownloadAsync());
+        Assert.Equal(JobState.Failed, await downloads.CreateDownloadJob("tests", true, null, (missing, Path.Combine(Path.GetTempPath(), "tool.exe"))).DownloadAsync());
+    }
     [Fact]
     public void Notifications_PersistenceRulesDropWhatTheyNoLongerKeep()
     {
