@@ -238,8 +238,8 @@ namespace VelvoTro.TelemetryNetWriter
               // non-personalized entry that has no authentication id. It is used when the provider
               // returns no user data.
               ValueTuple<long, AuthenticatedUserData[]> defaultAuthenticatedUserData =
-                (sortedNotifications[0].TimestampInUnixMilliseconds,
-                  new AuthenticatedUserData[] { new AuthenticatedUserData (sortedNotifications[sortedNotifications.Count - 1].TimestampInUnixMilliseconds, null, false)});
+                (sortedNotifications[sortedNotifications.Count - 1].TimestampInUnixMilliseconds,
+                  new AuthenticatedUserData[] { new AuthenticatedUserData (sortedNotifications[0].TimestampInUnixMilliseconds, null, false)});
 
               ValueTuple<long, IReadOnlyList<IAuthenticatedUserData>> authenticatedUserData;
 

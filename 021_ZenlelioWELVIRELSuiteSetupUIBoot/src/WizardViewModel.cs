@@ -571,6 +571,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
                 if (SetProperty(ref _State, value))
                 {
                     OnPropertyChanged(nameof(IsForwardButtonVisible));
+                    OnPropertyChanged(nameof(ShouldCancelInstallation));
                 }
             }
         }

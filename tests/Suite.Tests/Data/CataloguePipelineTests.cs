@@ -2,10 +2,13 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using NSubstitute;
 using Xunit;
 using Zenlelio.WELVIREL.Suite.Common;
 using Zenlelio.WELVIREL.Suite.Common.Services;
+using Zenlelio.WELVIREL.Suite.Contracts.Services;
 using Zenlelio.WELVIREL.Suite.Data;
+using Zenlelio.WELVIREL.Suite.Data.Services;
 using Zenlelio.WELVIREL.Suite.Resources;
 
 namespace Suite.Tests.Data;
@@ -18,7 +21,9 @@ public sealed class CataloguePipelineTests : IDisposable
 {
     private readonly string _Directory = Directory.CreateTempSubdirectory().FullName;
     private readonly CompositionContainer _Container = new(new AggregateCatalog(
-        new AssemblyCatalog(typeof(IRootDataProcessingStage).Assembly), new TypeCatalog(typeof(PassThroughAcquireStage), typeof(FolderStreamProviderStage))));
+        new FilteredCatalog(new AssemblyCatalog(typeof(IRootDataProcessingStage).Assembly), part => !part.ExportDefinitions.Any(export =>
+            export.ContractName == AttributedModelServices.GetContractName(typeof(INoAcquireDataProcessingStage)) || export.ContractName == AttributedModelServices.GetContractName(typeof(ILocalStreamProviderDataProcessingStage)))),
+        new TypeCatalog(typeof(PassThroughAcquireStage), typeof(FolderStreamProviderStage))));
 
     public CataloguePipelineTests()
     {
@@ -90,11 +95,35 @@ public sealed class CataloguePipelineTests : IDisposable
         Assert.Equal("Can not parse software-index.json", ResourcesLocalization.Localize(Assert.Single(root.Errors)));
     }
 
+    [Fact]
+    public async Task InstalledFolderWhoseReleaseNotesAreAllWebLinksGivesItsSoftware()
+    {
+        Write("Foo.json", """{ "software": { "name": "Foo", "majorVersion": "2", "type": "Application", "displayName": { "en": "Foo" }, "installerDisplayName": "Foo" } }""");
+        Write("Foo/2/dependencies.json", """{ "dependencies": { "releaseNotes": { "url": { "en": "https://example.com/notes" } } } }""");
+        var directoryService = Substitute.For<IDirectoryServiceContract>();
+        directoryService.Exists(_Directory).Returns(true);
+        directoryService.GetFiles(_Directory, "*.json", true, false, false).Returns(Directory.GetFiles(_Directory, "*.json"));
+        _Container.ComposeExportedValue(directoryService);
+        _Container.ComposeExportedValue(Substitute.For<IRegistryServiceContract>());
+        var environmentService = Substitute.For<IEnvironmentServiceContract>();
+        environmentService.InstalledSoftwareDirectory.Returns(_Directory);
+
+        var parts = await SoftwareDataService.GetInstalledSoftwareDataPartsAsync(environmentService, _Container.GetExportedValue<ISimpleComponentModelServiceContract>());
+        var data = await SoftwareDataService.PartsToDataAsync(parts, true, false,
+            [new Dictionary<string, string> { [RegistryKeys.DISPLAY_NAME_KEY] = "Foo", [RegistryKeys.DISPLAY_VERSION_KEY] = "2.1" }], NullLogger.Instance);
+
+        Assert.NotNull(data);
+        var software = Assert.Single(data.SoftwareDictionary.Values);
+        Assert.Equal(("Foo", "2.1"), (software.Software.Software.Name, software.VersionIndex.Version));
+    }
+
     // The program's acquire and stream provider stages open files through IFileServiceContract,
-    // which carries a WPF type; these two stand in for them on the test's folder.
+    // which carries a WPF type; these two stand in for them on the test's folder, also under the
+    // contracts of the program's own stages on local files.
     [Export(typeof(PassThroughAcquireStage))]
+    [Export(typeof(INoAcquireDataProcessingStage))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class PassThroughAcquireStage : DataProcessingStage, IAcquireDataProcessingStage
+    internal sealed class PassThroughAcquireStage : DataProcessingStage, INoAcquireDataProcessingStage
     {
         protected override Task<(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, IReadOnlyList<Zenlelio.WELVIREL.Suite.Base.ILocalizationData> errors)> TransformAsyncInt(IReadOnlyList<IDataProcessingSetting> settings, IReadOnlyList<IDataProcessingPart> parts, CancellationToken cancellationToken)
         {
@@ -104,9 +133,10 @@ public sealed class CataloguePipelineTests : IDisposable
     }
 
     [Export(typeof(FolderStreamProviderStage))]
+    [Export(typeof(ILocalStreamProviderDataProcessingStage))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [method: ImportingConstructor]
-    internal sealed class FolderStreamProviderStage([Import(FolderStreamProviderStage.FOLDER)] string folder) : DataProcessingStage, IStreamProviderDataProcessingStage, IFileStreamProvider
+    internal sealed class FolderStreamProviderStage([Import(FolderStreamProviderStage.FOLDER)] string folder) : DataProcessingStage, ILocalStreamProviderDataProcessingStage, IFileStreamProvider
     {
         public const string FOLDER = "CatalogueFolder";
 

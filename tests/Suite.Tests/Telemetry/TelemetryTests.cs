@@ -130,6 +130,23 @@ public class TelemetryTests
     }
 
     [Fact]
+    public void WithoutUserDataTheFallbackKeepsEveryEntryOfABatch()
+    {
+        // 20 ms apart, the three entries give at least one batch of two timestamps, however the
+        // updater splits them; the provider returns no user data, so the fallback covers each batch.
+        string dir = Write((logger, _) =>
+        {
+            logger.LogInformation("First");
+            Thread.Sleep(20);
+            logger.LogInformation("Second");
+            Thread.Sleep(20);
+            logger.LogInformation("Third");
+        });
+
+        Assert.Equal(new[] { "First", "Second", "Third" }, Read(dir).SelectMany(file => file["Logs"]!).Select(log => (string)log["Message"]));
+    }
+
+    [Fact]
     public void TooYoungLockedOrUnreadableFilesAreLeftAlone()
     {
         string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
