@@ -568,10 +568,14 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             get => _State;
             set
             {
+                var wasCancelling = ShouldCancelInstallation;
                 if (SetProperty(ref _State, value))
                 {
                     OnPropertyChanged(nameof(IsForwardButtonVisible));
-                    OnPropertyChanged(nameof(ShouldCancelInstallation));
+                    if (wasCancelling != ShouldCancelInstallation)
+                    {
+                        OnPropertyChanged(nameof(ShouldCancelInstallation));
+                    }
                 }
             }
         }

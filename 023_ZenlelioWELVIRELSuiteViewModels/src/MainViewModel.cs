@@ -91,10 +91,11 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             }
 
             // The region's children are the regions of all non-final steps, with composite steps
-            // flattened into their nested steps; the HashSet drops a step reachable both directly
-            // and through a composite, so its region is listed once.
+            // flattened into their nested steps plus their own region where they have one; the
+            // HashSet drops a step reachable both directly and through a composite, so its region is
+            // listed once.
             Region = new Helpers.Region(RegionName, () => null, () => Items.Where(step => step.StepGroup != StepGroup.Final)
-                                                                            .Select(step => (step as ICompositeStep)?.GetsNestedSteps() ?? [step])
+                                                                            .Select(step => (step as ICompositeStep)?.GetsNestedSteps().Concat(step.Region is null ? [] : [step]) ?? [step])
                                                                             .SelectMany(steps => steps)
                                                                             .ToHashSet()
                                                                             .Select(step => (Helpers.Region)step.Region)
@@ -223,9 +224,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             SelectedItem = _Items.FirstOrDefault();
 
-            // Same flattening and de-duplication as the region child list, so each non-final step
-            // is subscribed exactly once even when it is also nested in a composite; final steps
-            // never drive SelectedItem.
+            // Same flattening and de-duplication as the region child list, without the composites'
+            // own regions, so each non-final step is subscribed exactly once even when it is also
+            // nested in a composite; final steps never drive SelectedItem.
             foreach (var step in _Items.Where(step => step.StepGroup != StepGroup.Final)
                                        .Select(step => (step as ICompositeStep)?.GetsNestedSteps() ?? [step])
                                        .SelectMany(steps => steps)
