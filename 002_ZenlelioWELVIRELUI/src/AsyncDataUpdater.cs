@@ -71,7 +71,7 @@ namespace Zenlelio.WELVIREL.UI
                         return InterlockedHelpers.GetObjectThreadSafe(ref _TokenSource) == null;
                     });
 
-                    // The task wraps an async lambda, so it completes at the first await. Waiting
+                    // The task only starts the async update loop, so it completes at its first await. Waiting
                     // here is only a formality once the loop has ended.
                     task.Wait(tokenSource.Token);
                     task.Dispose();
@@ -97,9 +97,9 @@ namespace Zenlelio.WELVIREL.UI
                 {
                     var tokenSource = new CancellationTokenSource();
                     var token = tokenSource.Token;
-                    var task = new Task(async () =>
+                    Task task = new Task<Task>(() =>
                     {
-                        await UpdateAsync(token).ConfigureAwait(false);
+                        return UpdateAsync(token);
 
                     }, token);
 
@@ -215,7 +215,10 @@ namespace Zenlelio.WELVIREL.UI
 
                             // Needs at least one notification: the queue was seen non-empty, but a
                             // concurrent dequeue could leave the list empty.
-                            lastTimestamp = notifications[notificationCount - 1].Timestamp;
+                            if (notificationCount > 0)
+                            {
+                                lastTimestamp = notifications[notificationCount - 1].Timestamp;
+                            }
                         }
                         else
                         {
@@ -226,7 +229,16 @@ namespace Zenlelio.WELVIREL.UI
                         // notificationCount is normally positive.
                         if (notificationCount > 0)
                         {
-                            await _UpdateDataAsync(token, data, notifications).ConfigureAwait(false);
+                            try
+                            {
+                                await _UpdateDataAsync(token, data, notifications).ConfigureAwait(false);
+                            }
+                            catch (System.Exception exception) when (!(exception is System.OperationCanceledException))
+                            {
+                                // A failing round loses only its own batch. The loop goes on, so
+                                // later notifications are still handled and Dispose still sees the
+                                // queue drained.
+                            }
                         }
                     }
 

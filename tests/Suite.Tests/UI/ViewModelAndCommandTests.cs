@@ -32,4 +32,31 @@ public class ViewModelAndCommandTests
 
         Assert.Equal(5, executedWith);
     }
+
+    private sealed class Note : IAsyncDataUpdaterNotification
+    {
+        public long Timestamp { get; } = DateTime.Now.Ticks;
+    }
+
+    [Fact]
+    public async Task AsyncDataUpdater_AfterAFailingRound_HandlesLaterNotificationsAndDisposes()
+    {
+        var rounds = 0;
+        using var laterRoundHandled = new ManualResetEventSlim();
+        var updater = new AsyncDataUpdater<object, Note>(_ => new object(), (_, _, _) =>
+        {
+            if (Interlocked.Increment(ref rounds) == 1)
+                throw new InvalidOperationException("the first round fails");
+            laterRoundHandled.Set();
+            return Task.CompletedTask;
+        }, _ => { }, 1, EUIThreadIdleType.Asynchronous);
+
+        updater.EnqueueNotification(new Note());
+        Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref rounds) > 0, 5000));
+        updater.EnqueueNotification(new Note());
+
+        Assert.True(laterRoundHandled.Wait(5000));
+        var dispose = Task.Run(updater.Dispose);
+        Assert.Same(dispose, await Task.WhenAny(dispose, Task.Delay(5000)));
+    }
 }
