@@ -186,9 +186,10 @@ namespace Zenlelio.WELVIREL.UI
             List<string> list = base64.Split('|').ToList();
             // An unreadable position field becomes -1.
             List<int> indexes = list.Where((s, i) => ((i % 3) == 0)).Select(s => (int) (FromString(s, typeof (int)) ?? -1)).ToList();
-            // The type name comes back as a string and is resolved with Type.GetType. When that
-            // field reads as null, the cast to string meets a Type and throws.
-            List<Type> types = list.Where((s, i) => ((i % 3) == 1)).Select(s => Type.GetType((string) (FromString(s, typeof (string)) ?? typeof (object)))).ToList();
+            // The type name comes back as a string and is resolved with Type.GetType, or else in
+            // the loaded assemblies, as the name carries no assembly. When that field reads as
+            // null, the cast to string meets a Type and throws.
+            List<Type> types = list.Where((s, i) => ((i % 3) == 1)).Select(s => (string) (FromString(s, typeof (string)) ?? typeof (object))).Select(name => Type.GetType(name) ?? AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(name)).FirstOrDefault(type => type != null)).ToList();
             // The third field of group n is paired with the position and type at index n. A
             // repeated position throws from ToDictionary.
             Dictionary<int, object> values = list.Where((s, i) => ((i % 3) == 2)).Select((str, index) => new {str, index}).ToDictionary(pair => indexes[pair.index], pair => FromString(pair.str, types[pair.index]));
@@ -234,9 +235,9 @@ namespace Zenlelio.WELVIREL.UI
         /// <param name="values"></param>
         private void ToBase64Int(object[] values)
         {
-            // Rejects any value of a generic type whose definition is assignable to IEnumerable<>,
-            // as those are not encoded.
-            if (values.Any(v => (v != null) && v.GetType().IsGenericType && typeof (IEnumerable<>).IsAssignableFrom(v.GetType().GetGenericTypeDefinition())))
+            // Rejects any value of a generic type that implements IEnumerable<>, as those are not
+            // encoded.
+            if (values.Any(v => (v != null) && v.GetType().IsGenericType && v.GetType().GetInterfaces().Any(t => t.IsGenericType && (t.GetGenericTypeDefinition() == typeof (IEnumerable<>)))))
             {
                 throw new ArgumentException("values");
             }
@@ -259,6 +260,10 @@ namespace Zenlelio.WELVIREL.UI
                 if (value == null)
                 {
                     ToBase64Int((object) null);
+                }
+                else if (value is object[])
+                {
+                    ToBase64Int((object) value);
                 }
                 else
                 {
@@ -294,7 +299,12 @@ namespace Zenlelio.WELVIREL.UI
         {
             // An Empty container is written as the null marker. On reading, that field becomes
             // null, not Empty.
-            ToBase64Int(Empty.Equals(value) ? _NULL_STRING : value.Base64String);
+            if (Empty.Equals(value))
+            {
+                ToBase64Int((object) null);
+                return;
+            }
+            ToBase64Int(value.Base64String);
         }
 
         /// <summary>

@@ -59,4 +59,17 @@ public class ViewModelAndCommandTests
         var dispose = Task.Run(updater.Dispose);
         Assert.Same(dispose, await Task.WhenAny(dispose, Task.Delay(5000)));
     }
+
+    private enum Shade { Light, Dark }
+
+    [Fact]
+    public void Base64Container_ReadsBackAValueOfAnotherAssembly_AndTheValuesAfterANestedArray()
+    {
+        var text = Base64Container.CreateFromValues(Shade.Dark, new object[] { 1, 2 }, "after").Base64String;
+
+        var container = Base64Container.CreateFromBase64String(text);
+
+        Assert.Equal(Shade.Dark, container.GetValue(0, Shade.Light));
+        Assert.Equal("after", container.GetValue(2, string.Empty));
+    }
 }
