@@ -507,7 +507,8 @@ public static class UIChartFilters
 
 		// The bounds cover only the points in validIndexes, when it is given, so the grid spans
 		// the visible subset. Indexes outside the data are skipped below.
-		MinMax(data.GetValidDataInt(validIndexes, false), EUIChartPointsType.Polyline, out var min, out var max);
+		var dataIndexes = validIndexes?.Select((v) => v - offset).Where((i) => i >= 0 && i < data.Count).ToList();
+		MinMax(data.GetValidDataInt(dataIndexes, false), EUIChartPointsType.Polyline, out var min, out var max);
 		var diff = max - min;
 
 		// A span below _SCALE_EPSILON would make the scale huge or infinite. Using 1 instead puts
@@ -586,7 +587,8 @@ public static class UIChartFilters
 		// Prepare data.
 		var validCount = data.Count;
 
-		MinMaxX(data.GetValidDataInt(validIndexes, false), EUIChartPointsType.Polyline, out var min, out var max);
+		var dataIndexes = validIndexes?.Select((v) => v - offset).Where((i) => i >= 0 && i < validCount).ToList();
+		MinMaxX(data.GetValidDataInt(dataIndexes, false), EUIChartPointsType.Polyline, out var min, out var max);
 		var diff = max - min;
 
 		if (Math.Abs(diff) < _SCALE_EPSILON) diff = 1;

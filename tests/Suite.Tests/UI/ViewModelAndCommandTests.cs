@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using Xunit;
 using Zenlelio.WELVIREL.UI;
+using Zenlelio.WELVIREL.UI.Charts;
 
 namespace Suite.Tests.UI;
 
@@ -71,5 +72,15 @@ public class ViewModelAndCommandTests
 
         Assert.Equal(Shade.Dark, container.GetValue(0, Shade.Light));
         Assert.Equal("after", container.GetValue(2, string.Empty));
+    }
+
+    [Fact]
+    public void RasterXFilter_WithOffsetValidIndexes_KeepsThePointOfEachColumn()
+    {
+        IUIChartPointsData data = new UIChartPointsData(Enumerable.Range(0, 10).Select(x => new UIChartPoint(x, x)), Enumerable.Range(5, 10));
+
+        UIChartFilters.RasterXFilter(data, 100, true, 5);
+
+        Assert.Equal(Enumerable.Range(5, 10), data.ValidIndexes.OrderBy(i => i));
     }
 }
