@@ -129,7 +129,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
 
 		public static bool operator ==( UIChartFittingInfo a, UIChartFittingInfo b )
 		{
-			return ( ( a ?? b ) == null || ( a != null && a.Equals( b ) ) || ( b != null && b.Equals( a ) ) );
+			return ( ReferenceEquals( a ?? b, null ) || ( !ReferenceEquals( a, null ) && a.Equals( b ) ) || ( !ReferenceEquals( b, null ) && b.Equals( a ) ) );
 		}
 
 		public static bool operator !=( UIChartFittingInfo a, UIChartFittingInfo b )

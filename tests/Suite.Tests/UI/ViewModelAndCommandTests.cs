@@ -83,4 +83,13 @@ public class ViewModelAndCommandTests
 
         Assert.Equal(Enumerable.Range(5, 10), data.ValidIndexes.OrderBy(i => i));
     }
+
+    [Fact]
+    public void ChartFittingInfo_CanBeCreatedAndCompared()
+    {
+        var fitting = new UIChartFittingInfo(1, 2, 3, 4, 5, 6);
+
+        Assert.True(fitting == new UIChartFittingInfo(1, 2, 3, 4, 5, 6));
+        Assert.True(fitting != UIChartFittingInfo.NoFitting);
+    }
 }
