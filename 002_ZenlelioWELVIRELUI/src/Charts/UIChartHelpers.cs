@@ -295,8 +295,8 @@ namespace Zenlelio.WELVIREL.UI.Charts
 			}).GroupBy(pair => pair.axis ?? _NoAxis).ToDictionary(group => group.Key, group => group?.Select(pair => pair.data).ToList() ?? Array.Empty<IUIChartPointsData>() as IList<IUIChartPointsData>);
 			// The other axis's groups are passed along so that a viewport on that axis can limit
 			// which points count for this range.
-			Dictionary<Guid, UIChartMinMax> minMaxX = CalculateMinAndMax(onlyNoAxisDataMinMaxX, groupXAxes, groupYAxes, CalculateMinMaxX);
-			Dictionary<Guid, UIChartMinMax> minMaxY = CalculateMinAndMax(onlyNoAxisDataMinMaxY, groupYAxes, groupXAxes, CalculateMinMaxY);
+			Dictionary<Guid, UIChartMinMax> minMaxX = CalculateMinAndMax(onlyNoAxisDataMinMaxX, groupXAxes, groupYAxes, CalculateMinMaxX, p => p.X);
+			Dictionary<Guid, UIChartMinMax> minMaxY = CalculateMinAndMax(onlyNoAxisDataMinMaxY, groupYAxes, groupXAxes, CalculateMinMaxY, p => p.Y);
 
 			// The log step writes into these copies, so minMaxX and minMaxY keep the linear ranges
 			// that are reported in minMaxXY.
@@ -415,7 +415,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
 			return result;
 		}
 
-		private static Dictionary<Guid, UIChartMinMax> CalculateMinAndMax(Func<IList<IUIChartPointsData>, UIChartMinMax>? onlyNoAxisDataMinMax, Dictionary<Quad<IEnumerable<Guid>?, UIChartMinMax?, UIChartMinMax?, EUIChartAxisDataType>, IList<IUIChartPointsData>?>? mainAxis, Dictionary<Quad<IEnumerable<Guid>?, UIChartMinMax?, UIChartMinMax?, EUIChartAxisDataType>, IList<IUIChartPointsData>?>? viewPortAxis, Func<IList<IUIChartPointsData>, UIChartMinMax?, UIChartMinMax> minMaxCalculator)
+		private static Dictionary<Guid, UIChartMinMax> CalculateMinAndMax(Func<IList<IUIChartPointsData>, UIChartMinMax>? onlyNoAxisDataMinMax, Dictionary<Quad<IEnumerable<Guid>?, UIChartMinMax?, UIChartMinMax?, EUIChartAxisDataType>, IList<IUIChartPointsData>?>? mainAxis, Dictionary<Quad<IEnumerable<Guid>?, UIChartMinMax?, UIChartMinMax?, EUIChartAxisDataType>, IList<IUIChartPointsData>?>? viewPortAxis, Func<IList<IUIChartPointsData>, UIChartMinMax?, UIChartMinMax> minMaxCalculator, Func<UIChartPoint, float> pointAccessor)
 		{
 			var returnValue = new Dictionary<Guid, UIChartMinMax>();
 
@@ -439,21 +439,22 @@ namespace Zenlelio.WELVIREL.UI.Charts
 					var viewportRange = viewPortAxis?.Where(keyValuePair => pair.Value.Any(data => keyValuePair.Value.Any(pointsData => data.Id == pointsData.Id))).Select(keyValuePair => keyValuePair.Key.Third).FirstOrDefault();
 					// A fixed range on the axis is used only when both ends are set; otherwise the
 					// range is computed, and any single fixed end then overrides its side.
-					var minMax = (!float.IsNaN(pair.Key.Second.Min) && !float.IsNaN(pair.Key.Second.Max)) ? pair.Key.Second : minMaxCalculator(pair.Value, viewportRange);
+					var fixedRange = pair.Key.Second ?? UIChartMinMax.Undefined;
+					var minMax = (!float.IsNaN(fixedRange.Min) && !float.IsNaN(fixedRange.Max)) ? fixedRange : minMaxCalculator(pair.Value, viewportRange);
 					
-					if (!float.IsNaN(pair.Key.Second.Min))
+					if (!float.IsNaN(fixedRange.Min))
 					{
-						minMax = new UIChartMinMax(pair.Key.Second.Min, minMax.Max);
+						minMax = new UIChartMinMax(fixedRange.Min, minMax.Max);
 					}
 
-					if (!float.IsNaN(pair.Key.Second.Max))
+					if (!float.IsNaN(fixedRange.Max))
 					{
-						minMax = new UIChartMinMax(minMax.Min, pair.Key.Second.Max);
+						minMax = new UIChartMinMax(minMax.Min, fixedRange.Max);
 					}
 
-					// The point accessor reads X for both axes, so the Y call uses the same X
-					// coordinate of each series' bounds.
-					minMax = ApplyViewPortOnMinMax(minMax, pair, p => p.X);
+					// The point accessor reads the coordinate of the axis being calculated from
+					// each series' bounds.
+					minMax = ApplyViewPortOnMinMax(minMax, pair, pointAccessor);
 
 					foreach (var pointsData in pair.Value)
 					{
