@@ -39,7 +39,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
 		public static bool operator ==( UIChartMinMax a, UIChartMinMax b )
 		{
 			// Two nulls are equal; otherwise whichever side is non-null performs the comparison.
-			return ( ( a ?? b ) == null || ( a != null && a.Equals( b ) ) || ( b != null && b.Equals( a ) ) );
+			return ( ( a ?? b ) is null || ( !( a is null ) && a.Equals( b ) ) || ( !( b is null ) && b.Equals( a ) ) );
 		}
 
 		public static bool operator !=( UIChartMinMax a, UIChartMinMax b )

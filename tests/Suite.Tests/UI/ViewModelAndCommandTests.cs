@@ -92,4 +92,11 @@ public class ViewModelAndCommandTests
         Assert.True(fitting == new UIChartFittingInfo(1, 2, 3, 4, 5, 6));
         Assert.True(fitting != UIChartFittingInfo.NoFitting);
     }
+
+    [Fact]
+    public void ChartMinMax_ComparesByValue_AndChecksContainment()
+    {
+        Assert.True(new UIChartMinMax(0f, 10f) == new UIChartMinMax(0f, 10f));
+        Assert.True(new UIChartMinMax(0f, 10f).Contains(new UIChartMinMax(2f, 3f)));
+    }
 }
