@@ -54,7 +54,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
 		public static bool operator ==( UIChartPoint a, UIChartPoint b )
 		{
 			// Null equals null; otherwise the non-null side performs the comparison.
-			return ( ( a ?? b ) == null || ( a != null && a.Equals( b ) ) || ( b != null && b.Equals( a ) ) );
+			return ( ( a ?? b ) is null || ( !( a is null ) && a.Equals( b ) ) || ( !( b is null ) && b.Equals( a ) ) );
 		}
 
 		public static bool operator !=( UIChartPoint a, UIChartPoint b )
@@ -114,10 +114,10 @@ namespace Zenlelio.WELVIREL.UI.Charts
 		#region Private static members
 
 		/// <summary>
-		/// Same grammar as UIChartMinMax: unsigned decimals or NaN only, so a negative coordinate
-		/// from ToString cannot be parsed back.
+		/// Decimals with an optional leading minus sign, or NaN, so a negative coordinate
+		/// from ToString can be parsed back.
 		/// </summary>
-		private static readonly Regex _Regex = new Regex( @"^(?'x'NaN|\d+(\.\d+)?),\s?(?'y'NaN|\d+(\.\d+)?)?$", RegexOptions.Compiled );
+		private static readonly Regex _Regex = new Regex( @"^(?'x'NaN|-?\d+(\.\d+)?),\s?(?'y'NaN|-?\d+(\.\d+)?)?$", RegexOptions.Compiled );
 
 		#endregion
 

@@ -99,4 +99,13 @@ public class ViewModelAndCommandTests
         Assert.True(new UIChartMinMax(0f, 10f) == new UIChartMinMax(0f, 10f));
         Assert.True(new UIChartMinMax(0f, 10f).Contains(new UIChartMinMax(2f, 3f)));
     }
+
+    [Fact]
+    public void ChartPoint_ComparesByValue_AndReadsBackANegativeCoordinate()
+    {
+        var converter = TypeDescriptor.GetConverter(typeof(UIChartPoint));
+
+        Assert.True(new UIChartPoint(1.5f, -2f) == new UIChartPoint(1.5f, -2f));
+        Assert.Equal(new UIChartPoint(1.5f, -2f), converter.ConvertFromInvariantString(converter.ConvertToInvariantString(new UIChartPoint(1.5f, -2f))!));
+    }
 }
