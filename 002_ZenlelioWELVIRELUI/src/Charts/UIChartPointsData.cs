@@ -182,7 +182,8 @@ namespace Zenlelio.WELVIREL.UI.Charts
 
             public void Dispose()
             {
-                _Parent.CollectionChanged-=OnParentCollectionChanged;
+                if (_Parent != null)
+                    _Parent.CollectionChanged-=OnParentCollectionChanged;
                 _Parent=null;
                 _ValidIndexesEnumerator?.Dispose();
                 _ValidIndexesEnumerator=null;
