@@ -113,15 +113,20 @@ namespace Zenlelio.WELVIREL.UI.Charts
                 if (count > 1)
                     LockUpdate();
 
-                for (int i = 0; i < count; ++i)
+                try
                 {
-                    // Existing slots are overwritten. The subscriptions are rebuilt afterwards by
-                    // the resulting change notice.
-                    _Series[index++]=list[i];
+                    for (int i = 0; i < count; ++i)
+                    {
+                        // Existing slots are overwritten. The subscriptions are rebuilt afterwards by
+                        // the resulting change notice.
+                        _Series[index++]=list[i];
+                    }
                 }
-
-                if (count > 1)
-                    UnlockUpdate();
+                finally
+                {
+                    if (count > 1)
+                        UnlockUpdate();
+                }
             }
         }
 
@@ -192,10 +197,16 @@ namespace Zenlelio.WELVIREL.UI.Charts
             if (!IsValid)
                 return Guid.Empty;
 
+            Guid ret;
             _AccessContext.AssociateThread();
-            var ret = _Series[index].Id;
-
-            _AccessContext.DissociateThread();
+            try
+            {
+                ret = _Series[index].Id;
+            }
+            finally
+            {
+                _AccessContext.DissociateThread();
+            }
 
             return ret;
         }
@@ -205,11 +216,18 @@ namespace Zenlelio.WELVIREL.UI.Charts
             if (!IsValid)
                 return new List<UIChartPoint>();
 
+            List<UIChartPoint> ret;
             _AccessContext.AssociateThread();
-            // The points are snapshotted through GetAsPointsData. A disposed series yields
-            // disposed data, and ToList on it gives an empty list.
-            var ret = _Series[index].GetAsPointsData().ToList();
-            _AccessContext.DissociateThread();
+            try
+            {
+                // The points are snapshotted through GetAsPointsData. A disposed series yields
+                // disposed data, and ToList on it gives an empty list.
+                ret = _Series[index].GetAsPointsData().ToList();
+            }
+            finally
+            {
+                _AccessContext.DissociateThread();
+            }
 
             return ret;
         }
