@@ -191,9 +191,9 @@ namespace Zenlelio.WELVIREL.UI.Charts
       var retMe = new ulong[maxBinIndex - minBinIndex + 1];
       if (list != null)
       {
-        // The index is used directly, not offset by minBinIndex, so every index must be below the
-        // array length or this throws.
-        foreach (var index in list) retMe[index]++;
+        // The index is offset by minBinIndex, so every index must lie between minBinIndex and
+        // maxBinIndex or this throws.
+        foreach (var index in list) retMe[index - minBinIndex]++;
       }
       return retMe;
     }

@@ -108,4 +108,12 @@ public class ViewModelAndCommandTests
         Assert.True(new UIChartPoint(1.5f, -2f) == new UIChartPoint(1.5f, -2f));
         Assert.Equal(new UIChartPoint(1.5f, -2f), converter.ConvertFromInvariantString(converter.ConvertToInvariantString(new UIChartPoint(1.5f, -2f))!));
     }
+
+    [Fact]
+    public void HistogramSeries_FromBinIndexes_CountsFromTheMinimumBin()
+    {
+        var series = new UIHistogramSeries(new ulong[] { 5, 6, 6, 7 }, 5, 7);
+
+        Assert.Equal(new ulong[] { 1, 2, 1 }, series.ToList());
+    }
 }
