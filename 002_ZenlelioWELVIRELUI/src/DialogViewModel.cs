@@ -317,7 +317,7 @@ namespace Zenlelio.WELVIREL.UI
         /// window.
         /// </summary>
         [CanBeNull]
-        public IEnumerable<IUIToolBarItem> ToolBarItems { get; }
+        public virtual IEnumerable<IUIToolBarItem> ToolBarItems => null;
 
         /// <summary>
         /// Gets or sets a value indicating whether the dialog should be dimmed, that is
