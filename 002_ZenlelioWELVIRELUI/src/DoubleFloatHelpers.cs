@@ -186,15 +186,20 @@ namespace Zenlelio.WELVIREL.UI
                 return 1;
             }
 
-            // Mixed decimal, double and float operands are compared as decimal. Casting a NaN, an
-            // infinity or a double outside the decimal range to decimal throws OverflowException.
-            decimal? xDecimal = x is decimal ? (decimal)x : (x is double ? (decimal)(double)x : x is float ? (decimal)(float)x : default(decimal?));
-            decimal? yDecimal = y is decimal ? (decimal)y : (y is double ? (decimal)(double)y : y is float ? (decimal)(float)y : default(decimal?));
+            // Mixed decimal, double and float operands are compared as decimal. A NaN, an infinity
+            // or a double outside the decimal range is compared as double instead.
+            decimal? xDecimal = !FitsDecimal(x) ? default(decimal?) : x is decimal ? (decimal)x : (x is double ? (decimal)(double)x : x is float ? (decimal)(float)x : default(decimal?));
+            decimal? yDecimal = !FitsDecimal(y) ? default(decimal?) : y is decimal ? (decimal)y : (y is double ? (decimal)(double)y : y is float ? (decimal)(float)y : default(decimal?));
 
             if (xDecimal != null && yDecimal != null)
             {
                 // Calls the exact decimal overload, so no tolerance applies on this path.
                 return Compare(xDecimal.Value, yDecimal.Value);
+            }
+
+            if ((xDecimal != null || x is double || x is float) && (yDecimal != null || y is double || y is float))
+            {
+                return Compare(Convert.ToDouble(x, CultureInfo.InvariantCulture), Convert.ToDouble(y, CultureInfo.InvariantCulture));
             }
 
             // Reached when at least one side is not one of the three numeric types. The object's
@@ -212,6 +217,17 @@ namespace Zenlelio.WELVIREL.UI
             }
 
             throw new ArgumentException(String.Format("Can not compare {0} and {1}.", x, y));
+        }
+
+        private static bool FitsDecimal(object value)
+        {
+            if (!(value is double) && !(value is float))
+            {
+                return true;
+            }
+
+            double d = value is double ? (double)value : (float)value;
+            return d > (double)Decimal.MinValue && d < (double)Decimal.MaxValue;
         }
 
         /// <summary>
