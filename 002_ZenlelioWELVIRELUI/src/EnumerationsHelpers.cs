@@ -75,9 +75,9 @@ namespace Zenlelio.WELVIREL.UI
 
             public int GetHashCode(T obj)
             {
-                // The hash ignores the custom function, so hash-based operators only agree with it
-                // when equal items share their default hash. A null item throws here.
-                return obj.GetHashCode();
+                // The custom function gives no hash, so every item shares one hash and hash-based
+                // operators always defer to the function. A null item is handled like any other.
+                return 0;
             }
         }
     }
