@@ -175,9 +175,9 @@ namespace Zenlelio.WELVIREL.UI
                     partOfPolylineToAnalyse = 2;
                 }
 
-                // Only count / partOfPolylineToAnalyse neighbour steps are tried; with 100 points
-                // and the default 10 that is 10 steps before giving up without reversing.
-                for (var i = 0; i < list.Count / partOfPolylineToAnalyse; i++)
+                // Only count / partOfPolylineToAnalyse neighbour steps (at least one) are tried; with
+                // 100 points and the default 10 that is 10 steps before giving up without reversing.
+                for (var i = 0; i < Math.Max(1, list.Count / partOfPolylineToAnalyse); i++)
                 {
                     if (--prevIndex < 0)
                     {
