@@ -47,7 +47,8 @@ namespace Zenlelio.WELVIREL.UI
         /// <exception cref="System.ArgumentException"></exception>
         private static T Cast<T>(object o)
         {
-            // A null o always fails the is test, even for reference or nullable T, so null throws.
+            // A null o always fails the is test, so null is returned first for reference or nullable T.
+            if (o == null && default(T) == null) return default(T);
             if (!(o is T retVal))
             {
                 // The message is the parameter name only.
