@@ -37,7 +37,7 @@ namespace Zenlelio.WELVIREL.UI
         {
             if (targetType == (Type)null)
                 return false;
-            return targetType == value || targetType.IsSubclassOf(targetType) || value.IsAssignableFrom(targetType);
+            return targetType == value || value.IsSubclassOf(targetType) || value.IsAssignableFrom(targetType);
         }
 
         /// <summary>
