@@ -21,8 +21,6 @@ namespace Zenlelio.WELVIREL.UI
 		public uint Width { get; private set; }
 		public uint Height { get; private set; }
 
-		private PixelEnumerator _Enumerator;
-
 		public UIBitmapData(Base64Container base64)
 		{
 			((IBase64Serializable)this).Import(base64);
@@ -139,12 +137,11 @@ namespace Zenlelio.WELVIREL.UI
 		#endregion
 
 		/// <summary>
-		/// Returns the one shared enumerator without resetting it, so a second foreach continues
-		/// from where the first stopped.
+		/// Returns a fresh enumerator, so every foreach starts at the first pixel.
 		/// </summary>
 		public IEnumerator<UIColorData> GetEnumerator()
 		{
-			return _Enumerator;
+			return new PixelEnumerator(this);
 		}
 
 		public static bool operator ==(UIBitmapData first, UIBitmapData second)
@@ -185,11 +182,12 @@ namespace Zenlelio.WELVIREL.UI
 				for (uint x = 0; x < width; ++x)
 				{
 					var pixelIndex = CalculatePixelIndex(x, y);
+					var otherIndex = other.CalculatePixelIndex(x, y);
 
-					// Indexes other's pixels with this bitmap's stride and bytes per pixel.
-					for (int i = pixelIndex; i < pixelIndex + BitesPerPixel; ++i)
+					// Each bitmap's pixels are indexed with its own stride and bytes per pixel.
+					for (int i = 0; i < Math.Min(BitesPerPixel, other.BitesPerPixel); ++i)
 					{
-						if (Pixels[i] != other.Pixels[i])
+						if (Pixels[pixelIndex + i] != other.Pixels[otherIndex + i])
 						{
 							return false;
 						}
@@ -206,11 +204,11 @@ namespace Zenlelio.WELVIREL.UI
 		}
 
 		/// <summary>
-		/// Hashes the array reference, not its contents.
+		/// Hashes the width and height, which equal bitmaps share.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return Pixels.GetHashCode();
+			return unchecked((int)(Width * 397 ^ Height));
 		}
 
 		/// <summary>
@@ -299,7 +297,7 @@ namespace Zenlelio.WELVIREL.UI
 		public virtual bool Save(Stream stream, EBitmapFormat format) { return false; }
 
 		/// <summary>
-		/// Every construction path ends here so the enumerator sees the final size.
+		/// Every construction path ends here.
 		/// </summary>
 		protected void Initialize(byte[] pixels, uint bitesPerPixel, uint stride, uint width, uint height)
 		{
@@ -308,8 +306,6 @@ namespace Zenlelio.WELVIREL.UI
 			BitesPerPixel = bitesPerPixel;
 			Stride = stride;
 			Pixels = pixels;
-
-			_Enumerator = new PixelEnumerator(this);
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
