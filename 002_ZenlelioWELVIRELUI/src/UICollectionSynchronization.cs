@@ -144,13 +144,14 @@ namespace Zenlelio.WELVIREL.UI
 		{
 			if (this.IsObserveItemsPropertyChanged && !IsUpdateOfFirstLocked)
 			{
-				IEnumerable<INotifyPropertyChanged> oldElementsArg = args?.OldItems?
-					.OfType<INotifyPropertyChanged>() ?? this._FirstCollection?
-					.OfType<INotifyPropertyChanged>();
+				// The removed items and all current items are unsubscribed, and all current items
+				// subscribed again, so each item still in the collection is observed exactly once.
+				IEnumerable<INotifyPropertyChanged> oldElementsArg = (args?.OldItems?
+					.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>()).Concat(this._FirstCollection?
+					.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>());
 				this.UnsubscribeItemsPropertyChanged(oldElementsArg, this._FirstWeakPropertyEventListeners);
 
-				IEnumerable<INotifyPropertyChanged> newElementsArg = args?.OldItems?
-					.OfType<INotifyPropertyChanged>() ?? this._FirstCollection?
+				IEnumerable<INotifyPropertyChanged> newElementsArg = this._FirstCollection?
 					.OfType<INotifyPropertyChanged>();
 				this.SubscribeItemsPropertyChanged(newElementsArg, this._FirstWeakPropertyEventListeners);
 			}
@@ -185,13 +186,14 @@ namespace Zenlelio.WELVIREL.UI
 		{
 			if (IsObserveItemsPropertyChanged && IsUpdateOfFirstLocked && !IsUpdateOfSecondLocked)
 			{
-				IEnumerable<INotifyPropertyChanged> oldElementsArg = args?.OldItems?
-					.OfType<INotifyPropertyChanged>() ?? this._SecondCollection?
-					.OfType<INotifyPropertyChanged>();
+				// The removed items and all current items are unsubscribed, and all current items
+				// subscribed again, so each item still in the collection is observed exactly once.
+				IEnumerable<INotifyPropertyChanged> oldElementsArg = (args?.OldItems?
+					.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>()).Concat(this._SecondCollection?
+					.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>());
 				this.UnsubscribeItemsPropertyChanged(oldElementsArg, this._SecondWeakPropertyEventListeners);
 
-				IEnumerable<INotifyPropertyChanged> newElementsArg = args?.OldItems?
-					.OfType<INotifyPropertyChanged>() ?? this._SecondCollection?
+				IEnumerable<INotifyPropertyChanged> newElementsArg = this._SecondCollection?
 					.OfType<INotifyPropertyChanged>();
 				this.SubscribeItemsPropertyChanged(newElementsArg, this._SecondWeakPropertyEventListeners);
 			}
@@ -540,7 +542,7 @@ namespace Zenlelio.WELVIREL.UI
 					case NotifyCollectionChangedAction.Add:
 						// A negative start index means the position is unknown, so items are
 						// appended.
-						if (args.NewStartingIndex < 0)
+						if (args.NewStartingIndex < 0 || args.NewStartingIndex > target.Count)
 							AddItems(target, newItems);
 						else
 							InsertItems(target, newItems, args.NewStartingIndex);
@@ -658,21 +660,21 @@ namespace Zenlelio.WELVIREL.UI
 			{
 				if (items != null && items.Count > 0)
 				{
-					// A move that lands inside its own old range changes nothing in the target, so
+					// A move that lands on its own old index changes nothing in the target, so
 					// it is skipped.
-					if (newIndex < oldIndex || newIndex > (oldIndex + items.Count)) // not the same
+					if (newIndex != oldIndex) // not the same
 					{
 						// When moving toward the front, remove first so newIndex still points at
 						// the intended slot. When moving toward the back, insert first so the
 						// items at oldIndex have not shifted yet.
 						if (newIndex < oldIndex)
 						{
-							RemoveItems(target, items, oldIndex);
+							RemoveItems(target, items.ToList(), oldIndex);
 							InsertItems(target, items, newIndex);
 						}
 						else
 						{
-							InsertItems(target, items, newIndex);
+							InsertItems(target, items, newIndex + items.Count);
 							RemoveItems(target, items, oldIndex);
 						}
 					}

@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
 using Xunit;
 using Zenlelio.WELVIREL.UI;
 
@@ -22,5 +24,53 @@ public class UIConcurrentObservableCollectionTests
         Assert.Equal(threads * perThread, items.Count);
         for (int t = 0; t < threads; t++)
             Assert.Equal(Enumerable.Range(0, perThread), items.Where(item => item.Thread == t).Select(item => item.Index));
+    }
+
+    private sealed class Item : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler? PropertyChanged;
+
+        public void Change() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
+    }
+
+    [Fact]
+    public void Synchronization_ItemMovedToALowerIndex_StaysInTheTarget()
+    {
+        var source = new ObservableCollection<string> { "a", "b", "c", "d" };
+        var target = new List<string>();
+        var synchronization = new UICollectionSynchronization<string, string> { SecondCollection = target, FirstCollection = source };
+
+        source.Move(3, 1);
+
+        Assert.Equal(source, target);
+    }
+
+    [Fact]
+    public void Synchronization_ItemAddedAtTheEndWithAFilter_IsAppendedToTheShorterTarget()
+    {
+        var source = new ObservableCollection<string> { "a", "hidden", "b" };
+        var target = new List<string>();
+        var synchronization = new UICollectionSynchronization<string, string>(secondCollectionFilter: item => item != "hidden") { SecondCollection = target, FirstCollection = source };
+
+        source.Add("c");
+
+        Assert.Equal(new[] { "a", "b", "c" }, target);
+    }
+
+    [Fact]
+    public void Synchronization_AfterARemoval_ReportsChangesOfTheRemainingItemsOnlyAndOnce()
+    {
+        var kept = new Item();
+        var removed = new Item();
+        var source = new ObservableCollection<Item> { kept, removed };
+        var synchronization = new UICollectionSynchronization<Item, Item> { SecondCollection = new List<Item>(), FirstCollection = source };
+        var changed = new List<object>();
+        synchronization.Changed += (sender, propertyName) => { if (propertyName != null) changed.Add(sender); };
+
+        source.Remove(removed);
+        removed.Change();
+        kept.Change();
+
+        Assert.Equal(new object[] { kept }, changed);
     }
 }
