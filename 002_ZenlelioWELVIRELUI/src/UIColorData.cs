@@ -52,21 +52,21 @@ namespace Zenlelio.WELVIREL.UI
             else
             {
                 // Every character has been checked as a hex digit, so the length alone picks the
-                // layout. For example "#F80" gives A=255, R=15, G=8, B=0. Short forms are not
-                // widened, so "F" becomes 15 and not 255.
+                // layout. For example "#F80" gives A=255, R=255, G=136, B=0. Short forms are
+                // widened, so "F" becomes 255 and not 15.
                 switch (scRGB.Length)
                 {
                     case 4: // #RGB
                         A = 255;
-                        R = Convert.ToByte("0x" + scRGB.Substring(1, 1), 16);
-                        G = Convert.ToByte("0x" + scRGB.Substring(2, 1), 16);
-                        B = Convert.ToByte("0x" + scRGB.Substring(3, 1), 16);
+                        R = (byte)(Convert.ToByte("0x" + scRGB.Substring(1, 1), 16) * 17);
+                        G = (byte)(Convert.ToByte("0x" + scRGB.Substring(2, 1), 16) * 17);
+                        B = (byte)(Convert.ToByte("0x" + scRGB.Substring(3, 1), 16) * 17);
                         break;
                     case 5: // #ARGB
-                        A = Convert.ToByte("0x" + scRGB.Substring(1, 1), 16);
-                        R = Convert.ToByte("0x" + scRGB.Substring(2, 1), 16);
-                        G = Convert.ToByte("0x" + scRGB.Substring(3, 1), 16);
-                        B = Convert.ToByte("0x" + scRGB.Substring(4, 1), 16);
+                        A = (byte)(Convert.ToByte("0x" + scRGB.Substring(1, 1), 16) * 17);
+                        R = (byte)(Convert.ToByte("0x" + scRGB.Substring(2, 1), 16) * 17);
+                        G = (byte)(Convert.ToByte("0x" + scRGB.Substring(3, 1), 16) * 17);
+                        B = (byte)(Convert.ToByte("0x" + scRGB.Substring(4, 1), 16) * 17);
                         break;
                     case 7: // #RRGGBB
                         A = 255;
