@@ -457,7 +457,8 @@ namespace Zenlelio.WELVIREL.UI
     {
       // Ranges are rounded to 7 digits so that float noise does not skew the weights.
       var expectedColors = GradientColors(items[0].StartColor, items[items.Count - 1].EndColor, items.Select(item => Math.Round(item.Range, 7)).ToArray());
-      return items.Count == expectedColors.Length - 1 &&
+      return expectedColors != null &&
+             items.Count == expectedColors.Length - 1 &&
              !items.Where((item, i) => !AlmostEqual(item.StartColor, expectedColors[i]) ||
                                        !AlmostEqual(item.EndColor, expectedColors[i + 1])).Any();
     }
@@ -637,7 +638,7 @@ namespace Zenlelio.WELVIREL.UI
         {
           // Editing a block drops the base brush once the blocks no longer match its steps;
           // detection then runs again.
-          if (SelectedTemplate.BaseBrush != null && !IsSteps(Items, SelectedTemplate.BaseBrush))
+          if (SelectedTemplate?.BaseBrush != null && !IsSteps(Items, SelectedTemplate.BaseBrush))
           {
             SelectedTemplate.BaseBrush = null;
           }
