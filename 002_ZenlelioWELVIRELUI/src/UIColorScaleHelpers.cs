@@ -144,8 +144,8 @@ namespace Zenlelio.WELVIREL.UI {
                         ? double.PositiveInfinity
                         : range * Math.Abs(lst.Offset - fst.Offset);
 
-                return itemCreator(r, fst.Color, lst.Color);
-            }).Reverse().Select(item => (IUIColorScaleExItem) new UIColorScaleExItemViewModel(item.Range, item.EndColor, item.StartColor) {SecondaryTicksFrequency = item.SecondaryTicksFrequency}).ToArray();
+                return itemCreator(r, lst.Color, fst.Color);
+            }).Reverse().ToArray();
         }
 
         /// <summary>
@@ -247,9 +247,9 @@ namespace Zenlelio.WELVIREL.UI {
                 throw new ArgumentException("Minimum must be smaller than Maximum");
             }
 
-            // The span must equal the summed finite ranges to within one double epsilon, so bounds
-            // given together have to be exact.
-            if (rng < 0.0 || Math.Abs(Math.Abs(maximum - minimum) - rng) > 2.220446049250313e-16) {
+            // The span must equal the summed finite ranges to within one double epsilon scaled by
+            // the magnitude of the bounds, so bounds given together have to be exact up to rounding.
+            if (rng < 0.0 || Math.Abs(Math.Abs(maximum - minimum) - rng) > 2.220446049250313e-16 * Math.Max(1.0, Math.Max(Math.Abs(minimum), Math.Abs(maximum)))) {
                 throw new ArgumentException("range of items must fit to Min and Max");
             }
 
