@@ -435,12 +435,17 @@ namespace Zenlelio.WELVIREL.UI
                     throw new ArgumentOutOfRangeException(nameof(index));
                 }
                 TryGetBlockingAccessOrThrowException(out IDisposable disposable);
-                ApplyPendingActions();
-                var item = _Items[index];
-                // The context is disposed before returning. A disposed context is only ever
-                // created by this call, so a context the thread already held stays in place.
-                disposable?.Dispose();
-                return item;
+                try
+                {
+                    ApplyPendingActions();
+                    return _Items[index];
+                }
+                finally
+                {
+                    // The context is disposed before returning. A disposed context is only ever
+                    // created by this call, so a context the thread already held stays in place.
+                    disposable?.Dispose();
+                }
             }
             set
             {
@@ -1327,7 +1332,7 @@ namespace Zenlelio.WELVIREL.UI
                             nextNotification.Action != NotifyCollectionChangedAction.Remove ||
                             (nextNotification.OldStartingIndex < 0 && startingIndex >= 0) ||
                             (nextNotification.OldStartingIndex >= 0 && startingIndex < 0) ||
-                            (nextNotification.OldStartingIndex > 0 && startingIndex > 0 &&
+                            (nextNotification.OldStartingIndex >= 0 && startingIndex >= 0 &&
                             (nextNotification.OldStartingIndex != startingIndex &&
                              startingIndex != nextNotification.OldStartingIndex + nextNotification.OldItems.Count)))
                         {

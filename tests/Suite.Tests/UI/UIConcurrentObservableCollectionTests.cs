@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using Xunit;
 using Zenlelio.WELVIREL.UI;
@@ -72,5 +73,38 @@ public class UIConcurrentObservableCollectionTests
         kept.Change();
 
         Assert.Equal(new object[] { kept }, changed);
+    }
+
+    /// <summary>Applies a change notice to a listener's copy the way an index-based listener does.</summary>
+    private static void Apply<T>(List<T> copy, NotifyCollectionChangedEventArgs e, IEnumerable<T> source)
+    {
+        switch (e.Action)
+        {
+            case NotifyCollectionChangedAction.Add:
+                copy.InsertRange(e.NewStartingIndex, e.NewItems!.Cast<T>());
+                break;
+            case NotifyCollectionChangedAction.Remove:
+                copy.RemoveRange(e.OldStartingIndex, e.OldItems!.Count);
+                break;
+            default:
+                copy.Clear();
+                copy.AddRange(source);
+                break;
+        }
+    }
+
+    [Fact]
+    public void RemovalsAtTheStartAndFurtherOn_WhileLocked_ReachListenersAsTheSameRemovals()
+    {
+        var collection = new UIConcurrentObservableCollection<string>(Enumerable.Range(0, 10).Select(i => $"item{i}")) { AreResetActionsAllowed = false };
+        var copy = collection.ToList();
+        collection.CollectionChanged += (_, e) => Apply(copy, e, collection);
+
+        collection.LockUpdate();
+        collection.RemoveAt(0);
+        collection.RemoveAt(5);
+        collection.UnlockUpdate();
+
+        Assert.Equal(collection.ToList(), copy);
     }
 }
