@@ -34,12 +34,12 @@ namespace Zenlelio.WELVIREL.UI
 		public override bool Equals(object obj)
 		{
 			// Routes to the virtual Equals, so the most derived override decides.
-			return base.Equals(obj as UIGradientBrushData);
+			return Equals(obj as UIGradientBrushData);
 		}
 
 		public override int GetHashCode()
 		{
-			// Only Opacity is hashed, which matches how Equals tolerates stop differences.
+			// Only Opacity is hashed, which stays consistent with Equals.
 			return ClassHelpers.GetHashCode(Opacity);
 		}
 	}
