@@ -103,7 +103,7 @@ namespace Zenlelio.WELVIREL.UI
                 double areaWidthNew = area.Width;
 
                 // The shift must keep the right edge within the available width. Otherwise the
-                // width shrinks, with the left edge unchanged.
+                // width shrinks, with the left edge moved past the covered area.
                 if (areaXTempNew + areaWidthNew <= width)
                 {
                     areaXNew = areaXTempNew;
@@ -114,6 +114,7 @@ namespace Zenlelio.WELVIREL.UI
 
                     if (areaWidthTempNew >= 0)
                     {
+                        areaXNew = areaXTempNew;
                         areaWidthNew = areaWidthTempNew;
                     }
                 }
@@ -139,6 +140,7 @@ namespace Zenlelio.WELVIREL.UI
                     double areaHeightTempNew = areaHeightNew - coveredAreaHorLineYNew;
                     if (areaHeightTempNew >= 0)
                     {
+                        areaYNew = areaYTempNew;
                         areaHeightNew = areaHeightTempNew;
                     }
                 }
