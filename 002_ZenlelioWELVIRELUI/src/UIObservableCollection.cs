@@ -259,12 +259,18 @@ namespace Zenlelio.WELVIREL.UI
                     {
                         OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
                         OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-                        // The starting index is that of the lowest removed item, even when the
-                        // removed items are not contiguous.
-                        OnCollectionChanged(new NotifyCollectionChangedEventArgs(
-                            NotifyCollectionChangedAction.Remove,
-                            deleteList.Select(pair => pair.item).ToList(),
-                            deleteList[0].index));
+                        // Each run of adjacent removed items gets its own event, its starting index
+                        // shifted down by the items removed before it.
+                        for (int k = 0, removed = 0; k < deleteList.Count;)
+                        {
+                            var start = k;
+                            while (++k < deleteList.Count && deleteList[k].index == deleteList[k - 1].index + 1) { }
+                            OnCollectionChanged(new NotifyCollectionChangedEventArgs(
+                                NotifyCollectionChangedAction.Remove,
+                                deleteList.Skip(start).Take(k - start).Select(pair => pair.item).ToList(),
+                                deleteList[start].index - removed));
+                            removed += k - start;
+                        }
                     }
                 }
                 else
@@ -420,7 +426,7 @@ namespace Zenlelio.WELVIREL.UI
         /// </summary>
         public virtual void ForceUpdate()
         {
-            var items = _BeforeLock.Select(i => _MappedItems[i]).ToList();
+            var items = (!IsUpdateLocked ? Items : _BeforeLock.Select(i => _MappedItems[i])).ToList();
             var isUpdateLocked = IsUpdateLocked;
 
             if (IsUpdateLocked)
@@ -493,9 +499,9 @@ namespace Zenlelio.WELVIREL.UI
                     case NotifyCollectionChangedAction.Move:
                         if (newIndex >= 0 && newItemsCount > 0 && oldIndex >= 0 && oldItemsCount == newItemsCount)
                         {
-                            // A move within its own range is a no-op on the order and is not
+                            // A move to its own position is a no-op on the order and is not
                             // recorded.
-                            if (newIndex < oldIndex || newIndex > oldIndex + oldItemsCount)
+                            if (newIndex != oldIndex)
                             {
                                 var mapIndex = _MappedItems.Count;
                                 var itemsIndexes = new int[newItemsCount];
@@ -507,9 +513,9 @@ namespace Zenlelio.WELVIREL.UI
                                 }
 
                                 _AfterLock.RemoveRange(oldIndex, oldItemsCount);
-                                // After removing the old block, a target beyond it shifts down by
-                                // the block size.
-                                _AfterLock.InsertRange(oldIndex > newIndex ? newIndex : newIndex - oldItemsCount, itemsIndexes);
+                                // The new index is already the final position after removing the
+                                // old block.
+                                _AfterLock.InsertRange(newIndex, itemsIndexes);
                             }
                         }
                         else

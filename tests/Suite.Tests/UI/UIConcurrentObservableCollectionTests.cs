@@ -107,4 +107,30 @@ public class UIConcurrentObservableCollectionTests
 
         Assert.Equal(collection.ToList(), copy);
     }
+
+    [Fact]
+    public void ObservableCollection_RemoveRangeOfScatteredItems_ReachesListenersAsTheSameRemovals()
+    {
+        var collection = new UIObservableCollection<string>(Enumerable.Range(0, 6).Select(i => $"item{i}"));
+        var copy = collection.ToList();
+        collection.CollectionChanged += (_, e) => Apply(copy, e, collection);
+
+        collection.RemoveRange(new[] { "item1", "item4", "item5" });
+
+        Assert.Equal(collection, copy);
+    }
+
+    [Fact]
+    public void ObservableCollection_MoveByOneWhileLocked_ReachesListenersOnUnlock()
+    {
+        var collection = new UIObservableCollection<string>(new[] { "a", "b", "c" }) { AreResetActionsAllowed = false };
+        var copy = collection.ToList();
+        collection.CollectionChanged += (_, e) => Apply(copy, e, collection);
+
+        collection.LockUpdate();
+        collection.Move(0, 1);
+        collection.UnlockUpdate();
+
+        Assert.Equal(collection, copy);
+    }
 }
