@@ -37,6 +37,15 @@ namespace Zenlelio.WELVIREL.UI
         private IList<WeakReference<INotifyPropertyChanged>> _SubscribedItems;
 
         #endregion Fields
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="UIToolBarDropDownBaseItemViewModel"/> class.
+        /// </summary>
+        public UIToolBarDropDownBaseItemViewModel()
+        {
+            OnItemsChanged(null, _Items);
+        }
+
         #region Methods
 
         /// <summary>
