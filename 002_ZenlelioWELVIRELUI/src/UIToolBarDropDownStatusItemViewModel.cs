@@ -22,6 +22,11 @@ namespace Zenlelio.WELVIREL.UI
 		private bool _IsChecked;
 		private Enum _Icon;
 
+		public UIToolBarDropDownStatusItemViewModel()
+		{
+			OnItemsChanged(null, _Items);
+		}
+
 		private void OnItemsChanged(IEnumerable<IUIDropDownItem> oldValue, IEnumerable<IUIDropDownItem> newValue)
 		{
 			if (oldValue is INotifyCollectionChanged oldCollection)
