@@ -11,6 +11,7 @@ namespace Zenlelio.WELVIREL.UI
     {
         private int _SubscriptionCounter = 0;
         private System.IDisposable _Subscription = null;
+        private PropertyChangedEventHandler _Handlers = null;
 
         protected abstract System.IDisposable OnSubscribe();
 
@@ -19,6 +20,7 @@ namespace Zenlelio.WELVIREL.UI
             add
             {
                 // The first handler opens the subscription; later handlers only share it.
+                _Handlers += value;
                 if (Interlocked.Increment(ref _SubscriptionCounter) == 1)
                 {
                     _Subscription = OnSubscribe();
@@ -28,8 +30,13 @@ namespace Zenlelio.WELVIREL.UI
             }
             remove
             {
-                // Every remove decrements the counter, including removal of a handler that was
-                // never added.
+                // Only removal of a handler that was added decrements the counter.
+                PropertyChangedEventHandler before = _Handlers;
+                _Handlers -= value;
+                if (ReferenceEquals(before, _Handlers))
+                {
+                    return;
+                }
                 if (Interlocked.Decrement(ref _SubscriptionCounter) == 0)
                 {
                     _Subscription.Dispose();
