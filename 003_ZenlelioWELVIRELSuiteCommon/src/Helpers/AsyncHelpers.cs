@@ -33,15 +33,18 @@ internal static class AsyncHelpers
     /// </returns>
     public static async Task<bool> CancelTaskAfter(Func<CancellationToken, Task> cancellableAsyncFunc, int millisecondsDelay)
     {
-        // The token also reaches the function, so cancellation only ends the wait if the function
-        // honours it.
+        // The token also reaches the function; the wait ends at the limit even if the function
+        // ignores it.
         CancellationTokenSource cts = new();
         try
         {
             // The countdown starts before the function is called, so time spent building the task
             // counts toward the limit.
             cts.CancelAfter(millisecondsDelay);
-            await cancellableAsyncFunc(cts.Token).ConfigureAwait(false);
+            Task task = cancellableAsyncFunc(cts.Token);
+            if (await Task.WhenAny(task, Task.Delay(Timeout.Infinite, cts.Token)).ConfigureAwait(false) != task)
+                throw new OperationCanceledException(cts.Token);
+            await task.ConfigureAwait(false);
             // True means the function finished within the limit; other exceptions than
             // cancellation propagate.
             return true;
@@ -77,7 +80,10 @@ internal static class AsyncHelpers
             cts.CancelAfter(millisecondsDelay);
             // The function's own result is returned when it finishes in time; the fallback only on
             // cancellation.
-            return await cancellableAsyncFunc(cts.Token).ConfigureAwait(false);
+            Task<TResult> task = cancellableAsyncFunc(cts.Token);
+            if (await Task.WhenAny(task, Task.Delay(Timeout.Infinite, cts.Token)).ConfigureAwait(false) != task)
+                throw new OperationCanceledException(cts.Token);
+            return await task.ConfigureAwait(false);
         }
         catch (OperationCanceledException canceledException)
         {
