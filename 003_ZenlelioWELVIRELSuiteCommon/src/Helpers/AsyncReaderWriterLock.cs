@@ -52,38 +52,52 @@ public sealed class AsyncReaderWriterLock
         await _ReadersGate.WaitAsync(ct).ConfigureAwait(false);
         try
         {
-            // The count is incremented before the write lock is taken, so later readers see a
-            // nonzero count and skip waiting, queued behind this gate instead.
-            _Readers++;
-            // Block incoming writers
-            if (_Readers == 1)
+            // While readers hold the write lock, a later reader only raises the count.
+            if (_Readers > 0)
             {
-                try
-                {
-                    // Passing through the turnstile makes the first reader queue behind any writer
-                    // already waiting, which keeps writers from starving.
-                    await _Turnstile.WaitAsync(ct).ConfigureAwait(false); // to block future Write requests 
-                    try
-                    {
-                        await _WriteLock.WaitAsync(ct).ConfigureAwait(false);
-                    }
-                    finally
-                    {
-                        _Turnstile.Release(); // free to accept next Write request, we have a _wrtlock anyway
-                    }
-                }
-                catch
-                {
-                    // Undoing the increment on cancellation lets the next reader become first
-                    // again and take the write lock.
-                    _Readers--;
-                    throw;
-                }
+                _Readers++;
+                return new Releaser(this, false, false);
             }
         }
         finally
         {
             _ReadersGate.Release();
+        }
+        // Passing through the turnstile makes the first reader queue behind any writer
+        // already waiting, which keeps writers from starving; the gate is not held meanwhile.
+        await _Turnstile.WaitAsync(ct).ConfigureAwait(false); // to block future Write requests 
+        try
+        {
+            await _ReadersGate.WaitAsync(ct).ConfigureAwait(false);
+            try
+            {
+                // The count is incremented before the write lock is taken, so later readers see a
+                // nonzero count and skip waiting, queued behind this gate instead.
+                _Readers++;
+                // Block incoming writers
+                if (_Readers == 1)
+                {
+                    try
+                    {
+                        await _WriteLock.WaitAsync(ct).ConfigureAwait(false);
+                    }
+                    catch
+                    {
+                        // Undoing the increment on cancellation lets the next reader become first
+                        // again and take the write lock.
+                        _Readers--;
+                        throw;
+                    }
+                }
+            }
+            finally
+            {
+                _ReadersGate.Release();
+            }
+        }
+        finally
+        {
+            _Turnstile.Release(); // free to accept next Write request, we have a _wrtlock anyway
         }
         // A read handle does not hold the turnstile.
         return new Releaser(this, false, false);
@@ -99,24 +113,37 @@ public sealed class AsyncReaderWriterLock
         _ReadersGate.Wait();
         try
         {
-            _Readers++;
-            // Block incoming writers
-            if (_Readers == 1)
+            if (_Readers > 0)
             {
-                _Turnstile.Wait(); // to block future Write requests 
-                try
-                {
-                    _WriteLock.Wait();
-                }
-                finally
-                {
-                    _Turnstile.Release(); // free to accept next Write request, we have a _wrtlock anyway
-                }
+                _Readers++;
+                return new Releaser(this, false, false);
             }
         }
         finally
         {
             _ReadersGate.Release();
+        }
+        _Turnstile.Wait(); // to block future Write requests 
+        try
+        {
+            _ReadersGate.Wait();
+            try
+            {
+                _Readers++;
+                // Block incoming writers
+                if (_Readers == 1)
+                {
+                    _WriteLock.Wait();
+                }
+            }
+            finally
+            {
+                _ReadersGate.Release();
+            }
+        }
+        finally
+        {
+            _Turnstile.Release(); // free to accept next Write request, we have a _wrtlock anyway
         }
         return new Releaser(this, false, false);
     }
