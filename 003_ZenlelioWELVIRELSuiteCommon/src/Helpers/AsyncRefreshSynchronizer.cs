@@ -21,12 +21,12 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         /// </summary>
         public async Task<IDisposable?> GetRefreshContextAsync(int millisecondsDelay = 100, bool getFreshAccess = false)
         {
-            if (IsAccessBlocked)
+            if (Interlocked.CompareExchange(ref _AccessGate, 1, 0) != 0)
             {
                 _Logger.LogDebug("AsyncRefreshSynchronizer: waiting for already running action to finish");
                 // Polls every millisecondsDelay milliseconds until the running refresh disposes
                 // its context.
-                while (IsAccessBlocked)
+                while (Volatile.Read(ref _AccessGate) != 0)
                 {
                     await Task.Delay(millisecondsDelay).ConfigureAwait(false);
                 }
@@ -38,17 +38,22 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
                 {
                     return null;
                 }
+
+                while (Interlocked.CompareExchange(ref _AccessGate, 1, 0) != 0)
+                {
+                    await Task.Delay(millisecondsDelay).ConfigureAwait(false);
+                }
             }
 
             _Logger.LogDebug("AsyncRefreshSynchronizer: Access not blocked no need to wait");
-            // The check above and this set are separate steps, so two callers that both see the
-            // flag clear can both get a context.
+            // The gate above is taken atomically, so only one caller at a time gets a context.
             IsAccessBlocked = true;
 
             return new RefreshContext(this);
         }
 
         private long _IsAccessBlocked = 0;
+        private int _AccessGate = 0;
         private readonly ILogger _Logger;
 
         /// <summary>
@@ -62,6 +67,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             public void Dispose()
             {
                 _Synchronizer.IsAccessBlocked = false;
+                Volatile.Write(ref _Synchronizer._AccessGate, 0);
             }
         }
     }
