@@ -204,8 +204,8 @@ internal sealed class SimpleComponentModelContainerFactory : ISimpleComponentMod
     public Func<CompositionContainer> Create(
         CompositionOptions options = CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe)
     {
-        // Only module paths count here; a factory given only AddAssembly calls still throws.
-        if (_AssemblyPaths.Count == 0)
+        // Module paths and loaded assemblies both count; a factory with neither throws.
+        if (_AssemblyPaths.Count == 0 && _Assemblies.Count == 0)
         {
             throw new InvalidOperationException("No assemblies were added to the MEF factory.");
         }
