@@ -1011,8 +1011,8 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         }
 
         /// <summary>
-        /// The same rules as for adds apply. Per-item Removes number upward from startIndex, as if
-        /// each item were removed from the original positions.
+        /// The same rules as for adds apply. Per-item Removes all carry startIndex, because each
+        /// removal shifts the next item into that position.
         /// </summary>
         private IReadOnlyCollection<NotifyCollectionChangedEventArgs> CoalesceOrSplitRemoves(IReadOnlyCollection<T> removed, int startIndex)
         {
@@ -1031,7 +1031,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             int index = startIndex;
             foreach (T item in removed)
             {
-                result.Add(NewRemoveArgs(item, index++));
+                result.Add(NewRemoveArgs(item, index));
             }
 
             return result;
@@ -1052,7 +1052,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
 
         private async Task QueueCountAndIndexerAsync(CancellationToken ct)
         {
-            using (await BatchGateAsync(ct).ConfigureAwait(false))
+            using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 _PendingCountChanged = true;
                 _PendingIndexerChanged = true;
@@ -1088,7 +1088,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         {
             if (IsUpdateLocked)
             {
-                using (await BatchGateAsync(ct).ConfigureAwait(false))
+                using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
                 {
                     MarkPropertyPendingHeld(propertyName);
                 }
@@ -1096,7 +1096,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             }
 
             bool countChanged, indexerChanged;
-            using (await BatchGateAsync(ct).ConfigureAwait(false))
+            using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 MarkPropertyPendingHeld(propertyName);
                 (countChanged, indexerChanged) = ReadAndClearFlagsHeld();
@@ -1146,7 +1146,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         {
             if (IsUpdateLocked)
             {
-                using (await BatchGateAsync(ct).ConfigureAwait(false))
+                using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
                 {
                     _PendingEvents.Add(args);
                 }
@@ -1154,7 +1154,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             }
 
             bool countChanged, indexerChanged;
-            using (await BatchGateAsync(ct).ConfigureAwait(false))
+            using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 (countChanged, indexerChanged) = ReadAndClearFlagsHeld();
             }
@@ -1188,7 +1188,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         {
             if (IsUpdateLocked)
             {
-                using (await BatchGateAsync(ct).ConfigureAwait(false))
+                using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
                 {
                     _PendingEvents.AddRange(events);
                 }
@@ -1196,7 +1196,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             }
 
             bool countChanged, indexerChanged;
-            using (await BatchGateAsync(ct).ConfigureAwait(false))
+            using (await BatchGateAsync(CancellationToken.None).ConfigureAwait(false))
             {
                 (countChanged, indexerChanged) = ReadAndClearFlagsHeld();
             }
