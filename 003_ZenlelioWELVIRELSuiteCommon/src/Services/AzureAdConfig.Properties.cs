@@ -59,7 +59,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Services
         [JsonPropertyName("StoreFreeLicensesBase")]
         public IReadOnlyList<CountryUrl>? StoreFreeLicensesBase { get; init; } = [];
 
-        [JsonPropertyName("SoftwareStore")]
+        [JsonPropertyName("SoftwareStoreApi")]
         public IReadOnlyList<CountryUrl>? SoftwareStoreApi { get; init; } = [];
 
         [JsonPropertyName("StorePurchaseLicensesBaseURL")]
