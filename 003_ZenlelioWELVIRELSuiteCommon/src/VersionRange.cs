@@ -311,7 +311,7 @@ public sealed class VersionRange : IVersionRange, IEquatable<VersionRange>
 
                     // An empty minimum is accepted only after '('. "(,2.0]" is accepted, while
                     // "[,2.0]" is rejected.
-                    if (values.Item1 == null && values.Item3)
+                    if (values.Item1 == null && (values.Item3 || !string.IsNullOrWhiteSpace(min.ToString())))
                     {
                         ResetValues(ref values);
                         _Logger.LogError("Min was not present in '{range}'", range);

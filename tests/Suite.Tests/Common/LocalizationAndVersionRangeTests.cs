@@ -106,6 +106,7 @@ public class VersionRangeTests
     [InlineData("[,2.0]")]
     [InlineData("[1.0,]")]
     [InlineData("(1.0)")]
+    [InlineData("[a,2.0]")]
     public void MalformedRangeIsInvalidAndContainsNothing(string range)
     {
         Assert.False(Range(range).IsValid);
