@@ -28,8 +28,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
         #region Privates
 
         /// <summary>
-        /// Holds the last drawing built by GetBrush; GetVisual falls back to the NoType visual
-        /// until GetBrush has run once.
+        /// Holds the last drawing built by GetBrush.
         /// </summary>
         private DrawingGroup _DrawingGroup;
         /// <summary>
@@ -239,9 +238,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
             IReadOnlyDictionary<EUIIconLayers, Brush> layers,
             EUIColorScheme colorScheme = EUIColorScheme.Default)
         {
-            // Signals that GetBrush has produced a drawing at least once; until then the fallback
-            // visual is used.
-            if (_DrawingGroup is null)
+            // Loads lazily on first use; the fallback visual is used only when nothing loads.
+            if (!_Images.Any() && !CreateItems())
             {
                 return NoType.GetVisual(size: size, layers: layers);
             }
@@ -251,9 +249,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
 #pragma warning restore IDE0067 // Dispose Objekte, bevor der Gültigkeitsbereich verloren geht
             using DrawingContext drawingContext = drawingVisual.RenderOpen();
             {
-                // The colour scheme passed in is not forwarded, so the brush is always built with
-                // the default scheme.
-                drawingContext.DrawRectangle(brush: GetBrush(size: size, layers: layers), pen: null, rectangle: new Rect(size: size));
+                // The colour scheme passed in is forwarded to the brush.
+                drawingContext.DrawRectangle(brush: GetBrush(size: size, layers: layers, colorScheme: colorScheme), pen: null, rectangle: new Rect(size: size));
             }
 
             return drawingVisual;
@@ -262,7 +259,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
         public override BitmapSource GetBitmapSource(Size size, IReadOnlyDictionary<EUIIconLayers, Brush> layers, EUIColorScheme colorScheme = EUIColorScheme.Default)
         {
             Visual visual = GetVisual(size: size,
-                layers: layers);
+                layers: layers, colorScheme: colorScheme);
             if (visual is null)
             {
                 return null;
@@ -323,7 +320,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                 foreach (Uri item in FilePaths)
                 {
                     using Stream stream = item.Scheme == Uri.UriSchemeFile ?
-                        new FileStream(path: item.LocalPath, mode: FileMode.Open) :
+                        new FileStream(path: item.LocalPath, mode: FileMode.Open, access: FileAccess.Read) :
                         GetResourceStream(path: item);
                     UISVGItemData data = DataFromStream(stream: stream, path: item);
                     if (data != null)
@@ -352,14 +349,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
 
 
             // get the assembly
-            Assembly thisAssembly = AppDomain.CurrentDomain.GetAssemblies().Single(a => a.GetName().Name == assemblyName);
+            Assembly thisAssembly = AppDomain.CurrentDomain.GetAssemblies().SingleOrDefault(a => a.GetName().Name == assemblyName);
 
             // try to find a resource with some filename and return it
-            string streamPath = thisAssembly.GetManifestResourceNames().FirstOrDefault(res => res.EndsWith("." + filename, StringComparison.CurrentCulture));
+            string streamPath = thisAssembly?.GetManifestResourceNames().FirstOrDefault(res => res.EndsWith("." + filename, StringComparison.CurrentCulture));
 
             // An embedded resource whose name ends in "." plus the file name wins; otherwise the
-            // WPF application resource lookup is used. Single throws when no loaded assembly, or
-            // more than one, has that name.
+            // WPF application resource lookup is used. SingleOrDefault throws when more than one
+            // loaded assembly has that name.
             try
             {
                 return string.IsNullOrEmpty(value: streamPath)
