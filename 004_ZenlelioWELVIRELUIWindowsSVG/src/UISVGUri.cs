@@ -97,7 +97,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                     // RelativeOrAbsolute accepts both forms, so a relative path such as
                     // "Icons/a.svg" is not rejected here.
                     Uri source = value is string stringUriValue
-                        ? new Uri(uriString: stringUriValue, uriKind: UriKind.RelativeOrAbsolute)
+                        ? new UISVGUri(uriString: stringUriValue, uriKind: UriKind.RelativeOrAbsolute)
                         : (Uri)value;
 
                     Uri result = source;
@@ -110,7 +110,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                         // context is dereferenced without a null check on this path.
                         if (context.GetService(serviceType: typeof(IUriContext)) is IUriContext uriContext && !(uriContext.BaseUri is null))
                         {
-                            result = new Uri(baseUri: uriContext.BaseUri,
+                            result = new UISVGUri(baseUri: uriContext.BaseUri,
                                 relativeUri: source);
                         }
                     }
