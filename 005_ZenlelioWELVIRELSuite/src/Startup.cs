@@ -341,13 +341,13 @@ namespace Zenlelio.WELVIREL.Suite
 				{
 					logger.LogCritical(ex, "Unhandled CompositionException occurred: {compositionErrors}", compositionException.Errors);
 					// _TelemetryLogger is still null if the failure happened before it was
-					// created, so this call can throw inside the catch block.
-					_TelemetryLogger.LogCritical(TelemetryEventIds.UnhandledExceptionId, ex, "Unhandled CompositionException occurred: {compositionErrors}", compositionException.Errors);
+					// created, so the call is skipped in that case.
+					_TelemetryLogger?.LogCritical(TelemetryEventIds.UnhandledExceptionId, ex, "Unhandled CompositionException occurred: {compositionErrors}", compositionException.Errors);
 				}
 				else
 				{
 					logger.LogCritical(ex, "Unhandled exception occurred");
-					_TelemetryLogger.LogCritical(TelemetryEventIds.UnhandledExceptionId, ex, "Unhandled exception occurred");
+					_TelemetryLogger?.LogCritical(TelemetryEventIds.UnhandledExceptionId, ex, "Unhandled exception occurred");
 				}
 
 				// After any unhandled startup failure the available-software folder is moved aside
