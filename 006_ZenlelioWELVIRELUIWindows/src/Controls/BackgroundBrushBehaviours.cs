@@ -44,7 +44,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     // reads the current BackgroundElement and BrushPropertyPath itself.
                     if (arg.NewValue != null && manager == null)
                     {
-                        SetManager(element, manager = new Manager(element));
+                        SetManager(element, new Manager(element));
                     }
                     else if (arg.NewValue == null && manager != null)
                     {
@@ -54,8 +54,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         SetManager(element, null);
                     }
 
-                    // This is null when no manager existed and the new value is null, so clearing
-                    // an unset property does nothing.
+                    // This is null when the manager was just created, since its constructor already
+                    // attached the element, or when no manager existed and the new value is null,
+                    // so clearing an unset property does nothing.
                     manager?.OnBackgroundElementChanged(arg.OldValue as FrameworkElement, arg.NewValue as FrameworkElement);
                 }));
 
