@@ -43,8 +43,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 },
                 (o, value) =>
                 {
-                    // Coercion turns any non-bool value, such as a null from `SetIsFocused`, into
-                    // false. True is also turned into false on an element that is not Focusable,
+                    // Coercion turns any non-bool value into false. True is also turned into
+                    // false on an element that is not Focusable,
                     // so the flag never claims focus that cannot be given.
                     return !(value is bool) || ((bool)value && o is UIElement && !((UIElement)o).Focusable) ? false : value;
                 }));
@@ -109,8 +109,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 throw new ArgumentNullException("element");
             }
 
-            // A null value is accepted here but stored as false through coercion.
-            element.SetValue(IsFocusedProperty, value);
+            // A null value is accepted here but stored as false.
+            element.SetValue(IsFocusedProperty, value ?? false);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
             // Passing null is stored as false. If this element currently has keyboard focus, that
             // clears it.
-            element.SetValue(IsKeyboardFocusedProperty, value);
+            element.SetValue(IsKeyboardFocusedProperty, value ?? false);
         }
         #endregion
     }
