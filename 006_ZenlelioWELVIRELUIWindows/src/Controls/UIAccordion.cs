@@ -117,7 +117,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         // Materialised with ToList before any change, because collapsing items while the visual
         // tree is being walked could change what the walk returns.
         this.FindVisualChildren<UIAccordionItem>()
-        .Where(item => item.State == EUICollapsibleAreaExpanderState.Expanded && item != newExpandedItem)
+        .Where(item => item.IsExpanded && item != newExpandedItem)
           .ToList()
           .ForEach(item => item.IsExpanded = false);
       }
