@@ -101,6 +101,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Stopping first stops the running animation before the new To value is set. The
                 // new run then starts again from the current animated value.
+                HoldAnimatedOffsets();
                 _Storyboard.Stop(this);
                 _OffsetAnimation.To = targetOffset;
                 // Passing true makes the storyboard controllable, which Stop(this) needs to stop
@@ -118,6 +119,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             if (IsScrollingAnimated)
             {
+                HoldAnimatedOffsets();
                 _Storyboard.Stop(this);
                 _OffsetAnimation.To = targetOffset;
                 _Storyboard.Begin(this, true);
@@ -126,6 +128,16 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 AnimatedVerticalOffset = targetOffset;
             }
+        }
+
+        /// <summary>
+        /// Copies the current animated values into the base values, so stopping the storyboard
+        /// keeps the view where it is.
+        /// </summary>
+        private void HoldAnimatedOffsets()
+        {
+            AnimatedHorizontalOffset = AnimatedHorizontalOffset;
+            AnimatedVerticalOffset = AnimatedVerticalOffset;
         }
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
@@ -185,7 +197,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     if ((bool) args.NewValue)
                         scrollViewer._Storyboard.Begin(scrollViewer, true);
                     else
+                    {
+                        scrollViewer.HoldAnimatedOffsets();
                         scrollViewer._Storyboard.Stop(scrollViewer);
+                    }
                 }));
 
             // The callback forwards each animated value to the real scroll offset, so the
@@ -201,6 +216,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             public static Size CalculateConstraintForMaxVisibleItems(Size constraint, UIAnimatedScrollViewer panel)
             {
+                if (panel.ItemSize.IsEmpty)
+                    return constraint;
                 double width = constraint.Width;
                 double height = constraint.Height;
                 if (panel.Orientation == Orientation.Vertical)
