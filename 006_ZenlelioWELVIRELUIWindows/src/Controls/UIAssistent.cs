@@ -187,6 +187,17 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 Path = new PropertyPath(HeaderProperty)
             };
             BindingOperations.SetBinding(_Header, TextBlock.TextProperty, headerBinding);
+            _ToggleButton = GetTemplateChild(ToggleButtonName) as ToggleButton;
+            if (_ToggleButton != null)
+            {
+                var toggleBinding = new Binding
+                {
+                    Source = this,
+                    Mode = BindingMode.TwoWay,
+                    Path = new PropertyPath(IsExpandedProperty)
+                };
+                BindingOperations.SetBinding(_ToggleButton, ToggleButton.IsCheckedProperty, toggleBinding);
+            }
             _InfoArea = GetTemplateChild(InfoAreaName) as FrameworkElement;
             if (_InfoArea == null)
             {
