@@ -486,6 +486,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 ResetFocus(false);
                 SearchEntry(_InitialText, false);
                 _InitialText = string.Empty;
+                _InitialEntryList.Clear();
             }
             if (_SelectionList == null || _InitialEntryList.Count == 0)
                 return;
