@@ -545,7 +545,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         // along dir x vec. Only the first and last tubes get end caps, and only for a partial arc
         // when isCloseSegment is set.
         var cirlceCenter = start + (radius2 * Vector3D.CrossProduct(dir, vec) + len / 2 * vec);
-        mesh = ConstructCylinder(cirlceCenter, vec, radius2, len, mesh, closeSegment: isCloseCylinderSegment && (i == 0 || i == numOfPlots - 1));
+        mesh = ConstructCylinder(cirlceCenter, vec, radius2, len, mesh, closeSegment: isCloseCylinderSegment && (i == 0 || i == numOfPlots - 2));
       }
 
       return mesh;
@@ -961,7 +961,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
       baseVec.Normalize();
       perpendicularVec.Normalize();
 
-      if (double.IsNaN(perpendicularVec.Length) || (perpendicularVec.Length < double.Epsilon) || Math.Abs(Vector3D.DotProduct(baseVec, perpendicularVec)) > 1)
+      if (double.IsNaN(perpendicularVec.Length) || (perpendicularVec.Length < double.Epsilon) || Vector3D.CrossProduct(baseVec, perpendicularVec).Length < double.Epsilon)
       {
         // Both candidates have a zero dot product with baseVec. The conditions steer away from the
         // case where the first one would be the zero vector.
