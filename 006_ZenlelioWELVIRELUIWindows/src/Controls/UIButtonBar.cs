@@ -170,6 +170,18 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
     private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
     {
+      foreach (var container in _DataItemContainers.Values)
+      {
+        var uiElement = container as UIElement;
+        if (uiElement == null || _ItemsVisibilityNotifiers.ContainsKey(uiElement)) continue;
+        var itemVisibilityNotifier = new DependencyPropertyChangedNotifier<UIElement, Visibility>(uiElement, VisibilityProperty);
+        _ItemsVisibilityNotifiers[uiElement] = itemVisibilityNotifier;
+        itemVisibilityNotifier.ValueChanged += OnItemVisibilityChanged;
+      }
+
+      // the items panel handlers are attached in OnRender, which a reload does not run by itself
+      if (_DefaultItemsPanel == null) InvalidateVisual();
+
       CheckVisibility();
 
       if (_PresenterList == null || _PresenterList.Count == 0) return;
@@ -524,6 +536,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
       {
         _DefaultItemsPanel.GotDimension -= ItemsPanelGotDimension;
         _DefaultItemsPanel.LostDimension -= ItemsPanelLostDimension;
+        _DefaultItemsPanel = null;
       }
     }
 
