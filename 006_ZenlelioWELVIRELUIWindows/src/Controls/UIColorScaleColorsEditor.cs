@@ -576,7 +576,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // for Transparent. This is why the standard list holds a hidden Transparent entry and
             // CustomColorsSource rejects Transparent.
             var startColor = _StartColorChooser.SelectedColor == Colors.Transparent ? selectedItems[0].StartColor.ToColor() : (_StartColorChooser.SelectedColor == UIColorChooser.DefaultColor ? Colors.Transparent : _StartColorChooser.SelectedColor);
-            var endColor = _EndColorChooser.SelectedColor == Colors.Transparent ? selectedItems[selectedItems.Count - 1].StartColor.ToColor() : (_EndColorChooser.SelectedColor == UIColorChooser.DefaultColor ? Colors.Transparent : _EndColorChooser.SelectedColor);
+            var endColor = _EndColorChooser.SelectedColor == Colors.Transparent ? selectedItems[selectedItems.Count - 1].EndColor.ToColor() : (_EndColorChooser.SelectedColor == UIColorChooser.DefaultColor ? Colors.Transparent : _EndColorChooser.SelectedColor);
 
             if (_SolidColorRadioButton.IsChecked == true)
             {
