@@ -808,8 +808,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         // Matching is by rendered brush equality, not by reference. Two templates with the same
         // colours are therefore treated as the same, and the first one wins.
-        SetSelectedTemplate(TemplateItemsSource.FirstOrDefault(item => {
-          return UIColorsHelpers.Equals(item.Brush.ToBrush(), brush.ToBrush());
+        SetSelectedTemplate(TemplateItemsSource?.FirstOrDefault(item => {
+          return item != null && UIColorsHelpers.Equals(item.Brush.ToBrush(), brush.ToBrush());
         }));
 
         // With no match and a non-null brush, the custom entry is added or updated. With a match,
