@@ -207,7 +207,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     /// </summary>
     protected virtual void OnRotationContentAlignmentChanged(EUIRotationAlignment? oldValue, EUIRotationAlignment? newValue)
     {
-      if (newValue == EUIRotationAlignment.None)
+      if (newValue == EUIRotationAlignment.None || oldValue == EUIRotationAlignment.None)
       {
         CoerceValue(EdgeContentAlignmentProperty);
       }
