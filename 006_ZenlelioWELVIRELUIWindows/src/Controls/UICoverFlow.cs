@@ -152,7 +152,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 			new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.None, null, (o, value) =>
 			{
 				var uiCoverFlow = (UICoverFlow) o;
-				return uiCoverFlow._IsActualPageCountPropertyLocked ? value : ((UICoverFlow) o).ActualPageCount;
+				return uiCoverFlow._IsActualPageCountPropertyLocked ? ((UICoverFlow) o).ActualPageCount : value;
 			}));
 
 		private bool _IsActualPageCountPropertyLocked = true;
@@ -227,7 +227,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None, null, (o, value) =>
 			{
 				var uiCoverFlow = (UICoverFlow) o;
-				return uiCoverFlow._IsIsImageOverlayActivePropertyLocked ? value : ((UICoverFlow) o).IsImageOverlayActive;
+				return uiCoverFlow._IsIsImageOverlayActivePropertyLocked ? ((UICoverFlow) o).IsImageOverlayActive : value;
 			}));
 
 		public bool IsImageOverlayActive
