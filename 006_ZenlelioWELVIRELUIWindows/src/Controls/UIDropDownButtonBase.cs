@@ -22,7 +22,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 typeof(System.Collections.Generic.IEnumerable<IUIDropDownItem>),
                 typeof(UIDropDownButtonBase),
                 new FrameworkPropertyMetadata((d, e) =>
-                        ((UIDropDownButtonBase)d)._ItemsSourceEventsHandler.Target = e.NewValue as System.Collections.Generic.IEnumerable<IUIDropDownItem>));
+                {
+                    var handler = ((UIDropDownButtonBase)d)._ItemsSourceEventsHandler;
+                    if (handler != null)
+                        handler.Target = e.NewValue as System.Collections.Generic.IEnumerable<IUIDropDownItem>;
+                }));
 
             ModeProperty = DependencyProperty.RegisterAttached(
                 nameof(Mode),
@@ -84,6 +88,17 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     OnItemsSourceCollectionChanged,
                     null,
                     null);
+                _ItemsSourceEventsHandler.Target = ItemsSource;
+            }
+
+            if (ItemsContainer != null)
+            {
+                ItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                ItemsContainer.SelectionChanged += ItemContainer_SelectionChanged;
+                ItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
+                ItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
+                ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
             }
 
             // Replays any selection parked before loading, now that the control is loaded.
@@ -682,6 +697,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Hack to not lose the items
                 temp = ItemsContainer;
+                temp.SelectionChanged -= ItemContainer_SelectionChanged;
+                temp.DropDownOpened -= OnItemsContainerDropDownOpened;
+                temp.DropDownClosed -= OnItemsContainerDropDownClosed;
                 ItemsContainer = null;
             }
 
@@ -699,9 +717,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 }
 
                 if (SelectedIndex > -1)
-                    ItemsContainer.SetCurrentValue(SelectedIndexProperty, SelectedIndex);
+                    ItemsContainer.SetCurrentValue(System.Windows.Controls.Primitives.Selector.SelectedIndexProperty, SelectedIndex);
                 else
-                    ItemsContainer.SetCurrentValue(SelectedItemProperty, SelectedItem ?? ItemsContainer.Items[0]);
+                    ItemsContainer.SetCurrentValue(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, SelectedItem ?? ItemsContainer.Items[0]);
             }
 
             // Cached entries and parked selections are replayed on the first application only, or
@@ -725,9 +743,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
             if (temp == null)
             {
-                // On a fresh template an already-filled observable source is replayed as one Add,
+                // On a fresh template an already-filled source is replayed as one Add,
                 // so existing entries appear in the combo box.
-                if (ItemsSource?.Any() == true && ItemsSource is System.Collections.Specialized.INotifyCollectionChanged)
+                if (ItemsSource?.Any() == true)
                     OnItemsSourceCollectionChanged(ItemsSource, 
                         new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Add, ItemsSource.ToList()));
             }            
