@@ -31,9 +31,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(UIDropDownItem),
             new FrameworkPropertyMetadata((ICommand)null, (DependencyObject d, DependencyPropertyChangedEventArgs e) =>
             {
-                // Setting Command to null returns here. IsExecutable then keeps its last value and
-                // CommandChanged is not raised.
-                if (!(d is UIDropDownItem item) || item.Command == null)
+                // Setting Command to null also re-evaluates IsExecutable and raises CommandChanged.
+                if (!(d is UIDropDownItem item))
                 {
                     return;
                 }
@@ -109,6 +108,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public UIDropDownItem(UIIconBase icon, object content = null, ICommand command = null, object commandParameter = null)
             : base(icon, content)
         {
+            this.Loaded += OnLoaded;
             this.Command = command;
             this.CommandParameter = commandParameter;
         }
