@@ -41,7 +41,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable<IUIDropDownItem>), typeof(UIDropDownRadioButton),
                                         new FrameworkPropertyMetadata(delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
                                         {
-                                            ((UIDropDownRadioButton)d)._ItemsSourceEventsHandler.Target = e.NewValue as IEnumerable<IUIDropDownItem>;
+                                            if (((UIDropDownRadioButton)d)._ItemsSourceEventsHandler is { } handler)
+                                            {
+                                                handler.Target = e.NewValue as IEnumerable<IUIDropDownItem>;
+                                            }
                                         }));
 
         /// <summary>
@@ -127,11 +130,21 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             // A null handler here means an earlier OnUnloaded disposed it. The new handler's
-            // Target is not set again in this method; ItemsSourceProperty's change callback is
-            // what sets Target.
+            // Target is set again here from the current ItemsSource.
             if (_ItemsSourceEventsHandler is null)
             {
                 _ItemsSourceEventsHandler = ListenerService.CreateWeakCollectionAndPropertiesEventsHandler<IEnumerable<IUIDropDownItem>, IUIDropDownItem>(OnItemsSourceChanged, OnItemsSourceCollectionChanged);
+                _ItemsSourceEventsHandler.Target = ItemsSource;
+            }
+
+            if (_ItemsContainer is not null)
+            {
+                _ItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
+                _ItemsContainer.SelectionChanged += ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
             }
 
             IEnumerable? deferredItems = ItemsSource as IEnumerable ?? Items;
@@ -218,6 +231,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (_ItemsContainer is not null)
             {
                 earlierItemsContainer = _ItemsContainer;
+                earlierItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                earlierItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                earlierItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
                 _ItemsContainer = null;
             }
 
@@ -274,9 +290,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
             _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
 
-            // On the first application only, an observable ItemsSource is replayed as a single
+            // On the first application only, an ItemsSource is replayed as a single
             // Add, so that items added before the ComboBox existed reach it.
-            if (earlierItemsContainer is null && ItemsSource?.Any() == true && ItemsSource is INotifyCollectionChanged)
+            if (earlierItemsContainer is null && ItemsSource?.Any() == true)
             {
                 OnItemsSourceCollectionChanged(ItemsSource, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ItemsSource.ToList()));
             }
@@ -417,10 +433,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             else if (_DeferredSelectedIndex.HasValue)
             {
                 SetValue(SelectedIndexProperty, _DeferredSelectedIndex.Value);
-                // Indexing is not range-checked. A parked index equal to or greater than the item
-                // count throws ArgumentOutOfRangeException here. For example, index 3 with 2 items
-                // throws.
-                SetValue(SelectedItemProperty, itemsList[SelectedIndex]);
+                // A parked index equal to or greater than the item count selects the last item,
+                // as in SetSelectedItem; SelectedIndex itself keeps the parked value.
+                SetValue(SelectedItemProperty, itemsList[Math.Min(SelectedIndex, itemsList.Count - 1)]);
                 _DeferredSelectedIndex = null;
             }
         }
