@@ -200,7 +200,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // OnUnloaded disposes the handler, so it is recreated here when the control is loaded
             // again.
             if (_ItemsSourceEventsHandler == null)
+            {
                 _ItemsSourceEventsHandler = ListenerService.CreateWeakCollectionAndPropertiesEventsHandler<IEnumerable<IUIDropDownItem>, IUIDropDownItem>(OnItemsSourceChanged, OnItemsSourceCollectionChanged);
+                _ItemsSourceEventsHandler.Target = ItemsSource;
+            }
+
+            if (_ItemsContainer != null)
+            {
+                _ItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
+                _ItemsContainer.SelectionChanged += ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
+            }
 
             var items = ItemsSource as IEnumerable ?? Items;
             InitializeDeferredValues(items);
@@ -371,6 +384,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (e.Key == Key.Space && _ItemsContainer.IsDropDownOpen)
             {
                 SelectedItem = FocusedItem;
+                _ItemsContainer.SelectedItem = SelectedItem;
                 e.Handled = true;
             }
 
@@ -417,9 +431,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             else if (_DeferredSelectedIndex != null)
             {
                 // The index is set first because the item lookup reads the coerced SelectedIndex.
-                // An index beyond the list end throws here, unlike SetSelectedItem, which clamps.
+                // An index beyond the list end selects the last entry, as in SetSelectedItem;
+                // SelectedIndex itself keeps the parked value.
                 SetValue(SelectedIndexProperty, _DeferredSelectedIndex.Value);
-                SetValue(SelectedItemProperty, itemList[SelectedIndex]);
+                SetValue(SelectedItemProperty, itemList[Math.Min(SelectedIndex, itemList.Count - 1)]);
                 _DeferredSelectedIndex = null;
             }
         }
@@ -735,7 +750,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         #region IUIToolBarDropDownButtonItem Implementation
 
-        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (IEnumerable<IUIDropDownItem>)Items;
+        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => Items.Cast<IUIDropDownItem>();
 
         #endregion
     }
