@@ -250,6 +250,30 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 _ToolBar = null;
             }
 
+            if (_Footer != null)
+            {
+                #region Footer Binding Cleanups
+
+                BindingOperations.ClearBinding(_Footer, UISettings.LayoutAreaProperty);
+                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemsSourceProperty);
+                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateProperty);
+                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateSelectorProperty);
+                BindingOperations.ClearBinding(_Footer, VisibilityProperty);
+
+                // Footer items are kept in a detached list in the same way as the toolbar items.
+                if (_FooterItems == null && _Footer.Items.Count > 0)
+                {
+                    var items = _Footer.Items.Cast<Object>().ToList();
+                    _Footer.Items.Clear();
+                    _FooterItems = new List<Object>();
+                    items.ForEach(item => _FooterItems.Add(item));
+                }
+
+                #endregion Footer Binding Cleanups
+
+                _Footer = null;
+            }
+
             base.Release();
         }
 
