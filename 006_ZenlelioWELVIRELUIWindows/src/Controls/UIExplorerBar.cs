@@ -162,7 +162,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Bind Item to Container
                 if (buttonBase == null)
+                {
+                    _ContainerType = null;
                     return;
+                }
 
                 // UIDropDownToggleButton and UIDropDownRadioButton are checked separately, so
                 // UIDropDownButton's ItemsSource property does not apply to them.
