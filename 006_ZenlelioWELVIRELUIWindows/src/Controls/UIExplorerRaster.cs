@@ -175,7 +175,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
           var item = items[j];
           var itemMargin = item.Margin.Top;
 
-          if (DoubleFloatHelpers.Compare(rowMaxMargin, itemMargin) <= 0) { continue; }
+          if (DoubleFloatHelpers.Compare(rowMaxMargin, itemMargin) >= 0) { continue; }
 
           rowMaxMargin = itemMargin;
         }
