@@ -1065,7 +1065,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Runs again with the item indent enlarged by a share of the spare length, 75%
                 // from the seam gap and 25% from the summed gaps, divided by the item count.
                 // Example: a seam of 40, gaps summing to 8 and 4 items give an added indent of (30
-                // + 2) / 4 = 8.
+                // + 2) / 4 = 8. Spreading repeats only while that share is above 0, so it stops
+                // once the floored gaps leave no spare length.
                 var res = FitToPolyline(polyline,
                                         shape,
                                         radiuses,
@@ -1073,7 +1074,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                         positioning,
                                         filter,
                                         withoutFilterGaps,
-                                        true,
+                                        0.75f * start2endDelta + 0.25f * averSegDelta > 0,
                                         indent + (0.75f * start2endDelta + 0.25f * averSegDelta) / result.Count,
                                         gap,
                                         result.Count);
