@@ -132,7 +132,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         internal double ExpanderHeight
         {
             get => (double)GetValue(ExpanderHeightProperty);
-            set => SetValue(ExpanderHeightProperty, value);
+            set => SetValue(ExpanderHeightPropertyKey, value);
         }
 
         public DataTemplate ExtendedContentTemplate
@@ -567,10 +567,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             base.OnItemsChanged(e);
 
-            // When the collection empties, BrushItems is left as it was and the selection is not
-            // coerced.
+            // When the collection empties, BrushItems is emptied and the selection index is
+            // coerced, which clears the item and the brush through the change handlers.
             if (Items.Count == 0)
+            {
+                UpdateFlatListItems();
+                CoerceValue(SelectedIndexProperty);
                 return;
+            }
 
             UpdateFlatListItems();
             switch (e.Action)
