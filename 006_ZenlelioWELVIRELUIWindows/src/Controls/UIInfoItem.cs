@@ -250,6 +250,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         }
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            if (_HeaderTextBox == null && !_IsInDesignMode)
+            {
+                _HeaderTextBox = GetTemplateChild(HeaderControlName) as TextBox;
+                if (_HeaderTextBox != null)
+                {
+                    _HeaderTextBox.MouseLeftButtonDown += OnHeaderMouseLeftButtonDown;
+                }
+            }
             // The notifier is created only once per load, so repeated Loaded events do not attach
             // duplicate handlers. If the item already has errors when loaded, the tooltip is built
             // right away, since no change event will report the existing state.
@@ -434,6 +442,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         }
         private void OnIsHeaderInEditModeChanged(bool isInEditMode)
         {
+            if (!isInEditMode) _HeaderCurrentValue = null;
             if (_HeaderTextBox == null) return;
 
             // Refreshing the Focusable binding first lets the text box become focusable for the
