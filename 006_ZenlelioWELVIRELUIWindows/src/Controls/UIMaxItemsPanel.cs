@@ -17,7 +17,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Backing store for the MaxItems dependency property.
         /// </summary>
         public static readonly DependencyProperty MaxItemsProperty =
-            DependencyProperty.Register("MaxItems", typeof(int), typeof(UIMaxItemsPanel), new PropertyMetadata(-1));
+            DependencyProperty.Register("MaxItems", typeof(int), typeof(UIMaxItemsPanel), new FrameworkPropertyMetadata(-1, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
+
+        /// <summary>
+        /// Set while the limit applies, so only children this panel collapsed are shown again.
+        /// </summary>
+        private bool _IsLimited;
         #endregion
 
         #region Properties
@@ -77,8 +82,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             var result = base.MeasureOverride(constraint);
             if (MaxItems < 0 || VisualChildrenCount < MaxItems)
             {
+                for (int i = 0; _IsLimited && i < Children.Count; i++)
+                {
+                    if (Children[i] is FrameworkElement element && element.Visibility == Visibility.Collapsed)
+                    {
+                        element.Visibility = Visibility.Visible;
+                    }
+                }
+
+                _IsLimited = false;
                 return result;
             }
+
+            _IsLimited = true;
 
             if (Orientation == Orientation.Horizontal)
             {
