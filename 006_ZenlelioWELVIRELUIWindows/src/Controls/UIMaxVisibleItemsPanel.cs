@@ -106,7 +106,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 }
                 
                 // Example: 10 children, item size 40 and 6 fitting slots give a constraint of 240.
-                var desiredWidthOrHeight = visibleChildrenCount * itemWidthOrHeight;
+                var desiredWidthOrHeight = visibleChildrenCount == 0 ? 0 : visibleChildrenCount * itemWidthOrHeight;
                 return desiredWidthOrHeight;
             }
         }        
