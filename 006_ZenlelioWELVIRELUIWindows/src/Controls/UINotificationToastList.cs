@@ -318,7 +318,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // Before Initialize, and after Release, the handler is null and source changes are not
             // tracked.
             if(_ItemsSourceEventsHandler != null)
+            {
+                var itemsContainer = GetItemsContainer();
+
+                if(_InternalItemCollection == null && itemsContainer != null && itemsContainer.ItemsSource == null &&
+                   itemsContainer.ItemTemplateSelector == null && newValue != null)
+                {
+                    _InternalItemCollection = new ObservableCollection<IUINotification>(newValue);
+                    itemsContainer.ItemTemplateSelector = new ItemsDataTemplateSelector(itemsContainer);
+                    itemsContainer.ItemsSource = _InternalItemCollection;
+                }
+
                 _ItemsSourceEventsHandler.Target = newValue;
+            }
         }
 
         /// <summary>
