@@ -1007,7 +1007,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged,
                 Delay = UpdateValueDelayTime,
-                Converter = _Converter
+                Converter = _Converter,
+                ConverterCulture = CultureInfo.CurrentCulture
             };
 
             BindingOperations.SetBinding(_TextBox, TextBox.TextProperty, binding);
@@ -1034,6 +1035,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         Mode = binding.Mode,
                         UpdateSourceTrigger = binding.UpdateSourceTrigger,
                         Converter = binding.Converter,
+                        ConverterCulture = binding.ConverterCulture,
                         Delay = (int)args.NewValue
                     };
 
@@ -1386,7 +1388,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                                 for (; ; precision--)
                                 {
-                                    var txt = prefixString + string.Format(CultureInfo.CurrentCulture, GetFormat(precision), newValue);
+                                    var txt = prefixString + string.Format(culture, GetFormat(precision), newValue);
 
                                     if (precision == 0)
                                     {
@@ -1404,7 +1406,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         }
                     }
 
-                    return prefixString + string.Format(CultureInfo.CurrentCulture, GetFormat(precision), newValue);
+                    return prefixString + string.Format(culture, GetFormat(precision), newValue);
                 }
                 catch (FormatException)
                 {
