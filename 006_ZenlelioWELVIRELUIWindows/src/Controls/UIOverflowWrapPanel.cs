@@ -31,6 +31,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                       
                     // Clearing OverflowItem drops the control; the next measure then shows no
                     // overflow element.
+                    p.InternalChildren.Remove(p._OverflowControl);
                     if (args.NewValue == null)
                     {
                         p._OverflowControl = null;
@@ -158,16 +159,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         ArrangeLine(accumulatedHeight, lastLineSize.Height, firstInLineIndex, count);
                         accumulatedHeight += lastLineSize.Height;
                         lastLineSize = sz;
-                        // An item wider than the whole row gets a line of its own; the
-                        // pre-increment moves count past it, so the loop's own increment also
-                        // skips the next child.
+                        // An item wider than the whole row gets a line of its own, and the next
+                        // line starts with the child after it.
                         if (sz.Width > finalSize.Width)
                         {
-                            ArrangeLine(accumulatedHeight, sz.Height, count, ++count);
+                            ArrangeLine(accumulatedHeight, sz.Height, count, count + 1);
                             accumulatedHeight += sz.Height;
                             lastLineSize = new Size(0.0, 0.0);
                         }
-                        firstInLineIndex = count;
+                        firstInLineIndex = sz.Width > finalSize.Width ? count + 1 : count;
                     }
                     else
                     {
@@ -281,15 +281,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             newSize.Width = Math.Max(sz.Width, newSize.Width);
                             
-                            if ((newSize.Height + lineSize.Height + sz.Height) >= availableSize.Height)
+                            if ((newSize.Height + sz.Height) >= availableSize.Height)
                             {
                                 break;
                             }
 
                             newSize.Height += sz.Height;
-                            // After an oversized item the line width is reset while its height
-                            // takes the total height so far, which is added again at the end.
-                            lineSize = new Size(0.0, newSize.Height);
+                            // After an oversized item a fresh empty line is started.
+                            lineSize = new Size(0.0, 0.0);
                         }
 
                         
