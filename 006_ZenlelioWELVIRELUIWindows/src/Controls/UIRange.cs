@@ -377,6 +377,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             if (!_IsLockChangedNotifications)
             {
+                CoerceValue(MinimumProperty);
                 CoerceValue(ValueProperty);
                 RaiseEvent(new RoutedPropertyChangedEventArgs<double>(oldMaximum, newMaximum, MaximumChangedEvent));
             }
