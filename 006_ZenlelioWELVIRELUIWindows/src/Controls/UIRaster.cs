@@ -359,14 +359,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 					{
 						calculated_width += pre_columns[col];
 					}
-					if (columnInfoCache.FirstColumn == 0)
-					{
-						calculated_width += MinMaxMargin.Left;
-					}
-					if (columnInfoCache.LastColumn == MaxColumns - 1)
-					{
-						calculated_width += MinMaxMargin.Right;
-					}
 				}
 				else if (ColumnWidth.IsAbsolute)
 				{
