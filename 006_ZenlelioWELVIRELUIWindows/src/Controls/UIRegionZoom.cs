@@ -179,7 +179,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
 						this.StartPoint = null;
 						applyRect.Visibility = Visibility.Collapsed;
 						SetZoomState(EUIRegionZoomState.Nothing);
-						cursorService.ActiveCursor = this.oldCursor;
+						if (cursorService != null) {
+							cursorService.ActiveCursor = this.oldCursor;
+						}
 						if (eventSource != null) {
 							eventSource.Unregister("PreviewKeyDown", this);
 						}
