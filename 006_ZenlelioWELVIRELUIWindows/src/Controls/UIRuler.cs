@@ -310,7 +310,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 		protected override void OnMouseLeave(MouseEventArgs e)
 		{
 			base.OnMouseLeave(e);
-			// These fields are dereferenced without the null checks used elsewhere in the class.
+			// Template parts are null until OnApplyTemplate has run, and mouse events can arrive
+			// before that.
+			if (_MouseIndicatorBottom == null || _MouseIndicatorTop == null || _MouseIndicatorLeft == null || _MouseIndicatorRight == null)
+			{
+				return;
+			}
 			_MouseIndicatorBottom.Opacity = 0d;
 			_MouseIndicatorTop.Opacity = 0d;
 			_MouseIndicatorLeft.Opacity = 0d;
