@@ -76,7 +76,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 throw new NullReferenceException("The passed parameter element was a null reference.");
             }
 
-            element.SetValue(AppearanceProperty, value);
+            element.SetValue(AppearanceProperty, (EUISignalLightAppearance)value);
         }
 
         /// <summary>
