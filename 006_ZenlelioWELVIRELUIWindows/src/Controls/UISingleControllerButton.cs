@@ -138,7 +138,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             base.OnApplyTemplate();
 
-            (LifeCycleManagement as UILifeCycleManagement<UIStateBase>)?.OnApplyTemplate();
+            (LifeCycleManagement as UILifeCycleManagement<UISingleControllerButton>)?.OnApplyTemplate();
         }
         #endregion region
 
