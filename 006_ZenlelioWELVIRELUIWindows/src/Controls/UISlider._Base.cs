@@ -303,18 +303,21 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             _IsLockChangedNotifications = false;
             if (_IsDelayedMinimumCoercion.HasValue)
             {
-                if (_IsDelayedMinimumCoercion.Value) CoerceValue(MinimumProperty);
+                bool isDelayed = _IsDelayedMinimumCoercion.Value;
                 _IsDelayedMinimumCoercion = null;
+                if (isDelayed) CoerceValue(MinimumProperty);
             }
             if (_IsDelayedMaximumCoercion.HasValue)
             {
-                if (_IsDelayedMaximumCoercion.Value) CoerceValue(MaximumProperty);
+                bool isDelayed = _IsDelayedMaximumCoercion.Value;
                 _IsDelayedMaximumCoercion = null;
+                if (isDelayed) CoerceValue(MaximumProperty);
             }
             if (_IsDelayedValueCoercion.HasValue)
             {
-                if (_IsDelayedValueCoercion.Value) CoerceValue(ValueProperty);
+                bool isDelayed = _IsDelayedValueCoercion.Value;
                 _IsDelayedValueCoercion = null;
+                if (isDelayed) CoerceValue(ValueProperty);
             }
         }
         protected override void OnValueChanged(double oldValue, double newValue)
