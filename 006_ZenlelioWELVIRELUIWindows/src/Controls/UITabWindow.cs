@@ -38,9 +38,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         [Description("Specifies a collection used to generate the content for this element.")]
         public IEnumerable ItemsSource
         {
-            // The getter casts to IEnumerable<IUITabWindowItem>, so reading the property fails
-            // when a source of any other element type has been set.
-            get { return (IEnumerable<IUITabWindowItem>)GetValue(ItemsSourceProperty); }
+            // The getter returns the source as IEnumerable, whatever its element type.
+            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 
