@@ -128,7 +128,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 // Hidden children keep their slot in sizes at zero width so that the indexes stay
                 // aligned with items.
-                if(child.Visibility == Visibility.Hidden)
+                if(child.Visibility != Visibility.Visible)
                 {
                     sizes.Add(_ZeroSize);
                     continue;
