@@ -124,9 +124,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             SubscribeColumnNotifiers(_DataGrid?.Columns);
 
             // Deferred values need both the template and the loaded state; whichever of OnLoaded
-            // or OnApplyTemplate comes second triggers them.
-            if (_IsTemplateApplied)
+            // or OnApplyTemplate comes second triggers them. A template kept from before an
+            // unload counts as applied again.
+            if (_IsTemplateApplied || _DataGrid != null)
             {
+                _IsTemplateApplied = true;
                 UpdateDeferredInitializedValues();
             }
         }
