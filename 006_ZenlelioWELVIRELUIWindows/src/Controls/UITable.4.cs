@@ -215,10 +215,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <param name="newValue">New value of <see cref="CurrentEditCell"/>.</param>
         protected virtual void OnCurrentEditCellChanged(CurrentEditCellData oldValue, CurrentEditCellData newValue)
         {
-            if (_DataGrid != null)
+            if (_DataGrid != null && (newValue == null ? Columns.Count > 0 : newValue.ColumnIndex >= 0 && newValue.ColumnIndex < Columns.Count))
             {
                 // The grid's current cell is rewritten only when it differs from the requested
-                // item or column, or when the request is null or its column index is out of range.
+                // item or column, or when the request is null; an out-of-range index is ignored.
                 if (newValue == null || newValue.Item != _DataGrid.CurrentCell.Item || newValue.ColumnIndex < 0 || newValue.ColumnIndex >= Columns.Count || !ReferenceEquals(Columns[(int)newValue.ColumnIndex].InternalColumn, _DataGrid.CurrentCell.Column))
                 {
                     // The previous lock state is restored rather than cleared, so a caller that
@@ -227,8 +227,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     _IsDataGridSelectionLocked = true;
                     _DataGridMouseUp = null;
                     // A null request moves the current cell to the first column with no item; this
-                    // requires at least one column. An out-of-range index still reaches this line
-                    // and is not guarded.
+                    // requires at least one column, which the outer check ensures.
                     _DataGrid.CurrentCell = new DataGridCellInfo(newValue?.Item, newValue == null ? Columns[0].InternalColumn : Columns[(int)newValue.ColumnIndex].InternalColumn);
                     _IsDataGridSelectionLocked = oldIsDataGridSelectionLocked;
                 }
