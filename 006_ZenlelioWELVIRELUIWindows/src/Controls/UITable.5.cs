@@ -129,7 +129,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             column.Visibility = item.IsChecked ? Visibility.Visible : Visibility.Collapsed;
             if (!item.IsChecked)
             {
-                if (this._ColumnAbsoluteWidths.ContainsKey(column))
+                if (!column.Width.IsAbsolute)
+                {
+                    this._ColumnAbsoluteWidths.Remove(column);
+                }
+                else if (this._ColumnAbsoluteWidths.ContainsKey(column))
                 {
                     this._ColumnAbsoluteWidths[column] = column.ActualWidth;
                 }
@@ -294,8 +298,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             }
             if (args.Key == Key.Left || args.Key == Key.Right)
             {
-                // Throws if the current item has no entry in the dictionary, for example when no
-                // row is current.
+                // Nothing is done when the current item has no entry in the dictionary, for
+                // example when no row is current.
+                if (this._DataGrid.CurrentItem == null || !this._ItemToItemDataDictionary.ContainsKey(this._DataGrid.CurrentItem))
+                    return;
                 UITable.ItemData currentItemData = this._ItemToItemDataDictionary[this._DataGrid.CurrentItem];
                 // In row selection mode, Left and Right only collapse or expand the row. They are
                 // always handled, so they never move between cells.
