@@ -139,14 +139,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                     if (SelectedItemsList != null) {
                         // If the previous selected item is still present but the rebuild left
                         // SelectedItem null, the item is put back.
-                        if (prevSelectedItem != null && SelectedItem == null) {
+                        if (prevSelectedItem != null && SelectedItem == null && _ItemToItemDataDictionary.ContainsKey(prevSelectedItem)) {
                             SelectedItem = prevSelectedItem;
                         }
 
                         // Only previously selected items missing from the list are re-added. Each
                         // add raises a change that marks its row. When none are missing, a
                         // synthetic Reset re-marks all rows from the list instead.
-                        var prevSelectedItems2 = prevSelectedItems?.Except(SelectedItemsList.Cast<object>())?.ToList();
+                        var prevSelectedItems2 = prevSelectedItems?.Except(SelectedItemsList.Cast<object>())?.Where((item) => item != null && _ItemToItemDataDictionary.ContainsKey(item)).ToList();
                         if ((prevSelectedItems2 != null) && (prevSelectedItems2.Count > 0)) {
                             prevSelectedItems2.ForEach((item) => { SelectedItemsList.Add(item); });
                         }
@@ -155,7 +155,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                         }
                     }
                     else {
-                        if (prevSelectedItem != null && SelectedItem == null) {
+                        if (prevSelectedItem != null && SelectedItem == null && _ItemToItemDataDictionary.ContainsKey(prevSelectedItem)) {
                             SelectedItem = prevSelectedItem;
                         }
                         else {
