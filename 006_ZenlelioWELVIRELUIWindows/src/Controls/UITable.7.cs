@@ -433,6 +433,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
       if (!this._LockUpdateItemVisibility)
       {
+        this._LockUpdateItemVisibility = true;
         this.UnlockUpdateItemsVisibility();
       }
     }
@@ -727,15 +728,16 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         if (row != null)
         {
           var columnCellPresenter = row.FindVisualChildren<DataGridCellsPresenter>()?.FirstOrDefault();
-          if (columnCellPresenter != null)
+          var columnIndex = this._DataGrid.Columns.IndexOf(column);
+          if (columnCellPresenter != null && columnIndex >= 0)
           {
-            ret = columnCellPresenter.ItemContainerGenerator.ContainerFromItem(column) as DataGridCell;
+            ret = columnCellPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
             if (ret == null)
             {
               // Cell containers are virtualized; scrolling the cell into view creates it so the
               // second lookup can find it.
               this._DataGrid.ScrollIntoView(item, column);
-              ret = columnCellPresenter.ItemContainerGenerator.ContainerFromItem(column) as DataGridCell;
+              ret = columnCellPresenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
             }
           }
         }
