@@ -993,7 +993,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     // A drop is refused on a row that is itself being dragged, or on any row below
                     // a dragged item in the hierarchy, so that an item cannot be moved into its
                     // own subtree.
-                    if (dragData.DraggedItems.Any(i => i.Data == dropTargetItem && _AdornerPosition == AdornerPosition.Top || dropTargetItem.IsChildOf(i.Data)))
+                    if (dragData.DraggedItems.Any(i => i.Data == dropTargetItem || dropTargetItem.IsChildOf(i.Data)))
                     {
                         return DragDropEffects.None;
                     }
