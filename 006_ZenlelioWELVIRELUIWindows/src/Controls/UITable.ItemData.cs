@@ -577,7 +577,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 					var start = args.NewStartingIndex + offset;
 					// A negative starting index, as in -1 when the source reports none, means
 					// append at the end.
-					var index = start >= 0 ? start : list.Count;
+					var index = start >= 0 ? start : list.Count - args.NewItems.Count;
 					ItemManagement.AddItems(Table, index, Table._ItemIdToItemDataDictionary, args.NewItems, this, AddItems);
 				}
 			}
