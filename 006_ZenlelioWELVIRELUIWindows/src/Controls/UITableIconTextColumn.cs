@@ -138,6 +138,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 return element;
             }
 
+            protected override object PrepareCellForEdit(FrameworkElement editingElement, RoutedEventArgs editingEventArgs)
+            {
+                var uneditedValue = base.PrepareCellForEdit(editingElement, editingEventArgs);
+                _CurrentEditCellValue = (editingElement as TextBox)?.Text ?? (editingElement as TextBlock)?.Text;
+                return uneditedValue;
+            }
+
             protected override FrameworkElement GetElement(DataGridCell cell, Style style)
             {
                 // The parent is cast to UITableIconTextColumn, so this column requires an
