@@ -248,7 +248,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 	    public bool HasActionToolBarItems
 	    {
 		    get => (bool)GetValue(HasActionToolBarItemsProperty);
-		    // Read only. The value is set only by the HasItems change handler in CreateToolBar.
+		    // Read only. The value is set only by the HasItems binding in CreateToolBar.
 		    set => throw new InvalidOperationException("This property is read only");
 	    }
 
@@ -292,7 +292,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 	    public bool HasToolBarItems
 	    {
 		    get => (bool)GetValue(HasToolBarItemsProperty);
-		    // Read only. The value is set only by the HasItems change handler in CreateToolBar.
+		    // Read only. The value is set only by the HasItems binding in CreateToolBar.
 		    set => throw new InvalidOperationException("This property is read only");
 	    }
 
@@ -525,9 +525,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
 	    protected override void OnUnloaded(object sender, RoutedEventArgs e)
 	    {
-            // The edit box is dropped so that the next edit creates a new one. Its handlers and
-            // binding are not removed here.
-            _EditBox = null;
+            // An edit box that is not hosted is dropped so that the next edit creates a new one.
+            // Its handlers and binding are not removed here.
+            if (_HeaderArea == null || !_HeaderArea.Children.Contains(_EditBox)) _EditBox = null;
 	    }
 
 	    #endregion
@@ -750,10 +750,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 Mode = BindingMode.OneWay
             });
             // HasItems on the toolbar is mirrored into this control's HasToolBarItems or
-            // HasActionToolBarItems through SetValue. The public setters throw, so this handler is
-            // the only writer. The handler is attached to each new toolbar and is never removed.
-            DependencyPropertyDescriptor.FromProperty(UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.HasItemsProperty, typeof(UIToolBar))
-                .AddValueChanged(toolBar, (sender, args) => SetValue(hasToolBarItems, toolBar.HasItems));
+            // HasActionToolBarItems through a one-way binding. The public setters throw, so this
+            // binding is the only writer.
+            BindingOperations.SetBinding(this, hasToolBarItems, new Binding
+            {
+                Source = toolBar,
+                Path = new PropertyPath(UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.HasItemsProperty),
+                Mode = BindingMode.OneWay
+            });
 
             // Set the toolbar in the area
             toolBarArea.Content = toolBar;
