@@ -50,7 +50,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     {
       base.OnApplyTemplate();
 
-      (LifeCycleManagement as UILifeCycleManagement<UINotificationToast>)?.OnApplyTemplate();
+      (LifeCycleManagement as UILifeCycleManagement<UIToolBarSpacing>)?.OnApplyTemplate();
     }
 
     /// <summary>
