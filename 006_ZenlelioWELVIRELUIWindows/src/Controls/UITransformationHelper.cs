@@ -176,7 +176,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
             // Drag state is reset on each press so that a press without movement sets no rotation
             // centre.
-            _DragStarted = false;
+            _DragStarted = _IsCtrlKeyDown = false;
             _IsMouseRightButtonDown = true;
             Point pos = e.GetPosition(this);
             _InputStartPos = _InputCurrentPos = _RotationCenterPos = pos;
@@ -308,9 +308,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         private void OnCustomCursorServiceChanged(IUICursorService newValue)
         {
-            _CursorService = newValue;
+            _CursorService = newValue ?? ApplicationResources.Instance.CursorService;
             // The new service's current cursor becomes the one restored after a drag.
-            _CurrentCursor = newValue?.ActiveCursor;
+            _CurrentCursor = _CursorService?.ActiveCursor;
         }
 
         #endregion
