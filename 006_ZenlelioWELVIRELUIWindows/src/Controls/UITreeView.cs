@@ -336,7 +336,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             var toCache = items == null;
             if (toCache)
             {
-                if (_AncestorsDictionary.ContainsKey(item))
+                if (_AncestorsDictionary.ContainsKey(item) && IsAncestorPathValid(_AncestorsDictionary[item]))
                     return _AncestorsDictionary[item];
                 temp = Items;
             }
@@ -367,6 +367,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     _AncestorsDictionary[item] = ancestors;
             }
             return ancestors;
+        }
+
+        private bool IsAncestorPathValid(List<object> path)
+        {
+            if (path == null || path.Count == 0 || !Items.Contains(path[0]))
+                return false;
+            for (var i = 1; i < path.Count; i++)
+            {
+                var children = FindItemChildrenCollection(path[i - 1]);
+                if (children == null || !children.Cast<object>().Contains(path[i]))
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
@@ -422,12 +435,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         private void SelectAllItems(ItemCollection items)
         {
+            var isRetryNeeded = false;
             foreach (var item in items)
             {
-                if (item != null)
+                if (item != null && !SelectedItems.Contains(item))
                 {
                     var ancestors = FindItemAncestors(item);
-                    if (FindItemContainer(ancestors.Last()) is TreeViewItem container)
+                    if (FindItemContainer(ancestors?.Last() ?? item) is TreeViewItem container)
                     {
 
                         if (!SelectedItems.Contains(item))
@@ -448,9 +462,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         }
                     }
                     else
-                        Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<ItemCollection>)SelectAllItems, items);
+                        isRetryNeeded = true;
                 }
             }
+            if (isRetryNeeded)
+                Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<ItemCollection>)SelectAllItems, items);
         }
 
         /// <summary>
@@ -674,9 +690,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (start.Count > 0)
             {
                 var parentItems = FindItemChildrenCollection(commonParent).Cast<object>().ToList();
-                var index = parentItems.IndexOf(start[start.Count - 1]);
+                var index = parentItems.IndexOf(start[0]);
                 if (index > -1)
-                    ShiftSelectBetween(parentItems.GetRange(index, parentItems.Count - index));
+                {
+                    var from = start.Count > 1 ? index + 1 : index;
+                    ShiftSelectBetween(parentItems.GetRange(from, parentItems.Count - from));
+                }
                 ShiftSelectStartSequence(start[0], start.Except(new[] { start[0] }).ToList());
             }
         }
@@ -745,7 +764,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 item.Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<object[]>)ExpandAndSelect, args.Except(new[] { args[1] }).ToArray());
             }
             else
-                Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<object[]>)ExpandAndSelect, args);
+            {
+                // A container that is still missing after a layout pass is not going to appear.
+                UpdateLayout();
+                if (FindItemContainer(args[1]) != null)
+                    Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<object[]>)ExpandAndSelect, args);
+            }
         }
 
         /// <summary>
