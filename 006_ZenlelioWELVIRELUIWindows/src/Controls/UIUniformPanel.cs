@@ -96,8 +96,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // Sizes are scaled to device pixels by the screen DPI (factor 1.5 at 144 DPI) so the
             // rounding below works on whole pixels. The results are divided by the factor again
             // before use.
-            var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
-            float dpiX = g.DpiX;
+            float dpiX;
+            using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                dpiX = g.DpiX;
             double factor = (dpiX / 96.0);
 
             Size _desiredSize = new Size(finalSize.Width * factor, finalSize.Height * factor);
