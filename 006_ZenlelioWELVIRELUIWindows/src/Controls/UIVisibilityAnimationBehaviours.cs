@@ -421,7 +421,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                     // starts.
                                     if (oldValue == Visibility.Collapsed && newValue == Visibility.Visible)
                                     {
-                                        element.Opacity = 0.0;
+                                        element.SetCurrentValue(UIElement.OpacityProperty, 0.0);
                                         element.LayoutTransform = new ScaleTransform(0.001, 0.001);
                                     }
                                     // The rest waits until Render priority, so the coerced Visible
@@ -473,7 +473,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                             // The opacity saved before the zero-opacity trick is
                                             // restored only after the size and state setup is
                                             // done.
-                                            element.Opacity = oldOpacity;
+                                            element.SetCurrentValue(UIElement.OpacityProperty, oldOpacity);
                                         }
                                         // Forward means showing and Backward means hiding. Setting
                                         // ExecutionState is what starts the base class animation.
@@ -575,7 +575,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.WidthProperty);
                         // A binding is kept if present, otherwise the local Width, so it can be
                         // restored when the channel is turned off.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : (object)_Element.Width;
+                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.WidthProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Width;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationWidth = new MultiBinding()
                         {
@@ -614,10 +614,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             BindingOperations.SetBinding(_Element, FrameworkElement.WidthProperty, originalBinding);
                         }
+                        else if (_OriginalValue == DependencyProperty.UnsetValue)
+                        {
+                            _Element.ClearValue(FrameworkElement.WidthProperty);
+                        }
                         else
                         {
-                            // When no binding was saved, _OriginalValue holds the double stored
-                            // when the channel was turned on.
+                            // When no binding was saved and a local Width existed, _OriginalValue
+                            // holds the double stored when the channel was turned on.
                             _Element.Width = (double)_OriginalValue;
                         }
                         _OriginalValue = null;
