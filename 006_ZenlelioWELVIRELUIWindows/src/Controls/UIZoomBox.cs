@@ -355,12 +355,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         {
             Dispatcher?.Invoke(delegate
             {
-                _ZoomStoryboard.Completed -= OnStoryboardCompleted;
+                if (_ZoomStoryboard != null)
+                    _ZoomStoryboard.Completed -= OnStoryboardCompleted;
                 _ZoomStoryboard = null;
                 _ZoomAnimation = null;
                 _OffsetXAnimation = null;
                 _OffsetYAnimation = null;
-                _Viewbox.SizeChanged -= OnViewboxSizeChanged;
+                if (_Viewbox != null)
+                    _Viewbox.SizeChanged -= OnViewboxSizeChanged;
                 _Viewbox = null;
                 Loaded -= OnLoaded;
                 Unloaded -= OnUnloaded;
