@@ -659,6 +659,11 @@ namespace Zenlelio.WELVIREL.UI.Windows
             // the end of this method.
             ApplicationResources.Instance.ForceInitialization( true );
             var window = _ReservedWindow;
+            if ( window == null )
+            {
+                PrepareReserveWindow( waitForCompletion: true );
+                window = _ReservedWindow;
+            }
             _ReservedWindow = null;
 
             // The reserved window belongs to its own dispatcher thread, so the AutomationId is set
