@@ -42,10 +42,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
                 if (PropertyChain?.PropertyType != null)
                 {
-                    // A type mismatch is only accepted when a converter or a string source can
-                    // bridge it. A string value is later parsed with T's TypeConverter.
+                    // A type mismatch is only accepted when a converter, a string source or a
+                    // string property can bridge it. A string value is later parsed with T's
+                    // TypeConverter.
                     if (!typeof(T).IsAssignableFrom(PropertyChain.PropertyType) && bindingInfo.Converter == null
-                    && !(bindingInfo.Source is string))
+                    && !(bindingInfo.Source is string) && PropertyChain.PropertyType != typeof(string))
                     {
                         throw new Exception(@"Wrong type of bound property, expected: " + typeof(T));
                     }
@@ -102,7 +103,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                     var converter = TypeDescriptor.GetConverter(typeof(T));
                     if (converter != null)
                     {
-                        value = converter.ConvertFromInvariantString((string)value);
+                        try
+                        {
+                            value = converter.ConvertFromInvariantString((string)value);
+                        }
+                        catch (Exception)
+                        {
+                            return DefaultValue;
+                        }
                     }
                 }
 
@@ -131,7 +139,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
                     // A value that doesn't fit the property type is written as that type's default
                     // value instead of being rejected.
-                    PropertyChain[_PropertyParameters] = PropertyChain.PropertyType.IsInstanceOfType(conValue)
+                    PropertyChain[_PropertyParameters] = PropertyChain.PropertyType == null
+                                                         || PropertyChain.PropertyType.IsInstanceOfType(conValue)
                                                              ? conValue
                                                              : TypeHelpers.GetDefaultValue(PropertyChain.PropertyType);
                 }
