@@ -58,7 +58,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             var wrapper = baseValue as DropDownButtonCommandWrapper;
             // An existing wrapper is kept, so every coerced value becomes a
             // DropDownButtonCommandWrapper, even when the base value is null or another command.
-            return wrapper ?? new DropDownButtonCommandWrapper();
+            return wrapper ?? new DropDownButtonCommandWrapper { Command = baseValue as ICommand };
         }
 
         /// <summary>
