@@ -470,6 +470,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         #region Events helper methods
 
         /// <summary>
+        /// Is a per-button mouse event, which the framework raises again from the generic one
+        /// </summary>
+        /// <param name="args"></param>
+        /// <returns></returns>
+        private static Boolean IsButtonSpecificEvent(InputEventArgs args)
+        {
+            return args is MouseButtonEventArgs
+                   && args.RoutedEvent != Mouse.PreviewMouseDownEvent
+                   && args.RoutedEvent != Mouse.PreviewMouseUpEvent
+                   && args.RoutedEvent != Mouse.MouseDownEvent
+                   && args.RoutedEvent != Mouse.MouseUpEvent;
+        }
+
+        /// <summary>
         /// Route event on target
         /// </summary>
         /// <param name="args"></param>
@@ -482,6 +496,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 // handlers, for example when the target is an ancestor of the overlay or the same
                 // instance. Returning early here stops that event from being forwarded again and
                 // looping.
+                return;
+            }
+
+            // with all events registered, the forwarded generic button event is raised again on
+            // the target as its per-button event, so the per-button one is not forwarded
+            if (_EventsRegistered && IsButtonSpecificEvent(args))
+            {
                 return;
             }
 
