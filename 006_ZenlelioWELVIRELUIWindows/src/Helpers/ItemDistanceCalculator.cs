@@ -33,9 +33,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         public static ItemDistanceSettings CalculateSettings(double availableSpace, double valueRange,
             double minItemDistance, double maxItemDistance)
         {
-            // A zero minimum distance is accepted here, but NaN, infinity or a non-positive space,
-            // range or maximum yields Empty.
-            if (IsValueInvalid(availableSpace) || IsValueInvalid(minItemDistance, true)
+            // A zero minimum distance, NaN, infinity or a non-positive space, range or maximum
+            // yields Empty.
+            if (IsValueInvalid(availableSpace) || IsValueInvalid(minItemDistance, true) || minItemDistance == 0
                                                || IsValueInvalid(maxItemDistance)
                                                || IsValueInvalid(valueRange) || maxItemDistance < minItemDistance)
             {
