@@ -85,11 +85,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
             var logarithmicMinMax = UIChartLogarithm.LogarithmicScale(minMax);
 
-            // Values are snapped to the decade at or inside the minimum: the ceiling for negative
-            // exponents and the floor otherwise.
-            var startExponent = DoubleFloatHelpers.Compare(logarithmicMinMax.Min, 0.0f) < 0
-                ? Math.Ceiling((double)logarithmicMinMax.Min)
-                : Math.Floor((double)logarithmicMinMax.Min);
+            // Values are snapped to the decade at or inside the minimum: the ceiling of the
+            // exponent is used for negative and positive exponents alike.
+            var startExponent = Math.Ceiling((double)logarithmicMinMax.Min);
             var itemDescriptors = new List<ItemDescriptor>();
             var logValue = Math.Pow(10, startExponent);
             // Starting one minimum distance before zero lets the first decade always pass the
