@@ -39,7 +39,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             if (e.OldStartingIndex < 0)
             {
                 // With no known index, items are removed from the end; an empty list then throws.
-                removeIndex = list.Count - 1;
+                removeIndex = list.Count - removeCount;
             }
 
             for (var i = 0; i < removeCount; i++)
