@@ -59,7 +59,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                     // of 10 start at 0, 10 and 13.
                     if (ItemCount - startIndex < usedPageSize)
                     {
-                        startIndex = ItemCount - usedPageSize;
+                        startIndex = Math.Max(0, ItemCount - usedPageSize);
                     }
 
                     if (startIndex == lastPageForStartIndex)
