@@ -20,6 +20,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
         private readonly List<PropertyId> _Chain = new List<PropertyId>();
 
+        private bool _IsTruncated;
+
         #endregion fields
 
         #region constructors
@@ -105,6 +107,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                         // their change notifications.
                         chain.Add(Create(subContainer, path.Substring(iDot + 1)));
                     }
+                    else
+                    {
+                        chain._IsTruncated = true;
+                    }
                 }
             }
 
@@ -124,6 +130,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         private void Add(PropertyChain chain)
         {
             chain._Chain.ForEach(Add);
+            _IsTruncated |= chain._IsTruncated;
         }
 
         #endregion item management
@@ -174,7 +181,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 var pa = parameters != null
                         ? (parameters as IEnumerable<object> ?? parameters.Cast<object>()).ToArray()
                         : null;
-                _Chain.LastOrDefault()?.SetValue(value, pa?.Length > 0 ? pa : null);
+                if (!_IsTruncated)
+                {
+                    _Chain.LastOrDefault()?.SetValue(value, pa?.Length > 0 ? pa : null);
+                }
             }
         }
 
