@@ -30,6 +30,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         public bool Register(string eventName, FrameworkElement element)
         {
             IList<WeakReference<FrameworkElement>> registeredItems;
+            bool isFirstRegistration = false;
             if (_RegisteredEventTargets.ContainsKey(eventName))
             {
                 registeredItems = _RegisteredEventTargets[eventName];
@@ -38,13 +39,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             {
                 registeredItems = new List<WeakReference<FrameworkElement>>();
                 _RegisteredEventTargets[eventName] = registeredItems;
+                isFirstRegistration = true;
             }
 
             // Duplicates are rejected by reference, so the same element is stored only once per
             // event name and Register returns false for a repeat.
             if (!registeredItems.Any(reference => reference.TryGetTarget(out var foundItem) && element == foundItem))
             {
-                if (registeredItems.Count == 0)
+                if (isFirstRegistration)
                 {
                     // The router handler is attached only when the first element registers for a
                     // name, so each event is subscribed at most once.
@@ -80,6 +82,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                     // is gone; it stays attached while only collected references remain in the
                     // list.
                     _InputEventRouter.RemoveEventHandler(eventName);
+                    _RegisteredEventTargets.Remove(eventName);
                 }
 
                 return true;
