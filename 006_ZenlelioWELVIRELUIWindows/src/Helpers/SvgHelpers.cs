@@ -134,7 +134,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             return indent + "<radialGradient id='" + key
                    + "' cx='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", brush.Center.X)
                    + "' cy='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", brush.Center.Y)
-                   + "' cr='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", Math.Max(brush.RadiusX, brush.RadiusY))
+                   + "' r='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", Math.Max(brush.RadiusX, brush.RadiusY))
                    + "' fx='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", brush.GradientOrigin.X)
                    + "' fy='" + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", brush.GradientOrigin.Y)
                    + "' spreadMethod='" + brush.SpreadMethod.ToString().ToLowerInvariant() + "'>" + Environment.NewLine
@@ -160,8 +160,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         }
 
         /// <summary>
-        /// Only TranslateTransform and ScaleTransform produce an opening tag. Any other type yields
-        /// an empty string.
+        /// TranslateTransform and ScaleTransform get their own form. Any other type is written as a
+        /// matrix, so every call yields one opening tag.
         /// </summary>
         private static string TransformToSvgTransformStr(string indent, Transform transform)
         {
@@ -172,12 +172,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                        + ","
                        + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", t.Y)
                        + ")'>" + Environment.NewLine;
-            if (transform is ScaleTransform s)
+            else if (transform is ScaleTransform s)
                 str += indent + "<g transform='scale("
                        + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", s.ScaleX)
                        + " "
                        + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2}", s.ScaleY)
                        + ")'>" + Environment.NewLine;
+            else
+            {
+                var m = transform?.Value ?? Matrix.Identity;
+                str += indent + "<g transform='matrix("
+                       + string.Format(NumberFormatInfo.InvariantInfo, "{0:F2} {1:F2} {2:F2} {3:F2} {4:F2} {5:F2}", m.M11, m.M12, m.M21, m.M22, m.OffsetX, m.OffsetY)
+                       + ")'>" + Environment.NewLine;
+            }
             return str;
         }
         #endregion Helpers
