@@ -192,6 +192,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             // makes Unregister return early.
             _ChangeRegistration?.Dispose();
             _ChangeRegistration = null;
+            if (_Target != null)
+            {
+                _Target.Loaded -= SourceOnLoaded;
+                _Target.Unloaded -= SourceOnUnloaded;
+            }
             _Target = null;
         }
 
@@ -246,9 +251,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <param name="_2">_2</param>
         private void SourceOnLoaded(object _1, RoutedEventArgs _2)
         {
-            // Register adds Unloaded again when the element is loaded. This means a second
-            // Unloaded handler is attached here, and it would run twice on the next unload.
-            _Target.Unloaded += SourceOnUnloaded;
+            // Register adds Unloaded again when the element is loaded, so no Unloaded handler is
+            // attached here and it runs only once on the next unload.
+            _Target.Unloaded -= SourceOnUnloaded;
             _Target.Loaded -= SourceOnLoaded;
 
             Register();
