@@ -29,7 +29,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             }
             // get the modifier, thickness of the pen
             var thickness = parameter != DependencyProperty.UnsetValue ?
-               parameter as double? ?? double.Parse(parameter as string ?? "1") :
+               parameter as double? ?? double.Parse(parameter as string ?? "1", CultureInfo.InvariantCulture) :
                1;
             // create a pen from our solid color brush
             return UIColorsHelpers.GetAsBrush((EUIColors)value).GetAsPen(thickness);
