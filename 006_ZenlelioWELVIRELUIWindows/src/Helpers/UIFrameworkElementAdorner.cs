@@ -378,9 +378,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 				return AdornedElement.RenderSize;
 			}
 			_Child.Measure(constraint);
-			// Without clipping, the adorner reports the child's previous render size rather than
-			// its new desired size.
-			return _Child.RenderSize;
+			// Without clipping, the adorner reports the child's new desired size.
+			return _Child.DesiredSize;
 		}
 
 		/// <summary>
