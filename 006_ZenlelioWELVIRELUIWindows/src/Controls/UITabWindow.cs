@@ -139,9 +139,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public void Initialize()
         {
 
-            // The template part is looked up only once the life cycle reports it is initialized,
-            // and only once until Release clears it. Missing the part is an error.
-            if (LifeCycleManagement.IsInitialized && _ItemsControl == null)
+            // The template part is looked up while the life cycle initializes the control, and
+            // only once until Release clears it. Missing the part is an error.
+            if (LifeCycleManagement.IsInitializing && _ItemsControl == null)
             {
                 _ItemsControl = GetTemplateChild(_ITEMS_CONTROL_NAME) as System.Windows.Controls.ItemsControl;
                 if (_ItemsControl == null)

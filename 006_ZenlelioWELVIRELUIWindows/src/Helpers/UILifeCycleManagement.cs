@@ -223,10 +223,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 throw new ObjectDisposedException("LifeCycleManagement object is already disposed.");
             }
 
-            // The template was already applied through OnApplyTemplate, so initialize at once.
+            // The template was already applied through OnApplyTemplate, so initialize at once
+            // unless that already happened.
             if (this.IsTemplateApplied)
             {
-                Initialize();
+                if (!this.IsInitialized)
+                {
+                    Initialize();
+                }
+
                 return;
             }
 
