@@ -332,6 +332,16 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 				{
 					width = height * aspectRatio;
 				}
+
+				if (!posX.Equals(-1.0))
+				{
+					posX = Canvas.GetLeft(adornedElement) + adornedElement.Width - width;
+				}
+
+				if (!posY.Equals(-1.0))
+				{
+					posY = Canvas.GetTop(adornedElement) + adornedElement.Height - height;
+				}
 			}
 
 			// This is a tolerance check for the -1 sentinel, so a dimension not driven by this
