@@ -120,21 +120,26 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
 					if (sd.Compact != null)
 					{
-						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("Compact={0}", sd.Compact) : ret + string.Format(", Compact={0}", sd.Compact);
+						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("Compact={0}", ThicknessToString(sd.Compact.Value)) : ret + string.Format(", Compact={0}", ThicknessToString(sd.Compact.Value));
 					}
 
 					if (sd.Large != null)
 					{
-						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("Large={0}", sd.Large) : ret + string.Format(", Large={0}", sd.Large);
+						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("Large={0}", ThicknessToString(sd.Large.Value)) : ret + string.Format(", Large={0}", ThicknessToString(sd.Large.Value));
 					}
 
 					if (sd.NeoUI != null)
 					{
-						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("NeoUI={0}", sd.NeoUI) : ret + string.Format(", NeoUI={0}", sd.NeoUI);
+						ret = string.IsNullOrWhiteSpace(ret) ? string.Format("NeoUI={0}", ThicknessToString(sd.NeoUI.Value)) : ret + string.Format(", NeoUI={0}", ThicknessToString(sd.NeoUI.Value));
 					}
 				}
 
 				return ret;
+			}
+
+			static string ThicknessToString(Thickness t)
+			{
+				return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", t.Left, t.Top, t.Right, t.Bottom);
 			}
 
 			static UISpacingDefinition FromString(string str)
