@@ -60,7 +60,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <inheritdoc />
         public void Dispose()
         {
-            Unregister();
+            if (_Window != null)
+            {
+                Unregister();
+            }
         }
 
         /// <inheritdoc />
@@ -88,8 +91,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <inheritdoc />
         public void Unregister()
         {
-            // Unregister also runs from Dispose, so disposing a manager with no registered window
-            // throws.
+            // Dispose calls Unregister only when a window is registered, so only a direct call
+            // without a registered window throws.
             if (_Window == null)
             {
                 throw new InvalidOperationException("You must register a window before calling this method.");
