@@ -55,7 +55,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
                 }
                 else
                 {
-                    // Without error info, the value's own ToString is shown, and null stays null.
+                    // Without error info, a ValidationError shows its ErrorContent (or the resource text),
+                    // any other value shows its own ToString, and null stays null.
+                    var validationError = value as System.Windows.Controls.ValidationError;
+                    if (errorInfo == null && validationError != null)
+                        return validationError.ErrorContent?.ToString() ?? Properties.Resources.IUIPropertyErrorInfoError;
                     return (errorInfo != null) ? errorInfo.Text : value?.ToString();
                 }
             }
