@@ -67,9 +67,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
 
             public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
-                // ConvertBack adds the parameter again rather than subtracting it, so a round trip
-                // does not give back the original.
-                return Convert(value, targetType, parameter, culture);
+                // ConvertBack subtracts the parameter, so a round trip gives back the original.
+                if ((value == null) || (value == DependencyProperty.UnsetValue)
+                    || (value.GetType() != typeof(Thickness)))
+                    return Binding.DoNothing;
+
+                var thickness = !string.IsNullOrWhiteSpace(parameter as string) ?
+                    SerializationHelpers.FromInvariantString<Thickness>((string)parameter) : new Thickness(0.0);
+                var thicknessValue = (Thickness)value;
+                return new Thickness(
+                    thicknessValue.Left - thickness.Left,
+                    thicknessValue.Top - thickness.Top,
+                    thicknessValue.Right - thickness.Right,
+                    thicknessValue.Bottom - thickness.Bottom
+                );
             }
 
             #endregion
