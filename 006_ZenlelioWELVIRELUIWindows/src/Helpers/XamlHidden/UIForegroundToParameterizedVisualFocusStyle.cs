@@ -153,6 +153,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
                                         }
                            );
           }
+          else if (Background is Brush)
+          {
+            Root.SetValue(Shape.StrokeProperty, Background);
+          }
         }
 
         // Spacing options
