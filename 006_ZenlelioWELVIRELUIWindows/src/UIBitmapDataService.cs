@@ -23,7 +23,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
         using(MemoryStream imageStream = new MemoryStream(bitmapAsByteArray))
         {
           var tiff = new TiffBitmapDecoder(imageStream, BitmapCreateOptions.PreservePixelFormat | BitmapCreateOptions.IgnoreColorProfile, BitmapCacheOption.None);
-          BitmapFrame frame = tiff.Frames[0];
+          BitmapSource frame = new FormatConvertedBitmap(tiff.Frames[0], System.Windows.Media.PixelFormats.Bgra32, null, 0);
           Byte[] bitmap = BitmapSourceToArray(frame, out Int32 bitesPerPixel, out Int32 stride);
           Initialize(bitmap, (UInt32) bitesPerPixel, (UInt32) stride, (UInt32) frame.PixelWidth, (UInt32) frame.PixelHeight);
         }
