@@ -57,7 +57,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                             // Matching ignores case, and numeric text also parses.
                             var enm = Enum.Parse(enumType, text, true);
                             if (enm != null)
-                                result = Create((Enum) enm, defaultObject, defaultResourceDictionary);
+                                result = Create((Enum) enm, default(TObject), defaultResourceDictionary);
                         }
                         catch (ArgumentNullException)
                         {
