@@ -199,14 +199,14 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
 			var visual = new DrawingVisual();
 			using (var dc = visual.RenderOpen())
-				dc.DrawRectangle(GetBrush(size, layers), null, new Rect(size));
+				dc.DrawRectangle(GetBrush(size, layers, colorScheme), null, new Rect(size));
 
 			return visual;
 		}
 
 		public override BitmapSource GetBitmapSource(Size size, IReadOnlyDictionary<EUIIconLayers, Brush> layers, EUIColorScheme colorScheme = EUIColorScheme.Auto)
 		{
-			var visual = this.GetVisual(size, layers);
+			var visual = this.GetVisual(size, layers, colorScheme);
 			if (visual == null)
 				return null;
 
@@ -534,11 +534,12 @@ namespace Zenlelio.WELVIREL.UI.Windows
 			if (backgroundGeometryDrawing == null && !size.IsEmpty)
 			{
 				// The synthetic background is inserted at index 0 so it lies beneath all other
-				// children. The layer list records Foreground1 rather than Background.
+				// children. The layer list records Foreground1 as well as Background.
 				var drawingGeometry = new GeometryDrawing(null, null, Geometry.Parse($"F1 M 0,{(uint)size.Height}L {(uint)size.Width},{(uint)size.Height}L {(uint)size.Width},0L 0,0L 0,{(uint)size.Height} Z"));
 				UIIcon.SetBrushLayer(drawingGeometry, EUIIconLayers.Background);
 				group.Children.Insert(0, drawingGeometry);
 				layers.Add(EUIIconLayers.Foreground1);
+				layers.Add(EUIIconLayers.Background);
 			}
 
 			// A group is frozen only when no layers are used. Groups with layers are frozen by the
