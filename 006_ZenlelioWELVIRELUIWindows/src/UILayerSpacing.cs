@@ -48,7 +48,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
     public bool Equals( UILayerSpacing other )
     {
       return other != null &&
-             Definitions.OrderBy( definition => definition.Area ).ToList().SequenceEqual( other.Definitions.OrderBy( definition => definition.Area ).ToList() );
+             Definitions.OrderBy( definition => definition?.Area ).ToList().SequenceEqual( other.Definitions.OrderBy( definition => definition?.Area ).ToList() );
     }
 
     public static bool operator ==( UILayerSpacing a, UILayerSpacing b )
