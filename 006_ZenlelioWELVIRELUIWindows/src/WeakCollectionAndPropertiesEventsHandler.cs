@@ -57,7 +57,8 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
     private void OnTargetChanged( TTarget oldValue, TTarget newValue )
     {
-      if ( oldValue != null )
+      // The old target may already have been collected, so its registrations are released even
+      // when oldValue is null.
       {
         if ( _PropertiesListener != null )
         {
@@ -68,8 +69,15 @@ namespace Zenlelio.WELVIREL.UI.Windows
         if ( _CollectionListener != null )
         {
           // The handler is detached using the same interface order that was used to attach it, so
-          // the matching event is always the one removed.
-          if ( oldValue is INotifyCollectionChanged )
+          // the matching event is always the one removed. Without an old value, every handler is
+          // detached.
+          if ( oldValue == null )
+          {
+            _CollectionListener.CollectionChanged -= OnCollectionChanged;
+            _CollectionListener.BindingListChanged -= OnListChanged;
+            _CollectionListener.DataColumnCollectionChanged -= OnDataColumnCollectionChanged;
+          }
+          else if ( oldValue is INotifyCollectionChanged )
           {
             _CollectionListener.CollectionChanged -= OnCollectionChanged;
           }
