@@ -74,6 +74,10 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
         _TargetReference = null;
       }
+      else if ( _TargetReference != null )
+      {
+        _TargetReference = null;
+      }
 
       return result;
     }
@@ -83,7 +87,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
       var result = false;
 
       // Registering a second time without Unregister returns false and changes nothing.
-      if ( _Target == null && _TargetReference == null && target != null )
+      if ( _Target == null && ( _TargetReference == null || !_TargetReference.TryGetTarget( out _ ) ) && target != null )
       {
         var targetType = target.GetType();
 
