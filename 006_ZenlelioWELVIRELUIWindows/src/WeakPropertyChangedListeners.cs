@@ -44,9 +44,12 @@ namespace Zenlelio.WELVIREL.UI.Windows
           // The handler is attached before Register so no change raised during registration is
           // lost.
           listener.PropertyChanged += OnListenerPropertyChanged;
-          listener.Register(target, propertyName);
-          _Listeners.Add(listener);
-          changed = true;
+          if(listener.Register(target, propertyName))
+          {
+            _Listeners.Add(listener);
+            changed = true;
+          }
+          else listener.PropertyChanged -= OnListenerPropertyChanged;
         }
       }
       // True when at least one new listener was added.
