@@ -120,10 +120,10 @@ public class UIFontDefinition
                        }
                        else if (string.Equals(name, nameof(UIFontDefinition.FontSize), StringComparison.InvariantCultureIgnoreCase))
                        {
-                           // The number is parsed with the current culture, while ToString writes
-                           // it with the invariant culture. NaN and infinity are rejected, so
+                           // The number is parsed with the invariant culture, which is also the
+                           // culture ToString writes it with. NaN and infinity are rejected, so
                            // FontSize always stays finite after parsing.
-                           if (double.TryParse(value, out var res) &&
+                           if (double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out var res) &&
                                !double.IsNaN(res) &&
                                !double.IsInfinity(res))
                            {
@@ -411,8 +411,8 @@ public class UIFontDefinition
         // sets match. Both dictionaries are sorted by key so that their order does not matter.
         if (this.FontFamily != other.FontFamily)
         {
-            var familyNamesA = this.FontFamily.FamilyNames.OrderBy(pair => pair.Key);
-            var familyNamesB = other.FontFamily.FamilyNames.OrderBy(pair => pair.Key);
+            var familyNamesA = this.FontFamily.FamilyNames.OrderBy(pair => pair.Key.IetfLanguageTag, StringComparer.Ordinal);
+            var familyNamesB = other.FontFamily.FamilyNames.OrderBy(pair => pair.Key.IetfLanguageTag, StringComparer.Ordinal);
 
             if (!familyNamesA.SequenceEqual(familyNamesB))
             {
@@ -680,7 +680,7 @@ public sealed class ZuiTheme
 
     private static readonly IFontDefinition _H1 = new UIFontDefinition
                                                   {
-                                                      FontFamily = new FontFamily("Segoe\u00A0UI"),
+                                                      FontFamily = new FontFamily("Segoe UI"),
                                                       FontSize = 32,
                                                       FontWeight = UIFontDefinition.SemiLight,
                                                       FontStyle = FontStyles.Normal,
@@ -690,7 +690,7 @@ public sealed class ZuiTheme
 
     private static readonly IFontDefinition _H2 = new UIFontDefinition
                                                   {
-                                                      FontFamily = new FontFamily("Segoe\u00A0UI"),
+                                                      FontFamily = new FontFamily("Segoe UI"),
                                                       FontSize = 24,
                                                       FontWeight = UIFontDefinition.SemiLight,
                                                       FontStyle = FontStyles.Normal,
@@ -700,7 +700,7 @@ public sealed class ZuiTheme
 
     private static readonly IFontDefinition _H3 = new UIFontDefinition
                                                   {
-                                                      FontFamily = new FontFamily("Segoe\u00A0UI"),
+                                                      FontFamily = new FontFamily("Segoe UI"),
                                                       FontSize = 20,
                                                       FontWeight = UIFontDefinition.SemiLight,
                                                       FontStyle = FontStyles.Normal,
