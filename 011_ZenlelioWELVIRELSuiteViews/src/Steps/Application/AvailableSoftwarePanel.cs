@@ -92,7 +92,8 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
         {
             var itemWidth = gridSettings.ColumnWidth;
             // Rows split the final height evenly, e.g. 600 high with 3 rows gives 200 per row.
-            var itemHeight = finalSize.Height / gridSettings.CalculateRowCount();
+            var rowCount = gridSettings.CalculateRowCount();
+            var itemHeight = rowCount > 0 ? finalSize.Height / rowCount : 0d;
 
             var maximumWidth = double.IsInfinity(gridSettings.ColumnCount) ? gridSettings.ColumnCount : gridSettings.ColumnWidth * gridSettings.ColumnCount;
             var height = 0d;
@@ -138,7 +139,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
         /// </summary>
         private static double CalculateItemWidth(double panelWidth, double minItemWidth)
         {
-            var columnCount = Math.Floor(panelWidth / minItemWidth);
+            var columnCount = Math.Max(1, Math.Floor(panelWidth / minItemWidth));
             var itemWidth = panelWidth / columnCount;
             return itemWidth;
         }
@@ -163,7 +164,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
                 var itemWidth = CalculateItemWidth(panelWidth, minItemWidth);
                 // An infinite column count marks the single-row layout that the measure, arrange
                 // and row-count code check for.
-                var columnCount = double.IsInfinity(availableSize.Width) ? double.PositiveInfinity : Math.Floor(panelWidth / itemWidth);
+                var columnCount = double.IsInfinity(availableSize.Width) ? double.PositiveInfinity : (panelWidth > 0 ? Math.Floor(panelWidth / itemWidth) : 1);
 
                 _InternalChildren = internalChildren;
                 ColumnCount = columnCount;
