@@ -40,8 +40,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Settings
             this.PasswordBox.Tag = null;
             if (passwordChanged)
             {
-                // ViewModel may be null here if the DataContext is not the proxy contract.
-                this.ViewModel.SetProxyUserPassword(this.PasswordBox.Password);
+                this.ViewModel?.SetProxyUserPassword(this.PasswordBox.Password);
             }
         }
 
@@ -58,7 +57,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Settings
         {
             // The stored password is written before the change handler is attached, so filling the
             // box does not mark it as edited.
-            this.ViewModel.GetProxyUserPassword().Use(pwd =>
+            this.ViewModel?.GetProxyUserPassword().Use(pwd =>
             {
                 return this.PasswordBox.Password = new string(pwd);
             });
