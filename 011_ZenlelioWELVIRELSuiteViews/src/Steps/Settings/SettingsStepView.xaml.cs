@@ -30,13 +30,12 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Settings
         }
 
         /// <summary>
-        /// The background binding is set only on the transition from a non-step to a step context;
-        /// a change from one step to another returns nothing and falls through to clearing the
-        /// binding.
+        /// The background binding is set whenever the new context is a step, including a change
+        /// from one step to another; any other context clears the binding.
         /// </summary>
         private void OnDataContextChanged(object? sender, DependencyPropertyChangedEventArgs e)
         {
-            if (e.OldValue is not IStep && e.NewValue is IStep)
+            if (e.NewValue is IStep)
             {
                 // IfElse picks the first layer when IsBackstage is true and the second otherwise,
                 // so backstage steps get the backstage background.
