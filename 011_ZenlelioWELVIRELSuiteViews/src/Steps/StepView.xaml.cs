@@ -28,12 +28,12 @@ public partial class StepView
     }
 
     /// <summary>
-    /// The binding is made only when the context turns into an IStep from something that was not
-    /// one. Any other change clears it, including IStep to IStep.
+    /// The binding is made whenever the new context is an IStep, including IStep to IStep.
+    /// Any other change clears it.
     /// </summary>
     private void OnDataContextChanged( object sender, DependencyPropertyChangedEventArgs e )
     {
-        if( e.OldValue is not IStep && e.NewValue is IStep )
+        if( e.NewValue is IStep )
         {
             // The IfElse converter takes the first value as the condition, selecting the Backstage
             // layer when IsBackstage is true and the Base layer otherwise.
