@@ -200,6 +200,7 @@ public class UIAnimatedScrollViewer : UIScrollViewer
 		{
 			// This jumps straight to the target and raises no completed event.
 			AnimatedHorizontalOffset = targetOffset;
+			ScrollToHorizontalOffset(targetOffset);
 		}
 	}
 
@@ -212,6 +213,7 @@ public class UIAnimatedScrollViewer : UIScrollViewer
 		else
 		{
 			AnimatedVerticalOffset = targetOffset;
+			ScrollToVerticalOffset(targetOffset);
 		}
 	}
 
