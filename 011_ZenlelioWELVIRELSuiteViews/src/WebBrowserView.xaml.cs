@@ -291,10 +291,10 @@ namespace Zenlelio.WELVIREL.Suite.Views
         e.NavigationId, e.NavigationKind, e.Uri, e.IsRedirected, e.RequestHeaders);
 
       // Back and forward navigations, including those from the mouse or keyboard, are cancelled
-      // unless both context menu entries are available.
+      // unless at least one of the context menu entries is available.
       if (e.NavigationKind == CoreWebView2NavigationKind.BackOrForward)
       {
-        if (!ViewModel.IsGoBackContextMenuEntryAvailable || !ViewModel.IsGoForwardContextMenuEntryAvailable)
+        if (!ViewModel.IsGoBackContextMenuEntryAvailable && !ViewModel.IsGoForwardContextMenuEntryAvailable)
         {
           e.Cancel = true;
           return;
@@ -969,12 +969,13 @@ namespace Zenlelio.WELVIREL.Suite.Views
       private void OnStateChanged(object sender, object e)
       {
         _Logger.LogDebug("Download state changed to {state}", _Download.State);
-        // At the end of the download the parent is told before _Download is cleared. IsDownloading
-        // only becomes false after that, so any replacement the parent defers is started first.
+        // At the end of the download _Download is cleared before the parent is told, so
+        // IsDownloading is already false when a replacement the parent deferred is started.
         if (_Download.State is CoreWebView2DownloadState.Completed or CoreWebView2DownloadState.Interrupted)
         {
-          _Parent.DownloadFinished(_Download.ResultFilePath, _Download.State);
+          var finishedDownload = _Download;
           _Download = null;
+          _Parent.DownloadFinished(finishedDownload.ResultFilePath, finishedDownload.State);
         }
 
         OnPropertyChanged(nameof(IsDownloading));
