@@ -195,12 +195,14 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                         if (processIdRead2 != this._Process.Id)
                         {
                             this._Logger.LogWarning("Process with wrong process id {processIdAct} connected, expected {processIdNom}", processIdRead, this._Process.Id);
+                            this.DisconnectPersistingPipeServer();
                             return false;
                         }
                     }
                     else
                     {
                         this._Logger.LogWarning("Expected process id, got {processId}", processIdRead);
+                        this.DisconnectPersistingPipeServer();
                         return false;
                     }
                     this._Logger.LogDebug("Process '{fileName}' with process id {processId} successfully started interprocess communication!", this._Process.StartInfo.FileName, processIdRead);
