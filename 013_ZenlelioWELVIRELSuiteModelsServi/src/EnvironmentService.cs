@@ -124,8 +124,8 @@ class EnvironmentService
             _RefreshCompletionSource = new();
         }
 
-        // If either pass throws, the source is left unset, so the returned task and any waiters
-        // stay pending until a later refresh succeeds.
+        // If either pass throws, the source is still completed, so the returned task and any
+        // waiters go on with the variables as far as they were refreshed.
         try
         {
             _Logger.LogInformation("Start refreshing environment variables");
@@ -141,6 +141,7 @@ class EnvironmentService
         catch (Exception ex)
         {
             _Logger.LogError(ex, "Exception while reading environment variables from registry and set it as environment variable for current process");
+            _RefreshCompletionSource.TrySetResult(false);
         }
 
         return _RefreshCompletionSource.Task;
@@ -236,13 +237,13 @@ class EnvironmentService
         {
             foreach (var previousKey in _CachedUserVariableKeys)
             {
-                // A variable that was in the user scope last time but is gone now is deleted from
-                // the process, even if the machine scope still defines it.
+                // A variable that was in the user scope last time but is gone now falls back to
+                // its machine value, or is deleted from the process if the machine has none.
                 if (!currentEnvVarKeys.Contains(previousKey))
                 {
                     // Passing null to SetEnvironmentVariable removes the variable from the
                     // process.
-                    Environment.SetEnvironmentVariable(previousKey, null);
+                    Environment.SetEnvironmentVariable(previousKey, Environment.GetEnvironmentVariable(previousKey, EnvironmentVariableTarget.Machine));
                     _Logger.LogDebug("Reset environment variable {key}, because user environment variable doesn't exist anymore", previousKey);
                 }
             }
