@@ -106,7 +106,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
 
     public uint FileCount { get; }
 
-    public uint FilesTransferred => (uint)RemoteFilesToBeTransferred.Count;
+    public uint FilesTransferred => FileCount - (uint)RemoteFilesToBeTransferred.Count;
 
     public JobState JobState
     {
@@ -281,44 +281,48 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
             });
 
             // All files download concurrently. The switch below runs on whichever thread completes
-            // each job, which shares endState and the outstanding list between continuations.
+            // each job, so it takes a lock: endState and the outstanding list are shared between
+            // continuations.
             await Task.WhenAll(fileDownloadJobs.Select(async job =>
             {
                 await job.DownloadAsync(cancellationToken).ConfigureAwait(false);
 
-                switch (job.State)
+                lock (_RemoteFilesToBeTransferred)
                 {
-                    // A 404 result is treated like success for bookkeeping: the file is dropped
-                    // from the outstanding list.
-                    case JobState.Error404:
-                    case JobState.Completed:
-                    case JobState.Skipped:
-                        _RemoteFilesToBeTransferred.Remove(job.RemoteFilePath);
-                        OnPropertyChanged(nameof(FilesTransferred));
-                        break;
-                    case JobState.Canceled:
-                        // Priority of the final state: ErrorConnection overrides Canceled, and
-                        // Canceled overrides Completed. A late cancel never hides a connection
-                        // error.
-                        if (endState != JobState.ErrorConnection && endState != JobState.Canceled)
-                        {
-                            endState = JobState.Canceled;
-                        }
-                        break;
-                    case JobState.ErrorConnection:
-                        endState = JobState.ErrorConnection;
-                        // One failed file cancels the whole batch, so the remaining jobs stop and
-                        // report Canceled.
-                        Cancel();
-                        break;
-                    default:
-                        _Logger.LogError("{requestingServiceName}: Unexpected job state {jobState} for {remoteFilePath}",
-                            _RequestingServiceName, job.State, job.RemoteFilePath);
-                        // Any state not listed above is treated as a connection error, so an
-                        // unexpected result still stops the batch.
-                        endState = JobState.ErrorConnection;
-                        Cancel();
-                        break;
+                    switch (job.State)
+                    {
+                        // A 404 result is treated like success for bookkeeping: the file is dropped
+                        // from the outstanding list.
+                        case JobState.Error404:
+                        case JobState.Completed:
+                        case JobState.Skipped:
+                            _RemoteFilesToBeTransferred.Remove(job.RemoteFilePath);
+                            OnPropertyChanged(nameof(FilesTransferred));
+                            break;
+                        case JobState.Canceled:
+                            // Priority of the final state: ErrorConnection overrides Canceled, and
+                            // Canceled overrides Completed. A late cancel never hides a connection
+                            // error.
+                            if (endState != JobState.ErrorConnection && endState != JobState.Canceled)
+                            {
+                                endState = JobState.Canceled;
+                            }
+                            break;
+                        case JobState.ErrorConnection:
+                            endState = JobState.ErrorConnection;
+                            // One failed file cancels the whole batch, so the remaining jobs stop and
+                            // report Canceled.
+                            Cancel();
+                            break;
+                        default:
+                            _Logger.LogError("{requestingServiceName}: Unexpected job state {jobState} for {remoteFilePath}",
+                                _RequestingServiceName, job.State, job.RemoteFilePath);
+                            // Any state not listed above is treated as a connection error, so an
+                            // unexpected result still stops the batch.
+                            endState = JobState.ErrorConnection;
+                            Cancel();
+                            break;
+                    }
                 }
             })).ConfigureAwait(false);
         }
@@ -593,6 +597,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
 
             string targetLocalFilePath = LocalFilePath;
             JobState endState = JobState.Completed;
+            bool localFileWritten = false;
 
             try
             {
@@ -678,6 +683,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
                     // Metadata is refreshed before the copy, so the entry's timestamp and expiry
                     // reflect this revalidation even if the copy or validation fails afterwards.
                     UpdateCacheMetadataFromNotModifiedResponse(expectedResponse);
+                    localFileWritten = true;
                     _FileService.Copy(_CacheInfo.CachedBinaryFilePath, LocalFilePath, overwrite: true);
 
                     // Hash check via ETag (if present) using producer info and client verification.
@@ -753,7 +759,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
                 await using (FileStream fileStream = new(_TempFilePath, FileMode.Create, FileAccess.Write, FileShare.None, _BUFFER_SIZE, useAsync: true))
                 {
                     byte[] buffer = new byte[_BUFFER_SIZE];
-                    int threshold = _CHECK_THRESHOLD_SIZE;
+                    long threshold = _CHECK_THRESHOLD_SIZE;
                     // A cancellation request ends the loop quietly rather than throwing. This is
                     // handled just after the using block by setting Canceled.
                     while (!cancellationToken.IsCancellationRequested && (bytesRead = await contentStream.ReadAsync(buffer, cancellationToken).ConfigureAwait(false)) > 0)
@@ -808,6 +814,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
                         // The move happens only after the final check passes, so the target path
                         // never receives a body from a changed file.
                         File.Move(_TempFilePath, LocalFilePath, overwrite: true);
+                        localFileWritten = true;
                         // Hash check after move (if present).
                         bool? integrityOk = TryValidateIntegrity(LocalFilePath, ResponseETag);
                         // Only an explicit false triggers a re-download. A null result keeps the
@@ -943,7 +950,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
                     }
 
                     // Delete partial downloaded file
-                    if (!string.IsNullOrWhiteSpace(LocalFilePath) && _FileService.Exists(LocalFilePath))
+                    if (localFileWritten && !string.IsNullOrWhiteSpace(LocalFilePath) && _FileService.Exists(LocalFilePath))
                     {
                         _FileService.Delete(LocalFilePath);
                         // Cleared so a retry or observer cannot treat the deleted path as a
