@@ -174,7 +174,15 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
         if (e.PropertyName == nameof(ProxySettings))
         {
             _Logger.LogDebug("Proxy settings changed, updating proxy configuration");
-            await UpdateDefaultProxyAsync();
+            try
+            {
+                await UpdateDefaultProxyAsync();
+            }
+            catch (Exception ex)
+            {
+                _Logger.LogError(ex, "Failed to update proxy configuration");
+                return;
+            }
             // The notification is re-raised only after the new proxy is installed and the cache is
             // cleared, so listeners that create clients get the new configuration.
             OnPropertyChanged(e.PropertyName);
@@ -207,7 +215,7 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
                     string address = proxySettings.Address.Trim();
                     if (!string.IsNullOrEmpty(address) && !ProxyRegex().IsMatch(address)) // to avoid exception make sure that the address has the schema at the start
                     {
-                        address = "https://" + address;
+                        address = "http://" + address;
                     }
                     Uri addressUri = string.IsNullOrEmpty(address) ? null : new Uri($"{address}:{proxySettings.Port}");
                     webProxy = new WebProxy { Address = addressUri };
