@@ -100,9 +100,12 @@ internal sealed class SoftwareNavigationNotificationAction
                                         string regionPath = RegionConstants.CreateInstalledSoftwarePath(baseSoftware.Name, baseSoftware.MajorVersion);
                                         regionNavigationService.ActivateAsync(regionPath).ContinueWith(_ =>
                                         {
-                                            // Then navigate to the drivers tab of the app
-                                            regionPath = RegionConstants.CreateInstalledDriverPath(baseSoftware.Name, baseSoftware.MajorVersion.Replace('.', '_'), SoftwareName);
-                                            regionNavigationService.ActivateAsync(regionPath);
+                                            return mainThreadService.InvokeAsync(() =>
+                                            {
+                                                // Then navigate to the drivers tab of the app
+                                                regionPath = RegionConstants.CreateInstalledDriverPath(baseSoftware.Name, baseSoftware.MajorVersion.Replace('.', '_'), SoftwareName);
+                                                regionNavigationService.ActivateAsync(regionPath);
+                                            }, MainThreadPriority.Normal);
                                         });
                                     }, MainThreadPriority.Normal);
                                 });
