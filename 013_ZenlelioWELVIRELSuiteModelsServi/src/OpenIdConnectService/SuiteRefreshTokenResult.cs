@@ -3,8 +3,8 @@ using Duende.IdentityModel.OidcClient.Results;
 namespace Zenlelio.WELVIREL.Suite.Models.Services.OpenIdConnectService;
 
 /// <summary>
-/// Error and ErrorDescription are not copied from the library result, so a wrapped result reports
-/// IsError false until Error is set.
+/// Error and ErrorDescription are copied from the library result, so a wrapped result reports
+/// IsError true when the library result failed.
 /// </summary>
 [ExcludeFromCodeCoverage(Justification = "This is just a simple wrapper around the IdentityModel.OidcClient.Result.RefreshTokenResult class for mocking.")]
 internal class SuiteRefreshTokenResult : ISuiteRefreshTokenResult
@@ -13,6 +13,8 @@ internal class SuiteRefreshTokenResult : ISuiteRefreshTokenResult
 
     public SuiteRefreshTokenResult(RefreshTokenResult result)
     {
+        Error = result.Error;
+        ErrorDescription = result.ErrorDescription;
         IdentityToken = result.IdentityToken;
         AccessToken = result.AccessToken;
         RefreshToken = result.RefreshToken;
