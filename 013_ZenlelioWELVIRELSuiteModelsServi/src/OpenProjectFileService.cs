@@ -187,9 +187,8 @@ internal class OpenProjectFileService : IOpenProjectFileServiceContract
 		// extension gives "" and is rejected below.
 		string extension = Path.GetExtension(filePath).TrimStart('.');
 
-		// Contains uses the default ordinal comparison, so "PRJ" does not match a registered
-		// "prj".
-		if (string.IsNullOrWhiteSpace(extension) || !availableExtensions.Contains(extension))
+		// Contains ignores letter case, so "PRJ" matches a registered "prj".
+		if (string.IsNullOrWhiteSpace(extension) || !availableExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase))
 		{
 			ShowMessageBox(ResourcesLocalization.Localize(LocalizationKey.II1078), ResourcesLocalization.Localize(LocalizationKey.II1079, extension), Zenlelio.WELVIREL.UI.EUIMessageBoxIcon.WARNING);
 			_Logger.LogError("No product or configuration is associated with this file extension {extension}", extension);
