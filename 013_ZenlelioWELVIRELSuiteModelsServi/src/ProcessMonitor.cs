@@ -215,6 +215,16 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services {
                 _ProcessStatusCollection.Clear();
             }
             
+            // In watcher mode the watchers are started again so the next call receives events.
+            if (_Client == null) {
+                try {
+                    _ProcessStoppedEventWatcher.Start();
+                    _ProcessStartedEventWatcher.Start();
+                } catch (ManagementException e) {
+                    _Logger.LogWarning(e, "Process watcher can not be started");
+                }
+            }
+            
             return exitCode;
         }
         
