@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -69,7 +70,23 @@ internal class ProcessService : IProcessServiceContract
 
         // ToList takes one snapshot before filtering; MainModule can be null or fail for processes
         // of other users or bitness, and the path match is exact and case sensitive.
-        return GetProcessesByName(processName).ToList().Where(p => p.MainModule?.FileName == pathToExecutable);
+        return GetProcessesByName(processName).ToList().Where(p => GetMainModuleFileName(p) == pathToExecutable);
+    }
+
+    private static string GetMainModuleFileName(ISuiteProcess process)
+    {
+        try
+        {
+            return process.MainModule?.FileName;
+        }
+        catch (Win32Exception)
+        {
+            return null;
+        }
+        catch (InvalidOperationException)
+        {
+            return null;
+        }
     }
 
     /// <inheritdoc/>
