@@ -227,6 +227,25 @@ public class ServiceLayerTests
         pipe.WriteString("#EXIT#");
         await run.WaitAsync(TimeSpan.FromSeconds(30));
     }
+
+    /// <summary>A pipe that hands over what has arrived so far: at most a few bytes a read.</summary>
+    private sealed class TricklingPipe(byte[] sent) : MemoryStream(sent)
+    {
+        public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 3));
+    }
+
+    [Fact]
+    public void PipeFrames_ArrivingInPartsAreReadWhole()
+    {
+        var sent = new MemoryStream();
+        var writer = new ProcessStreamData(sent);
+        writer.WriteString(@"HKEY_LOCAL_MACHINE\Software\Suite#Value#42");
+        writer.WriteString(bool.TrueString);
+
+        var reader = new ProcessStreamData(new TricklingPipe(sent.ToArray()));
+        Assert.Equal(@"HKEY_LOCAL_MACHINE\Software\Suite#Value#42", reader.ReadString());
+        Assert.Equal(bool.TrueString, reader.ReadString());
+    }
 }
 
 /// <summary>

@@ -27,9 +27,19 @@ internal class ProcessStreamData
         length += _PipeStream.ReadByte();
 
         var inBuffer = new byte[length];
-        // A single Read may return fewer bytes than requested; any unfilled bytes stay zero and
+        // Reads repeat until the buffer is full or the stream ends; any unfilled bytes stay zero and
         // decode as NUL characters.
-        _ = _PipeStream.Read(inBuffer, 0, length);
+        var totalRead = 0;
+        while (totalRead < length)
+        {
+            var bytesRead = _PipeStream.Read(inBuffer, totalRead, length - totalRead);
+            if (bytesRead == 0)
+            {
+                break;
+            }
+
+            totalRead += bytesRead;
+        }
 
         return _StreamEncoding.GetString(inBuffer);
     }
