@@ -54,7 +54,8 @@ namespace VelvoTro.TelemetryNetReader
                     // Waits at most the given timeout; a task still running afterwards is no
                     // longer tracked, and IsRunning reports false.
                     await Task.WhenAny(task, Task.Delay(timeout)).ConfigureAwait(false);
-                    task.Dispose();
+                    if (task.IsCompleted)
+                        task.Dispose();
                 }
             }
 
@@ -134,7 +135,8 @@ namespace VelvoTro.TelemetryNetReader
                 // Waits at most the given timeout; a task still running afterwards is no longer
                 // tracked, and IsRunning reports false.
                 await Task.WhenAny(task, Task.Delay(timeout)).ConfigureAwait(false);
-                task.Dispose();
+                if (task.IsCompleted)
+                    task.Dispose();
             }
         }
 
