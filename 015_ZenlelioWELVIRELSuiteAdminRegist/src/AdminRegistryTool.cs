@@ -75,7 +75,7 @@ static class AdminRegistryTool
         {
             using (NamedPipeClientStream client = new NamedPipeClientStream(
                               ".", "DALNETROSuiteRegistrySettingPersisting", PipeDirection.InOut,
-                              PipeOptions.None, System.Security.Principal.TokenImpersonationLevel.Impersonation))
+                              PipeOptions.None, System.Security.Principal.TokenImpersonationLevel.Identification))
             {
                 client.Connect();
                 _Logger.LogDebug("Started pipe client...");
