@@ -153,6 +153,8 @@ namespace Zenlelio.WELVIREL.Suite.Data
 			var isDefaultLegacyInfo = false;
 			foreach (var data in legacySoftwareDataList)
 			{
+				isDefaultLegacyInfo = false;
+
 				// Source legacy data is matched to a catalogue entry by major version only. If no
 				// entry matches, only the registry can supply a version for this software.
 				var legacyData = parsedDataProcessingPart?.DataArray?.FirstOrDefault(i => i.MajorVersion == data.Software.MajorVersion);
@@ -161,10 +163,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
 				{
 					await UpdateSoftwareData(softwareDataList, data, softwareRelativePathList, indexData, versionIndexRelativePathList, versionIndexRelativePathPartsList, versionIndexDataList, legacyData, installationFilesRelativePathList, installationFilesRelativePathPartsList, installationFilesDataList, dependenciesRelativePathList, dependenciesRelativePathPartsList, dependenciesDataList, errors, softwareRelativePathPartsList, iconDataProcessingPart, iconRelativePathArray, iconRelativePathPartsArray, isDefaultLegacyInfo);
 
-					// After the first update that used legacy data from the update source, this
-					// flag stays true for every later entry in the loop. Later calls to
-					// UpdateSoftwareData then skip AddDependencies, so embedded dependency
-					// resources are loaded only during that first update.
+					// After an update that used legacy data from the update source, this flag
+					// stays true for the rest of this entry. A later call to UpdateSoftwareData
+					// for the same entry then skips AddDependencies, so embedded dependency
+					// resources are loaded only once per entry.
 					isDefaultLegacyInfo = true;
 				}
 

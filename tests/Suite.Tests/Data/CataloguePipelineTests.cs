@@ -117,6 +117,32 @@ public sealed class CataloguePipelineTests : IDisposable
         Assert.Equal(("Foo", "2.1"), (software.Software.Software.Name, software.VersionIndex.Version));
     }
 
+    [Fact]
+    public async Task LegacySoftwareWithUpdateSourceDataAddsTheDependenciesOfEveryEntry()
+    {
+        _Container.ComposeExportedValue(Substitute.For<IRegistryServiceContract>());
+        const string resources = "Zenlelio.WELVIREL.Suite.Data.Resources.LegacySoftware.";
+        SoftwareData Software(string majorVersion) => new() { Software = new() { Name = "Inspect", MajorVersion = majorVersion } };
+        DependenciesData DependentFrom(string name) => new() { Dependencies = new() { DependentFrom = [new() { Name = name, VersionRange = [] }] } };
+        ILegacyInfoParsedDataProcessingPart.LegacyData Legacy(string majorVersion, string dependency) => new(majorVersion, majorVersion + ".1", string.Empty, [], string.Empty, [(dependency, "2.0", "2.1")]);
+        var stage = _Container.GetExportedValue<ICombineLegacySoftwareDataProcessingStage>();
+        await stage.SetupAsync(CancellationToken.None);
+
+        await stage.TransformAsync(
+        [
+            new LegacyInfoParsedDataProcessingPart([], [], [Legacy("7", "gigedriver"), Legacy("8", "gomsynchronizationservice")]),
+            new SoftwareIndexDataProcessingPart(string.Empty, new SoftwareIndexData { Index = [] }),
+            new SoftwareDataProcessingPart([resources + "index.Inspect_7.json", resources + "index.Inspect_8.json"], [default, default], [Software("7"), Software("8")]),
+            new VersionIndexDataProcessingPart([], [], []),
+            new DependenciesDataProcessingPart([resources + "dependencies.Inspect_7.json", resources + "dependencies.Inspect_8.json"], [default, default], [DependentFrom("InstallGigE"), DependentFrom("ConnectedQualityToolsInstaller")]),
+            new InstallationFilesDataProcessingPart([], [], []),
+            new IconDataProcessingPart([], [], []),
+        ]);
+
+        var index = stage.OutputParts.OfType<ISoftwareIndexDataProcessingPart>().Single().Data.Index.Select(entry => entry.FileName);
+        Assert.Equal(["Inspect_7.json", "InstallGigE_2.json", "Inspect_8.json", "ConnectedQualityToolsInstaller_2.json"], index);
+    }
+
     // The program's acquire and stream provider stages open files through IFileServiceContract,
     // which carries a WPF type; these two stand in for them on the test's folder, also under the
     // contracts of the program's own stages on local files.
