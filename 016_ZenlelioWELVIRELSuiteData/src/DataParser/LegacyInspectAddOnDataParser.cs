@@ -114,7 +114,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.DataParser
 
                 using (var stringReader = new StringReader(data))
                 {
-                    await using (var jsonReader = new JsonTextReader(stringReader))
+                    using (var jsonReader = new JsonTextReader(stringReader))
                     {
                         // Keeps date-like strings as plain text so version or description fields
                         // are not turned into dates.
