@@ -65,7 +65,7 @@ internal class InstallationFileModel : BaseModel<InstallationFileDataSet>, IInst
         base.OnDataChanged(changes);
         // Only data parts used in the paths trigger a recompute; name and hash changes are raised
         // through the registrations.
-        if (CheckChain(changes, _VersionChain) || CheckChain(changes, _DownloadLocationChain) || CheckChain(changes, _SoftwareNameChain) || CheckChain(changes, _SoftwareMajorVersionChain))
+        if (CheckChain(changes, _NameChain) || CheckChain(changes, _VersionChain) || CheckChain(changes, _DownloadLocationChain) || CheckChain(changes, _SoftwareNameChain) || CheckChain(changes, _SoftwareMajorVersionChain))
         {
             UpdatePaths();
         }
@@ -83,7 +83,7 @@ internal class InstallationFileModel : BaseModel<InstallationFileDataSet>, IInst
         }
         else
         {
-            remoteParentDir = Data.File.IsLegacySoftware ? System.IO.Path.Combine(_SettingsService.UpdateSource, Data.Software.Software.MajorVersion) : System.IO.Path.Combine(_SettingsService.UpdateSource, @"Suite", Data.Software.Software.Name, Data.Software.Software.MajorVersion, Data.Version);
+            remoteParentDir = Data.File.IsLegacySoftware ? System.IO.Path.Combine(_SettingsService.UpdateSource, Data.Software.Software.MajorVersion) : System.IO.Path.Combine(_SettingsService.UpdateSource, @"Suite", Data.Software.Software.Name, Data.Software.Software.MajorVersion, Data.Version ?? "");
             // A set download location wins over the default folder; environment variables in
             // either are expanded, and a null version is left out of the default path.
             var parentDir = Environment.ExpandEnvironmentVariables(!string.IsNullOrEmpty(Data.DownloadLocation) ? Data.DownloadLocation : System.IO.Path.Combine(_SettingsService.DefaultSoftwareDownloadDirectory, Data.Software.Software.Name, Data.Version ?? ""));
