@@ -77,19 +77,19 @@ namespace Zenlelio.WELVIREL.Suite.Data
     {
       base.OnDataChanged(changes);
 
-      // These branches are exclusive, so one change set raises notifications for only the first
-      // matching chain, checked in the order ID, major version, software name.
+      // Each chain is checked on its own, so one change set raises notifications for every
+      // matching chain: ID, major version and software name.
       if (CheckChain(changes, _IdChain, false))
       {
         OnPropertyChanged(nameof(IsProductAvailable));
         OnPropertyChanged(nameof(Id));
       }
-      else if (CheckChain(changes, _MajorVersionChain, false))
+      if (CheckChain(changes, _MajorVersionChain, false))
       {
         OnPropertyChanged(nameof(IsProductAvailable));
         OnPropertyChanged(nameof(MajorVersion));
       }
-      else if (CheckChain(changes, _SoftwareNameChain, false))
+      if (CheckChain(changes, _SoftwareNameChain, false))
       {
         OnPropertyChanged(nameof(IsProductAvailable));
         OnPropertyChanged(nameof(SoftwareName));
