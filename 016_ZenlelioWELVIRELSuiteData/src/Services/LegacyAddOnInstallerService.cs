@@ -162,7 +162,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
 					{
 						// Drive is null when no drive matches the name. That includes the empty
 						// name from GetDriveName for a path without a drive letter, and the space
-						// check below would then throw into the catch.
+						// check below skips such an entry.
 						driveFileInfo = (Drive: drives.FirstOrDefault(x => x.Name == targetDriveName), fileInfo.Length, 1);
 					}
 
@@ -209,6 +209,12 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
 				// The collected information about the installation can now be validated for potential issues with the drive(s)
 				foreach ((IDriveInfo Drive, long FileSize, int Count) currentDrive in driveInfo.Values)
 				{
+					// Without a known drive the free space cannot be determined
+					if (currentDrive.Drive is null)
+					{
+						continue;
+					}
+
 					// multiply the needed size by the count of operations for the current drive
 					long driveNeedsFileSize = currentDrive.FileSize * currentDrive.Count;
 
