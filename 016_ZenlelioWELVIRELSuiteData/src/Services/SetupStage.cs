@@ -72,7 +72,8 @@ internal class SetupStage : InstallationStage<SetupStage>, IInstallationStage
             else
             {
                 Logger.LogError("Installer not found for installation {software} - {version}", InstalledSoftware, InstalledVersion);
-                // Returns before the result mapping below, so State stays Installing in this case.
+                // Returns before the result mapping below, so the stage is marked not possible here.
+                State = InstallationState.InstallationNotPossible;
                 return JobState.Error;
             }
         }
