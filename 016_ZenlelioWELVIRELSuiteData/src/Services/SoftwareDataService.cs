@@ -832,7 +832,7 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
     private async void OnUpdateSourceRefreshTimerTriggered(object state)
     {
         if (UpdateSourceRefreshTimer == null)
-            throw new ObjectDisposedException(nameof(SoftwareDataService));
+            return;
 
         _Logger.LogTrace("Update source refresh timer triggered");
 
@@ -840,12 +840,23 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
         {
             // The timer is stopped while the refresh runs and re-armed in finally, so that
             // refreshes from the timer never stack up, even when one fails.
-            UpdateSourceRefreshTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+            UpdateSourceRefreshTimer?.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
             await RefreshAsync(false, true).ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            _Logger.LogError(ex, "Update source refresh triggered by timer failed");
         }
         finally
         {
-            UpdateSourceRefreshTimer.Change(TimeSpan.FromMinutes(SettingsService.UpdateSourceRefreshRate), Timeout.InfiniteTimeSpan);
+            try
+            {
+                UpdateSourceRefreshTimer?.Change(TimeSpan.FromMinutes(SettingsService.UpdateSourceRefreshRate), Timeout.InfiniteTimeSpan);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The service was disposed while the refresh ran, so there is nothing to re-arm.
+            }
         }
     }
 
