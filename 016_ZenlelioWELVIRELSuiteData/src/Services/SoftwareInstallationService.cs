@@ -843,29 +843,45 @@ internal class SoftwareInstallationService : NotifyPropertyChanged, ISoftwareIns
             }
             finally
             {
-                if (softwareInstallation != null)
+                await WaitForSemaphoreAsync().ConfigureAwait(false);
+                try
                 {
-                    _Logger.LogInformation("Finished installation {software} {version} with state {state}",
-                                           softwareInstallation.Software.Name,
-                                           softwareInstallation.InstalledFullVersion,
-                                           softwareInstallation.State);
+                    if (softwareInstallation != null)
+                    {
+                        _Logger.LogInformation("Finished installation {software} {version} with state {state}",
+                                               softwareInstallation.Software.Name,
+                                               softwareInstallation.InstalledFullVersion,
+                                               softwareInstallation.State);
+                    }
+
+                    _Logger.LogDebug("Deleting active installation working directory at {directory}",
+                                     (_SettingsService.ActiveInstallationWorkingDirectory));
+                    // The working directory is deleted recursively whatever the outcome, including
+                    // cancel and failure. A finished or failed job is therefore never resumed after
+                    // restart.
+                    try
+                    {
+                        _DirectoryService.Delete(_SettingsService.ActiveInstallationWorkingDirectory, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        _Logger.LogError(ex, "Deleting active installation working directory at {directory} failed",
+                                         _SettingsService.ActiveInstallationWorkingDirectory);
+                    }
+                    _SettingsService.ActiveInstallationWorkingDirectory = string.Empty;
+
+                    // Clearing the active job must come before the recursive call. Otherwise the next
+                    // call would see a running job and start nothing, and the queue would stall.
+                    SetNewInstallationInfo(null);
+
+                    // This recursive call chains the queue: each finished job starts the next until
+                    // _Jobs is empty.
+                    StartNextSoftwareInstallation();
                 }
-
-                _Logger.LogDebug("Deleting active installation working directory at {directory}",
-                                 (_SettingsService.ActiveInstallationWorkingDirectory));
-                // The working directory is deleted recursively whatever the outcome, including
-                // cancel and failure. A finished or failed job is therefore never resumed after
-                // restart.
-                _DirectoryService.Delete(_SettingsService.ActiveInstallationWorkingDirectory, true);
-                _SettingsService.ActiveInstallationWorkingDirectory = string.Empty;
-
-                // Clearing the active job must come before the recursive call. Otherwise the next
-                // call would see a running job and start nothing, and the queue would stall.
-                SetNewInstallationInfo(null);
-
-                // This recursive call chains the queue: each finished job starts the next until
-                // _Jobs is empty.
-                StartNextSoftwareInstallation();
+                finally
+                {
+                    ReleaseSemaphore();
+                }
             }
         }
         else
