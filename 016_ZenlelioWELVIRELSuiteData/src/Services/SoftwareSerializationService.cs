@@ -197,9 +197,8 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services {
             }
             _Logger.LogTrace("Serializing software {software} - {version}: Created icons", softwareData.Software.Software.Name, softwareData.VersionIndex.Version);
 
-            // Release notes are matched on major version only, not on software name, so every
-            // package sharing a major version receives the same notes.
-            var notesList = _RootModel.Data.LocalReleaseNotesDictionary.Values.Where(notes => notes.MajorVersion == softwareData.Software.Software.MajorVersion).ToList();
+            // Release notes are matched by both software name and major version.
+            var notesList = _RootModel.Data.LocalReleaseNotesDictionary.Values.Where(notes => notes.MajorVersion == softwareData.Software.Software.MajorVersion && notes.SoftwareName == softwareData.Software.Software.Name).ToList();
             _Logger.LogTrace("Serializing software {software} - {version}: Creating {count} release notes files", softwareData.Software.Software.Name, softwareData.VersionIndex.Version, notesList.Count);
             foreach (var notes in notesList) {
                 // Notes with empty raw content are skipped and produce no file.
