@@ -147,7 +147,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                             Logger.LogWarning("Hash value of downloaded file {file} - {downloadedHash} differs from expected {expectedHash}", file.LocalPath, downloadedHash, file.Hash);
 
                             // On a mismatch the notification offers navigation to support; the
-                            // stage returns Failed without changing State.
+                            // stage sets State to Failed and returns Failed.
                             _NotificationService.AddNotification(new ExtendedNotificationData(
                             NotificationType.Error,
                             new ResourcesSerializableLocalizationData(LocalizationKey.ValidationStageFailedCaption),
@@ -161,6 +161,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                             null,
                             false),
                             true);
+                            State = InstallationState.Failed;
                             return JobState.Failed;
                         }
                         else
