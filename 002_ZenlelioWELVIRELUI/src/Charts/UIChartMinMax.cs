@@ -122,10 +122,10 @@ namespace Zenlelio.WELVIREL.UI.Charts
 		#region Private static members
 
 		/// <summary>
-		/// Accepts only unsigned decimals or NaN; negatives, exponents and infinity do not match
-		/// and parse to Undefined.
+		/// Accepts decimals with an optional leading minus sign, or NaN, so a negative end from
+		/// ToString can be parsed back; exponents and infinity do not match and parse to Undefined.
 		/// </summary>
-		private static readonly Regex _Regex = new Regex( @"^(?'min'NaN|\d+(\.\d+)?),\s?(?'max'NaN|\d+(\.\d+)?)?$", RegexOptions.Compiled );
+		private static readonly Regex _Regex = new Regex( @"^(?'min'NaN|-?\d+(\.\d+)?),\s?(?'max'NaN|-?\d+(\.\d+)?)?$", RegexOptions.Compiled );
 
 		#endregion
 
