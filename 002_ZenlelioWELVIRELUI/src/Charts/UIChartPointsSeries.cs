@@ -112,15 +112,20 @@ namespace Zenlelio.WELVIREL.UI.Charts
                 if (count > 1)
                     LockUpdate();
 
-                for (int i = 0; i < count; ++i)
+                try
                 {
-                    // Each index must already exist. Items are overwritten in place starting at
-                    // index, and nothing is appended.
-                    _Points[index++]=list[i];
+                    for (int i = 0; i < count; ++i)
+                    {
+                        // Each index must already exist. Items are overwritten in place starting at
+                        // index, and nothing is appended.
+                        _Points[index++]=list[i];
+                    }
                 }
-
-                if (count > 1)
-                    UnlockUpdate();
+                finally
+                {
+                    if (count > 1)
+                        UnlockUpdate();
+                }
             }
         }
 
