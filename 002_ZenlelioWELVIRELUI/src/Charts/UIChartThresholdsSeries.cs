@@ -97,9 +97,15 @@ namespace Zenlelio.WELVIREL.UI.Charts
         // If more than one item is replaced, the notifications are grouped between LockUpdate and
         // UnlockUpdate; a single replace notifies directly.
         if (count > 1) LockUpdate();
-        // index is advanced for every item, so index plus count must not go past Count.
-        for (var i = 0; i < count; i++) _Thresholds[index++] = list[i];
-        if (count > 1) UnlockUpdate();
+        try
+        {
+          // index is advanced for every item, so index plus count must not go past Count.
+          for (var i = 0; i < count; i++) _Thresholds[index++] = list[i];
+        }
+        finally
+        {
+          if (count > 1) UnlockUpdate();
+        }
       }
     }
 
