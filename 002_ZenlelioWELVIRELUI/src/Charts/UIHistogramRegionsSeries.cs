@@ -91,9 +91,15 @@ namespace Zenlelio.WELVIREL.UI.Charts
         var count = list.Count;
         if (count == 0) return;
         if (count > 1) LockUpdate();
-        // index plus count must stay within Count.
-        for (var i = 0; i < count; i++) _Regions[index++] = list[i];
-        if (count > 1) UnlockUpdate();
+        try
+        {
+          // index plus count must stay within Count.
+          for (var i = 0; i < count; i++) _Regions[index++] = list[i];
+        }
+        finally
+        {
+          if (count > 1) UnlockUpdate();
+        }
       }
     }
 
