@@ -104,8 +104,14 @@ namespace Zenlelio.WELVIREL.UI.Charts
         var count = list.Count;
         if (count == 0) return;
         if (count > 1) LockUpdate();
-        for (var i = 0; i < count; i++) _Bins[index++] = list[i];
-        if (count > 1) UnlockUpdate();
+        try
+        {
+          for (var i = 0; i < count; i++) _Bins[index++] = list[i];
+        }
+        finally
+        {
+          if (count > 1) UnlockUpdate();
+        }
       }
     }
 
