@@ -458,10 +458,17 @@ namespace Zenlelio.WELVIREL.UI
                 // the queue is applied.
                 if (TryGetBlockingAccess(out IDisposable disposable))
                 {
-                    ApplyPendingActions();
-                    var oldItem = _Items[index];
-                    _Items[index] = value;
-                    disposable?.Dispose();
+                    T oldItem;
+                    try
+                    {
+                        ApplyPendingActions();
+                        oldItem = _Items[index];
+                        _Items[index] = value;
+                    }
+                    finally
+                    {
+                        disposable?.Dispose();
+                    }
                     OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace,
                         value,
                         oldItem, index));
@@ -534,9 +541,15 @@ namespace Zenlelio.WELVIREL.UI
 
             if (TryGetBlockingAccess(out IDisposable disposable))
             {
-                ApplyPendingActions();
-                _Items.Insert(index, item);
-                disposable?.Dispose();
+                try
+                {
+                    ApplyPendingActions();
+                    _Items.Insert(index, item);
+                }
+                finally
+                {
+                    disposable?.Dispose();
+                }
             }
             else
             {
@@ -600,10 +613,17 @@ namespace Zenlelio.WELVIREL.UI
 
             if (TryGetBlockingAccess(out IDisposable disposable))
             {
-                ApplyPendingActions();
-                var item = _Items[index];
-                _Items.RemoveAt(index);
-                disposable?.Dispose();
+                T item;
+                try
+                {
+                    ApplyPendingActions();
+                    item = _Items[index];
+                    _Items.RemoveAt(index);
+                }
+                finally
+                {
+                    disposable?.Dispose();
+                }
                 InterlockedHelpers.AddLongThreadSafe(ref _Count, -1);
                 OnPropertyChanged(nameof(Count));
                 OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
@@ -800,12 +820,16 @@ namespace Zenlelio.WELVIREL.UI
             T[] itemsArray = null;
             if (TryGetBlockingAccess(out IDisposable disposable))
             {
-                ApplyPendingActions();
+                try
+                {
+                    ApplyPendingActions();
 
-                _Items.InsertRange(index, convertedCollection);
-
-                disposable?.Dispose();
-
+                    _Items.InsertRange(index, convertedCollection);
+                }
+                finally
+                {
+                    disposable?.Dispose();
+                }
             }
             else
             {
@@ -926,10 +950,17 @@ namespace Zenlelio.WELVIREL.UI
             }
             if (TryGetBlockingAccess(out IDisposable disposable))
             {
-                ApplyPendingActions();
-                var removedItems = _Items.GetRange(index, count);
-                _Items.RemoveRange(index, count);
-                disposable?.Dispose();
+                List<T> removedItems;
+                try
+                {
+                    ApplyPendingActions();
+                    removedItems = _Items.GetRange(index, count);
+                    _Items.RemoveRange(index, count);
+                }
+                finally
+                {
+                    disposable?.Dispose();
+                }
                 InterlockedHelpers.AddLongThreadSafe(ref _Count, -count);
                 OnPropertyChanged(nameof(Count));
                 if (count > 1 && AreRangeActionsAllowed)
