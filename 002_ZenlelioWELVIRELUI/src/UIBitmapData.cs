@@ -321,7 +321,7 @@ namespace Zenlelio.WELVIREL.UI
 			return Base64Container.CreateFromValues(Pixels.Cast<object>().Concat(new object[]
 			{
 				BitesPerPixel, Stride, Width, Height
-			}));
+			}).ToArray());
 		}
 
 		void IBase64Serializable.Import(Base64Container base64)
