@@ -92,8 +92,9 @@ internal class ElevatedJobFactoryService : NotifyPropertyChanged, IElevatedJobFa
     public async Task<bool> UpdateServiceAvailabilityAsync()
     {
         // A caller arriving during a running check waits for it and reuses its result instead of
-        // opening a second pipe connection.
-        if (IsRefreshing)
+        // opening a second pipe connection. The flag is tested and set in one step, so only one
+        // caller starts a check.
+        if (!SetPropertyInterlocked(ref _IsRefreshing, true, nameof(IsRefreshing)))
         {
             _Logger.LogInformation("Waiting for already running service availability check to finish");
             while (IsRefreshing)
@@ -105,9 +106,6 @@ internal class ElevatedJobFactoryService : NotifyPropertyChanged, IElevatedJobFa
             return IsServiceAvailable;
         }
 
-        // The flag is read and then set in two steps, so two callers arriving together can both
-        // start a check.
-        IsRefreshing = true;
         try
         {
             _Logger.LogDebug("Checking elevation service availability");
