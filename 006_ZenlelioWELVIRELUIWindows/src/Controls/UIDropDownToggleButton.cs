@@ -286,6 +286,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (_ItemsContainer != null)
             {
                 oldItemsContainer = _ItemsContainer;
+                oldItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                oldItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                oldItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
                 _ItemsContainer = null;
             }
 
@@ -307,9 +310,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Carries the selection over to the new combo box. The else branch indexes
                 // Items[0], which is safe because HasItems was checked above.
                 if (SelectedIndex > -1)
-                    _ItemsContainer.SetCurrentValue(SelectedIndexProperty, SelectedIndex);
+                    _ItemsContainer.SetCurrentValue(Selector.SelectedIndexProperty, SelectedIndex);
                 else
-                    _ItemsContainer.SetCurrentValue(SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
+                    _ItemsContainer.SetCurrentValue(Selector.SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
             }
 
             // apply the deferred values, if the template was not applied before
@@ -333,10 +336,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
             _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
 
-            // On first application, an observable source that was already filled is replayed as a
-            // single Add. Its items therefore reach the combo box that did not exist when they
-            // were added.
-            if (oldItemsContainer == null && ItemsSource?.Any() == true && ItemsSource is INotifyCollectionChanged)
+            // On first application, a source that was already filled is replayed as a single Add.
+            // Its items therefore reach the combo box that did not exist when they were added.
+            if (oldItemsContainer == null && ItemsSource?.Any() == true)
                 OnItemsSourceCollectionChanged(ItemsSource, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ItemsSource.ToList()));
 
             if (SelectedIndex > -1 || SelectedItem != null)
