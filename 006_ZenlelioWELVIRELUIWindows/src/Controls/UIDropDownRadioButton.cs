@@ -260,11 +260,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 if (SelectedIndex > -1)
                 {
-                    _ItemsContainer.SetCurrentValue(SelectedIndexProperty, SelectedIndex);
+                    _ItemsContainer.SetCurrentValue(System.Windows.Controls.Primitives.Selector.SelectedIndexProperty, SelectedIndex);
                 }
                 else
                 {
-                    _ItemsContainer.SetCurrentValue(SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
+                    _ItemsContainer.SetCurrentValue(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
                 }
             }
 
