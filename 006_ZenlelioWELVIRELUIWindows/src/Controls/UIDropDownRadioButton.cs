@@ -374,6 +374,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (e.Key == Key.Space && _ItemsContainer!.IsDropDownOpen)
             {
                 SelectedItem = FocusedItem;
+                _ItemsContainer.SelectedItem = SelectedItem;
                 e.Handled = true;
             }
 
@@ -937,7 +938,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <summary>
         ///  Die Items
         /// </summary>
-        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (IEnumerable<IUIDropDownItem>)Items;
+        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => Items.Cast<IUIDropDownItem>();
         private IUIDropDownItem? FocusedItem
         {
             get
