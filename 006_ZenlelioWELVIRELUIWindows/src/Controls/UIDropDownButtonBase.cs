@@ -638,6 +638,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (e.Key == Key.Space && ItemsContainer.IsDropDownOpen)
             {
                 SelectedItem = FocusedItem;
+                ItemsContainer.SelectedItem = SelectedItem;
                 e.Handled = true;
             }
 
