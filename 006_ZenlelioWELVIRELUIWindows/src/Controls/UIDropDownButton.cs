@@ -83,10 +83,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #region _IUIToolBarDropDownButtonItem
 
         /// <summary>
-        /// This cast succeeds only if Items implements the generic interface; the cached List does,
-        /// and a WPF ItemCollection may not.
+        /// Cast returns the cached List as it is and wraps a WPF ItemCollection, which does not
+        /// implement the generic interface.
         /// </summary>
-        System.Collections.Generic.IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (System.Collections.Generic.IEnumerable<IUIDropDownItem>)Items;
+        System.Collections.Generic.IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => System.Linq.Enumerable.Cast<IUIDropDownItem>(Items);
 
         #endregion
 
