@@ -75,7 +75,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <summary>
         /// This cast fails at enumeration unless every item implements IUIDropDownItem.
         /// </summary>
-        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (IEnumerable<IUIDropDownItem>)base.Items;
+        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => System.Linq.Enumerable.Cast<IUIDropDownItem>(base.Items);
 
         #endregion IUIToolBarDropDownItem
         #region IUIIconItem
