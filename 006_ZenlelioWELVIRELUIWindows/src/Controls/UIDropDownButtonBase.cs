@@ -358,7 +358,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Replays a selection parked by the coerce callbacks once the control is loaded, templated
         /// and has entries; until then the parked value is kept. A parked item takes precedence
         /// over a parked index. An item not in the list gets index -1, and an index beyond the list
-        /// makes itemCollection[SelectedIndex] throw.
+        /// selects the last entry while SelectedIndex keeps the parked value.
         /// </summary>
         private void InitializeDeferredValues(System.Collections.IEnumerable items)
         {
@@ -375,7 +375,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             else if (_DeferredSelectedIndex.HasValue)
             {
                 SetValue(SelectedIndexProperty, _DeferredSelectedIndex.Value);
-                SetValue(SelectedItemProperty, itemCollection[SelectedIndex]);
+                SetValue(SelectedItemProperty, itemCollection[Math.Min(SelectedIndex, itemCollection.Count - 1)]);
                 _DeferredSelectedIndex = null;
             }
         }
