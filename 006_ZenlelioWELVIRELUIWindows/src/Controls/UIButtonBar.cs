@@ -308,7 +308,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
       if (uiButton != null || ddButton != null)
       {
-        if (button == null) return;
+        if (button == null)
+        {
+          _ContainerType = null;
+          return;
+        }
 
         if (button is UIDropDownButton)
         {
