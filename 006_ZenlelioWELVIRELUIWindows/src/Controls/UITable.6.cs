@@ -73,8 +73,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                 var items = (IList) ItemsSource;
 
                 // NewStartingIndex is -1 when the sender gives no position. The new items are then
-                // appended after the current last item.
-                var startingIndex = (args.NewStartingIndex >= 0) ? args.NewStartingIndex : items.Count;
+                // at the end of the source, which already holds them.
+                var startingIndex = (args.NewStartingIndex >= 0) ? args.NewStartingIndex : items.Count - args.NewItems.Count;
 
                 ItemManagement.AddItems(this, startingIndex, _ItemIdToItemDataDictionary, args.NewItems, null, (coll) => AddItems(coll));
             }
