@@ -157,6 +157,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 {
                     textBox.Focus();
                     textBox.SelectAll();
+                    // Kept so that a blur leaving the cell empty can put the text back.
+                    _CurrentEditCellValue = textBox.Text;
                 }
 
                 return null;
