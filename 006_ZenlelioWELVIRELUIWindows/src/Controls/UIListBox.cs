@@ -265,7 +265,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Only the horizontal DPI of the screen device context is read. Above 96 the
                 // measured height is rounded, so fractional heights from scaling do not add an
                 // extra step.
-                var dpi = System.Drawing.Graphics.FromHwnd(IntPtr.Zero).DpiX;
+                float dpi;
+                using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                    dpi = g.DpiX;
                 var actHeight = dpi > 96 ? Math.Round(actualHeight) : actualHeight;
 
                 // A NaN step size turns dynamic sizing off.
