@@ -643,7 +643,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         IsOpacity = false;
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.HeightProperty);
                         // Same save-and-restore scheme as width, applied to Height.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : (object)_Element.Height;
+                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.HeightProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Height;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationHeight = new MultiBinding()
                         {
@@ -678,10 +678,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             BindingOperations.SetBinding(_Element, FrameworkElement.HeightProperty, originalBinding);
                         }
+                        else if (_OriginalValue == DependencyProperty.UnsetValue)
+                        {
+                            _Element.ClearValue(FrameworkElement.HeightProperty);
+                        }
                         else
                         {
-                            // When no binding was saved, _OriginalValue holds the double stored
-                            // when the channel was turned on.
+                            // When no binding was saved and a local Height existed, _OriginalValue
+                            // holds the double stored when the channel was turned on.
                             _Element.Height = (double)_OriginalValue;
                         }
                         _OriginalValue = null;
@@ -704,7 +708,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, UIElement.OpacityProperty);
                         // Opacity has no third value, so the converter multiplies the marker by
                         // the saved opacity or by its binding.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : (object)_Element.Opacity;
+                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(UIElement.OpacityProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Opacity;
                         var animationOpacity = new MultiBinding()
                         {
                             Converter = AnimationMarkerConverter,
@@ -734,10 +738,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             BindingOperations.SetBinding(_Element, UIElement.OpacityProperty, originalBinding);
                         }
+                        else if (_OriginalValue == DependencyProperty.UnsetValue)
+                        {
+                            _Element.ClearValue(UIElement.OpacityProperty);
+                        }
                         else
                         {
-                            // When no binding was saved, _OriginalValue holds the double stored
-                            // when the channel was turned on.
+                            // When no binding was saved and a local Opacity existed,
+                            // _OriginalValue holds the double stored when the channel was turned
+                            // on.
                             _Element.Opacity = (double)_OriginalValue;
                         }
                         _OriginalValue = null;
