@@ -332,7 +332,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         }
         protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
         {
-            if (!_IsLockChangedNotifications) RaiseEvent(new RoutedPropertyChangedEventArgs<double>(oldMaximum, newMaximum, MaximumChangedEvent));
+            if (!_IsLockChangedNotifications)
+            {
+                // Minimum is clamped to Maximum, so it is coerced again to get back a value that
+                // was held down by the old Maximum.
+                CoerceValue(MinimumProperty);
+                RaiseEvent(new RoutedPropertyChangedEventArgs<double>(oldMaximum, newMaximum, MaximumChangedEvent));
+            }
         }
 
         protected virtual double CoerceValue(double value)
