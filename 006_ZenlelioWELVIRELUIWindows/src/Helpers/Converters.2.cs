@@ -374,7 +374,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
           return errorCaption.ToUpper(CultureInfo.CurrentCulture) + ": ";
         }
 
-        // When the value carries no error info, its own string form is shown, and null stays null.
+        // Without error info, a ValidationError shows its ErrorContent (or the resource text), any
+        // other value shows its own string form, and null stays null.
+        if (errorInfo == null && value is ValidationError validationError)
+          return validationError.ErrorContent?.ToString() ?? Zenlelio.WELVIREL.UI.Windows.Properties.Resources.IUIPropertyErrorInfoError;
         return errorInfo != null ? errorInfo.Text : (value?.ToString());
       }
 
