@@ -493,8 +493,18 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
       public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
       {
-        // ConvertBack adds the parameter again, exactly as Convert does.
-        return Convert(value, targetType, parameter, culture);
+        // ConvertBack subtracts the parameter, so a round trip gives back the original.
+        if ((value == null) || (value == DependencyProperty.UnsetValue) || value.GetType() != typeof(Thickness))
+        {
+          return Binding.DoNothing;
+        }
+        var paramter = parameter as string;
+        var scale = String.IsNullOrWhiteSpace(paramter)
+                        ? new Thickness(0)
+                        : SerializationHelpers.FromInvariantString<Thickness>(paramter);
+
+        var thickness = (Thickness)value;
+        return new Thickness(thickness.Left - scale.Left, thickness.Top - scale.Top, thickness.Right - scale.Right, thickness.Bottom - scale.Bottom);
       }
     }
   }
