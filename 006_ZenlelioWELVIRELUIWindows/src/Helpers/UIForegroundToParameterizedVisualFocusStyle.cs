@@ -224,8 +224,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                   backgroundRectangle.SetValue(Rectangle.RadiusXProperty, radiusX);
                   backgroundRectangle.SetValue(Rectangle.RadiusYProperty, radiusY);
                }
-               // Only a null value binds the layer's stroke to the element's Background. Any other
-               // value leaves the stroke unset.
+               // A null value binds the layer's stroke to the element's Background, and a brush
+               // value is used as the stroke itself.
                if (background == null)
                {
                   backgroundRectangle.SetBinding(Shape.StrokeProperty, new Binding
@@ -233,6 +233,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                      Source = uiElement,
                      Path = new PropertyPath(nameof(Control.Background))
                   });
+               }
+               else if (background is Brush)
+               {
+                  backgroundRectangle.SetValue(Shape.StrokeProperty, background);
                }
             }
 
