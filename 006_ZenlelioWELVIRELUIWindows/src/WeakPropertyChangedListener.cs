@@ -27,9 +27,9 @@ namespace Zenlelio.WELVIREL.UI.Windows
     {
       Boolean registered = false;
 
-      // One listener serves one target; a second Register, or a null target, returns false without
-      // change.
-      if(_TargetReference == null && target != null)
+      // One listener serves one target; a second Register while the earlier target is alive, or a
+      // null target, returns false without change.
+      if((_TargetReference == null || !_TargetReference.TryGetTarget(out _)) && target != null)
       {
         _TargetReference = new WeakReference<INotifyPropertyChanged>(target);
         _PropertyName = propertyName;
