@@ -64,8 +64,15 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
         _SettingsService.PropertyChanged += OnSettingsServicePropertyChanged;
         // Blocks the constructor until HttpClient.DefaultProxy reflects the stored settings, so no
         // client is created with a stale proxy. An exception from an unsupported proxy type or a
-        // malformed manual address surfaces here, wrapped in an AggregateException.
-        UpdateDefaultProxyAsync().Wait();
+        // malformed manual address is only logged, and the default proxy stays as it was.
+        try
+        {
+            UpdateDefaultProxyAsync().Wait();
+        }
+        catch (Exception ex)
+        {
+            _Logger.LogError(ex, "Failed to update proxy configuration");
+        }
         _Logger.LogTrace("Service is started");
     }
 
