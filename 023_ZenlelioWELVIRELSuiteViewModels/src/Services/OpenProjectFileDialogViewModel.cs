@@ -94,8 +94,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
 
             InitializeButtons(_DialogMode);
             // The extension is stored without its leading dot, e.g. "C:\p\demo.prj" gives "prj",
-            // and is matched as-is against ProjectExtensions; a path with no extension gives an
-            // empty string.
+            // and is matched against ProjectExtensions ignoring case; a path with no extension
+            // gives an empty string.
             _ProjectExtension = Path.GetExtension(_FilePath).TrimStart('.');
 
             // Only installed products whose solutions or configuration template list this extension
@@ -103,8 +103,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
             // ordered by the culture-specific one-line name of its highest version.
             var softwareBundles = _SoftwareDataService.SoftwareList.Where(s => s.IsInstalled && s.Type == SoftwareType.Product)
                 .Where(s => s.Solutions != null && s.Solutions.Any(sol =>
-                    sol.ProjectExtensions != null && sol.ProjectExtensions.Contains(_ProjectExtension) ||
-                    sol.ConfigurationTemplate?.ProjectExtensions != null && sol.ConfigurationTemplate.ProjectExtensions.Contains(_ProjectExtension)))
+                    sol.ProjectExtensions != null && sol.ProjectExtensions.Contains(_ProjectExtension, StringComparer.InvariantCultureIgnoreCase) ||
+                    sol.ConfigurationTemplate?.ProjectExtensions != null && sol.ConfigurationTemplate.ProjectExtensions.Contains(_ProjectExtension, StringComparer.InvariantCultureIgnoreCase)))
                 .GroupBy(s => s.Name).OrderBy(bundle => bundle.MaxBy(s => s.Version)!.OneLineDisplayName[_SettingsService.Culture]);
 
             // Items is materialized once here; selection lookups, StartSelectedProject and
