@@ -64,8 +64,15 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
         _SettingsService.PropertyChanged += OnSettingsServicePropertyChanged;
         // Blocks the constructor until HttpClient.DefaultProxy reflects the stored settings, so no
         // client is created with a stale proxy. An exception from an unsupported proxy type or a
-        // malformed manual address surfaces here, wrapped in an AggregateException.
-        UpdateDefaultProxyAsync().Wait();
+        // malformed manual address is only logged, and the default proxy stays as it was.
+        try
+        {
+            UpdateDefaultProxyAsync().Wait();
+        }
+        catch (Exception ex)
+        {
+            _Logger.LogError(ex, "Failed to update proxy configuration");
+        }
         _Logger.LogTrace("Service is started");
     }
 
@@ -174,7 +181,15 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
         if (e.PropertyName == nameof(ProxySettings))
         {
             _Logger.LogDebug("Proxy settings changed, updating proxy configuration");
-            await UpdateDefaultProxyAsync();
+            try
+            {
+                await UpdateDefaultProxyAsync();
+            }
+            catch (Exception ex)
+            {
+                _Logger.LogError(ex, "Failed to update proxy configuration");
+                return;
+            }
             // The notification is re-raised only after the new proxy is installed and the cache is
             // cleared, so listeners that create clients get the new configuration.
             OnPropertyChanged(e.PropertyName);
@@ -207,7 +222,7 @@ internal partial class HttpService : NotifyPropertyChanged, IHttpServiceContract
                     string address = proxySettings.Address.Trim();
                     if (!string.IsNullOrEmpty(address) && !ProxyRegex().IsMatch(address)) // to avoid exception make sure that the address has the schema at the start
                     {
-                        address = "https://" + address;
+                        address = "http://" + address;
                     }
                     Uri addressUri = string.IsNullOrEmpty(address) ? null : new Uri($"{address}:{proxySettings.Port}");
                     webProxy = new WebProxy { Address = addressUri };

@@ -104,8 +104,14 @@ namespace Zenlelio.WELVIREL.UI.Charts
         var count = list.Count;
         if (count == 0) return;
         if (count > 1) LockUpdate();
-        for (var i = 0; i < count; i++) _Bins[index++] = list[i];
-        if (count > 1) UnlockUpdate();
+        try
+        {
+          for (var i = 0; i < count; i++) _Bins[index++] = list[i];
+        }
+        finally
+        {
+          if (count > 1) UnlockUpdate();
+        }
       }
     }
 
@@ -191,9 +197,9 @@ namespace Zenlelio.WELVIREL.UI.Charts
       var retMe = new ulong[maxBinIndex - minBinIndex + 1];
       if (list != null)
       {
-        // The index is used directly, not offset by minBinIndex, so every index must be below the
-        // array length or this throws.
-        foreach (var index in list) retMe[index]++;
+        // The index is offset by minBinIndex, so every index must lie between minBinIndex and
+        // maxBinIndex or this throws.
+        foreach (var index in list) retMe[index - minBinIndex]++;
       }
       return retMe;
     }

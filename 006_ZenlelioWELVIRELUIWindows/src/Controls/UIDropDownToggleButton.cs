@@ -200,7 +200,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // OnUnloaded disposes the handler, so it is recreated here when the control is loaded
             // again.
             if (_ItemsSourceEventsHandler == null)
+            {
                 _ItemsSourceEventsHandler = ListenerService.CreateWeakCollectionAndPropertiesEventsHandler<IEnumerable<IUIDropDownItem>, IUIDropDownItem>(OnItemsSourceChanged, OnItemsSourceCollectionChanged);
+                _ItemsSourceEventsHandler.Target = ItemsSource;
+            }
+
+            if (_ItemsContainer != null)
+            {
+                _ItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
+                _ItemsContainer.SelectionChanged += ItemContainer_SelectionChanged;
+                _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
+                _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
+            }
 
             var items = ItemsSource as IEnumerable ?? Items;
             InitializeDeferredValues(items);
@@ -273,6 +286,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (_ItemsContainer != null)
             {
                 oldItemsContainer = _ItemsContainer;
+                oldItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                oldItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                oldItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
                 _ItemsContainer = null;
             }
 
@@ -294,9 +310,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Carries the selection over to the new combo box. The else branch indexes
                 // Items[0], which is safe because HasItems was checked above.
                 if (SelectedIndex > -1)
-                    _ItemsContainer.SetCurrentValue(SelectedIndexProperty, SelectedIndex);
+                    _ItemsContainer.SetCurrentValue(Selector.SelectedIndexProperty, SelectedIndex);
                 else
-                    _ItemsContainer.SetCurrentValue(SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
+                    _ItemsContainer.SetCurrentValue(Selector.SelectedItemProperty, SelectedItem ?? _ItemsContainer.Items[0]);
             }
 
             // apply the deferred values, if the template was not applied before
@@ -320,10 +336,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             _ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
             _ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
 
-            // On first application, an observable source that was already filled is replayed as a
-            // single Add. Its items therefore reach the combo box that did not exist when they
-            // were added.
-            if (oldItemsContainer == null && ItemsSource?.Any() == true && ItemsSource is INotifyCollectionChanged)
+            // On first application, a source that was already filled is replayed as a single Add.
+            // Its items therefore reach the combo box that did not exist when they were added.
+            if (oldItemsContainer == null && ItemsSource?.Any() == true)
                 OnItemsSourceCollectionChanged(ItemsSource, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, ItemsSource.ToList()));
 
             if (SelectedIndex > -1 || SelectedItem != null)
@@ -371,6 +386,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (e.Key == Key.Space && _ItemsContainer.IsDropDownOpen)
             {
                 SelectedItem = FocusedItem;
+                _ItemsContainer.SelectedItem = SelectedItem;
                 e.Handled = true;
             }
 
@@ -417,9 +433,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             else if (_DeferredSelectedIndex != null)
             {
                 // The index is set first because the item lookup reads the coerced SelectedIndex.
-                // An index beyond the list end throws here, unlike SetSelectedItem, which clamps.
+                // An index beyond the list end selects the last entry, as in SetSelectedItem;
+                // SelectedIndex itself keeps the parked value.
                 SetValue(SelectedIndexProperty, _DeferredSelectedIndex.Value);
-                SetValue(SelectedItemProperty, itemList[SelectedIndex]);
+                SetValue(SelectedItemProperty, itemList[Math.Min(SelectedIndex, itemList.Count - 1)]);
                 _DeferredSelectedIndex = null;
             }
         }
@@ -735,7 +752,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         #region IUIToolBarDropDownButtonItem Implementation
 
-        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => (IEnumerable<IUIDropDownItem>)Items;
+        IEnumerable<IUIDropDownItem> IUIToolBarDropDownBaseItem.Items => Items.Cast<IUIDropDownItem>();
 
         #endregion
     }

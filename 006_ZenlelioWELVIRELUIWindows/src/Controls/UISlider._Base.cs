@@ -303,18 +303,21 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             _IsLockChangedNotifications = false;
             if (_IsDelayedMinimumCoercion.HasValue)
             {
-                if (_IsDelayedMinimumCoercion.Value) CoerceValue(MinimumProperty);
+                bool isDelayed = _IsDelayedMinimumCoercion.Value;
                 _IsDelayedMinimumCoercion = null;
+                if (isDelayed) CoerceValue(MinimumProperty);
             }
             if (_IsDelayedMaximumCoercion.HasValue)
             {
-                if (_IsDelayedMaximumCoercion.Value) CoerceValue(MaximumProperty);
+                bool isDelayed = _IsDelayedMaximumCoercion.Value;
                 _IsDelayedMaximumCoercion = null;
+                if (isDelayed) CoerceValue(MaximumProperty);
             }
             if (_IsDelayedValueCoercion.HasValue)
             {
-                if (_IsDelayedValueCoercion.Value) CoerceValue(ValueProperty);
+                bool isDelayed = _IsDelayedValueCoercion.Value;
                 _IsDelayedValueCoercion = null;
+                if (isDelayed) CoerceValue(ValueProperty);
             }
         }
         protected override void OnValueChanged(double oldValue, double newValue)
@@ -329,7 +332,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         }
         protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
         {
-            if (!_IsLockChangedNotifications) RaiseEvent(new RoutedPropertyChangedEventArgs<double>(oldMaximum, newMaximum, MaximumChangedEvent));
+            if (!_IsLockChangedNotifications)
+            {
+                // Minimum is clamped to Maximum, so it is coerced again to get back a value that
+                // was held down by the old Maximum.
+                CoerceValue(MinimumProperty);
+                RaiseEvent(new RoutedPropertyChangedEventArgs<double>(oldMaximum, newMaximum, MaximumChangedEvent));
+            }
         }
 
         protected virtual double CoerceValue(double value)

@@ -38,9 +38,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         [Description("Specifies a collection used to generate the content for this element.")]
         public IEnumerable ItemsSource
         {
-            // The getter casts to IEnumerable<IUITabWindowItem>, so reading the property fails
-            // when a source of any other element type has been set.
-            get { return (IEnumerable<IUITabWindowItem>)GetValue(ItemsSourceProperty); }
+            // The getter returns the source as IEnumerable, whatever its element type.
+            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 
@@ -140,9 +139,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public void Initialize()
         {
 
-            // The template part is looked up only once the life cycle reports it is initialized,
-            // and only once until Release clears it. Missing the part is an error.
-            if (LifeCycleManagement.IsInitialized && _ItemsControl == null)
+            // The template part is looked up while the life cycle initializes the control, and
+            // only once until Release clears it. Missing the part is an error.
+            if (LifeCycleManagement.IsInitializing && _ItemsControl == null)
             {
                 _ItemsControl = GetTemplateChild(_ITEMS_CONTROL_NAME) as System.Windows.Controls.ItemsControl;
                 if (_ItemsControl == null)

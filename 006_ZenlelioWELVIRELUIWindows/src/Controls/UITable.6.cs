@@ -73,8 +73,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                 var items = (IList) ItemsSource;
 
                 // NewStartingIndex is -1 when the sender gives no position. The new items are then
-                // appended after the current last item.
-                var startingIndex = (args.NewStartingIndex >= 0) ? args.NewStartingIndex : items.Count;
+                // at the end of the source, which already holds them.
+                var startingIndex = (args.NewStartingIndex >= 0) ? args.NewStartingIndex : items.Count - args.NewItems.Count;
 
                 ItemManagement.AddItems(this, startingIndex, _ItemIdToItemDataDictionary, args.NewItems, null, (coll) => AddItems(coll));
             }
@@ -139,14 +139,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                     if (SelectedItemsList != null) {
                         // If the previous selected item is still present but the rebuild left
                         // SelectedItem null, the item is put back.
-                        if (prevSelectedItem != null && SelectedItem == null) {
+                        if (prevSelectedItem != null && SelectedItem == null && _ItemToItemDataDictionary.ContainsKey(prevSelectedItem)) {
                             SelectedItem = prevSelectedItem;
                         }
 
                         // Only previously selected items missing from the list are re-added. Each
                         // add raises a change that marks its row. When none are missing, a
                         // synthetic Reset re-marks all rows from the list instead.
-                        var prevSelectedItems2 = prevSelectedItems?.Except(SelectedItemsList.Cast<object>())?.ToList();
+                        var prevSelectedItems2 = prevSelectedItems?.Except(SelectedItemsList.Cast<object>())?.Where((item) => item != null && _ItemToItemDataDictionary.ContainsKey(item)).ToList();
                         if ((prevSelectedItems2 != null) && (prevSelectedItems2.Count > 0)) {
                             prevSelectedItems2.ForEach((item) => { SelectedItemsList.Add(item); });
                         }
@@ -155,7 +155,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls {
                         }
                     }
                     else {
-                        if (prevSelectedItem != null && SelectedItem == null) {
+                        if (prevSelectedItem != null && SelectedItem == null && _ItemToItemDataDictionary.ContainsKey(prevSelectedItem)) {
                             SelectedItem = prevSelectedItem;
                         }
                         else {

@@ -374,7 +374,10 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
           return errorCaption.ToUpper(CultureInfo.CurrentCulture) + ": ";
         }
 
-        // When the value carries no error info, its own string form is shown, and null stays null.
+        // Without error info, a ValidationError shows its ErrorContent (or the resource text), any
+        // other value shows its own string form, and null stays null.
+        if (errorInfo == null && value is ValidationError validationError)
+          return validationError.ErrorContent?.ToString() ?? Zenlelio.WELVIREL.UI.Windows.Properties.Resources.IUIPropertyErrorInfoError;
         return errorInfo != null ? errorInfo.Text : (value?.ToString());
       }
 
@@ -490,8 +493,18 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
       public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
       {
-        // ConvertBack adds the parameter again, exactly as Convert does.
-        return Convert(value, targetType, parameter, culture);
+        // ConvertBack subtracts the parameter, so a round trip gives back the original.
+        if ((value == null) || (value == DependencyProperty.UnsetValue) || value.GetType() != typeof(Thickness))
+        {
+          return Binding.DoNothing;
+        }
+        var paramter = parameter as string;
+        var scale = String.IsNullOrWhiteSpace(paramter)
+                        ? new Thickness(0)
+                        : SerializationHelpers.FromInvariantString<Thickness>(paramter);
+
+        var thickness = (Thickness)value;
+        return new Thickness(thickness.Left - scale.Left, thickness.Top - scale.Top, thickness.Right - scale.Right, thickness.Bottom - scale.Bottom);
       }
     }
   }
