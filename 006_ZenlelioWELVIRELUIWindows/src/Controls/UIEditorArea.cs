@@ -222,55 +222,17 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // Nothing here needs releasing if the template never supplied a toolbar.
             if (_ToolBar != null)
             {
-                #region Tool Bar Binding Cleanups
-
-                BindingOperations.ClearBinding(_ToolBar, UISettings.LayoutAreaProperty);
-                BindingOperations.ClearBinding(_ToolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemsSourceProperty);
-                BindingOperations.ClearBinding(_ToolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateProperty);
-                BindingOperations.ClearBinding(_ToolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateSelectorProperty);
-                BindingOperations.ClearBinding(_ToolBar, VisibilityProperty);
-                
-                // Moves the toolbar's items back into a detached list so they survive until the
-                // next Initialize re-adds them. This runs only when no pending list already
-                // exists.
-                if (_ToolBarItems == null && _ToolBar.Items.Count > 0)
-                {
-                    var items = _ToolBar.Items.Cast<Object>().ToList();
-                    // The toolbar is cleared before the copies are stored, so no item belongs to
-                    // both collections.
-                    _ToolBar.Items.Clear();
-                    _ToolBarItems = new List<Object>();
-                    items.ForEach(item => _ToolBarItems.Add(item));
-                }
-
-                #endregion Tool Bar Binding Cleanups
+                ReleaseToolBar(_ToolBar, ref _ToolBarItems);
 
                 // Once the field is null, ToolBarItems returns the pending list instead of the
                 // released toolbar's items.
                 _ToolBar = null;
             }
 
+            // The footer is released the same way, its items kept in their own detached list.
             if (_Footer != null)
             {
-                #region Footer Binding Cleanups
-
-                BindingOperations.ClearBinding(_Footer, UISettings.LayoutAreaProperty);
-                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemsSourceProperty);
-                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateProperty);
-                BindingOperations.ClearBinding(_Footer, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateSelectorProperty);
-                BindingOperations.ClearBinding(_Footer, VisibilityProperty);
-
-                // Footer items are kept in a detached list in the same way as the toolbar items.
-                if (_FooterItems == null && _Footer.Items.Count > 0)
-                {
-                    var items = _Footer.Items.Cast<Object>().ToList();
-                    _Footer.Items.Clear();
-                    _FooterItems = new List<Object>();
-                    items.ForEach(item => _FooterItems.Add(item));
-                }
-
-                #endregion Footer Binding Cleanups
-
+                ReleaseToolBar(_Footer, ref _FooterItems);
                 _Footer = null;
             }
 
@@ -280,6 +242,31 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #endregion Overridden Methods
 
         #region Methods
+
+        private static void ReleaseToolBar(UIToolBar toolBar, ref IList detachedItems)
+        {
+            #region Tool Bar Binding Cleanups
+
+            BindingOperations.ClearBinding(toolBar, UISettings.LayoutAreaProperty);
+            BindingOperations.ClearBinding(toolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemsSourceProperty);
+            BindingOperations.ClearBinding(toolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateProperty);
+            BindingOperations.ClearBinding(toolBar, UIBaseItemsSourceControl<ItemsControl, IEnumerable<IUIToolBarItem>>.ItemTemplateSelectorProperty);
+            BindingOperations.ClearBinding(toolBar, VisibilityProperty);
+
+            // Moves the toolbar's items back into a detached list so they survive until the
+            // next Initialize re-adds them. This runs only when no pending list already
+            // exists.
+            if (detachedItems == null && toolBar.Items.Count > 0)
+            {
+                var items = toolBar.Items.Cast<Object>().ToList();
+                // The toolbar is cleared before the copies are stored, so no item belongs to
+                // both collections.
+                toolBar.Items.Clear();
+                detachedItems = new List<Object>(items);
+            }
+
+            #endregion Tool Bar Binding Cleanups
+        }
 
         protected override EUILayoutAreaType GetItemsLayoutArea(EUILayoutAreaType? initial = null)
         {
