@@ -486,8 +486,7 @@ internal sealed class SolutionModel : BaseModel<SolutionDataSet>, ISolutionExt
 
     public bool HideProductIfExecutableIsNotFound
     {
-        get;
-        private set;
+        get => Data.Solution.HideProductIfExecutableIsNotFound;
     }
 
     public string PathToExecutable => PathHelpers.NormalizePathOrUrl(System.IO.Path.Combine(ParentSoftware.InstallationLocation!, Data.Solution.Executable!));
