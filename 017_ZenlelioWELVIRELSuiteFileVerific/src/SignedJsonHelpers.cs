@@ -90,7 +90,7 @@ internal static class SignedJsonHelpers
                 {
                     // DeepClone is needed because a node that already has a parent cannot be
                     // attached to a second object.
-                    originalWithOnlyTimestampRootObject[property.Key] = property.Value!.DeepClone();
+                    originalWithOnlyTimestampRootObject[property.Key] = property.Value?.DeepClone();
                 }
             }
             // The timestamp is appended after the other properties and stored as a string, even if

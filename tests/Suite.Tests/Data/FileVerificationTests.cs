@@ -78,6 +78,15 @@ public sealed class FileVerificationTests : IDisposable
     }
 
     [Fact]
+    public void SignedJson_TopLevelNullValue_IsAccepted()
+    {
+        var document = InstallationFiles("setup.exe", "00");
+        document["fileVersion"] = null;
+
+        Assert.True(SignedJsonHelpers.ValidateSignedJson(Sign(document), Schema, [_Certificate]).isValid);
+    }
+
+    [Fact]
     public async Task GetValidInstallerPath_SignedInstallerWithMatchingHash_IsValid()
     {
         var installer = Path.Combine(_Directory, "setup.exe");
