@@ -136,7 +136,15 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         private void OnPlanComplete(object? sender, PlanCompleteEventArgs e)
         {
             Log($"Executing {nameof(OnPlanComplete)} with status {e.Status}, starting to apply");
-            engine!.Apply(_Model!.MainWindowHandle);
+            if (ExitCodes.Succeeded(e.Status))
+            {
+                engine!.Apply(_Model!.MainWindowHandle);
+            }
+            else
+            {
+                _Model!.ExitCode = e.Status;
+                _Model.Dispatcher.InvokeShutdown();
+            }
         }
 
         private void OnDetectComplete(object? sender, DetectCompleteEventArgs e)
