@@ -58,7 +58,7 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
                     var donglesNamesAll = new List<string>();
                     foreach (var codeMeterServer in servers)
                     {
-                        var cmServerHandle = GetHandleSubsystem(codeMeterServer);
+                        using var cmServerHandle = GetHandleSubsystem(codeMeterServer);
                         var boxInfos = _CodeMeterApi.CmGetBoxes(cmServerHandle, CmGetBoxesOption.CM_GET_BOXES_ALL);
                         // Entries with a zero mask or serial are dropped; names take the form
                         // WIBU=3-12345 for mask 3 and serial 12345.
@@ -282,7 +282,7 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
                 access2WithoutEntry.Servername = server.IpAddress;
             }
             var itemHandle = _CodeMeterApi.CmAccess2(options, access2WithoutEntry);
-            var piHandle = _CodeMeterApi.CmAccess2(options, access2withEntry);
+            using var piHandle = _CodeMeterApi.CmAccess2(options, access2withEntry);
 
             if (itemHandle != null)
             {
@@ -380,8 +380,8 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
 
 #pragma warning disable S3776 // safe refactoring impossible
     /// <summary>
-    /// localhost always comes first; remote servers are added only on request. One failing server
-    /// throws out of the whole call, as the subsystem access inside it is not caught here.
+    /// localhost always comes first; remote servers are added only on request. A remote server
+    /// that cannot be reached is logged and skipped; a failing localhost still throws.
     /// </summary>
     private List<ICodeMeterServer> ListAllServers(bool includeRemoteServers)
     {
@@ -407,11 +407,18 @@ internal class CodeMeterLicenseManager : ICodeMeterLicenseManagerContract
 
             foreach (var server in servers)
             {
-                var subsystemHandle = GetHandleSubsystem(new CodeMeterServer(server));
-                var version = _CodeMeterApi.CmGetVersion(subsystemHandle);
-                _CodeMeterApi.CmRelease(subsystemHandle);
+                try
+                {
+                    var subsystemHandle = GetHandleSubsystem(new CodeMeterServer(server));
+                    var version = _CodeMeterApi.CmGetVersion(subsystemHandle);
+                    _CodeMeterApi.CmRelease(subsystemHandle);
 
-                cmServers.Add(new CodeMeterServer(server, version));
+                    cmServers.Add(new CodeMeterServer(server, version));
+                }
+                catch (Exception ex) when (server != "localhost")
+                {
+                    _Logger.LogInformation("Skipping server {server} because of error {error}", server, ex.Message);
+                }
             }
 
             return cmServers;
