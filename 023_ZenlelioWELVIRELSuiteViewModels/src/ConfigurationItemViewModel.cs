@@ -139,12 +139,13 @@ internal sealed class ConfigurationItemViewModel : ConfigurationItemViewModelBas
     }
 
     /// <summary>
-    /// Raises CanExecuteChanged only for the favourite command; the shortcut command's CanExecute
-    /// also depends on IsRefreshingData but is not re-raised here.
+    /// Raises CanExecuteChanged for the favourite command and for the shortcut command, whose
+    /// CanExecute also depends on IsRefreshingData.
     /// </summary>
     private void UpdateConfigurationMenu()
     {
         this._ToggleFavoriteCommand.RaiseCanExecuteChanged();
+        this._CreateShortcutCommand.RaiseCanExecuteChanged();
         this.OnPropertyChanged(nameof(this.MenuDescription));
     }
 
