@@ -123,7 +123,7 @@ internal sealed class DriverItemViewModel : HeaderedViewModel, IDriverItemUiCont
             return _SoftwareInstallationService.ActiveInstallation != null && string.Equals(_SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion, _Driver!.MajorVersion, StringComparison.InvariantCulture) &&
                    string.Equals(_SoftwareInstallationService.ActiveInstallation.SoftwareName, _Driver!.Name, StringComparison.InvariantCulture)
                    && _SoftwareInstallationService.ActiveInstallation.State
-                   is not (InstallationState
+                   is (InstallationState
                    .Downloading or InstallationState
                    .Installing or InstallationState
                    .WaitingForRestart);
