@@ -174,15 +174,16 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                                 () => (Region)ancestorRegion,
                                 () =>
                                 {
-                                    // Child items are initialized against this region only until a
-                                    // rebuild. The flag is only ever set to false in the shown
-                                    // code.
+                                    // Child items are initialized against this region once, and
+                                    // again after a rebuild resets the flag.
                                     if (!_AreDescendantRegionsInitialized)
                                     {
                                         foreach (var item in Items)
                                         {
                                             item.OnInitialization(Region, progressObserver);
                                         }
+
+                                        _AreDescendantRegionsInitialized = true;
                                     }
 
                                     return Items.Select(item => (Region)item.Region).ToList();
@@ -245,6 +246,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             // Captures the current items before the base reset discards them, so InitItems can
             // reuse view models by version.
             _OldItems = Items?.ToArray() ?? [];
+            // Items are rebuilt only on their next read, which may come after the region's child
+            // factory has tested the flag, so it is cleared here as well.
+            _AreDescendantRegionsInitialized = false;
             base.ResetItems();
         }
 
