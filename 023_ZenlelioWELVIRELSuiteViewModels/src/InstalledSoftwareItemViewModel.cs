@@ -643,13 +643,20 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     }
 
     /// <summary>
-    /// async void as a command handler; an exception from the refresh is not caught here and
-    /// IsMaintenanceStatusRefreshing would stay true.
+    /// async void as a command handler; an exception from the refresh is logged here and
+    /// IsMaintenanceStatusRefreshing is still reset.
     /// </summary>
     private async void OnRefreshMaintenanceStatusAsync()
     {
         IsMaintenanceStatusRefreshing = true;
-        await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+        try
+        {
+            await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+        }
+        catch (Exception exception)
+        {
+            _Logger.LogError(exception, "Failed to refresh maintenance status");
+        }
         // Reset on the UI thread because ConfigureAwait(false) above may resume on a pool thread.
         await _MainThreadService.CheckAccessAndInvokeAsync(() => { IsMaintenanceStatusRefreshing = false; }, MainThreadPriority.Normal).ConfigureAwait(false);
     }
@@ -736,7 +743,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     {
         try
         {
-            bool suiteRunUpdate = await _SuiteUpdateCoordinatorService.ValidateAndUpdateSuiteAsync(_Software, true).ConfigureAwait(false);
+            bool suiteRunUpdate = await _SuiteUpdateCoordinatorService.ValidateAndUpdateSuiteAsync(_Software, true);
             if (!suiteRunUpdate)
                 return;
 
