@@ -36,7 +36,10 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             _Command = new DelegateCommand(OnExecute, OnCanExecute);
             // Forwards the inner command's CanExecuteChanged so bound buttons re-query; the lambda
             // keeps this view model reachable for as long as the action's command lives.
-            notificationAction.Command.CanExecuteChanged += (_, _) => _Command.RaiseCanExecuteChanged();
+            if (notificationAction.Command != null)
+            {
+                notificationAction.Command.CanExecuteChanged += (_, _) => _Command.RaiseCanExecuteChanged();
+            }
         }
 
         #endregion Constructor
