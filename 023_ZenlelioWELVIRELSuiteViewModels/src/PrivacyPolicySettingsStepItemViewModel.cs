@@ -119,7 +119,7 @@ internal class PrivacyPolicySettingsStepItemViewModel : SettingsStepItemViewMode
 				// returns; if it throws, the toggle stays disabled.
 				_MainThreadService.InvokeAsync(async () =>
 				{
-					await _LoginService.ChangeTelemetryConsentAsync(newConsent).ConfigureAwait(false);
+					await _LoginService.ChangeTelemetryConsentAsync(newConsent).ConfigureAwait(true);
 					OnPropertyChanged(nameof(TelemetryConsent));
 					_IsTelemetryConsentAvailable = true;
 					OnPropertyChanged(nameof(IsTelemetryConsentAvailable));
