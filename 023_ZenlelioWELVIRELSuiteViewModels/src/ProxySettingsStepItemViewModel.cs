@@ -72,8 +72,8 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 
 		_SettingsService.PropertyChanged += OnSettingsServicePropertyChanged;
 
-		// Undefined leaves IsInternetAvailable false. Later state changes only raise notifications
-		// and do not update this stored value.
+		// Pending leaves IsInternetAvailable false. Later state changes update this stored value
+		// in the same way before raising notifications.
 		if (_NetworkStateService.InternetConnectionState != NetworkState.Pending)
 		{
 			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.Online;
@@ -106,6 +106,11 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 
 	private void OnInternetAvailabilityChanged(object sender, PropertyChangedEventArgs e)
 	{
+		if (_NetworkStateService.InternetConnectionState != NetworkState.Pending)
+		{
+			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.Online;
+		}
+
 		OnPropertyChanged(nameof(IsCheckingConnection));
 		OnPropertyChanged(nameof(IsInternetAvailable));
 		OnPropertyChanged(nameof(InternetConnectionState));
