@@ -249,7 +249,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		_SaveCommand = new DelegateCommand<IDialogButtonViewModel>(delegate
 		{
 			OnSave();
-		}, (IDialogButtonViewModel _) => IsEnabled && !base.Errors.Any() && !IsRefreshingApps);
+		}, (IDialogButtonViewModel _) => IsEnabled && !base.Errors.Any() && !IsRefreshingApps && AppSelection != null);
 		_CancelCommand = new DelegateCommand<IDialogButtonViewModel>(delegate
 		{
 			OnCancel();
@@ -370,14 +370,26 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 	private async Task SetApps(ISolutionConfiguration configuration)
 	{
 		IsRefreshingApps = true;
-		// After this await the method may continue on a thread-pool thread. This is why
-		// IsRefreshingApps uses interlocked access and its setter marshals to the main thread.
-		string[] appIds = (await configuration.GetAppsAsync().ConfigureAwait(continueOnCapturedContext: false)).Select((ISoftwareApp a) => a.Id).ToArray();
-		AppSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationAppSelectionUiContract>().AddLazyParameter(configuration.Software).AddLazyParameter(appIds)
-			.LazyInitialize();
-		await AppSelection.RefreshAsync();
-		OnPropertyChanged("AppSelection");
-		IsRefreshingApps = false;
+		try
+		{
+			// After this await the method may continue on a thread-pool thread. This is why
+			// IsRefreshingApps uses interlocked access and its setter marshals to the main thread.
+			string[] appIds = (await configuration.GetAppsAsync().ConfigureAwait(continueOnCapturedContext: false)).Select((ISoftwareApp a) => a.Id).ToArray();
+			AppSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationAppSelectionUiContract>().AddLazyParameter(configuration.Software).AddLazyParameter(appIds)
+				.LazyInitialize();
+			await AppSelection.RefreshAsync();
+			OnPropertyChanged("AppSelection");
+		}
+		catch (Exception exception)
+		{
+			// AppSelection stays null when the lookup failed; Save stays disabled then, because
+			// OnSave reads the apps from it.
+			_Logger.LogError(exception, "Error while loading the apps of configuration with id {id}", configuration.Id);
+		}
+		finally
+		{
+			IsRefreshingApps = false;
+		}
 	}
 
 	private void SetConfiguration(ISolutionConfiguration configuration, ConfigurationDialogMode dialogMode)
