@@ -109,6 +109,7 @@ internal class ConfigurationLicenseSelectionViewModel : ValidationViewModel, ICo
   public void OnSelectedSolutionChanged(IConfigurationSolutionUiContract selectedSolution, bool isInExpertMode)
   {
     var solutionConfiguration = (ConfigurationSolutionViewModel)selectedSolution;
+    _Solution = solutionConfiguration.Solution;
     // Detaching before clearing keeps old view models from raising change events into this
     // instance.
     foreach(var license in _AvailableLicenses)
