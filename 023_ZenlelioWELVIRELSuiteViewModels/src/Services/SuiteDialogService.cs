@@ -341,7 +341,17 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 				// DataTemplate.
 				List<object> contract =
 					AppDomain.CurrentDomain.GetAssemblies()
-										   .SelectMany(assembly => assembly.GetTypes())
+										   .SelectMany(assembly =>
+										   {
+											   try
+											   {
+												   return assembly.GetTypes();
+											   }
+											   catch (ReflectionTypeLoadException ex)
+											   {
+												   return ex.Types.Where(t => t is not null).ToArray();
+											   }
+										   })
 										   .Where(type =>
 										   {
 											   // Only interfaces qualify; ones marked
@@ -367,11 +377,18 @@ internal sealed class SuiteDialogService : ISuiteDialogServiceExContract, ISuite
 										   .Select(contract =>
 										   {
 												// View model creation runs between the component
-												// model's wait and release; an exception from
-												// GetViewModel would skip the release.
+												// model's wait and release; the release runs even
+												// if GetViewModel throws.
 												_SimpleComponentModelServiceEx.WaitForSemaphore();
-												object vm = SimpleComponentModelHelper.Instance.GetViewModel(contract);
-												_SimpleComponentModelServiceEx.ReleaseSemaphore();
+												object vm;
+												try
+												{
+													vm = SimpleComponentModelHelper.Instance.GetViewModel(contract);
+												}
+												finally
+												{
+													_SimpleComponentModelServiceEx.ReleaseSemaphore();
+												}
 
 												return vm;
 										   })
