@@ -132,8 +132,8 @@ internal class SettingsStepViewModel : StepViewModel<ISettingsStepItem>, ISettin
         break;
 
       // This case runs only when the selected page is itself selected. It copies the scroll flag
-      // from the page that raised the change, which need not be the selected one.
-      case nameof(ISettingsStepItem.IsMainAreaVerticallyScrollable) when SelectedItem.IsSelected:
+      // from the page that raised the change, which must be the selected one.
+      case nameof(ISettingsStepItem.IsMainAreaVerticallyScrollable) when ReferenceEquals(sender, SelectedItem) && SelectedItem.IsSelected:
         IsMainAreaVerticallyScrollable = ((ISettingsStepItem)sender).IsMainAreaVerticallyScrollable;
         break;
 
