@@ -117,9 +117,9 @@ internal abstract class StartButtonViewModelBase : ValidationViewModel
                               _SoftwareInstallationService.ActiveInstallation.SoftwareName == Solution.Software.Name &&
                               _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == Solution.Software.MajorVersion &&
                               _SoftwareInstallationService.ActiveInstallation.State
-                                                          is not InstallationState.Installing
-                                                          and not InstallationState.Uninstalling
-                                                          and not InstallationState.Updating;
+                                                          is InstallationState.Installing
+                                                          or InstallationState.Uninstalling
+                                                          or InstallationState.Updating;
 
     /// <summary>
     /// Implementations also raise StartDescription and refresh WarningMessage as side effects, so

@@ -161,4 +161,17 @@ public class ApplicationsStepTests : IDisposable
         var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
         Assert.True(solution.IsUpdating);
     }
+
+    [Fact]
+    public void StartButtonOfAnInstalledSolutionIsDisabledWhileItsSoftwareIsInstalling()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Inspect");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Installing);
+        _Installations.ActiveInstallation.Returns(installation);
+        _Installed.Solutions[0].GetCanCreateStartProcess().Returns(true);
+        var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
+        Assert.False(solution.StartButton.StartCommand.CanExecute(null));
+    }
 }
