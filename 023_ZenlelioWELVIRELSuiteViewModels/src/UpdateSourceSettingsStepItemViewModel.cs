@@ -468,14 +468,16 @@ internal class UpdateSourceSettingsStepItemViewModel : SettingsStepItemViewModel
 
             try
             {
-                // Exceptions are logged and rethrown. _SuiteStartingInstall then stays true, which
-                // keeps the install command disabled.
+                // Exceptions are logged and _SuiteStartingInstall is reset, so the install command
+                // becomes available again.
                 await MaxAvailableSuite.InstallAsync();
             }
             catch (Exception ex)
             {
                 _Logger.LogError(ex, "Failed to update suite");
-                throw;
+                _SuiteStartingInstall = false;
+                _SuiteInstallationCommand.RaiseCanExecuteChanged();
+                return;
             }
 
             // Registration happens after InstallAsync, once ActiveInstallation refers to the new
