@@ -246,7 +246,10 @@ internal class WebBrowserViewModel : ValidationViewModel, IWebBrowserInverse, IW
         {
             _Logger.LogTrace("Init func is null");
 
-            _IsInitTaskFuncSet = new TaskCompletionSource<bool>();
+            // Concurrent waiters share the pending source; a completed one left from an earlier
+            // wait is replaced, so this wait does not end at once.
+            if (_IsInitTaskFuncSet == null || _IsInitTaskFuncSet.Task.IsCompleted)
+                _IsInitTaskFuncSet = new TaskCompletionSource<bool>();
             // Waits until the view assigns InitTaskFunc, whose setter completes this source. Only
             // a setter call that actually changes the delegate completes it; a false result or a
             // still-null delegate ends in the exception below.
