@@ -159,6 +159,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
                     _MainThreadService.CheckAccessAndInvokeAsync(() =>
                     {
                         ((DelegateCommand)_SetFavoriteCommand).RaiseCanExecuteChanged();
+                        ((DelegateCommand)_CreateShortcutCommand).RaiseCanExecuteChanged();
                     }, MainThreadPriority.Background);
                 }
             }
@@ -235,8 +236,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         private bool CanCreateShortcut()
         {
             // A shortcut is offered only when no installation is running and the executable exists
-            // on disk. This is evaluated only when the command is asked, as nothing here raises
-            // its CanExecuteChanged.
+            // on disk. Its CanExecuteChanged is raised when a data refresh ends.
             return !_SoftwareDataService.IsRefreshing && _SoftwareInstallationService.ActiveInstallation == null && _FileService.Exists(_Solution.PathToExecutable);
         }
 
