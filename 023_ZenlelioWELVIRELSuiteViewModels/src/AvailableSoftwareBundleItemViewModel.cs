@@ -139,14 +139,16 @@ internal class AvailableSoftwareBundleItemViewModel : HeaderedItemsViewModel<IAv
     if (Region is not null) Region.PropertyChanged -= OnRegionPropertyChanged;
     Region = new Region(RegionName, () => (Region)ancestorRegion, () =>
       {
-        // Checks the flag only; this method never sets it, so every call while it stays false
-        // initializes each item against the current Region.
+        // Items are initialized against this region once, and again after a rebuild resets the
+        // flag.
         if (!_AreDescendantRegionsInitialized)
         {
           foreach (var item in Items)
           {
             item.OnInitialization(Region, progressObserver);
           }
+
+          _AreDescendantRegionsInitialized = true;
         }
 
         return Items.Select(item => (Region)item.Region).ToList();
@@ -216,6 +218,9 @@ internal class AvailableSoftwareBundleItemViewModel : HeaderedItemsViewModel<IAv
   {
     // Must run before base.ResetItems so the current items can be reused by InitItems.
     _OldItems = Items?.ToArray() ?? [];
+    // Items are rebuilt only on their next read, which may come after the region callback has
+    // tested the flag, so it is cleared here as well.
+    _AreDescendantRegionsInitialized = false;
     base.ResetItems();
     OnPropertyChanged(nameof(HasSecurityUpdatesInOtherMajorVersions));
   }
