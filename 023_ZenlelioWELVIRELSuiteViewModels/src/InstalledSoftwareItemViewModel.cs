@@ -253,11 +253,14 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         // and activating it only selects this item in the parent bundle.
         Region = new Region(RegionName, () => (Region)ancestorRegion, () =>
         {
-            // The flag is reset to false in InitDriverItems, so descendants are re-initialized
-            // after every driver rebuild; nothing shown here sets it to true.
+            // Drivers are initialized against this region once, and again after a driver rebuild
+            // resets the flag.
             if (!_AreDescendantRegionsInitialized)
+            {
                 foreach (IDriverItemUiContract item in Drivers)
                     item.OnInitialization(Region, progressObserver);
+                _AreDescendantRegionsInitialized = true;
+            }
 
             // Each driver's Region must be set by its OnInitialization; the cast assumes it is a
             // Region instance.
@@ -392,6 +395,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         _OldDriverItems = _DriverItems?.ToArray() ?? [];
         _DriverItems = null;
         _IsInitDriverItems = false;
+        _AreDescendantRegionsInitialized = false;
         OnPropertyChanged(nameof(Drivers));
         OnPropertyChanged(nameof(IsDriversBadgeVisible));
     }
