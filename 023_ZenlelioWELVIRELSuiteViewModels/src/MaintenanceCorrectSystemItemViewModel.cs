@@ -84,8 +84,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         }
 
         /// <summary>
-        /// async void: an exception from the adapter or the refresh is not caught here, and
-        /// IsRunning would then stay true, keeping the command disabled.
+        /// async void: an exception from the adapter is not caught here, and IsRunning would then
+        /// stay true, keeping the command disabled; one from the refresh is logged here.
         /// </summary>
         private async void OnCorrectSystemAsync()
         {
@@ -126,7 +126,14 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             // The status is refreshed after both success and failure, before the command is
             // re-enabled.
-            await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+            try
+            {
+                await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+            }
+            catch (Exception exception)
+            {
+                _Logger.LogError(exception, "Failed to refresh maintenance status");
+            }
             await _MainThreadService.CheckAccessAndInvokeAsync(() =>
             {
                 IsRunning = false;
