@@ -120,7 +120,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         /// <summary>
         /// Async void: an exception here, including the one for an unknown fix option, is not
-        /// returned to the caller, and IsPrimaryActionRunning would stay true.
+        /// returned to the caller, and IsPrimaryActionRunning would stay true; one from the
+        /// maintenance status refresh is logged in ResolveByToolAsync.
         /// </summary>
         async void OnPrimaryActionAsync()
         {
@@ -184,7 +185,14 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             // The status is refreshed even when no adapter was found or the fix failed, so the row
             // reflects the current state of the system.
-            await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+            try
+            {
+                await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+            }
+            catch (Exception exception)
+            {
+                _Logger.LogError(exception, "Failed to refresh maintenance status");
+            }
         }
 
         #endregion
