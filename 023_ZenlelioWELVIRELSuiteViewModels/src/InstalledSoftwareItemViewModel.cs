@@ -253,11 +253,14 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         // and activating it only selects this item in the parent bundle.
         Region = new Region(RegionName, () => (Region)ancestorRegion, () =>
         {
-            // The flag is reset to false in InitDriverItems, so descendants are re-initialized
-            // after every driver rebuild; nothing shown here sets it to true.
+            // Drivers are initialized against this region once, and again after a driver rebuild
+            // resets the flag.
             if (!_AreDescendantRegionsInitialized)
+            {
                 foreach (IDriverItemUiContract item in Drivers)
                     item.OnInitialization(Region, progressObserver);
+                _AreDescendantRegionsInitialized = true;
+            }
 
             // Each driver's Region must be set by its OnInitialization; the cast assumes it is a
             // Region instance.
@@ -392,6 +395,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
         _OldDriverItems = _DriverItems?.ToArray() ?? [];
         _DriverItems = null;
         _IsInitDriverItems = false;
+        _AreDescendantRegionsInitialized = false;
         OnPropertyChanged(nameof(Drivers));
         OnPropertyChanged(nameof(IsDriversBadgeVisible));
     }
@@ -643,13 +647,20 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     }
 
     /// <summary>
-    /// async void as a command handler; an exception from the refresh is not caught here and
-    /// IsMaintenanceStatusRefreshing would stay true.
+    /// async void as a command handler; an exception from the refresh is logged here and
+    /// IsMaintenanceStatusRefreshing is still reset.
     /// </summary>
     private async void OnRefreshMaintenanceStatusAsync()
     {
         IsMaintenanceStatusRefreshing = true;
-        await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+        try
+        {
+            await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
+        }
+        catch (Exception exception)
+        {
+            _Logger.LogError(exception, "Failed to refresh maintenance status");
+        }
         // Reset on the UI thread because ConfigureAwait(false) above may resume on a pool thread.
         await _MainThreadService.CheckAccessAndInvokeAsync(() => { IsMaintenanceStatusRefreshing = false; }, MainThreadPriority.Normal).ConfigureAwait(false);
     }
@@ -736,7 +747,7 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     {
         try
         {
-            bool suiteRunUpdate = await _SuiteUpdateCoordinatorService.ValidateAndUpdateSuiteAsync(_Software, true).ConfigureAwait(false);
+            bool suiteRunUpdate = await _SuiteUpdateCoordinatorService.ValidateAndUpdateSuiteAsync(_Software, true);
             if (!suiteRunUpdate)
                 return;
 
