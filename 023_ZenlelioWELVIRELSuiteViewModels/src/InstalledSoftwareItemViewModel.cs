@@ -212,31 +212,38 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
 
     public async Task RefreshMaintenanceStatusAsync()
     {
-        _Logger.LogDebug("refreshing Maintenance state for software {software} - {version}", _Software.Name, _Software.MajorVersion);
-        if (_Software.SoftwareAdapter is ILegacySoftwareAdapter adapter)
+        try
         {
-            var result = await adapter.GetMaintenanceSystemStatusAsync();
-
-            List<IMaintenanceStatusItemUiContract> newList = [];
-
-            // A null or failed result leaves the previous lists untouched and only posts a
-            // warning.
-            if (result == null || !result.ResultStatusOk)
+            _Logger.LogDebug("refreshing Maintenance state for software {software} - {version}", _Software.Name, _Software.MajorVersion);
+            if (_Software.SoftwareAdapter is ILegacySoftwareAdapter adapter)
             {
-                _NotificationService.AddNotification(new ExtendedNotificationData(
-                    NotificationType.Warning,
-                    new ResourcesSerializableLocalizationData(LocalizationKey.IdSurfaceMultipleFactoriesProcessUpdateMaintenanceStatusWarning),
-                    new ResourcesSerializableLocalizationData(LocalizationKey.IdSurfaceMultipleFactoriesProcessUpdateMaintenanceStatusWarningMessage)
-                ));
-                return;
+                var result = await adapter.GetMaintenanceSystemStatusAsync();
+
+                List<IMaintenanceStatusItemUiContract> newList = [];
+
+                // A null or failed result leaves the previous lists untouched and only posts a
+                // warning.
+                if (result == null || !result.ResultStatusOk)
+                {
+                    _NotificationService.AddNotification(new ExtendedNotificationData(
+                        NotificationType.Warning,
+                        new ResourcesSerializableLocalizationData(LocalizationKey.IdSurfaceMultipleFactoriesProcessUpdateMaintenanceStatusWarning),
+                        new ResourcesSerializableLocalizationData(LocalizationKey.IdSurfaceMultipleFactoriesProcessUpdateMaintenanceStatusWarningMessage)
+                    ));
+                    return;
+                }
+
+                newList.AddRange(result.CheckResults.Select(CreateMaintenanceStatusItemViewModel));
+                MaintenanceStatusResults = newList;
+                CorrectSystemItems = GetCorrectSystemItems(result);
+
+                // The adapter is run only after both lists were replaced with the new results.
+                await _Software.RunSoftwareAdapterAsync();
             }
-
-            newList.AddRange(result.CheckResults.Select(CreateMaintenanceStatusItemViewModel));
-            MaintenanceStatusResults = newList;
-            CorrectSystemItems = GetCorrectSystemItems(result);
-
-            // The adapter is run only after both lists were replaced with the new results.
-            await _Software.RunSoftwareAdapterAsync();
+        }
+        catch (Exception exception)
+        {
+            _Logger.LogError(exception, "Failed to refresh maintenance status");
         }
     }
 
@@ -647,20 +654,13 @@ internal class InstalledSoftwareItemViewModel : HeaderedItemsViewModel<IInstalle
     }
 
     /// <summary>
-    /// async void as a command handler; an exception from the refresh is logged here and
-    /// IsMaintenanceStatusRefreshing is still reset.
+    /// async void as a command handler; an exception from the refresh is logged by
+    /// RefreshMaintenanceStatusAsync, so IsMaintenanceStatusRefreshing is still reset.
     /// </summary>
     private async void OnRefreshMaintenanceStatusAsync()
     {
         IsMaintenanceStatusRefreshing = true;
-        try
-        {
-            await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
-        }
-        catch (Exception exception)
-        {
-            _Logger.LogError(exception, "Failed to refresh maintenance status");
-        }
+        await RefreshMaintenanceStatusAsync().ConfigureAwait(false);
         // Reset on the UI thread because ConfigureAwait(false) above may resume on a pool thread.
         await _MainThreadService.CheckAccessAndInvokeAsync(() => { IsMaintenanceStatusRefreshing = false; }, MainThreadPriority.Normal).ConfigureAwait(false);
     }

@@ -85,7 +85,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         /// <summary>
         /// async void: an exception from the adapter is not caught here, and IsRunning would then
-        /// stay true, keeping the command disabled; one from the refresh is logged here.
+        /// stay true, keeping the command disabled; one from the refresh is logged by
+        /// RefreshMaintenanceStatusAsync.
         /// </summary>
         private async void OnCorrectSystemAsync()
         {
@@ -126,14 +127,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             // The status is refreshed after both success and failure, before the command is
             // re-enabled.
-            try
-            {
-                await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
-            }
-            catch (Exception exception)
-            {
-                _Logger.LogError(exception, "Failed to refresh maintenance status");
-            }
+            await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
             await _MainThreadService.CheckAccessAndInvokeAsync(() =>
             {
                 IsRunning = false;

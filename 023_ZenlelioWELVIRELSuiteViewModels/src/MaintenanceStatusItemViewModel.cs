@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         /// <summary>
         /// Async void: an exception here, including the one for an unknown fix option, is not
         /// returned to the caller, and IsPrimaryActionRunning would stay true; one from the
-        /// maintenance status refresh is logged in ResolveByToolAsync.
+        /// maintenance status refresh is logged by RefreshMaintenanceStatusAsync.
         /// </summary>
         async void OnPrimaryActionAsync()
         {
@@ -185,14 +185,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
             // The status is refreshed even when no adapter was found or the fix failed, so the row
             // reflects the current state of the system.
-            try
-            {
-                await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
-            }
-            catch (Exception exception)
-            {
-                _Logger.LogError(exception, "Failed to refresh maintenance status");
-            }
+            await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
         }
 
         #endregion
