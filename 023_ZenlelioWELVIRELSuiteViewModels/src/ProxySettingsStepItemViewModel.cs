@@ -74,10 +74,7 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 
 		// Pending leaves IsInternetAvailable false. Later state changes update this stored value
 		// in the same way before raising notifications.
-		if (_NetworkStateService.InternetConnectionState != NetworkState.Pending)
-		{
-			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.Online;
-		}
+		UpdateIsInternetAvailable();
 
 		AddValidationRules(nameof(ProxyAddress), _UriValidationRule);
 		AddValidationRules(nameof(ProxyPort), _PortRangeValidationRule);
@@ -104,13 +101,17 @@ internal class ProxySettingsStepItemViewModel : SettingsStepItemViewModel<IProxy
 
 	public SecureString GetProxyUserPassword() => _SettingsService.GetProxyUserPassword();
 
-	private void OnInternetAvailabilityChanged(object sender, PropertyChangedEventArgs e)
+	private void UpdateIsInternetAvailable()
 	{
 		if (_NetworkStateService.InternetConnectionState != NetworkState.Pending)
 		{
 			IsInternetAvailable = _NetworkStateService.InternetConnectionState == NetworkState.Online;
 		}
+	}
 
+	private void OnInternetAvailabilityChanged(object sender, PropertyChangedEventArgs e)
+	{
+		UpdateIsInternetAvailable();
 		OnPropertyChanged(nameof(IsCheckingConnection));
 		OnPropertyChanged(nameof(IsInternetAvailable));
 		OnPropertyChanged(nameof(InternetConnectionState));
