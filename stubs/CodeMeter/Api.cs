@@ -1,7 +1,7 @@
 // Stand-in for the outside CodeMeter .NET API (class CodeMeter.Api), which no registry serves.
 // It is a licence runtime, so it always refuses: no handle, container, licence, activation,
 // import or transfer is ever granted, whatever the input, date or setting. Only the members that
-// the callers in 022 use are here, written from those callers.
+// the callers in SuiteCodeMeterApi use are here, written from those callers.
 
 namespace CodeMeter
 {

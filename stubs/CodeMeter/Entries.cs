@@ -1,4 +1,4 @@
-// Stand-in for the outside CodeMeter .NET API: the access and entry types that the callers in 022
+// Stand-in for the outside CodeMeter .NET API: the access and entry types that the callers in SuiteCodeMeterApi
 // fill or read. The stand-in Api returns none of the result types (no box, entry or licence
 // information is ever granted). Types that callers only pass through carry no members.
 

@@ -1,5 +1,5 @@
 // Stand-in for the outside CodeMeter .NET API: the option and error enumerations that the callers
-// in 022 pass. Where the callers spell one option two ways, both names stand for the same value.
+// in SuiteCodeMeterApi pass. Where the callers spell one option two ways, both names stand for the same value.
 
 namespace CodeMeter
 {

@@ -1,6 +1,6 @@
 // Stand-in for the outside Zenlelio.Licensing connector (Zenlelio.Licensing.EnforcementNet): the
 // connector contract ISwlConnector, the feature contract IFeature, the log delegate and the
-// enumerations that the callers in 009 use.
+// enumerations that the callers in SuiteThalesApi use.
 
 using Zenlelio.Licensing.Data.TransferObjects;
 using Zenlelio.Licensing.Data.TransferObjects.V2;

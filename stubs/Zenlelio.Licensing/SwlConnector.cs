@@ -3,7 +3,7 @@
 // constructor succeeds (the caller waits on it), callbacks, SCP configuration, shutdown and
 // dispose do nothing, it is never online, its feature and device lists are empty, and every
 // other call throws ZenlelioLicensingException with the error code "refused", whatever the
-// input, date or setting. Only the members that the callers in 009 use are here.
+// input, date or setting. Only the members that the callers in SuiteThalesApi use are here.
 
 using Zenlelio.Licensing.Data.Exceptions;
 using Zenlelio.Licensing.Data.TransferObjects;

@@ -1,5 +1,5 @@
 // Stand-in for the outside Zenlelio.Licensing connector: the transfer objects that the callers in
-// 009 read (Zenlelio.Licensing.Data.TransferObjects and .V2). The stand-in connector never
+// SuiteThalesApi read (Zenlelio.Licensing.Data.TransferObjects and .V2). The stand-in connector never
 // returns any of them; RevocationProofItem is also read from JSON by the callers.
 
 namespace Zenlelio.Licensing.Data.TransferObjects

@@ -13,7 +13,7 @@ using Zenlelio.WELVIREL.Suite.Contracts.Services;
 
 namespace Suite.Tests.Licensing;
 
-// 022 composed from its own assembly as the program does, over the refusing CodeMeter stand-in.
+// SuiteCodeMeterApi composed from its own assembly as the program does, over the refusing CodeMeter stand-in.
 public class CodeMeterTests
 {
     private static CompositionContainer Compose(ILoggerFactory loggerFactory)

@@ -15,7 +15,7 @@ using Zenlelio.WELVIREL.Suite.SuiteThalesApi;
 
 namespace Suite.Tests.Licensing;
 
-// 009's licence service composed from its own assembly as the program does; it takes its connector
+// SuiteThalesApi's licence service composed from its own assembly as the program does; it takes its connector
 // wrapper from the component model, over the refusing SWL connector stand-in.
 public class ThalesTests : IDisposable
 {

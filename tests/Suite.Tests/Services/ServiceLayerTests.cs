@@ -249,7 +249,7 @@ public class ServiceLayerTests
 }
 
 /// <summary>
-/// The container as the process monitor (012) builds it, the program that composes SuiteModels without WPF: SuiteModels
+/// The container as the process monitor (SELTENIX_ProcessMonitor) builds it, the program that composes SuiteModels without WPF: SuiteModels
 /// comes in as the types that load on Linux (its file and settings services hold WPF types).
 /// </summary>
 [Collection(nameof(SimpleComponentModelHelper))]

@@ -27,7 +27,7 @@ public class CommandLineArgumentsTests
     }
 
     /// <summary>
-    /// The arguments the suite's setup stage (016 SuiteSetupStage) starts the updater with.
+    /// The arguments the suite's setup stage (SuiteData SuiteSetupStage) starts the updater with.
     /// </summary>
     internal static string[] UpdateCommandLine(string setupData) =>
     [
