@@ -8,7 +8,7 @@ using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.Views;
 
-[ViewExport(typeof(IWebBrowserUiContract), 20)]
+[ViewExport(typeof(IWebBrowserUiContract), ViewRegions.WEB_BROWSER_NO_LOGGING)]
 [ExcludeFromCodeCoverage]
 public class WebBrowserNoLoggingView : WebBrowserView
 {

@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for ActivationCodesView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), 14)]
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), ViewRegions.ENTER_LICENSE_ACTIVATION_CODES_VIEW)]
 [ExcludeFromCodeCoverage]
 public partial class ActivationCodesView : AutomationUserControl
 {

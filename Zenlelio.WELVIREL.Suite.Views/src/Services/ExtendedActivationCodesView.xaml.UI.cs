@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for ExtendedActivationCodesView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), 15)]
+[ViewExportAttribute(typeof(IEnterLicenseWizardItemUiContract), ViewRegions.ENTER_LICENSE_EXTENDED_ACTIVATION_CODES_VIEW)]
 [ExcludeFromCodeCoverage]
 public partial class ExtendedActivationCodesView : AutomationUserControl
 {

@@ -4,7 +4,7 @@ using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.Views.Services
 {
-    [ViewExport(typeof(IAssignLicenseWizardItemUiContract), 18)]
+    [ViewExport(typeof(IAssignLicenseWizardItemUiContract), ViewRegions.ASSIGN_LICENSE_EXTENDED_PRODUCTS_VIEW)]
     [ExcludeFromCodeCoverage]
     public partial class ExtendedProductsView
     {

@@ -4,7 +4,7 @@ using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.Views.Services
 {
-    [ViewExport(typeof(IProductsUiContract), 17)]
+    [ViewExport(typeof(IProductsUiContract), ViewRegions.ASSIGN_LICENSE_PRODUCTS_VIEW)]
     [ExcludeFromCodeCoverage]
     public partial class ProductsView
     {

@@ -8,7 +8,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services;
 /// <summary>
 /// Interaction logic for RevokeProductsView.xaml
 /// </summary>
-[ViewExportAttribute(typeof(ISelectRevokeTransferLocationWizardItemUiContract), 19)]
+[ViewExportAttribute(typeof(ISelectRevokeTransferLocationWizardItemUiContract), ViewRegions.REVOKE_LICENSE_EXTENDED_PRODUCTS_VIEW)]
 [ExcludeFromCodeCoverage]
 public partial class RevokeProductsView : AutomationUserControl
 {

@@ -8,7 +8,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application;
 /// <summary>
 /// Logic for available software bundle item view.
 /// </summary>
-[ViewExport(typeof(IAvailableSoftwareBundleItemUiContract), 4)]
+[ViewExport(typeof(IAvailableSoftwareBundleItemUiContract), ViewRegions.AVAILABLE_ITEMS)]
 [ExcludeFromCodeCoverage]
 public partial class AvailableSoftwareBundleItemView: AutomationUserControl
 {

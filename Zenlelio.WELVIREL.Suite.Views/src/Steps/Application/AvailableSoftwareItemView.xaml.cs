@@ -7,7 +7,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application;
 /// <summary>
 /// Logic for available software item view.
 /// </summary>
-[ViewExport(typeof(IAvailableSoftwareUiContract), 6)]
+[ViewExport(typeof(IAvailableSoftwareUiContract), ViewRegions.AVAILABLE_SOFTWARE_ITEM)]
 [ExcludeFromCodeCoverage]
 public partial class AvailableSoftwareItemView: AutomationUserControl
 {

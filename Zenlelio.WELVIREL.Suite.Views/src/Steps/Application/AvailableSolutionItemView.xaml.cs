@@ -11,7 +11,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for AvailableSolutionItemView.xaml
     /// </summary>
-    [ViewExport(typeof(IAvailableSolutionUiContract), 5)]
+    [ViewExport(typeof(IAvailableSolutionUiContract), ViewRegions.AVAILABLE_SOLUTION_ITEM)]
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public partial class AvailableSolutionItemView 
     {

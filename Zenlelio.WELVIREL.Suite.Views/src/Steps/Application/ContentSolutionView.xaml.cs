@@ -7,7 +7,7 @@ using Zenlelio.WELVIREL.UI.Windows.Extensions.SimpleComponentModel;
 
 namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
 {
-    [ViewExport(typeof(IContentSolutionUiContract), 11)]
+    [ViewExport(typeof(IContentSolutionUiContract), ViewRegions.CONTENT_SOLUTION_ITEM)]
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
     public partial class ContentSolutionView
     {

@@ -13,7 +13,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareBundleItemView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareBundleItemUiContract), 1)]
+    [ViewExport(typeof(IInstalledSoftwareBundleItemUiContract), ViewRegions.INSTALLED_ITEMS)]
     [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareBundleItemView : AutomationUserControl
     {

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemAppsView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 21)] [ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_APPS)] [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemAppsView : AutomationUserControl
     {
         #region Fields

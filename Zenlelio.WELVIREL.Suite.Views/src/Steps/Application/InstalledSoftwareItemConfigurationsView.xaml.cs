@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemConfigurationsView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 9)] [ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_CONFIGURATIONS)] [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemConfigurationsView : AutomationUserControl
     {
         #region Fields

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemDriversView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 7)] [ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_DRIVERS)] [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemDriversView : AutomationUserControl
     {
         #region Fields

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemMaintenanceStatusItemView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IMaintenanceStatusItemUiContract), 13)]
+    [ViewExport(typeof(IMaintenanceStatusItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_MAINTENANCE_STATUS_ITEM)]
     [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemMaintenanceStatusItemView : AutomationUserControl
     {

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemMaintenanceView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 12)]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_MAINTENANCE)]
     [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemMaintenanceView : AutomationUserControl
     {

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemToolsView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 8)] [ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM_TOOLS)] [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemToolsView : AutomationUserControl
     {
         #region Fields

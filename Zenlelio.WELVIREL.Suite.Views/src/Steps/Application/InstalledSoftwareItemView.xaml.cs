@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSoftwareItemView"/>.xaml.
     /// </summary>
-    [ViewExport(typeof(IInstalledSoftwareItemUiContract), 3)] [ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSoftwareItemUiContract), ViewRegions.INSTALLED_SOFTWARE_ITEM)] [ExcludeFromCodeCoverage]
     public partial class InstalledSoftwareItemView : AutomationUserControl
     {
         #region Fields

@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
     /// <summary>
     /// Interaction logic for <see cref="InstalledSolutionItemToolsView"/>.xaml
     /// </summary>
-    [ViewExport(typeof(IInstalledSolutionUiContract), 10)][ExcludeFromCodeCoverage]
+    [ViewExport(typeof(IInstalledSolutionUiContract), ViewRegions.INSTALLED_SOLUTION_ITEM_TOOLS)][ExcludeFromCodeCoverage]
     public partial class InstalledSolutionItemToolsView : AutomationUserControl
     {
         #region Fields

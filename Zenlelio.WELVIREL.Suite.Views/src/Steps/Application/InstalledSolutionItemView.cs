@@ -14,7 +14,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Steps.Application
   /// Interaction logic for InstalledSolutionItemView.xaml
   /// </summary>
   [ExcludeFromCodeCoverage]
-  [ViewExport(typeof(IInstalledSolutionUiContract), 2)]
+  [ViewExport(typeof(IInstalledSolutionUiContract), ViewRegions.INSTALLED_SOLUTION_ITEM)]
   public partial class InstalledSolutionItemView : AutomationUserControl
   {
     #region Constructors and Destructor
