@@ -28,14 +28,14 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         /// </summary>
         public static TResult Use<TResult>(this SecureString secureString, Func<string, TResult> func)
         {
-            IntPtr text = Marshal.SecureStringToGlobalAllocUnicode(secureString);
+            IntPtr unmanagedCopy = Marshal.SecureStringToGlobalAllocUnicode(secureString);
             try
             {
-                return func(Marshal.PtrToStringUni(text));
+                return func(Marshal.PtrToStringUni(unmanagedCopy));
             }
             finally
             {
-                Marshal.ZeroFreeGlobalAllocUnicode(text);
+                Marshal.ZeroFreeGlobalAllocUnicode(unmanagedCopy);
             }
         }
 
