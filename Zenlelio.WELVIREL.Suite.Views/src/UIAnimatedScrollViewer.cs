@@ -151,22 +151,18 @@ public class UIAnimatedScrollViewer : UIScrollViewer
 
 	public UIAnimatedScrollViewer()
 	{
-		DoubleAnimation horizontalAnimation = new DoubleAnimation();
+		_HorizontalOffsetAnimation = new DoubleAnimation();
 		// Change callbacks never run for default values, so the animations get the defaults copied
 		// in here.
-		horizontalAnimation.Duration = (TimeSpan)AnimationDurationProperty.DefaultMetadata.DefaultValue;
-		horizontalAnimation.EasingFunction = (IEasingFunction)AnimationEasingFunctionProperty.DefaultMetadata.DefaultValue;
-		_HorizontalOffsetAnimation = horizontalAnimation;
-		DoubleAnimation verticalAnimation = new DoubleAnimation();
-		verticalAnimation.Duration = (TimeSpan)AnimationDurationProperty.DefaultMetadata.DefaultValue;
-		verticalAnimation.EasingFunction = (IEasingFunction)AnimationEasingFunctionProperty.DefaultMetadata.DefaultValue;
-		_VerticalOffsetAnimation = verticalAnimation;
-		Storyboard horizontalStoryboard = new Storyboard();
-		horizontalStoryboard.Children.Add(_HorizontalOffsetAnimation);
-		_HorizontalStoryboard = horizontalStoryboard;
-		Storyboard verticalStoryboard = new Storyboard();
-		verticalStoryboard.Children.Add(_VerticalOffsetAnimation);
-		_VerticalStoryboard = verticalStoryboard;
+		_HorizontalOffsetAnimation.Duration = (TimeSpan)AnimationDurationProperty.DefaultMetadata.DefaultValue;
+		_HorizontalOffsetAnimation.EasingFunction = (IEasingFunction)AnimationEasingFunctionProperty.DefaultMetadata.DefaultValue;
+		_VerticalOffsetAnimation = new DoubleAnimation();
+		_VerticalOffsetAnimation.Duration = (TimeSpan)AnimationDurationProperty.DefaultMetadata.DefaultValue;
+		_VerticalOffsetAnimation.EasingFunction = (IEasingFunction)AnimationEasingFunctionProperty.DefaultMetadata.DefaultValue;
+		_HorizontalStoryboard = new Storyboard();
+		_HorizontalStoryboard.Children.Add(_HorizontalOffsetAnimation);
+		_VerticalStoryboard = new Storyboard();
+		_VerticalStoryboard.Children.Add(_VerticalOffsetAnimation);
 		_HorizontalStoryboard.Completed += OnHorizontalStoryboardCompleted;
 		_VerticalStoryboard.Completed += OnVerticalStoryboardCompleted;
 		// The target is this instance, so the storyboards must be begun and stopped with this as
