@@ -9,7 +9,7 @@ namespace Zenlelio.WELVIREL.Suite.Data;
 
 #region IDataProcessingStage
 
-// IDataProcessingStage itself is built from IDataProcessingStage.2.cs (the copy that DataProcessingStage implements).
+// IDataProcessingStage itself, with its members, is declared in IDataProcessingStage.Members.cs.
 #endregion
 
 #region IProjectRelativePathDataProcessingStage
