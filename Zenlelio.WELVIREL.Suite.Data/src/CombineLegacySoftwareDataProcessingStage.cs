@@ -625,20 +625,20 @@ namespace Zenlelio.WELVIREL.Suite.Data
 			// Icons are matched by resource marker and a path that contains the major version. The
 			// first parameter reads the part's original paths. The arrays passed in are rewritten
 			// at the same positions.
-			var tmpFileArray = iconDataProcessingPart.RelativePathArray?.Where((path) => { return path.Contains("Resources.LegacySoftware", StringComparison.InvariantCultureIgnoreCase) && path.Contains(data.Software.MajorVersion, StringComparison.InvariantCulture); }).ToList();
+			var legacyIconRelativePaths = iconDataProcessingPart.RelativePathArray?.Where((path) => { return path.Contains("Resources.LegacySoftware", StringComparison.InvariantCultureIgnoreCase) && path.Contains(data.Software.MajorVersion, StringComparison.InvariantCulture); }).ToList();
 
-			if (tmpFileArray?.Count > 0)
+			if (legacyIconRelativePaths?.Count > 0)
 			{
-				foreach (var file in tmpFileArray)
+				foreach (var file in legacyIconRelativePaths)
 				{
-					var tmp = Array.IndexOf(iconRelativePathArray, file);
+					var iconIndex = Array.IndexOf(iconRelativePathArray, file);
 
-					if (tmp > -1)
+					if (iconIndex > -1)
 					{
 						// The icon path becomes name/major/file, with the parts tuple kept in
 						// step.
-						iconRelativePathArray[tmp] = Path.Combine(data.Software.Name, data.Software.MajorVersion, GetResourceFileName(file));
-						iconRelativePathPartsArray[tmp] = (data.Software.Name, data.Software.MajorVersion, string.Empty);
+						iconRelativePathArray[iconIndex] = Path.Combine(data.Software.Name, data.Software.MajorVersion, GetResourceFileName(file));
+						iconRelativePathPartsArray[iconIndex] = (data.Software.Name, data.Software.MajorVersion, string.Empty);
 					}
 				}
 			}

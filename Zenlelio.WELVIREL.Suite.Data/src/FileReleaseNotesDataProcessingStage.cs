@@ -31,33 +31,33 @@ namespace Zenlelio.WELVIREL.Suite.Data
           CancellationToken cancellationToken)
         {
             this.InternalStatus = DataProcessingStatus.Initializing;
-            Type singleSettingValue1;
-            ILocalizationData localizationData1;
+            Type acquireStageType;
+            ILocalizationData acquireStageTypeError;
             // Both stage types are required, with no default; a missing or null type faults setup
             // and returns the localization data explaining why.
-            if (!DataProcessingStage.GetSingleSettingValue<IAcquireStageTypeDataProcessingSetting, Type>(settings, (Func<IAcquireStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue1, out IAcquireStageTypeDataProcessingSetting _, out localizationData1))
+            if (!DataProcessingStage.GetSingleSettingValue<IAcquireStageTypeDataProcessingSetting, Type>(settings, (Func<IAcquireStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out acquireStageType, out IAcquireStageTypeDataProcessingSetting _, out acquireStageTypeError))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
                 return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
                 {
-                    localizationData1
+                    acquireStageTypeError
                 }));
             }
-            Type singleSettingValue2;
-            IStreamProviderStageTypeDataProcessingSetting _1;
-            ILocalizationData localizationData2;
-            if (!DataProcessingStage.GetSingleSettingValue<IStreamProviderStageTypeDataProcessingSetting, Type>(settings, (Func<IStreamProviderStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue2, out _1, out localizationData2))
+            Type streamProviderStageType;
+            IStreamProviderStageTypeDataProcessingSetting streamProviderStageTypeSetting;
+            ILocalizationData streamProviderStageTypeError;
+            if (!DataProcessingStage.GetSingleSettingValue<IStreamProviderStageTypeDataProcessingSetting, Type>(settings, (Func<IStreamProviderStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out streamProviderStageType, out streamProviderStageTypeSetting, out streamProviderStageTypeError))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
                 return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
                 {
-                    localizationData2
+                    streamProviderStageTypeError
                 }));
             }
             // The order is significant because each sub-stage consumes the parts produced by the
             // one before it: paths are needed before acquiring, and streams are needed before
             // conversion.
-            this.Add(this._SimpleComponentModelService.GetExportedValue<IReleaseNotesRelativePathDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IAcquireDataProcessingStage>(singleSettingValue1), this._SimpleComponentModelService.GetExportedValue<IStreamProviderDataProcessingStage>(singleSettingValue2), this._SimpleComponentModelService.GetExportedValue<IStreamProviderToReleaseNotesDataProcessingStage>());
+            this.Add(this._SimpleComponentModelService.GetExportedValue<IReleaseNotesRelativePathDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IAcquireDataProcessingStage>(acquireStageType), this._SimpleComponentModelService.GetExportedValue<IStreamProviderDataProcessingStage>(streamProviderStageType), this._SimpleComponentModelService.GetExportedValue<IStreamProviderToReleaseNotesDataProcessingStage>());
             return base.SetupAsyncInt(settings, cancellationToken);
         }
 

@@ -31,44 +31,44 @@ namespace Zenlelio.WELVIREL.Suite.Data
           CancellationToken cancellationToken)
         {
             this.InternalStatus = DataProcessingStatus.Running;
-            IReadOnlyList<DependenciesData> singlePartValue;
+            IReadOnlyList<DependenciesData> dependenciesDataArray;
             IDependenciesDataProcessingPart dependenciesPart;
-            ILocalizationData localizationData;
+            ILocalizationData error;
             // Needs exactly one dependencies part with non-null data; otherwise the stage faults
             // and passes the input parts through unchanged.
-            if (!DataProcessingStage.GetSinglePartValue<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>(parts, (Func<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>)(part => part.DataArray), (Predicate<IReadOnlyList<DependenciesData>>)(d => d != null), out singlePartValue, out dependenciesPart, out localizationData))
+            if (!DataProcessingStage.GetSinglePartValue<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>(parts, (Func<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>)(part => part.DataArray), (Predicate<IReadOnlyList<DependenciesData>>)(d => d != null), out dependenciesDataArray, out dependenciesPart, out error))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
                 return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, parts, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
                 {
-          localizationData
+          error
                 }));
             }
             // RelativePathPartsArray and DataArray are paired by index with Zip, which stops at
             // the shorter list. For example, 3 roots with 2 data entries yields paths for the
             // first 2 only.
             IReadOnlyList<(string, string, string)> relativePathPartsArray = dependenciesPart.RelativePathPartsArray;
-            List<(string relativePath, (string, string, string) root)> tupleList;
+            List<(string relativePath, (string, string, string) root)> relativePathsWithRoots;
             if (relativePathPartsArray == null)
             {
-                tupleList = null;
+                relativePathsWithRoots = null;
             }
             else
             {
                 // Blank paths are dropped here, so the path, root and note lists below stay the
                 // same length.
-                tupleList = relativePathPartsArray.Zip<(string, string, string), DependenciesData, List<(string relativePath, (string, string, string) root)>>(singlePartValue, this.GetReleaseNotesRelativePaths).SelectMany<List<(string relativePath, (string, string, string) root)>, (string relativePath, (string, string, string) root)>((Func<List<(string relativePath, (string, string, string) root)>, IEnumerable<(string relativePath, (string, string, string) root)>>)(list => (IEnumerable<(string relativePath, (string, string, string) root)>)list)).Where<(string relativePath, (string, string, string) root)>((Func<(string relativePath, (string, string, string) root), bool>)(tuple => !string.IsNullOrWhiteSpace(tuple.relativePath))).ToList<(string relativePath, (string, string, string) root)>();
+                relativePathsWithRoots = relativePathPartsArray.Zip<(string, string, string), DependenciesData, List<(string relativePath, (string, string, string) root)>>(dependenciesDataArray, this.GetReleaseNotesRelativePaths).SelectMany<List<(string relativePath, (string, string, string) root)>, (string relativePath, (string, string, string) root)>((Func<List<(string relativePath, (string, string, string) root)>, IEnumerable<(string relativePath, (string, string, string) root)>>)(list => (IEnumerable<(string relativePath, (string, string, string) root)>)list)).Where<(string relativePath, (string, string, string) root)>((Func<(string relativePath, (string, string, string) root), bool>)(tuple => !string.IsNullOrWhiteSpace(tuple.relativePath))).ToList<(string relativePath, (string, string, string) root)>();
             }
-            if (tupleList == null)
-                tupleList = new List<(string relativePath, (string, string, string) root)>();
-            List<(string relativePath, (string, string, string) root)> list1 = tupleList;
+            if (relativePathsWithRoots == null)
+                relativePathsWithRoots = new List<(string relativePath, (string, string, string) root)>();
+            List<(string relativePath, (string, string, string) root)> relativePathsWithRootsList = relativePathsWithRoots;
             // One empty byte array per path stands in for the note content and keeps the three
             // lists aligned by index.
-            List<byte[]> list2 = list1.Select<(string relativePath, (string, string, string) root), byte[]>((Func<(string relativePath, (string, string, string) root), byte[]>)(_ => Array.Empty<byte>())).ToList<byte[]>();
+            List<byte[]> emptyReleaseNotesArray = relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), byte[]>((Func<(string relativePath, (string, string, string) root), byte[]>)(_ => Array.Empty<byte>())).ToList<byte[]>();
             this.InternalStatus = DataProcessingStatus.RanToCompletion;
             return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<IDataProcessingPart>)new IDataProcessingPart[1]
             {
-        (IDataProcessingPart) new ReleaseNotesDataProcessingPart(list1.Select<(string relativePath, (string, string, string) root), string>((Func<(string relativePath, (string, string, string) root), string>)(tuple => tuple.relativePath)).ToList<string>(), list1.Select<(string relativePath, (string, string, string) root), (string, string, string)>((Func<(string relativePath, (string, string, string) root), (string, string, string)>)(tuple => tuple.root)).ToList<(string, string, string)>(), list2)
+        (IDataProcessingPart) new ReleaseNotesDataProcessingPart(relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), string>((Func<(string relativePath, (string, string, string) root), string>)(tuple => tuple.relativePath)).ToList<string>(), relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), (string, string, string)>((Func<(string relativePath, (string, string, string) root), (string, string, string)>)(tuple => tuple.root)).ToList<(string, string, string)>(), emptyReleaseNotesArray)
             }, (IReadOnlyList<ILocalizationData>)Array.Empty<ILocalizationData>()));
         }
 
@@ -76,13 +76,13 @@ namespace Zenlelio.WELVIREL.Suite.Data
         /// Builds one path per distinct URL value in ReleaseNotes.Url, so two keys that point at
         /// the same URL produce one path. Each path is tagged with its root triple.
         /// </summary>
-        private List<(string relativePath, (string, string, string) root)> GetReleaseNotesRelativePaths((string, string, string) first, DependenciesData second)
+        private List<(string relativePath, (string, string, string) root)> GetReleaseNotesRelativePaths((string, string, string) root, DependenciesData dependenciesData)
         {
             // A null entry, null dependencies or null release notes give an empty list instead of
             // null, so SelectMany above never sees null.
-            DependenciesDataReleaseNotes releaseNotes = second?.Dependencies?.ReleaseNotes;
-            List<(string relativePath, (string, string, string) root)> list = releaseNotes == null ? (List<(string relativePath, (string, string, string) root)>)null : releaseNotes.Url.Select<KeyValuePair<string, string>, string>((Func<KeyValuePair<string, string>, string>)(pair => pair.Value)).ToHashSet<string>().Select<string, (string relativePath, (string, string, string) root)>((Func<string, (string relativePath, (string, string, string) root)>)(url => (this._RelativePathProvider.GetReleaseNotesFilePath(url, first.Item1, first.Item2, first.Item3), first))).ToList<(string relativePath, (string, string, string) root)>();
-            return list ?? new List<(string relativePath, (string, string, string) root)>();
+            DependenciesDataReleaseNotes releaseNotes = dependenciesData?.Dependencies?.ReleaseNotes;
+            List<(string relativePath, (string, string, string) root)> relativePaths = releaseNotes == null ? (List<(string relativePath, (string, string, string) root)>)null : releaseNotes.Url.Select<KeyValuePair<string, string>, string>((Func<KeyValuePair<string, string>, string>)(pair => pair.Value)).ToHashSet<string>().Select<string, (string relativePath, (string, string, string) root)>((Func<string, (string relativePath, (string, string, string) root)>)(url => (this._RelativePathProvider.GetReleaseNotesFilePath(url, root.Item1, root.Item2, root.Item3), root))).ToList<(string relativePath, (string, string, string) root)>();
+            return relativePaths ?? new List<(string relativePath, (string, string, string) root)>();
         }
     }
 }

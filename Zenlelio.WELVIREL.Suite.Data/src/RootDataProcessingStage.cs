@@ -30,63 +30,63 @@ namespace Zenlelio.WELVIREL.Suite.Data
           CancellationToken cancellationToken)
         {
             this.InternalStatus = DataProcessingStatus.Initializing;
-            Type singleSettingValue1;
-            ISoftwareIndexStageTypeDataProcessingSetting _1;
-            ILocalizationData localizationData1;
+            Type softwareIndexStageType;
+            ISoftwareIndexStageTypeDataProcessingSetting softwareIndexStageTypeSetting;
+            ILocalizationData softwareIndexStageTypeError;
             // Unlike the release notes stage, a missing setting here does not fault; the out
             // setting is cleared so the Except below has nothing to remove for it.
-            if (!DataProcessingStage.GetSingleSettingValue<ISoftwareIndexStageTypeDataProcessingSetting, Type>(settings, (Func<ISoftwareIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue1, out _1, out localizationData1))
+            if (!DataProcessingStage.GetSingleSettingValue<ISoftwareIndexStageTypeDataProcessingSetting, Type>(settings, (Func<ISoftwareIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out softwareIndexStageType, out softwareIndexStageTypeSetting, out softwareIndexStageTypeError))
             {
-                _1 = (ISoftwareIndexStageTypeDataProcessingSetting)null;
-                singleSettingValue1 = typeof (IFileSoftwareIndexDataProcessingStage);
+                softwareIndexStageTypeSetting = (ISoftwareIndexStageTypeDataProcessingSetting)null;
+                softwareIndexStageType = typeof (IFileSoftwareIndexDataProcessingStage);
             }
-            Type singleSettingValue2;
-            IVersionIndexStageTypeDataProcessingSetting _2;
-            ILocalizationData localizationData2;
-            if (!DataProcessingStage.GetSingleSettingValue<IVersionIndexStageTypeDataProcessingSetting, Type>(settings, (Func<IVersionIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue2, out _2, out localizationData2))
+            Type versionIndexStageType;
+            IVersionIndexStageTypeDataProcessingSetting versionIndexStageTypeSetting;
+            ILocalizationData versionIndexStageTypeError;
+            if (!DataProcessingStage.GetSingleSettingValue<IVersionIndexStageTypeDataProcessingSetting, Type>(settings, (Func<IVersionIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out versionIndexStageType, out versionIndexStageTypeSetting, out versionIndexStageTypeError))
             {
-                _2 = (IVersionIndexStageTypeDataProcessingSetting)null;
-                singleSettingValue2 = typeof (IFileVersionIndexDataProcessingStage);
+                versionIndexStageTypeSetting = (IVersionIndexStageTypeDataProcessingSetting)null;
+                versionIndexStageType = typeof (IFileVersionIndexDataProcessingStage);
             }
-            Type singleSettingValue3;
-            IInstallationFilesStageTypeDataProcessingSetting _3;
-            ILocalizationData localizationData3;
-            if (!DataProcessingStage.GetSingleSettingValue<IInstallationFilesStageTypeDataProcessingSetting, Type>(settings, (Func<IInstallationFilesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue3, out _3, out localizationData3))
+            Type installationFilesStageType;
+            IInstallationFilesStageTypeDataProcessingSetting installationFilesStageTypeSetting;
+            ILocalizationData installationFilesStageTypeError;
+            if (!DataProcessingStage.GetSingleSettingValue<IInstallationFilesStageTypeDataProcessingSetting, Type>(settings, (Func<IInstallationFilesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out installationFilesStageType, out installationFilesStageTypeSetting, out installationFilesStageTypeError))
             {
-                _3 = (IInstallationFilesStageTypeDataProcessingSetting)null;
-                singleSettingValue3 = typeof (IFileInstallationFilesDataProcessingStage);
+                installationFilesStageTypeSetting = (IInstallationFilesStageTypeDataProcessingSetting)null;
+                installationFilesStageType = typeof (IFileInstallationFilesDataProcessingStage);
             }
-            Type singleSettingValue4;
-            IReleaseNotesStageTypeDataProcessingSetting _4;
-            ILocalizationData localizationData4;
-            if (!DataProcessingStage.GetSingleSettingValue<IReleaseNotesStageTypeDataProcessingSetting, Type>(settings, (Func<IReleaseNotesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue4, out _4, out localizationData4))
+            Type releaseNotesStageType;
+            IReleaseNotesStageTypeDataProcessingSetting releaseNotesStageTypeSetting;
+            ILocalizationData releaseNotesStageTypeError;
+            if (!DataProcessingStage.GetSingleSettingValue<IReleaseNotesStageTypeDataProcessingSetting, Type>(settings, (Func<IReleaseNotesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out releaseNotesStageType, out releaseNotesStageTypeSetting, out releaseNotesStageTypeError))
             {
-                _4 = (IReleaseNotesStageTypeDataProcessingSetting)null;
-                singleSettingValue4 = typeof (IFileReleaseNotesDataProcessingStage);
+                releaseNotesStageTypeSetting = (IReleaseNotesStageTypeDataProcessingSetting)null;
+                releaseNotesStageType = typeof (IFileReleaseNotesDataProcessingStage);
             }
-            Type singleSettingValue5;
-            ICompactUpdateSourceStageTypeDataProcessingSetting _5;
-            ILocalizationData localizationData5;
-            if (!DataProcessingStage.GetSingleSettingValue<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>(settings, (Func<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out singleSettingValue5, out _5, out localizationData5))
+            Type compactUpdateSourceStageType;
+            ICompactUpdateSourceStageTypeDataProcessingSetting compactUpdateSourceStageTypeSetting;
+            ILocalizationData compactUpdateSourceStageTypeError;
+            if (!DataProcessingStage.GetSingleSettingValue<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>(settings, (Func<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out compactUpdateSourceStageType, out compactUpdateSourceStageTypeSetting, out compactUpdateSourceStageTypeError))
             {
-                _5 = (ICompactUpdateSourceStageTypeDataProcessingSetting)null;
-                singleSettingValue5 = typeof (INoCompactUpdateSourceDataProcessingStage);
+                compactUpdateSourceStageTypeSetting = (ICompactUpdateSourceStageTypeDataProcessingSetting)null;
+                compactUpdateSourceStageType = typeof (INoCompactUpdateSourceDataProcessingStage);
             }
             // Runs sequentially: software index, compact update source, software. Then icons run
             // in parallel with a chain of version index, followed by installation files in
             // parallel with a dependencies-then-release-notes chain. Dependencies must come before
             // release notes because the release notes stages read the dependencies part.
-            this.Add(this._SimpleComponentModelService.GetExportedValue<ISoftwareIndexDataProcessingStage>(singleSettingValue1), this._SimpleComponentModelService.GetExportedValue<ICompactUpdateSourceDataProcessingStage>(singleSettingValue5), this._SimpleComponentModelService.GetExportedValue<ISoftwareDataProcessingStage>(), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IIconDataProcessingStage>(), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IVersionIndexDataProcessingStage>(singleSettingValue2), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IInstallationFilesDataProcessingStage>(singleSettingValue3), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IDependenciesDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IReleaseNotesDataProcessingStage>(singleSettingValue4))))));
+            this.Add(this._SimpleComponentModelService.GetExportedValue<ISoftwareIndexDataProcessingStage>(softwareIndexStageType), this._SimpleComponentModelService.GetExportedValue<ICompactUpdateSourceDataProcessingStage>(compactUpdateSourceStageType), this._SimpleComponentModelService.GetExportedValue<ISoftwareDataProcessingStage>(), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IIconDataProcessingStage>(), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IVersionIndexDataProcessingStage>(versionIndexStageType), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IInstallationFilesDataProcessingStage>(installationFilesStageType), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IDependenciesDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IReleaseNotesDataProcessingStage>(releaseNotesStageType))))));
             // The stage-type settings used here are removed before the rest are forwarded, so
             // sub-stages do not see them. Null entries from defaulted types match nothing in the
             // set.
             return base.SetupAsyncInt(((IEnumerable<IDataProcessingSetting>) settings).Except<IDataProcessingSetting>((IEnumerable<IDataProcessingSetting>) new HashSet<IDataProcessingSetting>((IEnumerable<IDataProcessingSetting>) new IDataProcessingSetting[5]
             {
-                (IDataProcessingSetting) _1,
-                (IDataProcessingSetting) _2,
-                (IDataProcessingSetting) _3,
-                (IDataProcessingSetting) _4,
-                (IDataProcessingSetting) _5
+                (IDataProcessingSetting) softwareIndexStageTypeSetting,
+                (IDataProcessingSetting) versionIndexStageTypeSetting,
+                (IDataProcessingSetting) installationFilesStageTypeSetting,
+                (IDataProcessingSetting) releaseNotesStageTypeSetting,
+                (IDataProcessingSetting) compactUpdateSourceStageTypeSetting
             })).ToArray<IDataProcessingSetting>(), cancellationToken);
         }
 
