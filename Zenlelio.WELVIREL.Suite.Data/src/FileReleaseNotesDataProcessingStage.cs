@@ -35,10 +35,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
             ILocalizationData acquireStageTypeError;
             // Both stage types are required, with no default; a missing or null type faults setup
             // and returns the localization data explaining why.
-            if (!DataProcessingStage.GetSingleSettingValue<IAcquireStageTypeDataProcessingSetting, Type>(settings, (Func<IAcquireStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out acquireStageType, out IAcquireStageTypeDataProcessingSetting _, out acquireStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<IAcquireStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out acquireStageType, out IAcquireStageTypeDataProcessingSetting _, out acquireStageTypeError))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
-                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
+                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, new ILocalizationData[1]
                 {
                     acquireStageTypeError
                 }));
@@ -46,10 +46,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
             Type streamProviderStageType;
             IStreamProviderStageTypeDataProcessingSetting streamProviderStageTypeSetting;
             ILocalizationData streamProviderStageTypeError;
-            if (!DataProcessingStage.GetSingleSettingValue<IStreamProviderStageTypeDataProcessingSetting, Type>(settings, (Func<IStreamProviderStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out streamProviderStageType, out streamProviderStageTypeSetting, out streamProviderStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<IStreamProviderStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out streamProviderStageType, out streamProviderStageTypeSetting, out streamProviderStageTypeError))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
-                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
+                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<ILocalizationData>)>((settings, new ILocalizationData[1]
                 {
                     streamProviderStageTypeError
                 }));
@@ -72,24 +72,24 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // Output exists only after a complete run; any other status yields null instead of
             // partial parts.
             if (this.Status != DataProcessingStatus.RanToCompletion)
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
             IReadOnlyList<IDataProcessingStage> stages = this.Stages;
             // When the last sub-stage produced no release notes part, the result is null rather
             // than an empty list.
-            if (stages[stages.Count - 1].OutputParts.All<IDataProcessingPart>((Func<IDataProcessingPart, bool>)(part => !(part is IReleaseNotesDataProcessingPart))))
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+            if (stages[stages.Count - 1].OutputParts.All<IDataProcessingPart>(part => !(part is IReleaseNotesDataProcessingPart)))
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
             IReadOnlyList<IDataProcessingStage> stages1 = this.Stages;
             // SingleOrDefault throws if the last stage emits more than one release notes part, so
             // exactly one is expected.
-            IReleaseNotesDataProcessingPart releaseNotesDataProcessingPart = stages1[stages1.Count - 1].OutputParts.SingleOrDefault<IDataProcessingPart>((Func<IDataProcessingPart, bool>)(part => part is IReleaseNotesDataProcessingPart)) as IReleaseNotesDataProcessingPart;
+            IReleaseNotesDataProcessingPart releaseNotesDataProcessingPart = stages1[stages1.Count - 1].OutputParts.SingleOrDefault<IDataProcessingPart>(part => part is IReleaseNotesDataProcessingPart) as IReleaseNotesDataProcessingPart;
             // Paths and notes are matched by index, so a part whose two lists differ in length is
             // rejected. For example, 3 paths with 2 notes gives null.
             if (releaseNotesDataProcessingPart != null && releaseNotesDataProcessingPart.RelativePathArray.Count == releaseNotesDataProcessingPart.ReleaseNotesArray.Count)
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)new IDataProcessingPart[1]
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[1]
                 {
-          (IDataProcessingPart) releaseNotesDataProcessingPart
+          releaseNotesDataProcessingPart
                 });
-            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
         }
     }
 }

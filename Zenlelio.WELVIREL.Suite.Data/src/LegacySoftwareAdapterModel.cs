@@ -331,7 +331,7 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
         {
             ValidateAndCorrectAppData(data, _ParentSoftware);
             ISoftwareApp app = _Apps.FirstOrDefault(old => old.Id.Equals(data.Id, StringComparison.InvariantCulture)) ?? new SoftwareAppModel(_ParentSoftware.ParentRoot, _WeakEventListenerService, _LicenseService, _DefaultApplicationLauncherService, _FileService, _DirectoryService, _EnvironmentService, _LoggerFactory);
-            ((IModel)(object)app).SetData(data, ((IModel)(object)_ParentSoftware).DataComparerFactory);
+            ((IModel)app).SetData(data, ((IModel)_ParentSoftware).DataComparerFactory);
             return app;
         }).ToArray();
         IsRunning = false;

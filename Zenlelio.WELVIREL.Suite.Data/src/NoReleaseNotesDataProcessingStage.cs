@@ -36,10 +36,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
             ILocalizationData error;
             // Needs exactly one dependencies part with non-null data; otherwise the stage faults
             // and passes the input parts through unchanged.
-            if (!DataProcessingStage.GetSinglePartValue<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>(parts, (Func<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>)(part => part.DataArray), (Predicate<IReadOnlyList<DependenciesData>>)(d => d != null), out dependenciesDataArray, out dependenciesPart, out error))
+            if (!DataProcessingStage.GetSinglePartValue<IDependenciesDataProcessingPart, IReadOnlyList<DependenciesData>>(parts, part => part.DataArray, d => d != null, out dependenciesDataArray, out dependenciesPart, out error))
             {
                 this.InternalStatus = DataProcessingStatus.Faulted;
-                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, parts, (IReadOnlyList<ILocalizationData>)new ILocalizationData[1]
+                return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, parts, new ILocalizationData[1]
                 {
           error
                 }));
@@ -57,19 +57,19 @@ namespace Zenlelio.WELVIREL.Suite.Data
             {
                 // Blank paths are dropped here, so the path, root and note lists below stay the
                 // same length.
-                relativePathsWithRoots = relativePathPartsArray.Zip<(string, string, string), DependenciesData, List<(string relativePath, (string, string, string) root)>>(dependenciesDataArray, this.GetReleaseNotesRelativePaths).SelectMany<List<(string relativePath, (string, string, string) root)>, (string relativePath, (string, string, string) root)>((Func<List<(string relativePath, (string, string, string) root)>, IEnumerable<(string relativePath, (string, string, string) root)>>)(list => (IEnumerable<(string relativePath, (string, string, string) root)>)list)).Where<(string relativePath, (string, string, string) root)>((Func<(string relativePath, (string, string, string) root), bool>)(tuple => !string.IsNullOrWhiteSpace(tuple.relativePath))).ToList<(string relativePath, (string, string, string) root)>();
+                relativePathsWithRoots = relativePathPartsArray.Zip<(string, string, string), DependenciesData, List<(string relativePath, (string, string, string) root)>>(dependenciesDataArray, this.GetReleaseNotesRelativePaths).SelectMany<List<(string relativePath, (string, string, string) root)>, (string relativePath, (string, string, string) root)>(list => list).Where<(string relativePath, (string, string, string) root)>(tuple => !string.IsNullOrWhiteSpace(tuple.relativePath)).ToList<(string relativePath, (string, string, string) root)>();
             }
             if (relativePathsWithRoots == null)
                 relativePathsWithRoots = new List<(string relativePath, (string, string, string) root)>();
             List<(string relativePath, (string, string, string) root)> relativePathsWithRootsList = relativePathsWithRoots;
             // One empty byte array per path stands in for the note content and keeps the three
             // lists aligned by index.
-            List<byte[]> emptyReleaseNotesArray = relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), byte[]>((Func<(string relativePath, (string, string, string) root), byte[]>)(_ => Array.Empty<byte>())).ToList<byte[]>();
+            List<byte[]> emptyReleaseNotesArray = relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), byte[]>(_ => Array.Empty<byte>()).ToList<byte[]>();
             this.InternalStatus = DataProcessingStatus.RanToCompletion;
-            return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, (IReadOnlyList<IDataProcessingPart>)new IDataProcessingPart[1]
+            return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, new IDataProcessingPart[1]
             {
-        (IDataProcessingPart) new ReleaseNotesDataProcessingPart(relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), string>((Func<(string relativePath, (string, string, string) root), string>)(tuple => tuple.relativePath)).ToList<string>(), relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), (string, string, string)>((Func<(string relativePath, (string, string, string) root), (string, string, string)>)(tuple => tuple.root)).ToList<(string, string, string)>(), emptyReleaseNotesArray)
-            }, (IReadOnlyList<ILocalizationData>)Array.Empty<ILocalizationData>()));
+        new ReleaseNotesDataProcessingPart(relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), string>(tuple => tuple.relativePath).ToList<string>(), relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), (string, string, string)>(tuple => tuple.root).ToList<(string, string, string)>(), emptyReleaseNotesArray)
+            }, Array.Empty<ILocalizationData>()));
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // A null entry, null dependencies or null release notes give an empty list instead of
             // null, so SelectMany above never sees null.
             DependenciesDataReleaseNotes releaseNotes = dependenciesData?.Dependencies?.ReleaseNotes;
-            List<(string relativePath, (string, string, string) root)> relativePaths = releaseNotes == null ? (List<(string relativePath, (string, string, string) root)>)null : releaseNotes.Url.Select<KeyValuePair<string, string>, string>((Func<KeyValuePair<string, string>, string>)(pair => pair.Value)).ToHashSet<string>().Select<string, (string relativePath, (string, string, string) root)>((Func<string, (string relativePath, (string, string, string) root)>)(url => (this._RelativePathProvider.GetReleaseNotesFilePath(url, root.Item1, root.Item2, root.Item3), root))).ToList<(string relativePath, (string, string, string) root)>();
+            List<(string relativePath, (string, string, string) root)> relativePaths = releaseNotes == null ? null : releaseNotes.Url.Select<KeyValuePair<string, string>, string>(pair => pair.Value).ToHashSet<string>().Select<string, (string relativePath, (string, string, string) root)>(url => (this._RelativePathProvider.GetReleaseNotesFilePath(url, root.Item1, root.Item2, root.Item3), root)).ToList<(string relativePath, (string, string, string) root)>();
             return relativePaths ?? new List<(string relativePath, (string, string, string) root)>();
         }
     }

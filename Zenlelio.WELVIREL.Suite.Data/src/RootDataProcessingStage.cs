@@ -35,58 +35,58 @@ namespace Zenlelio.WELVIREL.Suite.Data
             ILocalizationData softwareIndexStageTypeError;
             // Unlike the release notes stage, a missing setting here does not fault; the out
             // setting is cleared so the Except below has nothing to remove for it.
-            if (!DataProcessingStage.GetSingleSettingValue<ISoftwareIndexStageTypeDataProcessingSetting, Type>(settings, (Func<ISoftwareIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out softwareIndexStageType, out softwareIndexStageTypeSetting, out softwareIndexStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<ISoftwareIndexStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out softwareIndexStageType, out softwareIndexStageTypeSetting, out softwareIndexStageTypeError))
             {
-                softwareIndexStageTypeSetting = (ISoftwareIndexStageTypeDataProcessingSetting)null;
+                softwareIndexStageTypeSetting = null;
                 softwareIndexStageType = typeof (IFileSoftwareIndexDataProcessingStage);
             }
             Type versionIndexStageType;
             IVersionIndexStageTypeDataProcessingSetting versionIndexStageTypeSetting;
             ILocalizationData versionIndexStageTypeError;
-            if (!DataProcessingStage.GetSingleSettingValue<IVersionIndexStageTypeDataProcessingSetting, Type>(settings, (Func<IVersionIndexStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out versionIndexStageType, out versionIndexStageTypeSetting, out versionIndexStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<IVersionIndexStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out versionIndexStageType, out versionIndexStageTypeSetting, out versionIndexStageTypeError))
             {
-                versionIndexStageTypeSetting = (IVersionIndexStageTypeDataProcessingSetting)null;
+                versionIndexStageTypeSetting = null;
                 versionIndexStageType = typeof (IFileVersionIndexDataProcessingStage);
             }
             Type installationFilesStageType;
             IInstallationFilesStageTypeDataProcessingSetting installationFilesStageTypeSetting;
             ILocalizationData installationFilesStageTypeError;
-            if (!DataProcessingStage.GetSingleSettingValue<IInstallationFilesStageTypeDataProcessingSetting, Type>(settings, (Func<IInstallationFilesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out installationFilesStageType, out installationFilesStageTypeSetting, out installationFilesStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<IInstallationFilesStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out installationFilesStageType, out installationFilesStageTypeSetting, out installationFilesStageTypeError))
             {
-                installationFilesStageTypeSetting = (IInstallationFilesStageTypeDataProcessingSetting)null;
+                installationFilesStageTypeSetting = null;
                 installationFilesStageType = typeof (IFileInstallationFilesDataProcessingStage);
             }
             Type releaseNotesStageType;
             IReleaseNotesStageTypeDataProcessingSetting releaseNotesStageTypeSetting;
             ILocalizationData releaseNotesStageTypeError;
-            if (!DataProcessingStage.GetSingleSettingValue<IReleaseNotesStageTypeDataProcessingSetting, Type>(settings, (Func<IReleaseNotesStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out releaseNotesStageType, out releaseNotesStageTypeSetting, out releaseNotesStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<IReleaseNotesStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out releaseNotesStageType, out releaseNotesStageTypeSetting, out releaseNotesStageTypeError))
             {
-                releaseNotesStageTypeSetting = (IReleaseNotesStageTypeDataProcessingSetting)null;
+                releaseNotesStageTypeSetting = null;
                 releaseNotesStageType = typeof (IFileReleaseNotesDataProcessingStage);
             }
             Type compactUpdateSourceStageType;
             ICompactUpdateSourceStageTypeDataProcessingSetting compactUpdateSourceStageTypeSetting;
             ILocalizationData compactUpdateSourceStageTypeError;
-            if (!DataProcessingStage.GetSingleSettingValue<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>(settings, (Func<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>)(setting => setting.Type), (Predicate<Type>)(type => type != (Type)null), out compactUpdateSourceStageType, out compactUpdateSourceStageTypeSetting, out compactUpdateSourceStageTypeError))
+            if (!DataProcessingStage.GetSingleSettingValue<ICompactUpdateSourceStageTypeDataProcessingSetting, Type>(settings, setting => setting.Type, type => type != null, out compactUpdateSourceStageType, out compactUpdateSourceStageTypeSetting, out compactUpdateSourceStageTypeError))
             {
-                compactUpdateSourceStageTypeSetting = (ICompactUpdateSourceStageTypeDataProcessingSetting)null;
+                compactUpdateSourceStageTypeSetting = null;
                 compactUpdateSourceStageType = typeof (INoCompactUpdateSourceDataProcessingStage);
             }
             // Runs sequentially: software index, compact update source, software. Then icons run
             // in parallel with a chain of version index, followed by installation files in
             // parallel with a dependencies-then-release-notes chain. Dependencies must come before
             // release notes because the release notes stages read the dependencies part.
-            this.Add(this._SimpleComponentModelService.GetExportedValue<ISoftwareIndexDataProcessingStage>(softwareIndexStageType), this._SimpleComponentModelService.GetExportedValue<ICompactUpdateSourceDataProcessingStage>(compactUpdateSourceStageType), this._SimpleComponentModelService.GetExportedValue<ISoftwareDataProcessingStage>(), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IIconDataProcessingStage>(), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IVersionIndexDataProcessingStage>(versionIndexStageType), (IDataProcessingStage) new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IInstallationFilesDataProcessingStage>(installationFilesStageType), (IDataProcessingStage) new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IDependenciesDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IReleaseNotesDataProcessingStage>(releaseNotesStageType))))));
+            this.Add(this._SimpleComponentModelService.GetExportedValue<ISoftwareIndexDataProcessingStage>(softwareIndexStageType), this._SimpleComponentModelService.GetExportedValue<ICompactUpdateSourceDataProcessingStage>(compactUpdateSourceStageType), this._SimpleComponentModelService.GetExportedValue<ISoftwareDataProcessingStage>(), new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IIconDataProcessingStage>(), new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IVersionIndexDataProcessingStage>(versionIndexStageType), new CustomParallelPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IInstallationFilesDataProcessingStage>(installationFilesStageType), new CustomSequentialPipelineDataProcessingStage(this._SimpleComponentModelService.GetExportedValue<IDependenciesDataProcessingStage>(), this._SimpleComponentModelService.GetExportedValue<IReleaseNotesDataProcessingStage>(releaseNotesStageType))))));
             // The stage-type settings used here are removed before the rest are forwarded, so
             // sub-stages do not see them. Null entries from defaulted types match nothing in the
             // set.
-            return base.SetupAsyncInt(((IEnumerable<IDataProcessingSetting>) settings).Except<IDataProcessingSetting>((IEnumerable<IDataProcessingSetting>) new HashSet<IDataProcessingSetting>((IEnumerable<IDataProcessingSetting>) new IDataProcessingSetting[5]
+            return base.SetupAsyncInt(settings.Except<IDataProcessingSetting>(new HashSet<IDataProcessingSetting>(new IDataProcessingSetting[5]
             {
-                (IDataProcessingSetting) softwareIndexStageTypeSetting,
-                (IDataProcessingSetting) versionIndexStageTypeSetting,
-                (IDataProcessingSetting) installationFilesStageTypeSetting,
-                (IDataProcessingSetting) releaseNotesStageTypeSetting,
-                (IDataProcessingSetting) compactUpdateSourceStageTypeSetting
+                softwareIndexStageTypeSetting,
+                versionIndexStageTypeSetting,
+                installationFilesStageTypeSetting,
+                releaseNotesStageTypeSetting,
+                compactUpdateSourceStageTypeSetting
             })).ToArray<IDataProcessingSetting>(), cancellationToken);
         }
 
@@ -108,6 +108,6 @@ namespace Zenlelio.WELVIREL.Suite.Data
         /// source stage, whose parts are left out of the result. Failed sub-stages add nothing
         /// rather than nulling the whole result.
         /// </summary>
-        protected override Task<IReadOnlyList<IDataProcessingPart>> GetOutputPartsAsync() => this.Status != DataProcessingStatus.RanToCompletion ? Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null) : Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)this.Stages.Where<IDataProcessingStage>((Func<IDataProcessingStage, bool>)(stage => stage.Status == DataProcessingStatus.RanToCompletion && !(stage is ICompactUpdateSourceDataProcessingStage))).SelectMany<IDataProcessingStage, IDataProcessingPart>((Func<IDataProcessingStage, IEnumerable<IDataProcessingPart>>)(stage => stage.OutputParts)).ToList<IDataProcessingPart>());
+        protected override Task<IReadOnlyList<IDataProcessingPart>> GetOutputPartsAsync() => this.Status != DataProcessingStatus.RanToCompletion ? Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null) : Task.FromResult<IReadOnlyList<IDataProcessingPart>>(this.Stages.Where<IDataProcessingStage>(stage => stage.Status == DataProcessingStatus.RanToCompletion && !(stage is ICompactUpdateSourceDataProcessingStage)).SelectMany<IDataProcessingStage, IDataProcessingPart>(stage => stage.OutputParts).ToList<IDataProcessingPart>());
     }
 }
