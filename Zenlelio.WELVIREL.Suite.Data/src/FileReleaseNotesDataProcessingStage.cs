@@ -78,10 +78,9 @@ namespace Zenlelio.WELVIREL.Suite.Data
             // than an empty list.
             if (stages[stages.Count - 1].OutputParts.All<IDataProcessingPart>(part => !(part is IReleaseNotesDataProcessingPart)))
                 return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
-            IReadOnlyList<IDataProcessingStage> stages1 = this.Stages;
             // SingleOrDefault throws if the last stage emits more than one release notes part, so
             // exactly one is expected.
-            IReleaseNotesDataProcessingPart releaseNotesDataProcessingPart = stages1[stages1.Count - 1].OutputParts.SingleOrDefault<IDataProcessingPart>(part => part is IReleaseNotesDataProcessingPart) as IReleaseNotesDataProcessingPart;
+            IReleaseNotesDataProcessingPart releaseNotesDataProcessingPart = stages[stages.Count - 1].OutputParts.SingleOrDefault<IDataProcessingPart>(part => part is IReleaseNotesDataProcessingPart) as IReleaseNotesDataProcessingPart;
             // Paths and notes are matched by index, so a part whose two lists differ in length is
             // rejected. For example, 3 paths with 2 notes gives null.
             if (releaseNotesDataProcessingPart != null && releaseNotesDataProcessingPart.RelativePathArray.Count == releaseNotesDataProcessingPart.ReleaseNotesArray.Count)

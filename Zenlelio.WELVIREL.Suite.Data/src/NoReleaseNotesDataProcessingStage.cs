@@ -61,14 +61,13 @@ namespace Zenlelio.WELVIREL.Suite.Data
             }
             if (relativePathsWithRoots == null)
                 relativePathsWithRoots = new List<(string relativePath, (string, string, string) root)>();
-            List<(string relativePath, (string, string, string) root)> relativePathsWithRootsList = relativePathsWithRoots;
             // One empty byte array per path stands in for the note content and keeps the three
             // lists aligned by index.
-            List<byte[]> emptyReleaseNotesArray = relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), byte[]>(_ => Array.Empty<byte>()).ToList<byte[]>();
+            List<byte[]> emptyReleaseNotesArray = relativePathsWithRoots.Select<(string relativePath, (string, string, string) root), byte[]>(_ => Array.Empty<byte>()).ToList<byte[]>();
             this.InternalStatus = DataProcessingStatus.RanToCompletion;
             return Task.FromResult<(IReadOnlyList<IDataProcessingSetting>, IReadOnlyList<IDataProcessingPart>, IReadOnlyList<ILocalizationData>)>((settings, new IDataProcessingPart[1]
             {
-        new ReleaseNotesDataProcessingPart(relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), string>(tuple => tuple.relativePath).ToList<string>(), relativePathsWithRootsList.Select<(string relativePath, (string, string, string) root), (string, string, string)>(tuple => tuple.root).ToList<(string, string, string)>(), emptyReleaseNotesArray)
+        new ReleaseNotesDataProcessingPart(relativePathsWithRoots.Select<(string relativePath, (string, string, string) root), string>(tuple => tuple.relativePath).ToList<string>(), relativePathsWithRoots.Select<(string relativePath, (string, string, string) root), (string, string, string)>(tuple => tuple.root).ToList<(string, string, string)>(), emptyReleaseNotesArray)
             }, Array.Empty<ILocalizationData>()));
         }
 
