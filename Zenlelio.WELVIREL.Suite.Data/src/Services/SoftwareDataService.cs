@@ -410,8 +410,8 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
                                             // allNewIcons. The warning below therefore logs only
                                             // real duplicates, for example three icons with one
                                             // key give one kept and two logged.
-                                            var duplicates1 = allNewIcons.DistinctBy(pair => pair.First).ToList();
-                                            duplicates1.ForEach(pair => allNewIcons.Remove(pair));
+                                            var distinctNewIcons = allNewIcons.DistinctBy(pair => pair.First).ToList();
+                                            distinctNewIcons.ForEach(pair => allNewIcons.Remove(pair));
 
                                             foreach (var pair in allNewIcons)
                                                 logger.LogWarning("Icon duplication for {softwareName} - {majorVersion} - {name}", pair.Second.SoftwareName, pair.Second.MajorVersion, pair.Second.FileName);
@@ -420,7 +420,7 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
                                             // allIcons wins over a new one, because Concat puts
                                             // the older entries first and DistinctBy keeps the
                                             // first.
-                                            allIcons = allIcons.Concat(duplicates1).DistinctBy(pair => pair.First).ToArray();
+                                            allIcons = allIcons.Concat(distinctNewIcons).DistinctBy(pair => pair.First).ToArray();
 
                                             // Release notes
                                             var allNewLocalReleaseNotes = parts.ReleaseNotes?.RelativePathPartsArray
@@ -440,13 +440,13 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
                                             // This works the same way as the icon de-duplication:
                                             // the first release note per key is kept and only the
                                             // extra copies remain to be logged.
-                                            var duplicates2 = allNewLocalReleaseNotes.DistinctBy(pair => pair.First).ToList();
-                                            duplicates2.ForEach(pair => allNewLocalReleaseNotes.Remove(pair));
+                                            var distinctNewLocalReleaseNotes = allNewLocalReleaseNotes.DistinctBy(pair => pair.First).ToList();
+                                            distinctNewLocalReleaseNotes.ForEach(pair => allNewLocalReleaseNotes.Remove(pair));
 
                                             foreach (var pair in allNewLocalReleaseNotes)
                                                 logger.LogWarning("LocalReleaseNotes duplication for {softwareName} - {majorVersion} - {name}", pair.Second.SoftwareName, pair.Second.MajorVersion, pair.Second.FileName);
 
-                                            allLocalReleaseNotes = allLocalReleaseNotes.Concat(duplicates2).DistinctBy(pair => pair.First).ToArray();
+                                            allLocalReleaseNotes = allLocalReleaseNotes.Concat(distinctNewLocalReleaseNotes).DistinctBy(pair => pair.First).ToArray();
                                         }
                                     }
                                 }
@@ -749,10 +749,10 @@ internal class SoftwareDataService : NotifyPropertyChanged, ISoftwareDataService
 
         using (logger.LogDebugStopwatch("Serialize installed and available software : start", [], "Serialize installed and available software : finished", []))
         {
-            var task1 = softwareSerializationService.SerializeInstalledSoftwareAsync();
-            var task2 = softwareSerializationService.SerializeAvailableSoftwareAsync();
+            var serializeInstalledTask = softwareSerializationService.SerializeInstalledSoftwareAsync();
+            var serializeAvailableTask = softwareSerializationService.SerializeAvailableSoftwareAsync();
 
-            await Task.WhenAll(task1, task2).ConfigureAwait(false);
+            await Task.WhenAll(serializeInstalledTask, serializeAvailableTask).ConfigureAwait(false);
         }
     }
 

@@ -92,12 +92,12 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services {
                         // The name and major version of the first package are used for the whole
                         // group's version-index path, which assumes every package in one group has
                         // the same name and major version.
-                        var software1 = groupList[0].Software.Software;
-                        _Logger.LogTrace("Serializing software {software} - {version}: Creating version-index json file", software1.Name, software1.MajorVersion);
-                        string versionIndexFile = Path.Combine(_EnvironmentService.AvailableSoftwareDirectory, relativePathProvider.GetVersionIndexFilePath(software1.Name, software1.MajorVersion));
+                        var firstSoftware = groupList[0].Software.Software;
+                        _Logger.LogTrace("Serializing software {software} - {version}: Creating version-index json file", firstSoftware.Name, firstSoftware.MajorVersion);
+                        string versionIndexFile = Path.Combine(_EnvironmentService.AvailableSoftwareDirectory, relativePathProvider.GetVersionIndexFilePath(firstSoftware.Name, firstSoftware.MajorVersion));
                         var versionIndexSerializer = new VersionIndexDataSerializer(_DirectoryService, _FileService, _LoggerFactory);
                         await versionIndexSerializer.SerializeAsync(new VersionIndexData() { Index = new ListData<VersionIndexDataIndex>(versionIndexes) }, versionIndexFile).ConfigureAwait(false);
-                        _Logger.LogTrace("Serializing software {software} - {version}: Created version-index json file", software1.Name, software1.MajorVersion);
+                        _Logger.LogTrace("Serializing software {software} - {version}: Created version-index json file", firstSoftware.Name, firstSoftware.MajorVersion);
                     }
                     catch (Exception exc) {
                         _Logger.LogError(exc, "Failed to serialize installed software {version}", group.Key.FileName);
