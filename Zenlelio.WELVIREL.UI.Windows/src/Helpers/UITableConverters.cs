@@ -9,7 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
 
-// The data grid converters that UITable (UITable.8.cs) chains for its cell, row and header
+// The data grid converters that UITable (UITable.PropertiesAndDragDrop.cs) chains for its cell, row and header
 // templates. A UITableValueConverterGroup hands the result of one converter to the next; the first
 // converter of a multi binding gets all bound values, the later ones the result before them.
 namespace Zenlelio.WELVIREL.UI.Windows.Helpers
