@@ -38,7 +38,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     (d, e) =>
                     {
                         var @this = d as UIDropDownButtonBase;
-                        (@this as UIElement)?.RaiseEvent(new RoutedEventArgs(ModeChangedEvent));
+                        @this?.RaiseEvent(new RoutedEventArgs(ModeChangedEvent));
                     })
             );
 

@@ -379,7 +379,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         [Category("UI")]
         public object DefaultItemCommandParameter
         {
-            get { return (object)GetValue(ItemCommandParameterProperty); }
+            get { return GetValue(ItemCommandParameterProperty); }
             set { SetValue(ItemCommandParameterProperty, value); }
         }
 

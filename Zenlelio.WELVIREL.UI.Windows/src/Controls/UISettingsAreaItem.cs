@@ -83,7 +83,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         public object IconToolTip
         {
-            get => (object)GetValue(IconToolTipProperty);
+            get => GetValue(IconToolTipProperty);
             set => SetValue(IconToolTipProperty, value);
         }
 

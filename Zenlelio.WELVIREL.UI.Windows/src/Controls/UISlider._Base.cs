@@ -45,7 +45,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         [Description("Defines generic bottom or left label.")]
         public object BottomLeftLabel
         {
-            get { return (object)GetValue(BottomLeftLabelProperty); }
+            get { return GetValue(BottomLeftLabelProperty); }
             set { SetValue(BottomLeftLabelProperty, value); }
         }
 
@@ -129,7 +129,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         [Description("Defines generic top or right label.")]
         public object TopRightLabel
         {
-            get { return (object)GetValue(TopRightLabelProperty); }
+            get { return GetValue(TopRightLabelProperty); }
             set { SetValue(TopRightLabelProperty, value); }
         }
 

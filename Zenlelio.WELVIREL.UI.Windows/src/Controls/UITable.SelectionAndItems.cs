@@ -55,7 +55,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
       // The selection the control reports: the bound list when one is set, otherwise the single
       // SelectedItem, otherwise empty. The list is copied so it can be edited below without
       // touching the bound collection.
-      var oldSelected = (this.SelectedItemsList == null ? (this.SelectedItem == null ? Enumerable.Empty<object>() : new[] { (object)this.SelectedItem }) : this.SelectedItemsList.Cast<object>()).ToList();
+      var oldSelected = (this.SelectedItemsList == null ? (this.SelectedItem == null ? Enumerable.Empty<object>() : new[] { this.SelectedItem }) : this.SelectedItemsList.Cast<object>()).ToList();
 
       // A right click on a row that is already selected keeps the selection as it is, so a context
       // menu acts on the whole current selection.

@@ -10,7 +10,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 {
     public sealed class UITextLabel : UIBaseText
     {
-        public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof (Mode), typeof (EUITextLabelMode), typeof (UITextLabel), (PropertyMetadata) new FrameworkPropertyMetadata((object) EUITextLabelMode.Label, FrameworkPropertyMetadataOptions.AffectsMeasure, (PropertyChangedCallback) ((d, e) => ((UITextLabel) d).OnModeChanged())));
+        public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof (Mode), typeof (EUITextLabelMode), typeof (UITextLabel), new FrameworkPropertyMetadata(EUITextLabelMode.Label, FrameworkPropertyMetadataOptions.AffectsMeasure, (d, e) => ((UITextLabel) d).OnModeChanged()));
         private EFontSetting? _ActualFontSetting;
         private Brush _Foreground;
         private EUIColorScheme? _ColorScheme;
@@ -49,15 +49,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         public EUITextLabelMode Mode
         {
             get => (EUITextLabelMode) GetValue(UITextLabel.ModeProperty);
-            set => SetValue(UITextLabel.ModeProperty, (object) value);
+            set => SetValue(UITextLabel.ModeProperty, value);
         }
 
         static UITextLabel()
         {
             // This overrides IsEnabled metadata only to hook the change and re-render, so a
             // disabled label switches to the Disabled layer state.
-            UIElement.IsEnabledProperty.OverrideMetadata(typeof (UITextLabel), (PropertyMetadata) new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender, (PropertyChangedCallback) ((o, args) => ((UITextLabel) o).OnIsEnabledChanged())));
-            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (UITextLabel), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (UITextLabel)));
+            UIElement.IsEnabledProperty.OverrideMetadata(typeof (UITextLabel), new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender, (o, args) => ((UITextLabel) o).OnIsEnabledChanged()));
+            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (UITextLabel), new FrameworkPropertyMetadata(typeof (UITextLabel)));
         }
 
         public UITextLabel()
@@ -69,14 +69,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // The brush is cleared here but no redraw is requested, so the new colour shows on the
             // next render pass.
             this._ColorScheme = newScheme;
-            this._Foreground = (Brush) null;
+            this._Foreground = null;
         }
 
         protected override void OnHasErrorChanged(bool? oldValue, bool? newValue)
         {
             // A null error state counts as no error.
             this._HasError = newValue.GetValueOrDefault();
-            this._Foreground = (Brush) null;
+            this._Foreground = null;
             this.InvalidateVisual();
         }
 
@@ -85,13 +85,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // Clearing the cached font makes ActualFontSetting pick Label1 or Subtitle2 again for
             // the new mode. Mode also affects measure, since the two fonts size differently.
             this._ActualFontSetting = new EFontSetting?();
-            this._Foreground = (Brush) null;
+            this._Foreground = null;
             this.InvalidateFormattedText();
         }
 
         private void OnIsEnabledChanged()
         {
-            this._Foreground = (Brush) null;
+            this._Foreground = null;
             this.InvalidateFormattedText();
         }
 
@@ -112,7 +112,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // The error state wins over both enabled and disabled, and always uses the enabled
                 // state of the validation layer. A missing scheme falls back to the enum default.
                 if (this._HasError)
-                    this._Foreground = UITextLabel.GetBrush((Enum) UICommonLayers.LayerDefault.ValidationFill, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
+                    this._Foreground = UITextLabel.GetBrush(UICommonLayers.LayerDefault.ValidationFill, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
                 else if (this.IsEnabled)
                     this._Foreground = UITextLabel.GetBrush(this.Mode == EUITextLabelMode.Label ? (Enum) UITextLabel.LayerDefault.Txt : (Enum) UITextLabel.LayerModeSubHeadline.Txt, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
                 else
