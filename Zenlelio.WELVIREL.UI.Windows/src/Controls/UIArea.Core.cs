@@ -82,9 +82,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // template can add bits without losing the parent's value.
                 if (parameter is EUILayoutAreaType)
                 {
-                    var tmp = (EUILayoutAreaType)parameter;
+                    var extraFlags = (EUILayoutAreaType)parameter;
 
-                    item |= tmp;
+                    item |= extraFlags;
                 }
 
                 return item;

@@ -342,9 +342,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             Type type = UIAnimationBehaviours.GetTypeOfDefined(_CollapsibleElement);
             // An animation counts only when a behaviour is defined and not locked; a locked
             // behaviour is handled like having none.
-            bool flag = type != null && UIAnimationBehaviours.GetIsLocked(_CollapsibleElement) == false;
+            bool hasAnimation = type != null && UIAnimationBehaviours.GetIsLocked(_CollapsibleElement) == false;
 
-            if (flag)
+            if (hasAnimation)
             {
                 SetIsVisibilityAnimationActive(true);
             }
@@ -358,7 +358,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
             // Expanded is always raised at once; Collapsed is raised here only without an
             // animation, otherwise by the completion callback.
-            if ((flag == false) | newValue)
+            if ((hasAnimation == false) | newValue)
             {
                 RaiseEvent(new RoutedEventArgs(newValue ? ExpandedEvent : CollapsedEvent));
             }

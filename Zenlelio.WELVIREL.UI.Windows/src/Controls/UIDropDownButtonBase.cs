@@ -296,7 +296,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (itemsContainer == null || !itemsContainer.HasItems)
                 return;
 
-            IUIDropDownItem obj;
+            IUIDropDownItem selectedItem;
             if (SelectedIndex > -1)
             {
                 var count = itemsContainer.Items.Count;
@@ -304,11 +304,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 if (SelectedIndex >= count)
                     index = count - 1;
 
-                obj = itemsContainer.Items[index] as IUIDropDownItem;
+                selectedItem = itemsContainer.Items[index] as IUIDropDownItem;
             }
             else
             {
-                obj = itemsContainer.SelectedItem as IUIDropDownItem;
+                selectedItem = itemsContainer.SelectedItem as IUIDropDownItem;
             }
 
             // The wrapped command is cleared first so a failed lookup never leaves the previous
@@ -317,24 +317,24 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (commandWrapper != null)
                 commandWrapper.Command = null;
 
-            if (obj != null)
+            if (selectedItem != null)
             {
-                CommandParameter = obj.CommandParameter;
+                CommandParameter = selectedItem.CommandParameter;
 
                 if (commandWrapper != null)
-                    commandWrapper.Command = obj.Command;
+                    commandWrapper.Command = selectedItem.Command;
             }
             else
             {
                 var items = itemsContainer.Items.Cast<IUIDropDownItem>();
-                System.Collections.Generic.IList<IUIDropDownItem> temp = items as System.Collections.Generic.IList<IUIDropDownItem> ?? items.ToList();
+                System.Collections.Generic.IList<IUIDropDownItem> dropDownItems = items as System.Collections.Generic.IList<IUIDropDownItem> ?? items.ToList();
 
-                if (temp.Any())
+                if (dropDownItems.Any())
                 {
                     // With no resolvable selection, the last entry flagged IsSelected wins.
                     // _UpdateInternally is set so the two writes below are not echoed back by
                     // ItemContainer_SelectionChanged.
-                    var item = temp.LastOrDefault(dropDownItem => dropDownItem.IsSelected);
+                    var item = dropDownItems.LastOrDefault(dropDownItem => dropDownItem.IsSelected);
                     if (item != null)
                     {
                         _UpdateInternally = true;
@@ -690,17 +690,17 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         public override void OnApplyTemplate()
         {
-            ComboBox temp = null;
+            ComboBox oldItemsContainer = null;
             
             base.OnApplyTemplate();
             
             if (ItemsContainer != null)
             {
                 // Hack to not lose the items
-                temp = ItemsContainer;
-                temp.SelectionChanged -= ItemContainer_SelectionChanged;
-                temp.DropDownOpened -= OnItemsContainerDropDownOpened;
-                temp.DropDownClosed -= OnItemsContainerDropDownClosed;
+                oldItemsContainer = ItemsContainer;
+                oldItemsContainer.SelectionChanged -= ItemContainer_SelectionChanged;
+                oldItemsContainer.DropDownOpened -= OnItemsContainerDropDownOpened;
+                oldItemsContainer.DropDownClosed -= OnItemsContainerDropDownClosed;
                 ItemsContainer = null;
             }
 
@@ -708,12 +708,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             if (ItemsContainer == null)
                 throw UIExceptions.ThrowUITemplateKeyException(_COMBO_BOX_TEMPLATE_NAME, typeof(ComboBox));
 
-            if (temp != null && temp.HasItems)
+            if (oldItemsContainer != null && oldItemsContainer.HasItems)
             {
-                var items = temp.Items.Cast<IUIDropDownItem>().ToList();
+                var items = oldItemsContainer.Items.Cast<IUIDropDownItem>().ToList();
                 foreach (IUIDropDownItem item in items)
                 {
-                    temp.Items.Remove(item);
+                    oldItemsContainer.Items.Remove(item);
                     ItemsContainer.Items.Add(item);
                 }
 
@@ -742,7 +742,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             ItemsContainer.DropDownOpened += OnItemsContainerDropDownOpened;
             ItemsContainer.DropDownClosed += OnItemsContainerDropDownClosed;
 
-            if (temp == null)
+            if (oldItemsContainer == null)
             {
                 // On a fresh template an already-filled source is replayed as one Add,
                 // so existing entries appear in the combo box.

@@ -47,8 +47,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 if (o is UIListBox && value is double)
                 {
                     var lb = (UIListBox)o;
-                    var value2 = (double)value;
-                    if (double.IsNaN(value2) || double.IsNaN(lb.ItemStepSize) || Math.Abs(value2 - lb.ItemStepSize) > double.Epsilon)
+                    var newStepSize = (double)value;
+                    if (double.IsNaN(newStepSize) || double.IsNaN(lb.ItemStepSize) || Math.Abs(newStepSize - lb.ItemStepSize) > double.Epsilon)
                         lb.DynamicItemHeight = double.NaN;
                 }
                 return value;

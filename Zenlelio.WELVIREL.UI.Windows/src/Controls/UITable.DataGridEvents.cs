@@ -570,11 +570,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             result.Clear();
             for (var index = 0; index < columns.Count; index++)
             {
-                IBindingInfo tmp = null;
-                GetPropertyBindingInfo(propGetter(columns[index]), ref tmp);
-                if (tmp != null)
+                IBindingInfo bindingInfo = null;
+                GetPropertyBindingInfo(propGetter(columns[index]), ref bindingInfo);
+                if (bindingInfo != null)
                 {
-                    result[index] = tmp;
+                    result[index] = bindingInfo;
                 }
             }
             return (!(result.OrderBy(pair => pair.Key)).ToList().SequenceEqual(previous));

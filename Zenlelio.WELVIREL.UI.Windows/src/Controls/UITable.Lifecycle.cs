@@ -381,9 +381,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             }
 
             // Add UITable's local InputBindings to the local DataGrid InputBindings
-            for (var num = InputBindings.Count - 1; num >= 0; --num)
+            for (var index = InputBindings.Count - 1; index >= 0; --index)
             {
-                var inputBinding = InputBindings[num];
+                var inputBinding = InputBindings[index];
                 _DataGrid.InputBindings.Add(inputBinding);
                 InputBindings.Remove(inputBinding);
             }

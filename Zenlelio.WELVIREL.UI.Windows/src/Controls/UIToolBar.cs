@@ -488,19 +488,19 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     return DependencyProperty.UnsetValue;
 
                 string groupName = values[0] as string;
-                var obj = values[1] as DependencyObject;
-                if(obj == null)
+                var element = values[1] as DependencyObject;
+                if(element == null)
                     return DependencyProperty.UnsetValue;
 
                 // Without an explicit name, a name generated once per element is stored on it, so
                 // its radio buttons share one group that no other toolbar item uses.
                 if(string.IsNullOrEmpty(groupName))
                 {
-                    groupName = GetDefaultGroupName(obj);
+                    groupName = GetDefaultGroupName(element);
                     if(string.IsNullOrEmpty(groupName))
                     {
                         groupName = Guid.NewGuid().ToString();
-                        SetDefaultGroupName(obj, groupName);
+                        SetDefaultGroupName(element, groupName);
                     }
                     return groupName;
                 }
