@@ -338,7 +338,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         tableColumn.ApplyBinding(element, UIRange.ValueProperty);
                     }
 
-                    /* FC385 */
                     if (ApplicationResources.Instance.ActiveThemeType == EUITheme.ZENLELIO)
                     {
                         // Only under the theme type tested above. Non-hierarchical columns get a
@@ -368,7 +367,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
                 if (element != null && Keyboard.IsKeyDown(Key.Escape))
                 {
-                    // Workaround for FC375 issue.
                     // Restore the original value if editing is cancelled.
 
                     if (!double.IsNaN(this.CurrentEditCellValue) &&

@@ -259,7 +259,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     // sees the click before the repeat buttons do.
                     element.PreviewMouseLeftButtonDown += SpinBoxPreviewMouseLeftButtonDown;
 
-                    /* FC385 */
                     if (ApplicationResources.Instance.ActiveThemeType == EUITheme.ZENLELIO)
                     {
                         // Under the theme type tested above, spin cells get zero margin whether or

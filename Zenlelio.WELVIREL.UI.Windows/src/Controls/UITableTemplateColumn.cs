@@ -308,7 +308,6 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 if (element != null)
                 {
-                    /* FC385 */
                     if (ApplicationResources.Instance.ActiveThemeType == EUITheme.ZENLELIO)
                     {
                         // Under the theme type tested above, hierarchical template columns get a

@@ -249,7 +249,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
     }
 
     /// <summary>
-    /// Overrides the default template binding to cope with issue 51343 of wpf
+    /// Overrides the default template binding to work around a fault of WPF
     /// </summary>
     public override void OnApplyTemplate()
     {
