@@ -380,7 +380,7 @@ public partial class App : Application
             msgList.Add(msg);
             if (msgList.Count > 0)
             {
-                splash?.SetMessage((string)msgList[0]);
+                splash?.SetMessage(msgList[0]);
             }
         }
 
@@ -389,7 +389,7 @@ public partial class App : Application
             msgList.Remove(msg);
             if (msgList.Count > 0)
             {
-                splash?.SetMessage((string)msgList[0]);
+                splash?.SetMessage(msgList[0]);
             }
         }
 
