@@ -43,8 +43,7 @@ public partial class App : Application
         var simpleComponentModelService = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValueOrDefault<ISimpleComponentModelServiceViewInternalContract>()
                                           ?? throw new InvalidOperationException($"{typeof(ISimpleComponentModelServiceViewInternalContract)} is not available at this point");
 
-        var logger = simpleComponentModelService.GetExportedValue<ILoggerFactory>().CreateLogger("App");
-        _ = _Logger = logger;
+        _Logger = simpleComponentModelService.GetExportedValue<ILoggerFactory>().CreateLogger("App");
 
         var loggerFactory = simpleComponentModelService.GetExportedValue<Contracts.Services.ITelemetryLoggerFactoryServiceContract>()?.ExportLoggerFactory(LogLevel.Information)
                             ?? throw new InvalidOperationException($"{typeof(Contracts.Services.ITelemetryLoggerFactoryServiceContract)} is not available at this point");
