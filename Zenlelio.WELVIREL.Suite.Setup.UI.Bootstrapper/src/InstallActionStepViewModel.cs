@@ -172,7 +172,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 
 			// This status marks a failed WebView2 runtime install; the message depends on whether
 			// the runtime is present per user (variable equals 1) or per machine.
-			if (e.PackageId == "WebView2" && e.Status == _WEB_VIEW2_INSTALL_FAILURE_STATUS)
+			if (e.PackageId == ExePackageIds.WEB_VIEW2 && e.Status == _WEB_VIEW2_INSTALL_FAILURE_STATUS)
 			{
 				long isWebView2RuntimeInstalledPerUser = _Parent.Model.Engine.GetVariableNumeric(_WEB_VIEW2_USER_RUNTIME_VAR);
 				string message = ResourcesLocalization.Localize(LocalizationKey.SuiteSetup_InstallActionStep_ExecuteExePackage_DownloadFailed, packageName);

@@ -111,7 +111,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         {
             // A nonzero result cancels apply and becomes its HResult.
             int result = SuiteProcessKiller.KillProcess();
-            if (result != 0)
+            if (result != SuiteProcessKiller.SUCCESS)
             {
                 e.Cancel = true;
                 e.HResult = result;

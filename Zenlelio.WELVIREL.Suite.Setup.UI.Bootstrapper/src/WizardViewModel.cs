@@ -318,7 +318,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
             Log($"Executing {nameof(OnDetectPackageComplete)} for package {e.PackageId} with status {e.Status} and package state {e.State}");
             
             // CodeMeter being absent is recorded on the model as CodemeterUpgradeDetected.
-            if (e.PackageId == "CodeMeter" && e.State == PackageState.Absent)
+            if (e.PackageId == ExePackageIds.CODEMETER && e.State == PackageState.Absent)
             {
                 Model.CodemeterUpgradeDetected = true;
             }
