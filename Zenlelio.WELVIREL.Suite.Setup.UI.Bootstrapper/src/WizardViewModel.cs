@@ -118,7 +118,7 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
                 {
                     SelectedItem = step;
                 }
-            }, step => _SelectedItem?.CanLeave == true && step is WizardStepViewModelBase wsvmb && wsvmb.CanEnter);
+            }, step => _SelectedItem?.CanLeave == true && step is WizardStepViewModelBase wizardStep && wizardStep.CanEnter);
 
             // In help mode the wizard holds only the help step and subscribes to no detection
             // events.
@@ -267,14 +267,14 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
         private string GetVariable(string variableName)
         {
             var engine = Model.Engine;
-            string of = null;
+            string variableValue = null;
 
             if (engine?.ContainsVariable(variableName) == true)
             {
-                of = engine.GetVariableString(variableName);
+                variableValue = engine.GetVariableString(variableName);
             }
 
-            return of;
+            return variableValue;
         }
 
         /// <summary>
