@@ -223,9 +223,9 @@ namespace VelvoTro.TelemetryNetReader
         {
             // Age is counted from creation time: with the default of 4 minutes, a JSON file
             // created at 10:00 is read from 10:04 on.
-            TimeSpan timeSpanSinceLastModified = now - file.CreationTime.ToUniversalTime();
+            TimeSpan timeSinceCreation = now - file.CreationTime.ToUniversalTime();
 
-            if (timeSpanSinceLastModified.TotalMinutes < minMinutesToWait)
+            if (timeSinceCreation.TotalMinutes < minMinutesToWait)
                 return null;
 
             // check whether the file can be accessed (could be opened exclusively by the logger)
