@@ -275,7 +275,7 @@ namespace VelvoTro.TelemetryNetWriter
 
                   // If no file is open (first entry, a size-based close, or a period-based close),
                   // a new file is opened with the current session data.
-                  if (!data.FileCreationTimeBinary.HasValue) await data.OpenNewFileAsync().ConfigureAwait(false);
+                  if (!data.FileCreationTimestamp.HasValue) await data.OpenNewFileAsync().ConfigureAwait(false);
                   data.SerializeObject<EncryptedLogNotificationData>(notification);
 
                   //If current file is bigger than half of the maximal size the save it
@@ -291,7 +291,7 @@ namespace VelvoTro.TelemetryNetWriter
             }
 
             //If the file checking interval elapsed, let's flush what we have in memory (if anything) and close the file
-            if (data.FileCreationTimeBinary.HasValue && Stopwatch.GetTimestamp() - data.FileCreationTimeBinary.Value >= _MinFileGenerationPeriod)
+            if (data.FileCreationTimestamp.HasValue && Stopwatch.GetTimestamp() - data.FileCreationTimestamp.Value >= _MinFileGenerationPeriod)
             {
               await data.FlushSerializedObjectsToOpenedFileAsync().ConfigureAwait(false);
               data.CloseOpenedFile();
@@ -533,7 +533,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       private static readonly Encoding _FileEncoding = Encoding.Unicode;
 
-      private static readonly int _FileSuffixPos = _FileEncoding.GetByteCount(_FILE_SUFFIX);
+      private static readonly int _FileSuffixByteCount = _FileEncoding.GetByteCount(_FILE_SUFFIX);
       #endregion
 
       private readonly string _TargetPath;
@@ -555,7 +555,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       public Guid SessionId { get; set; } = Guid.Empty;
 
-      private long? _FileCreationTimeBinary = null; //When a file was created. If this file exists all that is written is written to this file, otherwise a new file should be created and serialization of data started from it
+      private long? _FileCreationTimestamp = null; //When a file was created. If this file exists all that is written is written to this file, otherwise a new file should be created and serialization of data started from it
 
       private string _AccountId = string.Empty;
       private string _AccountIdAnonymized = null;
@@ -599,7 +599,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       public async Task OpenNewFileAsync()
       {
-        if (FileCreationTimeBinary.HasValue) CloseOpenedFile(); //Close the old file before opening a new one
+        if (FileCreationTimestamp.HasValue) CloseOpenedFile(); //Close the old file before opening a new one
 
         string baseFileNamePrefix = $"{ApplicationId}_{ApplicationVersion.Replace('.', '_')}";
         // A new file is opened only if old files of this product and version could be deleted
@@ -623,14 +623,14 @@ namespace VelvoTro.TelemetryNetWriter
           string prefix = string.Format(_FILE_PREFIX_FORMAT, _FILE_VERSION, ApplicationId, ApplicationVersion, SessionId, AccountIdAnonymized);
           await _StreamWriter.WriteAsync(prefix).ConfigureAwait(false);
 
-          FileCreationTimeBinary = Stopwatch.GetTimestamp();
+          FileCreationTimestamp = Stopwatch.GetTimestamp();
           _IsNewFile = true;
         }
       }
 
       public void CloseOpenedFile()
       {
-        if(FileCreationTimeBinary.HasValue)
+        if(FileCreationTimestamp.HasValue)
         {
           // Entries that were serialized but not flushed are discarded here.
           _PrimaryStringBuilder.Clear(); //Remove skipped serializations
@@ -673,7 +673,7 @@ namespace VelvoTro.TelemetryNetWriter
           // The session is reset, so the next notification starts a new session and a new file.
           SessionId = Guid.Empty;
 
-          FileCreationTimeBinary = null;
+          FileCreationTimestamp = null;
         }
       }
 
@@ -681,7 +681,7 @@ namespace VelvoTro.TelemetryNetWriter
       {
         // Serialization needs an open file, because the comma decision and the account and
         // authentication ids depend on the current file state.
-        if (!FileCreationTimeBinary.HasValue) throw new NotSupportedException("Unable to serialize object to a file that has not yet been opened or already closed.");
+        if (!FileCreationTimestamp.HasValue) throw new NotSupportedException("Unable to serialize object to a file that has not yet been opened or already closed.");
 
         // The anonymised id and personalisation are applied to the notification just before it is
         // serialized, so the output matches the file's current personalisation.
@@ -725,7 +725,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       public async Task FlushSerializedObjectsToOpenedFileAsync()
       {
-        if(FileCreationTimeBinary.HasValue)
+        if(FileCreationTimestamp.HasValue)
         {
           // The suffix is appended after the buffered entries so that each flush leaves a closed
           // "Logs" array and object on disk.
@@ -735,7 +735,7 @@ namespace VelvoTro.TelemetryNetWriter
           // byte length (UTF-16, two bytes per char) makes this write overwrite it, keeping the
           // file valid JSON after every flush. On a new file nothing follows the prefix yet, so no
           // seek is made.
-          if(!_IsNewFile) _StreamWriter.BaseStream.Seek(-_FileSuffixPos, SeekOrigin.End); //Go back minus the number
+          if(!_IsNewFile) _StreamWriter.BaseStream.Seek(-_FileSuffixByteCount, SeekOrigin.End); //Go back minus the number
 
           await _StreamWriter.WriteAsync(_PrimaryStringBuilder.ToString()).ConfigureAwait(false);
           _PrimaryStringBuilder.Clear();
@@ -787,7 +787,7 @@ namespace VelvoTro.TelemetryNetWriter
       /// </summary>
       public bool IsDisposed => _SecondaryStringBuilder == null;
 
-      public long? FileCreationTimeBinary { get => _FileCreationTimeBinary; private set => _FileCreationTimeBinary = value; }
+      public long? FileCreationTimestamp { get => _FileCreationTimestamp; private set => _FileCreationTimestamp = value; }
 
       /// <summary>
       /// This is the size on disk, without entries still waiting in the buffer.
