@@ -27,15 +27,15 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             }
             // Requires values[5] to be a bool when it is not null; any other type throws.
             bool isDragSourceButton = (bool)values[5];
-            int num = items.IndexOf(targetItem);
-            if (num < 0)
+            int buttonIndex = items.IndexOf(targetItem);
+            if (buttonIndex < 0)
             {
                 return defaultThickness;
             }
             IList<IUIDialogButton> visibleItems = ItemToThicknessHelper.GetVisibleItems<IUIDialogButton>(items, IsVisible);
-            int num2 = visibleItems.IndexOf(targetItem);
+            int visibleIndex = visibleItems.IndexOf(targetItem);
             // The first visible button keeps the default border when it is a drag source.
-            if (num2 < 0 || (isDragSourceButton && num2 == 0))
+            if (visibleIndex < 0 || (isDragSourceButton && visibleIndex == 0))
             {
                 return defaultThickness;
             }

@@ -26,14 +26,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 return new CornerRadius(defaultThickness.Left, defaultThickness.Top, defaultThickness.Right, defaultThickness.Bottom);
             }
             bool isDragSourceButton = (bool)values[5];
-            int num = items.IndexOf(targetItem);
-            if (num < 0)
+            int buttonIndex = items.IndexOf(targetItem);
+            if (buttonIndex < 0)
             {
                 return new CornerRadius(defaultThickness.Left, defaultThickness.Top, defaultThickness.Right, defaultThickness.Bottom);
             }
             var visibleItems = ItemToThicknessHelper.GetVisibleItems<IUIDialogButton>(items, IsVisible);
-            int num2 = visibleItems.IndexOf(targetItem);
-            if (num2 < 0)
+            int visibleIndex = visibleItems.IndexOf(targetItem);
+            if (visibleIndex < 0)
             {
                 return new CornerRadius(defaultThickness.Left, defaultThickness.Top, defaultThickness.Right, defaultThickness.Bottom);
             }
@@ -44,13 +44,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             }
             // A drag-source button in first place takes the target radius only on its bottom-left
             // corner.
-            if (isDragSourceButton && num2 == 0)
+            if (isDragSourceButton && visibleIndex == 0)
             {
                 return new CornerRadius(defaultThickness.Left, defaultThickness.Top, defaultThickness.Right, targetThickness.Bottom);
             }
             // The last visible button takes the target radius on its bottom-right corner; a
             // drag-source button that is also last is caught above first.
-            if (num2 == visibleItems.Count - 1)
+            if (visibleIndex == visibleItems.Count - 1)
             {
                 return new CornerRadius(defaultThickness.Left, defaultThickness.Top, targetThickness.Right, defaultThickness.Bottom);
             }

@@ -15,16 +15,16 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
         protected override object ToThickness(object[] values, IUIDialogButton targetItem, System.Windows.Controls.ItemCollection items, Thickness targetThickness, Thickness defaultThickness)
         {
-            int num = items.IndexOf(targetItem);
-            if (num < 0)
+            int buttonIndex = items.IndexOf(targetItem);
+            if (buttonIndex < 0)
             {
                 return defaultThickness;
             }
             var visibleItems = ItemToThicknessHelper.GetVisibleItems<IUIDialogButton>(items, IsVisible);
-            int num2 = visibleItems.IndexOf(targetItem);
+            int visibleIndex = visibleItems.IndexOf(targetItem);
             // Compares the visible index with the count of all items, so when some items are
             // hidden, no button reaches this threshold.
-            if (num2 < items.Count - 1)
+            if (visibleIndex < items.Count - 1)
             {
                 return defaultThickness;
             }
