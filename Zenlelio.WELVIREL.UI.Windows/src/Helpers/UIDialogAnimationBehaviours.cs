@@ -47,55 +47,55 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         {
             Storyboard storyboard = new Storyboard();
             Duration duration = new Duration(new TimeSpan(0, 0, 0, 0, 300));
-            double num = (reverse ? 1.0 : 0.0);
-            double to = (reverse ? 0.0 : 1.0);
+            double fromOpacity = (reverse ? 1.0 : 0.0);
+            double toOpacity = (reverse ? 0.0 : 1.0);
             
-            DoubleAnimation obj = new DoubleAnimation(num, to, duration)
+            DoubleAnimation opacityAnimation = new DoubleAnimation(fromOpacity, toOpacity, duration)
             {
                 EasingFunction = new CubicEase
                 {
                     EasingMode = EasingMode.EaseOut
                 }
             };
-            Storyboard.SetTarget(obj, window);
-            Storyboard.SetTargetProperty(obj, new PropertyPath(UIElement.OpacityProperty));
-            storyboard.Children.Add(obj);
-            Thickness from = (reverse ? toPos : fromPos);
-            Thickness to2 = (reverse ? fromPos : toPos);
-            ThicknessAnimation obj2 = new ThicknessAnimation(from, to2, duration)
+            Storyboard.SetTarget(opacityAnimation, window);
+            Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(UIElement.OpacityProperty));
+            storyboard.Children.Add(opacityAnimation);
+            Thickness fromMargin = (reverse ? toPos : fromPos);
+            Thickness toMargin = (reverse ? fromPos : toPos);
+            ThicknessAnimation marginAnimation = new ThicknessAnimation(fromMargin, toMargin, duration)
             {
                 EasingFunction = new CubicEase
                 {
                     EasingMode = EasingMode.EaseOut
                 }
             };
-            Storyboard.SetTarget(obj2, window);
-            Storyboard.SetTargetProperty(obj2, new PropertyPath(FrameworkElement.MarginProperty));
-            storyboard.Children.Add(obj2);
+            Storyboard.SetTarget(marginAnimation, window);
+            Storyboard.SetTargetProperty(marginAnimation, new PropertyPath(FrameworkElement.MarginProperty));
+            storyboard.Children.Add(marginAnimation);
             return storyboard;
         }
 
         private static void OnTargetLoading(object sender, EventArgs e)
         {
-            UIWindow uIWindow = sender as UIWindow;
-            if (!(uIWindow == null))
+            UIWindow window = sender as UIWindow;
+            if (!(window == null))
             {
                 // Unhooked first so the slide-in runs only once, even if content is rendered
                 // again.
-                uIWindow.ContentRendered -= OnTargetLoading;
+                window.ContentRendered -= OnTargetLoading;
                 // Top margin that shifts the window down by its own height; for example, with a
                 // bounds bottom of 500, a margin bottom of 10 and a height of 200, the top becomes
                 // 310.
-                double num = uIWindow.ActualBounds.Bottom + uIWindow.Margin.Bottom - uIWindow.ActualBounds.Height;
-                Thickness thickness = new Thickness(uIWindow.Margin.Left, num, uIWindow.Margin.Right, uIWindow.Margin.Bottom);
-                Storyboard storyboard = CreateStoryBoard(uIWindow, thickness, uIWindow.Margin);
+                double startTop = window.ActualBounds.Bottom + window.Margin.Bottom - window.ActualBounds.Height;
+                Thickness startMargin = new Thickness(window.Margin.Left, startTop, window.Margin.Right, window.Margin.Bottom);
+                Storyboard storyboard = CreateStoryBoard(window, startMargin, window.Margin);
                 // The start margin is applied before Begin so the first frame already shows the
                 // offset position.
-                uIWindow.Margin = thickness;
-                storyboard.Begin(uIWindow);
+                window.Margin = startMargin;
+                storyboard.Begin(window);
                 // The closing hook is attached only after the show animation starts, so a window
                 // that never rendered closes without animating.
-                uIWindow.Closing += OnTargetClosing;
+                window.Closing += OnTargetClosing;
             }
         }
 
