@@ -47,43 +47,43 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// </summary>
         private static void DragDropSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            IUIDragSourceProvider uIDragSourceProvider = e.OldValue as IUIDragSourceProvider;
-            if (uIDragSourceProvider != null)
+            IUIDragSourceProvider oldSourceProvider = e.OldValue as IUIDragSourceProvider;
+            if (oldSourceProvider != null)
             {
-                uIDragSourceProvider.Element.PreviewMouseLeftButtonDown -= OnDragSourcePreviewMouseLeftButtonDown;
-                uIDragSourceProvider.Element.PreviewMouseMove -= OnDragSourcePreviewMouseMove;
-                uIDragSourceProvider.Element.PreviewMouseUp -= OnDragSourcePreviewMouseLeftButtonUp;
-                uIDragSourceProvider.Element.PreviewQueryContinueDrag -= OnDragSourceQueryContinueDrag;
+                oldSourceProvider.Element.PreviewMouseLeftButtonDown -= OnDragSourcePreviewMouseLeftButtonDown;
+                oldSourceProvider.Element.PreviewMouseMove -= OnDragSourcePreviewMouseMove;
+                oldSourceProvider.Element.PreviewMouseUp -= OnDragSourcePreviewMouseLeftButtonUp;
+                oldSourceProvider.Element.PreviewQueryContinueDrag -= OnDragSourceQueryContinueDrag;
             }
-            IUIDragSourceProvider uIDragSourceProvider2 = e.NewValue as IUIDragSourceProvider;
-            if (uIDragSourceProvider2 != null)
+            IUIDragSourceProvider newSourceProvider = e.NewValue as IUIDragSourceProvider;
+            if (newSourceProvider != null)
             {
-                uIDragSourceProvider2.Element.PreviewMouseLeftButtonDown += OnDragSourcePreviewMouseLeftButtonDown;
-                uIDragSourceProvider2.Element.PreviewMouseMove += OnDragSourcePreviewMouseMove;
-                uIDragSourceProvider2.Element.PreviewMouseUp += OnDragSourcePreviewMouseLeftButtonUp;
-                uIDragSourceProvider2.Element.PreviewQueryContinueDrag += OnDragSourceQueryContinueDrag;
+                newSourceProvider.Element.PreviewMouseLeftButtonDown += OnDragSourcePreviewMouseLeftButtonDown;
+                newSourceProvider.Element.PreviewMouseMove += OnDragSourcePreviewMouseMove;
+                newSourceProvider.Element.PreviewMouseUp += OnDragSourcePreviewMouseLeftButtonUp;
+                newSourceProvider.Element.PreviewQueryContinueDrag += OnDragSourceQueryContinueDrag;
             }
         }
 
         private static void DragDropTargetPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            IUIDragTargetProvider uIDragTargetProvider = e.OldValue as IUIDragTargetProvider;
-            if (uIDragTargetProvider != null)
+            IUIDragTargetProvider oldTargetProvider = e.OldValue as IUIDragTargetProvider;
+            if (oldTargetProvider != null)
             {
-                uIDragTargetProvider.Element.PreviewDragEnter -= OnDragTargetDragEnter;
-                uIDragTargetProvider.Element.PreviewDragOver -= OnDragTargetDragOver;
-                uIDragTargetProvider.Element.PreviewDragLeave -= OnDragTargetDragLeave;
-                uIDragTargetProvider.Element.PreviewDrop -= OnDragTargetDrop;
-                uIDragTargetProvider.Element.PreviewGiveFeedback -= OnDragTargetGiveFeedback;
+                oldTargetProvider.Element.PreviewDragEnter -= OnDragTargetDragEnter;
+                oldTargetProvider.Element.PreviewDragOver -= OnDragTargetDragOver;
+                oldTargetProvider.Element.PreviewDragLeave -= OnDragTargetDragLeave;
+                oldTargetProvider.Element.PreviewDrop -= OnDragTargetDrop;
+                oldTargetProvider.Element.PreviewGiveFeedback -= OnDragTargetGiveFeedback;
             }
-            IUIDragTargetProvider uIDragTargetProvider2 = e.NewValue as IUIDragTargetProvider;
-            if (uIDragTargetProvider2 != null)
+            IUIDragTargetProvider newTargetProvider = e.NewValue as IUIDragTargetProvider;
+            if (newTargetProvider != null)
             {
-                uIDragTargetProvider2.Element.PreviewDragEnter += OnDragTargetDragEnter;
-                uIDragTargetProvider2.Element.PreviewDragOver += OnDragTargetDragOver;
-                uIDragTargetProvider2.Element.PreviewDragLeave += OnDragTargetDragLeave;
-                uIDragTargetProvider2.Element.PreviewDrop += OnDragTargetDrop;
-                uIDragTargetProvider2.Element.PreviewGiveFeedback += OnDragTargetGiveFeedback;
+                newTargetProvider.Element.PreviewDragEnter += OnDragTargetDragEnter;
+                newTargetProvider.Element.PreviewDragOver += OnDragTargetDragOver;
+                newTargetProvider.Element.PreviewDragLeave += OnDragTargetDragLeave;
+                newTargetProvider.Element.PreviewDrop += OnDragTargetDrop;
+                newTargetProvider.Element.PreviewGiveFeedback += OnDragTargetGiveFeedback;
             }
         }
 
@@ -214,16 +214,16 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 return;
             }
             object dropTargetObject = _CurrentDragTarget.GetDropTargetObject(dropPoint, dragDropEffects, e);
-            bool flag = true;
+            bool dropAllowed = true;
             // The source is ended before the drop unless the drag stays on the same element and
             // the target can move there; in that case the target handles the move on its own. A
             // false result from EndDrag suppresses the drop.
             if (_CurrentDragSource != null && (_CurrentDragSource.Element != _CurrentDragTarget.Element || !_CurrentDragTarget.CanMove(e)))
             {
-                flag = _CurrentDragSource.EndDrag(dragDropEffects, e.Data);
+                dropAllowed = _CurrentDragSource.EndDrag(dragDropEffects, e.Data);
                 _CurrentDragSource = null;
             }
-            if (flag)
+            if (dropAllowed)
             {
                 _CurrentDragTarget.Drop(dropPoint, dragDropEffects, e, dropTargetObject);
             }
