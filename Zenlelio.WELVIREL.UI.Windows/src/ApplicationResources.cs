@@ -1244,11 +1244,11 @@ namespace Zenlelio.WELVIREL.UI.Windows
                     case UILayerAppearance app:
                         rankedValues = state.RankValues(values);
                         var appearance = app;
-                        EUILayoutAreaType state2;
+                        EUILayoutAreaType layoutAreaState;
                         bool foundAppearance;
 
-                        state2 = rankedValues.LayoutArea;
-                        state2 |= rankedValues.LayoutAreaModifiers;
+                        layoutAreaState = rankedValues.LayoutArea;
+                        layoutAreaState |= rankedValues.LayoutAreaModifiers;
 
                         List<UILayerAppearance> appearances = new List<UILayerAppearance>() { appearance };
 
@@ -1267,7 +1267,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                         // find the resulting appearance
                         foreach (var layerApp in appearances)
                         {
-                            if (state2.CheckFlags(layerApp.Area))
+                            if (layoutAreaState.CheckFlags(layerApp.Area))
                             {
                                 appearance = layerApp;
                                 break;
