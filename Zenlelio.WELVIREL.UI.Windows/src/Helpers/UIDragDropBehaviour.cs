@@ -172,7 +172,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             Point position = e.GetPosition(sender as UIElement ?? throw new ArgumentNullException("sender"));
             // Each event re-reads the target from the sender, so the current target always matches
             // the element under the pointer.
-            _CurrentDragTarget = (IUIDragTargetProvider)GetDragDropTarget((DependencyObject)sender);
+            _CurrentDragTarget = GetDragDropTarget((DependencyObject)sender);
             _CurrentDragTarget.EnterDrag(position, e);
             CheckDraggedData(_CurrentDragTarget, position, e);
         }
@@ -180,7 +180,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         private static void OnDragTargetDragOver(object sender, DragEventArgs e)
         {
             Point position = e.GetPosition(sender as UIElement ?? throw new ArgumentNullException("sender"));
-            _CurrentDragTarget = (IUIDragTargetProvider)GetDragDropTarget((DependencyObject)sender);
+            _CurrentDragTarget = GetDragDropTarget((DependencyObject)sender);
             _CurrentDragTarget.DragOver(position);
             // The effects chosen by the target drive the cursor shown in GiveFeedback.
             e.Effects = CheckDraggedData(_CurrentDragTarget, position, e);
@@ -190,7 +190,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         private static void OnDragTargetDragLeave(object sender, DragEventArgs e)
         {
             Point dropPoint = e.GetPosition(sender as UIElement ?? throw new ArgumentNullException("sender"));
-            _CurrentDragTarget = (IUIDragTargetProvider)GetDragDropTarget((DependencyObject)sender);
+            _CurrentDragTarget = GetDragDropTarget((DependencyObject)sender);
             _CurrentDragTarget.LeaveDrag(dropPoint, e);
             e.Effects = CheckDraggedData(_CurrentDragTarget, dropPoint);
             // Cleared after leaving, so a release outside any target is cancelled in
@@ -202,7 +202,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         private static void OnDragTargetDrop(object sender, DragEventArgs e)
         {
             Point dropPoint = e.GetPosition(sender as UIElement ?? throw new ArgumentNullException("sender"));
-            _CurrentDragTarget = (IUIDragTargetProvider)GetDragDropTarget((DependencyObject)sender);
+            _CurrentDragTarget = GetDragDropTarget((DependencyObject)sender);
             DragDropEffects dragDropEffects = CheckDraggedData(_CurrentDragTarget, dropPoint, e);
             // A drop that is refused ends both sides with None and skips Drop.
             if (dragDropEffects == DragDropEffects.None)
