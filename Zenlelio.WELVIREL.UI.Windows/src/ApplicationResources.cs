@@ -968,7 +968,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
                 WalkDictionary(Effects);
 
-                var effects = Enum.GetValues(typeof(EUIEffects)).Cast<EUIEffects>().Select(effect => (Effect)UIEffects.GetAsEffect(effect)).ToList();
+                var effects = Enum.GetValues(typeof(EUIEffects)).Cast<EUIEffects>().Select(effect => UIEffects.GetAsEffect(effect)).ToList();
 
                 effects.ForEach(o =>
                 {
@@ -1663,7 +1663,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
                             try
                             {
-                                var settings = (spacing as UILayerSpacing)?.GetSettings(spacingScheme, layoutArea);
+                                var settings = spacing?.GetSettings(spacingScheme, layoutArea);
 
                                 if (targetType == typeof(IUISettings) || settings != null)
                                 {

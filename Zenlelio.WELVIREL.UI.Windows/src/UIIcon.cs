@@ -223,7 +223,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
 			var drawingPair = IconSizeHelper.GetOptimalDrawing(size, _Drawings);
 			var drawing = drawingPair?.Value.Item2.Children;
-			var usedLayers = drawingPair?.Value.Item1 as List<EUIIconLayers>;
+			var usedLayers = drawingPair?.Value.Item1;
 
 			if (drawing == null || usedLayers == null)
 				return false;

@@ -410,7 +410,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
     /// <summary>
     /// Gets presentation of dictionary with font setting per their tags.
     /// </summary>
-    public Dictionary<Enumerations.EFontSetting, UIFontDefinition> FontSettings {get;} = new Dictionary<Enumerations.EFontSetting, UIFontDefinition>() as Dictionary<Enumerations.EFontSetting, UIFontDefinition>;
+    public Dictionary<Enumerations.EFontSetting, UIFontDefinition> FontSettings {get;} = new Dictionary<Enumerations.EFontSetting, UIFontDefinition>();
     /// <summary>
     /// Gets dictionary with sizes for icons.
     /// </summary>

@@ -124,7 +124,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
                     return null;
                 // A string that is not a number makes the TypeConverter throw an exception; it
                 // does not return null.
-                object convertedObj = System.ComponentModel.TypeDescriptor.GetConverter(typeof(double)).ConvertFromInvariantString((string)valueStr);
+                object convertedObj = System.ComponentModel.TypeDescriptor.GetConverter(typeof(double)).ConvertFromInvariantString(valueStr);
                 if (convertedObj is double)
                     return (double)convertedObj;
                 return null;
@@ -147,7 +147,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
                     return null;
                 // This uses the standard Thickness string forms with 1, 2 or 4 parts. A malformed
                 // string throws an exception instead of returning null.
-                object convertedObj = System.ComponentModel.TypeDescriptor.GetConverter(typeof(System.Windows.Thickness)).ConvertFromInvariantString((string)valueStr);
+                object convertedObj = System.ComponentModel.TypeDescriptor.GetConverter(typeof(System.Windows.Thickness)).ConvertFromInvariantString(valueStr);
                 if (convertedObj is Thickness)
                     return (Thickness)convertedObj;
                 return null;
