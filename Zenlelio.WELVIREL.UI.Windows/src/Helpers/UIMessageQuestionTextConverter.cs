@@ -56,7 +56,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                       var maybeTypedButton = customButtons[0] as IUIMessageBoxButton;
                       // A button that is not a message-box button is treated as enum value 0.
                       // Unless 0 matches one of the cases below, the text stays empty.
-                      var uiMessageButton = maybeTypedButton?.Type ?? (EUIMessageBoxButton)0;
+                      var uiMessageButton = maybeTypedButton?.Type ?? EUIMessageBoxButton.CUSTOME;
 
                       string textButton = string.Empty;
                       switch (uiMessageButton)
