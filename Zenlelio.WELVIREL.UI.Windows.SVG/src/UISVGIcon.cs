@@ -74,8 +74,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
                 stream?.Seek(0, SeekOrigin.Begin);
 
                 SVGImage.SVG.SVG xmlImage = new SVGImage.SVG.SVG(stream);
-                Size winImageCoreSize = xmlImage.Size;
-                IconSize = winImageCoreSize;
+                IconSize = xmlImage.Size;
                 ViewBoxSize = xmlImage.ViewBox?.Size;
 
                 // A transparent rectangle covering the full icon size keeps the drawing bounds
