@@ -12,15 +12,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         public static double ScaleXValue(Visual targetSource, double value)
         {
             var dpiInfo = VisualTreeHelper.GetDpi(targetSource);
-            var val = value * dpiInfo.DpiScaleX;
-            return val;
+            return value * dpiInfo.DpiScaleX;
         } 
         
         public static double ScaleYValue(Visual targetSource, double value)
         {
             var dpiInfo = VisualTreeHelper.GetDpi(targetSource);
-            var val = value * dpiInfo.DpiScaleY;
-            return val;
+            return value * dpiInfo.DpiScaleY;
         }
     }
 }
