@@ -25,31 +25,31 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
             FrameworkElement frameworkElement = values[0] as FrameworkElement;
 
-            object obj = values[2];
+            object rawThickness = values[2];
             // The thicknesses can arrive either as Thickness or as string; both are turned into
             // strings here and parsed again below.
-            string toThickness = ((!(obj is Thickness thickness)) ? (values[2] as string) : thickness.ToString());
+            string toThickness = ((!(rawThickness is Thickness toThicknessValue)) ? (values[2] as string) : toThicknessValue.ToString());
 
-            obj = values[3];
-            string fromThickness = ((!(obj is Thickness thickness2)) ? (values[3] as string) : thickness2.ToString());
+            rawThickness = values[3];
+            string fromThickness = ((!(rawThickness is Thickness fromThicknessValue)) ? (values[3] as string) : fromThicknessValue.ToString());
 
-            T val;
+            T targetItem;
             // The item is taken first from the DataContext, then from the element itself, and then
             // from the raw value.
             if (frameworkElement?.DataContext is T)
             {
-                val = frameworkElement.DataContext as T;
+                targetItem = frameworkElement.DataContext as T;
             }
             else if (frameworkElement is T)
             {
-                val = frameworkElement as T;
+                targetItem = frameworkElement as T;
             }
             else
             {
-                val = values[0] as T;
+                targetItem = values[0] as T;
             }
 
-            if (val == null || !(values[1] is ItemCollection itemCollection) || string.IsNullOrEmpty(toThickness) || string.IsNullOrEmpty(fromThickness))
+            if (targetItem == null || !(values[1] is ItemCollection itemCollection) || string.IsNullOrEmpty(toThickness) || string.IsNullOrEmpty(fromThickness))
             {
                 return DependencyProperty.UnsetValue;
             }
@@ -68,7 +68,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
             Thickness targetThickness = ItemToThicknessHelper.ToThickness(toThickness);
             Thickness defaultThickness = ItemToThicknessHelper.ToThickness(fromThickness);
-            return ToThickness(values, val, itemCollection, targetThickness, defaultThickness);
+            return ToThickness(values, targetItem, itemCollection, targetThickness, defaultThickness);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
