@@ -51,11 +51,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                 var ancestorType = parameter as Type;
                 var exists = false;
 
-                if (value is DependencyObject dependency2 && ancestorType != null)
+                if (value is DependencyObject element && ancestorType != null)
                 {
                     // The meaning of the last argument is set by the helper method.
-                    var dependency = ExtendedVisualTreeHelper.FindAncestor(dependency2, ancestorType, 1);
-                    if (dependency != null)
+                    var ancestor = ExtendedVisualTreeHelper.FindAncestor(element, ancestorType, 1);
+                    if (ancestor != null)
                     {
                         exists = true;
                     }
