@@ -256,10 +256,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             {
                 return DragDropEffects.None;
             }
-            DragDropEffects? dragDropEffects = effects;
-            DragDropEffects effects2 = ((dragDropEffects.HasValue) ? dragDropEffects.GetValueOrDefault() : target.SupportedEffects);
+            DragDropEffects offeredEffects = ((effects.HasValue) ? effects.GetValueOrDefault() : target.SupportedEffects);
             // The shared feedback visual is passed by reference so the target can replace it.
-            return target.CanDrop(dropPoint, effects2, e, ref _VisualFeedBack);
+            return target.CanDrop(dropPoint, offeredEffects, e, ref _VisualFeedBack);
         }
     }
 }
