@@ -968,7 +968,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
                 WalkDictionary(Effects);
 
-                var effects = Enum.GetValues(typeof(EUIEffects)).Cast<EUIEffects>().Select(effect => (Effect)UIEffects.GetAsEffect(effect)).ToList();
+                var effects = Enum.GetValues(typeof(EUIEffects)).Cast<EUIEffects>().Select(effect => UIEffects.GetAsEffect(effect)).ToList();
 
                 effects.ForEach(o =>
                 {
@@ -1244,11 +1244,11 @@ namespace Zenlelio.WELVIREL.UI.Windows
                     case UILayerAppearance app:
                         rankedValues = state.RankValues(values);
                         var appearance = app;
-                        EUILayoutAreaType state2;
+                        EUILayoutAreaType layoutAreaState;
                         bool foundAppearance;
 
-                        state2 = rankedValues.LayoutArea;
-                        state2 |= rankedValues.LayoutAreaModifiers;
+                        layoutAreaState = rankedValues.LayoutArea;
+                        layoutAreaState |= rankedValues.LayoutAreaModifiers;
 
                         List<UILayerAppearance> appearances = new List<UILayerAppearance>() { appearance };
 
@@ -1267,7 +1267,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                         // find the resulting appearance
                         foreach (var layerApp in appearances)
                         {
-                            if (state2.CheckFlags(layerApp.Area))
+                            if (layoutAreaState.CheckFlags(layerApp.Area))
                             {
                                 appearance = layerApp;
                                 break;
@@ -1663,7 +1663,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
                             try
                             {
-                                var settings = (spacing as UILayerSpacing)?.GetSettings(spacingScheme, layoutArea);
+                                var settings = spacing?.GetSettings(spacingScheme, layoutArea);
 
                                 if (targetType == typeof(IUISettings) || settings != null)
                                 {
