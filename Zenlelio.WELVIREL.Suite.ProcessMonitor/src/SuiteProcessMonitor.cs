@@ -40,13 +40,13 @@ namespace Zenlelio.WELVIREL.Suite.ProcessMonitor
                 .AddModule(SuiteModuleName.SuiteBase)
                 .Create(CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
 
-            var settingsService = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValueOrDefault<ILoggerFactoryServiceContract>();
+            var loggerFactoryService = SimpleComponentModelHelper.Instance.ExportProvider.GetExportedValueOrDefault<ILoggerFactoryServiceContract>();
 
             // The first argument is an optional log level name, for example "Debug"; if it is
             // missing or cannot be parsed, Information is used.
             var logLevel = args.Length == 0 || !Enum.TryParse(args[0], out LogLevel level) ? LogLevel.Information : level;
             // Without a logger factory nothing can be logged, so startup stops here.
-            _LoggerFactory = settingsService?.ExportLoggerFactory(logLevel, _LOG_FILE_NAME)
+            _LoggerFactory = loggerFactoryService?.ExportLoggerFactory(logLevel, _LOG_FILE_NAME)
                 ?? throw new System.Exception("No logger factory is exported.");
             _Logger = _LoggerFactory.CreateLogger(nameof(Zenlelio.WELVIREL.Suite.ProcessMonitor.SuiteProcessMonitor));
 
