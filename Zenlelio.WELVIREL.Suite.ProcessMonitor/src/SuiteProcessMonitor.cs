@@ -33,7 +33,7 @@ namespace Zenlelio.WELVIREL.Suite.ProcessMonitor
         {
             // The container has to be built before any export lookup below; lookups fail silently
             // if it is missing.
-            _ = SimpleComponentModelHelper.CompositionContainerInitialiser = new SimpleComponentModelContainerFactory()
+            SimpleComponentModelHelper.CompositionContainerInitialiser = new SimpleComponentModelContainerFactory()
                 .AddModule(SuiteModuleName.SuiteModels)
                 .AddModule(SuiteModuleName.SuiteCommon)
                 .AddModule(SuiteModuleName.SuiteContracts)
