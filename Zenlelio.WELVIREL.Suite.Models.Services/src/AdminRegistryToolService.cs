@@ -190,9 +190,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                     // The first message from the client must be its process id, so a different
                     // process that connected to the same pipe name is refused.
                     var processIdRead = this._StreamString.ReadString();
-                    if(int.TryParse(processIdRead, out var processIdRead2))
+                    if(int.TryParse(processIdRead, out var connectedProcessId))
                     {
-                        if (processIdRead2 != this._Process.Id)
+                        if (connectedProcessId != this._Process.Id)
                         {
                             this._Logger.LogWarning("Process with wrong process id {processIdAct} connected, expected {processIdNom}", processIdRead, this._Process.Id);
                             this.DisconnectPersistingPipeServer();
