@@ -1751,9 +1751,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             // long.
             if (!long.TryParse(milliseconds, CultureInfo.InvariantCulture, out var timestamp_ms))
             {
-                var result1 = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2, "Given timestamp is in wrong format.");
-                result1.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_IN_WRONG_FORMAT);
-                sslStream.Write(Encoding.UTF8.GetBytes(result1 + END_OF_FILE_TAG));
+                var wrongFormatResult = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2, "Given timestamp is in wrong format.");
+                wrongFormatResult.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_IN_WRONG_FORMAT);
+                sslStream.Write(Encoding.UTF8.GetBytes(wrongFormatResult + END_OF_FILE_TAG));
                 return;
             }
 
@@ -1762,9 +1762,9 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             // skew.
             if (timestamp_ms > currentUnixTimeMs)
             {
-                var result2 = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2, "Given timestamp is in future.");
-                result2.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_IN_FUTURE);
-                sslStream.Write(Encoding.UTF8.GetBytes(result2 + END_OF_FILE_TAG));
+                var futureTimestampResult = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2, "Given timestamp is in future.");
+                futureTimestampResult.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_IN_FUTURE);
+                sslStream.Write(Encoding.UTF8.GetBytes(futureTimestampResult + END_OF_FILE_TAG));
                 return;
             }
 
@@ -1775,10 +1775,10 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 // A null list means the timestamp lies before the suite started.
                 if (authentications == null)
                 {
-                    var result5 = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2,
+                    var beforeSuiteStartResult = CreateResultStructure(false, MESSAGE_TELEMETRY_SETTING_V2,
                         "Given timestamp is before start of suite.");
-                    result5.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_BEFORE_SUITE_START);
-                    sslStream.Write(Encoding.UTF8.GetBytes(result5 + END_OF_FILE_TAG));
+                    beforeSuiteStartResult.Add(RESPONSE_DATA_ERROR_CODE, _ERROR_CODE_GET_TELEMETRY_SETTINGS_TIMESTAMP_BEFORE_SUITE_START);
+                    sslStream.Write(Encoding.UTF8.GetBytes(beforeSuiteStartResult + END_OF_FILE_TAG));
                 }
                 else
                 {
