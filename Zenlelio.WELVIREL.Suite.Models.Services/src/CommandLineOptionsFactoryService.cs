@@ -28,7 +28,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// </summary>
         public int ExportService(IReadOnlyList<string> options)
         {
-            ICommandLineOptionsServiceContract? ret = null;
+            ICommandLineOptionsServiceContract? parsedOptions = null;
             using var parser = new CommandLine.Parser(settings =>
             {
                 settings.CaseInsensitiveEnumValues = true;
@@ -41,7 +41,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             .MapResult(
                 commandLineOptions => 
                 { 
-                    ret = commandLineOptions; 
+                    parsedOptions = commandLineOptions; 
                     // A successful parse returns -1, which callers can tell apart from the exit
                     // codes 0 and 1 used for errors.
                     return HandleParseResult(commandLineOptions); 
@@ -51,7 +51,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             
             // On errors, or on a help or version request, a default options object is exported
             // instead.
-            _SimpleComponentModelService.ExportReplaceableValue(ret ?? new CommandLineOptionsService());
+            _SimpleComponentModelService.ExportReplaceableValue(parsedOptions ?? new CommandLineOptionsService());
             _Logger.LogTrace("CommandLineOptionsService is exported.");
             return result;
         }

@@ -48,8 +48,8 @@ internal class CookieComparer : IEqualityComparer<Cookie>
     private static bool EqualDomains(string x, string y)
     {
         /// Normalize possible leading dot of domain
-        string a = y?.TrimStart('.');
-        string b = x?.TrimStart('.');
-        return string.Equals(b, a, StringComparison.OrdinalIgnoreCase);
+        string normalizedY = y?.TrimStart('.');
+        string normalizedX = x?.TrimStart('.');
+        return string.Equals(normalizedX, normalizedY, StringComparison.OrdinalIgnoreCase);
     }
 }

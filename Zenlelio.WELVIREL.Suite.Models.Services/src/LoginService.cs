@@ -681,8 +681,8 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
 
         // This reads the key relative to the current-user hive, while the write addresses the same
         // key through the hive's full name.
-        using var k = _RegistryService.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite");
-        var bytes = (byte[]?)k?.GetValue("Token");
+        using var qualitySuiteKey = _RegistryService.CurrentUser.OpenSubKey(@"SOFTWARE\Zenlelio\QualitySuite");
+        var bytes = (byte[]?)qualitySuiteKey?.GetValue("Token");
         if (bytes is not {Length: > 0})
         {
             return null;

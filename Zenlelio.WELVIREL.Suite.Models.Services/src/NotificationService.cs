@@ -173,17 +173,17 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
             // The extended item's Id is reused for the optional toast, so the toast and the center
             // entry share one Guid.
-            var yetAnotherIdForTheToastNotification = AddExtendedNotificationInt(notificationData);
+            var notificationId = AddExtendedNotificationInt(notificationData);
 
             // A null value means no toast is created, only the center item. The toast is never
             // mirrored to the system, because the center item has already done that.
             if (removeNotificationToastItemAutomatically != null)
             {
                 return AddNotificationInt(notificationData, (bool)removeNotificationToastItemAutomatically 
-                    , yetAnotherIdForTheToastNotification, forceAddingSystemNotification: false);
+                    , notificationId, forceAddingSystemNotification: false);
             }
 
-            return yetAnotherIdForTheToastNotification;
+            return notificationId;
         }
 
         public void Initialize()
