@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Zenlelio.WELVIREL.Suite.Models.Helpers;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
 
@@ -57,7 +58,7 @@ internal sealed class ElevatedJob : IElevatedJob
         {
             _Logger.LogError("Synchronization with elevated service failed");
             // A pid of -1 marks that no process was started.
-            return (false, -1);
+            return (false, ExitCodes.FAILED_TO_GET_PID);
         }
 
         // The command must follow straight after the handshake on the same connection, or the

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Zenlelio.WELVIREL.Suite.Models.Helpers;
 using Zenlelio.WELVIREL.Suite.Resources;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services;
@@ -139,7 +140,7 @@ internal sealed class ElevationServiceClient : IDisposable
             catch (IOException e)
             {
                 _Logger.LogError(e, "Service throw an exception");
-                return (false, -1);
+                return (false, ExitCodes.FAILED_TO_GET_PID);
             }
         }).ConfigureAwait(false);
     }
@@ -157,11 +158,11 @@ internal sealed class ElevationServiceClient : IDisposable
         if (result is FileVerificationResult.ExecutableAlreadyRunning or FileVerificationResult.FileDoesNotExist or FileVerificationResult.DirectoryDoesNotExist)
         {
             _Logger.LogInformation("Update service execution exited with:'{result}' '{errorMessage}", result, details);
-            return (true, -1);
+            return (true, ExitCodes.FAILED_TO_GET_PID);
         }
 
         _Logger.LogError("Update service execution exited with error:'{result}' '{errorMessage}", result, details);
-        return (false, -1);
+        return (false, ExitCodes.FAILED_TO_GET_PID);
     }
 
     #endregion

@@ -157,11 +157,11 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 				// user.
 				switch ((uint)ex.NativeErrorCode)
 				{
-					case 1223:
+					case ExitCodes.Win32ErrorCodes.ERROR_CANCELED:
 						_Logger.LogInformation(ex, "{requestingServiceName}: Installation canceled by user ({exitCode})", _RequestingServiceName, ex.NativeErrorCode);
 						installerJobState = JobState.Canceled;
 						break;
-					case 3010:
+					case ExitCodes.Win32ErrorCodes.ERROR_SUCCESS_REBOOT_REQUIRED:
 						if (_IsUninstall)
 						{
 							_Logger.LogInformation("Uninstall done but reboot is required");
@@ -538,12 +538,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 		private JobState ValidateExitCode(uint exitCode)
 		{
 			_Logger.LogDebug("{requestingServiceName}: un/installation exit code: {exitCode}", _RequestingServiceName, exitCode);
-			if (exitCode == 0)
+			if (exitCode == ExitCodes.MsiExitCodes.ERROR_SUCCESS)
 			{
 				return JobState.Completed;
 			}
 
-			if (exitCode == 1602)
+			if (exitCode == ExitCodes.MsiExitCodes.ERROR_INSTALL_USEREXIT)
 			{
 				_Logger.LogInformation("{requestingServiceName}: Installation canceled by user ({exitCode})", _RequestingServiceName, exitCode);
 				return JobState.Canceled;

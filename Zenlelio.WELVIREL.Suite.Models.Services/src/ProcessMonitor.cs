@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Zenlelio.WELVIREL.Suite.Common.Services;
 using Zenlelio.WELVIREL.Suite.Contracts.Services;
+using Zenlelio.WELVIREL.Suite.Models.Helpers;
 using Zenlelio.WELVIREL.UI;
 
 namespace Zenlelio.WELVIREL.Suite.Models.Services {
@@ -439,7 +440,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services {
                 // in that case the monitor is launched directly instead.
                 monitorProcessId = (await job.ExecuteAndGetPidAsync().ConfigureAwait(false)).Item2;
 
-                if (monitorProcessId == -1) {
+                if (monitorProcessId == ExitCodes.FAILED_TO_GET_PID) {
                     // try direct
                     monitorProcessId = await StartMonitorDirectly(processService, arguments).ConfigureAwait(false);
                 }
@@ -569,7 +570,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services {
                     _IoStream.Stream.Write(msg);
 
                     _Logger.LogDebug("Waiting for response");
-                    return !uint.TryParse(_IoStream.Stream.Read(), out var exitValue) ? 1603 : exitValue;
+                    return !uint.TryParse(_IoStream.Stream.Read(), out var exitValue) ? ExitCodes.MsiExitCodes.ERROR_INSTALL_FAILURE : exitValue;
                 }).ConfigureAwait(false);
             }
 
