@@ -564,7 +564,7 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
 
         public JobState State
         {
-            get { return (JobState)(int)GetLongPropertyInterlocked(ref _JobState); }
+            get { return (JobState)GetLongPropertyInterlocked(ref _JobState); }
             private set { SetLongPropertyInterlocked(ref _JobState, (long)value); }
         }
 

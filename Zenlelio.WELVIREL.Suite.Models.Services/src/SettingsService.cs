@@ -1449,7 +1449,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 if (SetProperty(ref _ShowOnlyUnreadNotifications, value))
                 {
-                    SetSettingInCurrentUser("ShowOnlyUneadNotifications", Convert.ToInt32((bool)value));
+                    SetSettingInCurrentUser("ShowOnlyUneadNotifications", Convert.ToInt32(value));
                 }
             }
         }
