@@ -300,13 +300,13 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			// License changes on this software trigger OnSoftwareChanged, which updates the
 			// license selection.
 			_SoftwareEventListener.Register(_Software.AvailableLicenses);
-			List<ISolution> list = (from solution in _Software.Solutions
+			List<ISolution> solutions = (from solution in _Software.Solutions
 				where solution.ConfigurationTemplate != null
 				select solution).ToList();
 			// Solutions flagged to hide when their executable is missing are dropped. A saved
 			// configuration of such a solution then finds no matching entry below.
-			list.RemoveAll((ISolution solution) => solution.HideProductIfExecutableIsNotFound && !solution.GetCanCreateStartProcess());
-			_Solutions = list.Select((ISolution solution) => new ConfigurationSolutionViewModel(solution, _SettingsService)).ToList();
+			solutions.RemoveAll((ISolution solution) => solution.HideProductIfExecutableIsNotFound && !solution.GetCanCreateStartProcess());
+			_Solutions = solutions.Select((ISolution solution) => new ConfigurationSolutionViewModel(solution, _SettingsService)).ToList();
 			switch (parameters.dialogMode)
 			{
 			case ConfigurationDialogMode.New:
@@ -430,15 +430,15 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		try
 		{
 			_Logger.LogInformation("Start refresh of configuration dialog");
-			List<Task> list = new List<Task>
+			List<Task> refreshTasks = new List<Task>
 			{
 				(LicenseSelection != null) ? LicenseSelection.RefreshAsync(SelectedSolution, IsInExpertMode) : _LicenseService.RefreshAsync()
 			};
 			if (AppSelection != null)
 			{
-				list.Add(AppSelection.RefreshAsync());
+				refreshTasks.Add(AppSelection.RefreshAsync());
 			}
-			await Task.WhenAll(list).ConfigureAwait(continueOnCapturedContext: false);
+			await Task.WhenAll(refreshTasks).ConfigureAwait(continueOnCapturedContext: false);
 			_Logger.LogInformation("Configuration dialog refreshed");
 		}
 		catch (Exception exception)
@@ -539,14 +539,14 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		else if (_IsInExpertMode && IsExpertModeNecessary(_SelectedSolution?.Solution))
 		{
-			IUIMessageBox iUIMessageBox = _DialogService.CreateUIMessageBox();
-			iUIMessageBox.Icon = EUIMessageBoxIcon.QUESTION;
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.DEFAULT));
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.CANCEL));
-			iUIMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo, Array.Empty<object>());
-			iUIMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo, Array.Empty<object>());
-			iUIMessageBox.ShowDialog();
-			if (iUIMessageBox.Result == EUIMessageBoxResult.OK)
+			IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
+			messageBox.Icon = EUIMessageBoxIcon.QUESTION;
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.DEFAULT));
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.CANCEL));
+			messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo, Array.Empty<object>());
+			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo, Array.Empty<object>());
+			messageBox.ShowDialog();
+			if (messageBox.Result == EUIMessageBoxResult.OK)
 			{
 				// Only Ok leaves expert mode. Cancel keeps the current mode and the license
 				// selection.
@@ -584,9 +584,9 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			availableLicense.PropertyChanged -= OnLicensePropertyChanged;
 		}
 		LicenseSelection.OnExpertModeChanged(configurationSolutionUiContract, IsInExpertMode);
-		foreach (IConfigurationLicenseUiContract availableLicense2 in LicenseSelection.AvailableLicenses)
+		foreach (IConfigurationLicenseUiContract availableLicense in LicenseSelection.AvailableLicenses)
 		{
-			availableLicense2.PropertyChanged += OnLicensePropertyChanged;
+			availableLicense.PropertyChanged += OnLicensePropertyChanged;
 		}
 	}
 
@@ -631,9 +631,9 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			throw new NotSupportedException($"License visibility {configurationSolutionUiContract.Solution.ConfigurationTemplate.LicenseVisibility} is not supported yet.");
 		}
 		LicenseSelection.OnSelectedSolutionChanged(configurationSolutionUiContract, _IsInExpertMode);
-		foreach (IConfigurationLicenseUiContract availableLicense2 in LicenseSelection.AvailableLicenses)
+		foreach (IConfigurationLicenseUiContract availableLicense in LicenseSelection.AvailableLicenses)
 		{
-			availableLicense2.PropertyChanged += OnLicensePropertyChanged;
+			availableLicense.PropertyChanged += OnLicensePropertyChanged;
 		}
 		OnPropertyChanged("CollectionView");
 		OnPropertyChanged("IsInExpertMode");
