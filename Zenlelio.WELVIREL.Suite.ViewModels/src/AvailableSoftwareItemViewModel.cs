@@ -139,7 +139,7 @@ internal class AvailableSoftwareItemViewModel : HeaderedItemsViewModel
         // handlers on old regions.
         if (this.Region is not null)
         {
-            ((INotifyPropertyChanged)this.Region).PropertyChanged -= this.OnRegionPropertyChanged;
+            this.Region.PropertyChanged -= this.OnRegionPropertyChanged;
         }
 
         // The region counts as selected only while the parent's SelectedItem is this instance, and
@@ -157,7 +157,7 @@ internal class AvailableSoftwareItemViewModel : HeaderedItemsViewModel
                         },
                         this.GetBadgeCount);
 
-        ((INotifyPropertyChanged)this.Region).PropertyChanged += this.OnRegionPropertyChanged;
+        this.Region.PropertyChanged += this.OnRegionPropertyChanged;
 
         return true;
     }

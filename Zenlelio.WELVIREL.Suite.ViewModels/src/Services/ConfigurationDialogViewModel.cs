@@ -330,7 +330,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				// Null if the configuration's solution was filtered out above. The NotNull rule
 				// then blocks Save.
 				SelectedSolution = _Solutions.FirstOrDefault((ConfigurationSolutionViewModel solution) => solution.Solution.Id == _Solution.Id);
-				LicenseSelection.RestoreLicenseSelection(configuration.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToArray());
+				LicenseSelection.RestoreLicenseSelection(configuration.Licenses.Select((ISoftwareLicense l) => l.Name).ToArray());
 				// Re-validates explicitly, because SetValidatedProperty does not report a change
 				// when the value stays null.
 				this.Validate(_SelectedSolution, "SelectedSolution");
@@ -397,7 +397,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		_SolutionConfiguration = configuration;
 		_Solution = configuration.GetSolution();
 		SetApps(configuration);
-		LicenseSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationLicenseSelectionUiContract>().AddLazyParameter(configuration.GetSolution()).AddLazyParameter(configuration.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToArray())
+		LicenseSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationLicenseSelectionUiContract>().AddLazyParameter(configuration.GetSolution()).AddLazyParameter(configuration.Licenses.Select((ISoftwareLicense l) => l.Name).ToArray())
 			.AddLazyParameter(dialogMode)
 			.LazyInitialize();
 	}
@@ -470,7 +470,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				where vm.IsSelected
 				select vm.Name;
 		}
-		return licenses.Any((string license) => _SelectedSolution.Solution.ConfigurationTemplate.Licenses?.All(((ISoftwareLicense, bool) cl) => ((ISoftwareItemName)cl.Item1).Name != license) ?? false);
+		return licenses.Any((string license) => _SelectedSolution.Solution.ConfigurationTemplate.Licenses?.All(((ISoftwareLicense, bool) cl) => cl.Item1.Name != license) ?? false);
 	}
 
 	private void OnLicenseServiceIsRefreshingPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -517,15 +517,15 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		catch (Exception exception)
 		{
-			_Logger.LogError(exception, "Error while saving configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+			_Logger.LogError(exception, "Error while saving configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 		}
-		_Logger.LogInformation("Saved configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+		_Logger.LogInformation("Saved configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 	}
 
 	private void OnCancel()
 	{
 		Result = false;
-		_Logger.LogDebug("Canceled saving of configuration with id {id} for Software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+		_Logger.LogDebug("Canceled saving of configuration with id {id} for Software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 		Close();
 	}
 
@@ -612,7 +612,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		// Assigned to the field directly, not through the property, so no discard prompt appears.
 		// In Create mode no configuration licenses are passed, so the current UI selection
 		// decides.
-		_IsInExpertMode = IsExpertModeNecessary(_SelectedSolution?.Solution, _SolutionConfiguration?.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name));
+		_IsInExpertMode = IsExpertModeNecessary(_SelectedSolution?.Solution, _SolutionConfiguration?.Licenses.Select((ISoftwareLicense l) => l.Name));
 		switch (configurationSolutionUiContract.Solution.ConfigurationTemplate.LicenseVisibility)
 		{
 		case SolutionConfigurationTemplateLicenseVisibility.Hidden:
@@ -685,7 +685,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			.ToHashSet();
 		// Order-insensitive set comparison. For example, a preset of {A, B} matches a selection of
 		// {B, A}, while a selection of {A} or {A, B, C} gives Individual.
-		ISolutionConfigurationTemplatePreset matchingPreset = presets.FirstOrDefault((ISolutionConfigurationTemplatePreset licensePreset) => licensePreset.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToHashSet().SetEquals(allSelectedLicenses));
-		_SelectedSolution.SelectedPreset = ((matchingPreset != null) ? (_SelectedSolution.Presets?.FirstOrDefault((IConfigurationPresetUiContract x) => x.Name == ((ISoftwareItemName)matchingPreset).Name) ?? ConfigurationPresetUiContractViewModel.Individual) : ConfigurationPresetUiContractViewModel.Individual);
+		ISolutionConfigurationTemplatePreset matchingPreset = presets.FirstOrDefault((ISolutionConfigurationTemplatePreset licensePreset) => licensePreset.Licenses.Select((ISoftwareLicense l) => l.Name).ToHashSet().SetEquals(allSelectedLicenses));
+		_SelectedSolution.SelectedPreset = ((matchingPreset != null) ? (_SelectedSolution.Presets?.FirstOrDefault((IConfigurationPresetUiContract x) => x.Name == matchingPreset.Name) ?? ConfigurationPresetUiContractViewModel.Individual) : ConfigurationPresetUiContractViewModel.Individual);
 	}
 }

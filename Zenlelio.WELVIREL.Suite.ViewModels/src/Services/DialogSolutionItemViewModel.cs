@@ -104,7 +104,7 @@ internal sealed class DialogSolutionItemViewModel : HeaderedViewModel, IDialogSo
             {
                 // Selecting this row publishes its GeneratedId to the dialog before the change
                 // notification. Deselecting leaves the parent's SelectedItemId unchanged.
-                _Parent!.SelectedItemId = ((IDialogSolutionItemUiContract)this).GeneratedId;
+                _Parent!.SelectedItemId = GeneratedId;
             }
 
             SetProperty(ref _IsSelected, value);
