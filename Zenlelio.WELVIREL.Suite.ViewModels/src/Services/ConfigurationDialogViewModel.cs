@@ -209,7 +209,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		{
 			ConfigurationDialogMode dialogMode = _DialogMode;
 			// Any mode other than Create, Edit or Copy gets an empty caption.
-			return (dialogMode == ConfigurationDialogMode.New) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode != ConfigurationDialogMode.DuplicateAndEdit) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>())));
+			return (dialogMode == ConfigurationDialogMode.New) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo) : ((dialogMode != ConfigurationDialogMode.DuplicateAndEdit) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo)));
 		}
 	}
 
@@ -256,8 +256,8 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}, (IDialogButtonViewModel _) => IsEnabled);
 		Buttons = new List<IUIDialogButton>
 		{
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo, Array.Empty<object>()), _SaveCommand, isCancel: false, isDefault: false),
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo, Array.Empty<object>()), _CancelCommand, isCancel: false, isDefault: true)
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo), _SaveCommand, isCancel: false, isDefault: false),
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo), _CancelCommand, isCancel: false, isDefault: true)
 		};
 		_RefreshCommand = new DelegateCommand(OnRefreshAsync, CanRefresh);
 		ToolBarItems = new List<IUIToolBarItem>
@@ -325,7 +325,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				{
 					// A configuration named "Setup A" becomes "Setup A (" + localized suffix +
 					// ")".
-					ConfigurationName += " (" + ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_SUFFIX, _SettingsService.CultureInfo, Array.Empty<object>()) + ")";
+					ConfigurationName += " (" + ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_SUFFIX, _SettingsService.CultureInfo) + ")";
 				}
 				// Null if the configuration's solution was filtered out above. The NotNull rule
 				// then blocks Save.
@@ -541,10 +541,10 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		{
 			IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
 			messageBox.Icon = EUIMessageBoxIcon.QUESTION;
-			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.DEFAULT));
-			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.CANCEL));
-			messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo, Array.Empty<object>());
-			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo, Array.Empty<object>());
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo), EUIMessageBoxButtonStandardAction.DEFAULT));
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo), EUIMessageBoxButtonStandardAction.CANCEL));
+			messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo);
+			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo);
 			messageBox.ShowDialog();
 			if (messageBox.Result == EUIMessageBoxResult.OK)
 			{
