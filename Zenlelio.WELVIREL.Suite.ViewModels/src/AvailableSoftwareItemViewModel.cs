@@ -221,7 +221,7 @@ internal class AvailableSoftwareItemViewModel : HeaderedItemsViewModel
         this.OnPropertyChanged(nameof(this.IsSecurityUpdateAvailable));
     }
 
-    private void OnSoftwareListenerPropertyChanged(object o, PropertyChangedEventArgs args)
+    private void OnSoftwareListenerPropertyChanged(object sender, PropertyChangedEventArgs args)
     {
         switch (args.PropertyName)
         {

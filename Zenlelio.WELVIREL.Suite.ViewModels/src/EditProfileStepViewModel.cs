@@ -166,15 +166,15 @@ internal class EditProfileStepViewModel : StepViewModel<IEditProfileStepUiContra
     /// <summary>
     /// <see cref="IWebBrowser.NavigationStarting"/>
     /// </summary>
-    /// <param name="obj"><see cref="WebBrowserNavigationStartingEventArgs"/></param>
-    private void OnBrowserNavigationStarting(WebBrowserNavigationStartingEventArgs obj)
+    /// <param name="args"><see cref="WebBrowserNavigationStartingEventArgs"/></param>
+    private void OnBrowserNavigationStarting(WebBrowserNavigationStartingEventArgs args)
     {
         // if edit profile form logout button was pressed then navigate to the login form
-        if (_LoginService.IsLogoutUrl(obj.Uri))
+        if (_LoginService.IsLogoutUrl(args.Uri))
         {
             // The logout page itself is never loaded in the embedded browser; the application
             // takes over and shows its own sign-in.
-            obj.Cancel = true;
+            args.Cancel = true;
             // The continuation logs whether activation succeeded or failed, and its result is not
             // awaited.
             _RegionNavigationService.ActivateAsync("\\Login").ContinueWith(_ => { _Logger.LogTrace("Logout on edit profile page"); });

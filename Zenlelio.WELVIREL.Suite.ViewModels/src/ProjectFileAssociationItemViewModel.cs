@@ -16,7 +16,7 @@ using Zenlelio.WELVIREL.Suite.UiContracts;
 using Zenlelio.WELVIREL.UI;
 using Zenlelio.WELVIREL.UI.Extensions.SimpleComponentModel;
 using Zenlelio.WELVIREL.UI.ZuiIcons.Enumerations;
-using SunUiContracts = Zenlelio.WELVIREL.Suite.UiContracts;
+using SuiteUiContracts = Zenlelio.WELVIREL.Suite.UiContracts;
 
 namespace Zenlelio.WELVIREL.Suite.ViewModels
 {

@@ -172,12 +172,12 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels.Services
                     controlledMessageBox.DetailsCollapsedLabel = ResourcesLocalization.Localize(LocalizationKey.DeleteEntitlementDetailsCollapsed);
                     // Products with the same name collapse into one line, e.g. three named "Basic"
                     // become "3 x Basic".
-                    foreach (IGrouping<string?, (ILicenseActivatableId id, ILicenseActivatableProduct? product)> item1 in productsToRemove.GroupBy(pair => pair.product!.Name))
+                    foreach (IGrouping<string?, (ILicenseActivatableId id, ILicenseActivatableProduct? product)> productsWithSameName in productsToRemove.GroupBy(pair => pair.product!.Name))
                     {
-                        string? line = item1.Key;
-                        if (item1.Count() > 1)
+                        string? line = productsWithSameName.Key;
+                        if (productsWithSameName.Count() > 1)
                         {
-                            line = item1.Count().ToString() + @" x " + line;
+                            line = productsWithSameName.Count().ToString() + @" x " + line;
                         }
 
                         controlledMessageBox.DetailsExpandedTexts.Add(line!);
