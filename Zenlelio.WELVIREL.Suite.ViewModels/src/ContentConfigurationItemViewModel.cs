@@ -242,10 +242,9 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
     {
       IsConfigurationDetailsLoaded = false;
 
-      var asyncTask1 = CreateAppViewModelsAsync();
       // After ConfigureAwait(false) the rest, including the property-change notifications, may run
       // off the UI thread.
-      var apps = await asyncTask1.ConfigureAwait( false );
+      var apps = await CreateAppViewModelsAsync().ConfigureAwait( false );
       Apps = apps;
 
       var licenseSections = CreateLicenseSectionViewModels();
@@ -262,8 +261,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
     {
       // A null result from GetAppsAsync is passed through, so Apps can become null.
       IReadOnlyList<ISoftwareApp> softwareApps = await Configuration.GetAppsAsync();
-      List<ContentConfigurationAppViewModel> result = softwareApps?.Select( sa => new ContentConfigurationAppViewModel( sa, _SettingsService, _WeakEventListenerService ) ).ToList();
-      return result;
+      return softwareApps?.Select( sa => new ContentConfigurationAppViewModel( sa, _SettingsService, _WeakEventListenerService ) ).ToList();
     }
 
     /// <summary>
