@@ -71,7 +71,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             : base(LocalizationKey.ManageLicense,
                   string.Empty,
                   EUIZuiIcons.budicon_main_manage_license_24,
-                  unchecked((StepGroup)(-2)),
+                  (StepGroup)(-2),
                   settingsService,
                   weakEventListenerService,
                   loggerFactory,
