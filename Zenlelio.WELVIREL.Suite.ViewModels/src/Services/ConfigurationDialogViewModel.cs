@@ -209,7 +209,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		{
 			ConfigurationDialogMode dialogMode = _DialogMode;
 			// Any mode other than Create, Edit or Copy gets an empty caption.
-			return (dialogMode == ConfigurationDialogMode.New) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>()) : ((dialogMode != ConfigurationDialogMode.DuplicateAndEdit) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo, Array.Empty<object>())));
+			return (dialogMode == ConfigurationDialogMode.New) ? ResourcesLocalization.Localize(LocalizationKey.IDS_CREATE_CONFIGURATION_CAPTION, _SettingsService.CultureInfo) : ((dialogMode == ConfigurationDialogMode.Edit) ? ResourcesLocalization.Localize(LocalizationKey.IDS_EDIT_CONFIGURATION_CAPTION, _SettingsService.CultureInfo) : ((dialogMode != ConfigurationDialogMode.DuplicateAndEdit) ? string.Empty : ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_CAPTION, _SettingsService.CultureInfo)));
 		}
 	}
 
@@ -256,8 +256,8 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}, (IDialogButtonViewModel _) => IsEnabled);
 		Buttons = new List<IUIDialogButton>
 		{
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo, Array.Empty<object>()), _SaveCommand, isCancel: false, isDefault: false),
-			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo, Array.Empty<object>()), _CancelCommand, isCancel: false, isDefault: true)
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_OK, _SettingsService.CultureInfo), _SaveCommand, isCancel: false, isDefault: false),
+			new UIDialogButton(ResourcesLocalization.Localize(LocalizationKey.IDS_CANCEL, _SettingsService.CultureInfo), _CancelCommand, isCancel: false, isDefault: true)
 		};
 		_RefreshCommand = new DelegateCommand(OnRefreshAsync, CanRefresh);
 		ToolBarItems = new List<IUIToolBarItem>
@@ -300,13 +300,13 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			// License changes on this software trigger OnSoftwareChanged, which updates the
 			// license selection.
 			_SoftwareEventListener.Register(_Software.AvailableLicenses);
-			List<ISolution> list = (from solution in _Software.Solutions
+			List<ISolution> solutions = (from solution in _Software.Solutions
 				where solution.ConfigurationTemplate != null
 				select solution).ToList();
 			// Solutions flagged to hide when their executable is missing are dropped. A saved
 			// configuration of such a solution then finds no matching entry below.
-			list.RemoveAll((ISolution solution) => solution.HideProductIfExecutableIsNotFound && !solution.GetCanCreateStartProcess());
-			_Solutions = list.Select((ISolution solution) => new ConfigurationSolutionViewModel(solution, _SettingsService)).ToList();
+			solutions.RemoveAll((ISolution solution) => solution.HideProductIfExecutableIsNotFound && !solution.GetCanCreateStartProcess());
+			_Solutions = solutions.Select((ISolution solution) => new ConfigurationSolutionViewModel(solution, _SettingsService)).ToList();
 			switch (parameters.dialogMode)
 			{
 			case ConfigurationDialogMode.New:
@@ -325,12 +325,12 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				{
 					// A configuration named "Setup A" becomes "Setup A (" + localized suffix +
 					// ")".
-					ConfigurationName += " (" + ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_SUFFIX, _SettingsService.CultureInfo, Array.Empty<object>()) + ")";
+					ConfigurationName += " (" + ResourcesLocalization.Localize(LocalizationKey.IDS_COPY_CONFIGURATION_SUFFIX, _SettingsService.CultureInfo) + ")";
 				}
 				// Null if the configuration's solution was filtered out above. The NotNull rule
 				// then blocks Save.
 				SelectedSolution = _Solutions.FirstOrDefault((ConfigurationSolutionViewModel solution) => solution.Solution.Id == _Solution.Id);
-				LicenseSelection.RestoreLicenseSelection(configuration.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToArray());
+				LicenseSelection.RestoreLicenseSelection(configuration.Licenses.Select((ISoftwareLicense l) => l.Name).ToArray());
 				// Re-validates explicitly, because SetValidatedProperty does not report a change
 				// when the value stays null.
 				this.Validate(_SelectedSolution, "SelectedSolution");
@@ -397,7 +397,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		_SolutionConfiguration = configuration;
 		_Solution = configuration.GetSolution();
 		SetApps(configuration);
-		LicenseSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationLicenseSelectionUiContract>().AddLazyParameter(configuration.GetSolution()).AddLazyParameter(configuration.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToArray())
+		LicenseSelection = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IConfigurationLicenseSelectionUiContract>().AddLazyParameter(configuration.GetSolution()).AddLazyParameter(configuration.Licenses.Select((ISoftwareLicense l) => l.Name).ToArray())
 			.AddLazyParameter(dialogMode)
 			.LazyInitialize();
 	}
@@ -430,15 +430,15 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		try
 		{
 			_Logger.LogInformation("Start refresh of configuration dialog");
-			List<Task> list = new List<Task>
+			List<Task> refreshTasks = new List<Task>
 			{
 				(LicenseSelection != null) ? LicenseSelection.RefreshAsync(SelectedSolution, IsInExpertMode) : _LicenseService.RefreshAsync()
 			};
 			if (AppSelection != null)
 			{
-				list.Add(AppSelection.RefreshAsync());
+				refreshTasks.Add(AppSelection.RefreshAsync());
 			}
-			await Task.WhenAll(list).ConfigureAwait(continueOnCapturedContext: false);
+			await Task.WhenAll(refreshTasks).ConfigureAwait(continueOnCapturedContext: false);
 			_Logger.LogInformation("Configuration dialog refreshed");
 		}
 		catch (Exception exception)
@@ -470,7 +470,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 				where vm.IsSelected
 				select vm.Name;
 		}
-		return licenses.Any((string license) => _SelectedSolution.Solution.ConfigurationTemplate.Licenses?.All(((ISoftwareLicense, bool) cl) => ((ISoftwareItemName)cl.Item1).Name != license) ?? false);
+		return licenses.Any((string license) => _SelectedSolution.Solution.ConfigurationTemplate.Licenses?.All(((ISoftwareLicense, bool) cl) => cl.Item1.Name != license) ?? false);
 	}
 
 	private void OnLicenseServiceIsRefreshingPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -517,15 +517,15 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		catch (Exception exception)
 		{
-			_Logger.LogError(exception, "Error while saving configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+			_Logger.LogError(exception, "Error while saving configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 		}
-		_Logger.LogInformation("Saved configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+		_Logger.LogInformation("Saved configuration with id {id} for software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 	}
 
 	private void OnCancel()
 	{
 		Result = false;
-		_Logger.LogDebug("Canceled saving of configuration with id {id} for Software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, ((ISoftwareItemName)_Software).Name, _Software.MajorVersion, _DialogMode);
+		_Logger.LogDebug("Canceled saving of configuration with id {id} for Software {name}, {majorVersion}, {dialogMode}", _SolutionConfiguration?.Id, _Software.Name, _Software.MajorVersion, _DialogMode);
 		Close();
 	}
 
@@ -539,14 +539,14 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		}
 		else if (_IsInExpertMode && IsExpertModeNecessary(_SelectedSolution?.Solution))
 		{
-			IUIMessageBox iUIMessageBox = _DialogService.CreateUIMessageBox();
-			iUIMessageBox.Icon = EUIMessageBoxIcon.QUESTION;
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.DEFAULT));
-			iUIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo, Array.Empty<object>()), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo, Array.Empty<object>()), EUIMessageBoxButtonStandardAction.CANCEL));
-			iUIMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo, Array.Empty<object>());
-			iUIMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo, Array.Empty<object>());
-			iUIMessageBox.ShowDialog();
-			if (iUIMessageBox.Result == EUIMessageBoxResult.OK)
+			IUIMessageBox messageBox = _DialogService.CreateUIMessageBox();
+			messageBox.Icon = EUIMessageBoxIcon.QUESTION;
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.OK, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON, _SettingsService.CultureInfo), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_AFFIRMATION_BUTTON_TOOLTIP, _SettingsService.CultureInfo), EUIMessageBoxButtonStandardAction.DEFAULT));
+			messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON, _SettingsService.CultureInfo), ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_CANCEL_BUTTON_TOOLTIP, _SettingsService.CultureInfo), EUIMessageBoxButtonStandardAction.CANCEL));
+			messageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_QUESTION_TEXT, _SettingsService.CultureInfo);
+			messageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.IDS_DISCARD_SELECTED_LICENSES_DESCRIPTION, _SettingsService.CultureInfo);
+			messageBox.ShowDialog();
+			if (messageBox.Result == EUIMessageBoxResult.OK)
 			{
 				// Only Ok leaves expert mode. Cancel keeps the current mode and the license
 				// selection.
@@ -584,9 +584,9 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			availableLicense.PropertyChanged -= OnLicensePropertyChanged;
 		}
 		LicenseSelection.OnExpertModeChanged(configurationSolutionUiContract, IsInExpertMode);
-		foreach (IConfigurationLicenseUiContract availableLicense2 in LicenseSelection.AvailableLicenses)
+		foreach (IConfigurationLicenseUiContract availableLicense in LicenseSelection.AvailableLicenses)
 		{
-			availableLicense2.PropertyChanged += OnLicensePropertyChanged;
+			availableLicense.PropertyChanged += OnLicensePropertyChanged;
 		}
 	}
 
@@ -612,7 +612,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 		// Assigned to the field directly, not through the property, so no discard prompt appears.
 		// In Create mode no configuration licenses are passed, so the current UI selection
 		// decides.
-		_IsInExpertMode = IsExpertModeNecessary(_SelectedSolution?.Solution, _SolutionConfiguration?.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name));
+		_IsInExpertMode = IsExpertModeNecessary(_SelectedSolution?.Solution, _SolutionConfiguration?.Licenses.Select((ISoftwareLicense l) => l.Name));
 		switch (configurationSolutionUiContract.Solution.ConfigurationTemplate.LicenseVisibility)
 		{
 		case SolutionConfigurationTemplateLicenseVisibility.Hidden:
@@ -631,9 +631,9 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			throw new NotSupportedException($"License visibility {configurationSolutionUiContract.Solution.ConfigurationTemplate.LicenseVisibility} is not supported yet.");
 		}
 		LicenseSelection.OnSelectedSolutionChanged(configurationSolutionUiContract, _IsInExpertMode);
-		foreach (IConfigurationLicenseUiContract availableLicense2 in LicenseSelection.AvailableLicenses)
+		foreach (IConfigurationLicenseUiContract availableLicense in LicenseSelection.AvailableLicenses)
 		{
-			availableLicense2.PropertyChanged += OnLicensePropertyChanged;
+			availableLicense.PropertyChanged += OnLicensePropertyChanged;
 		}
 		OnPropertyChanged("CollectionView");
 		OnPropertyChanged("IsInExpertMode");
@@ -685,7 +685,7 @@ internal sealed class ConfigurationDialogViewModel : SuiteModalDialogViewModel<b
 			.ToHashSet();
 		// Order-insensitive set comparison. For example, a preset of {A, B} matches a selection of
 		// {B, A}, while a selection of {A} or {A, B, C} gives Individual.
-		ISolutionConfigurationTemplatePreset matchingPreset = presets.FirstOrDefault((ISolutionConfigurationTemplatePreset licensePreset) => licensePreset.Licenses.Select((ISoftwareLicense l) => ((ISoftwareItemName)l).Name).ToHashSet().SetEquals(allSelectedLicenses));
-		_SelectedSolution.SelectedPreset = ((matchingPreset != null) ? (_SelectedSolution.Presets?.FirstOrDefault((IConfigurationPresetUiContract x) => x.Name == ((ISoftwareItemName)matchingPreset).Name) ?? ConfigurationPresetUiContractViewModel.Individual) : ConfigurationPresetUiContractViewModel.Individual);
+		ISolutionConfigurationTemplatePreset matchingPreset = presets.FirstOrDefault((ISolutionConfigurationTemplatePreset licensePreset) => licensePreset.Licenses.Select((ISoftwareLicense l) => l.Name).ToHashSet().SetEquals(allSelectedLicenses));
+		_SelectedSolution.SelectedPreset = ((matchingPreset != null) ? (_SelectedSolution.Presets?.FirstOrDefault((IConfigurationPresetUiContract x) => x.Name == matchingPreset.Name) ?? ConfigurationPresetUiContractViewModel.Individual) : ConfigurationPresetUiContractViewModel.Individual);
 	}
 }
