@@ -636,7 +636,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         /// <summary>
         /// Returns the path of the notices file, not its text; null when the file is missing.
         /// </summary>
-        private string GetThirdPartyLicenseText()
+        private string GetThirdPartyLicenseFilePath()
         {
             var basePath = Path.Combine(AppContext.BaseDirectory, _RESOURCE_PATH_SEGMENT);
             var path = Path.Combine(basePath, _LICENSE_FILE_NAME);
@@ -952,7 +952,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
         public string FrameworkAgreementFileName => GetFrameworkAgreementFilePath();
 
-        public string LicenseInfoFileName => GetThirdPartyLicenseText();
+        public string LicenseInfoFileName => GetThirdPartyLicenseFilePath();
 
         #endregion software download
 
