@@ -520,7 +520,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 ("DALNETROSuite.telemetryConsent", "TelemetryConsent", _NO_LOCAL_TELEMETRY_CONSENT),
                 ("DALNETROSuite.localization", "Localization", "en"),
                 ("DALNETROSuite.proxyUseAuthentication", "ProxyUseAuthentication", false),
-                ("DALNETROSuite.manualProxyPort", "ManualProxyPort", 80),
+                ("DALNETROSuite.manualProxyPort", "ManualProxyPort", SettingsServiceHelpers.DEFAULT_PORT),
                 ("DALNETROSuite.manualProxyAddress", "ManualProxyAddress", string.Empty),
                 ("DALNETROSuite.proxyMode", "ProxyMode", ProxyType.MANUAL_PROXY),
             };
