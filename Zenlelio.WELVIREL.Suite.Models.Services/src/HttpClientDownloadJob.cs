@@ -1191,13 +1191,13 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
             DownloadCacheInfo cacheInfo = GetCacheInfo(remoteFilePath);
             // An entry counts only when all five files exist. An entry left half-written by an
             // interrupted write is ignored rather than partly trusted.
-            bool cacheDirectoryExists = _FileService.Exists(cacheInfo.CachedBinaryFilePath)
+            bool allCacheFilesExist = _FileService.Exists(cacheInfo.CachedBinaryFilePath)
                                         && _FileService.Exists(cacheInfo.ETagFilePath)
                                         && _FileService.Exists(cacheInfo.LastModifiedFilePath)
                                         && _FileService.Exists(cacheInfo.TimestampFilePath)
                                         && _FileService.Exists(cacheInfo.ExpirationFilePath);
 
-            if (!cacheDirectoryExists)
+            if (!allCacheFilesExist)
             {
                 return null;
             }
@@ -1402,8 +1402,8 @@ internal class HttpClientDownloadJob : NotifyPropertyChanged, IDownloadJob
             {
                 ArgumentException.ThrowIfNullOrWhiteSpace(remoteFilePath, nameof(remoteFilePath));
                 remoteFilePath = PathHelpers.NormalizePathOrUrl(Path.GetFullPath(remoteFilePath).ToLowerInvariant());
-                byte[] remoteFilePathBytes = SHA256.HashData(Encoding.UTF8.GetBytes(remoteFilePath));
-                return remoteFilePathBytes.Aggregate(string.Empty, (current, @byte) => current + @byte.ToString("x2", CultureInfo.InvariantCulture));
+                byte[] remoteFilePathHash = SHA256.HashData(Encoding.UTF8.GetBytes(remoteFilePath));
+                return remoteFilePathHash.Aggregate(string.Empty, (current, @byte) => current + @byte.ToString("x2", CultureInfo.InvariantCulture));
             }
 
             string cacheKey = GetCacheKey(remoteFilePath);
