@@ -398,10 +398,10 @@ internal class OpenIdService : IOpenIdServiceContract
             {
                 if (!string.IsNullOrWhiteSpace(loginResult.TokenResponse.Json.ToString()))
                 {
-                    var claims = JObject.Parse(loginResult.TokenResponse.Json.ToString());
-                    if (!claims.TryGetValue(_KEY_CLOAK_EXPIRATION_KEY, StringComparison.InvariantCulture, out var refreshTokenExpirationJToken))
+                    var tokenResponseJson = JObject.Parse(loginResult.TokenResponse.Json.ToString());
+                    if (!tokenResponseJson.TryGetValue(_KEY_CLOAK_EXPIRATION_KEY, StringComparison.InvariantCulture, out var refreshTokenExpirationJToken))
                     {
-                        claims.TryGetValue(_AZURE_AD_EXPIRATION_KEY, StringComparison.InvariantCulture, out refreshTokenExpirationJToken);
+                        tokenResponseJson.TryGetValue(_AZURE_AD_EXPIRATION_KEY, StringComparison.InvariantCulture, out refreshTokenExpirationJToken);
                     }
 
                     if (refreshTokenExpirationJToken != null)
@@ -526,12 +526,12 @@ internal class OpenIdService : IOpenIdServiceContract
                 };
             }
 
-            var claims = JObject.Parse(loginResult.TokenResponse.Json.ToString());
+            var tokenResponseJson = JObject.Parse(loginResult.TokenResponse.Json.ToString());
 
-            if (!claims.TryGetValue(_KEY_CLOAK_EXPIRATION_KEY, StringComparison.InvariantCulture, out var refreshTokenExpirationJToken))
+            if (!tokenResponseJson.TryGetValue(_KEY_CLOAK_EXPIRATION_KEY, StringComparison.InvariantCulture, out var refreshTokenExpirationJToken))
             {
                 //check azure ad
-                claims.TryGetValue(_AZURE_AD_EXPIRATION_KEY, StringComparison.InvariantCulture, out refreshTokenExpirationJToken);
+                tokenResponseJson.TryGetValue(_AZURE_AD_EXPIRATION_KEY, StringComparison.InvariantCulture, out refreshTokenExpirationJToken);
             }
 
             if (refreshTokenExpirationJToken != null)
@@ -572,9 +572,9 @@ internal class OpenIdService : IOpenIdServiceContract
         try
         {
             var authUri = new Uri(loginOptions.Authority);
-            var jwksUrl = $"{authUri.Scheme}://{authUri.Authority}{authUri.AbsolutePath.TrimEnd('/')}/.well-known/openid-configuration{authUri.Query}";
+            var openIdConfigurationUrl = $"{authUri.Scheme}://{authUri.Authority}{authUri.AbsolutePath.TrimEnd('/')}/.well-known/openid-configuration{authUri.Query}";
 
-            var openIdConfigurationManager = _ConfigurationManagerFactoryService.CreateOpenIdConfigurationManager(jwksUrl);
+            var openIdConfigurationManager = _ConfigurationManagerFactoryService.CreateOpenIdConfigurationManager(openIdConfigurationUrl);
             var config = await openIdConfigurationManager.GetConfigurationAsync(CancellationToken.None)
                 .ConfigureAwait(false);
 
