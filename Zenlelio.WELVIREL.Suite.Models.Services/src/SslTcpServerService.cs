@@ -407,13 +407,13 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             {
                 _Listener?.Stop();
             }
-            catch (Exception ee)
+            catch (Exception exception)
             {
                 // Only socket errors are logged here; other exceptions from stopping the listener
                 // are swallowed without logging.
-                if (ee is SocketException te)
+                if (exception is SocketException socketException)
                 {
-                    _Logger.LogError(te, "Socket error");
+                    _Logger.LogError(socketException, "Socket error");
                 }
             }
         }
@@ -574,10 +574,10 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
         private void ProcessClientAsync(TcpClient client)
         {
-            var ssocket = client.GetStream();
+            var networkStream = client.GetStream();
             // ValidateClientCertificate decides whether the client is accepted; a false result
             // makes the handshake throw, which ends up in the outer catch below.
-            SslStream sslStream = new(ssocket, false, ValidateClientCertificate);
+            SslStream sslStream = new(networkStream, false, ValidateClientCertificate);
             try
             {
                 // server authentication first
