@@ -104,7 +104,7 @@ namespace VelvoTro.TelemetryNetReader
         internal static ITelemetryReader Create(bool noTelemetryDataValue, ITelemetryProcessor processor, TelemetryReaderConfiguration configuration)
         {
             return noTelemetryDataValue
-                       ? (ITelemetryReader)new NullTelemetryReader()
+                       ? new NullTelemetryReader()
                        : new TelemetryReader(processor, configuration);
         }
 
