@@ -11,7 +11,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Security.Claims;
 using System.Security.Principal;
 using System.Text;
 using System.Threading;
@@ -87,7 +86,7 @@ namespace VelvoTro.TelemetryNetWriter
 
       // The account name of the current Windows identity is stored here and only anonymised when
       // written to a file.
-      AccountId = OperatingSystem.IsWindows() ? (WindowsIdentity.GetCurrent() as ClaimsIdentity).Name : Environment.UserName;
+      AccountId = OperatingSystem.IsWindows() ? WindowsIdentity.GetCurrent().Name : Environment.UserName;
     }
 
     public void Dispose()
