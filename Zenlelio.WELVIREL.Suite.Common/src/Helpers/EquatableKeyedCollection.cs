@@ -115,7 +115,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         {
         }
 
-        public EquatableObservableCollection(IEnumerable<T> collection) : base(collection, (SynchronizationContext?)null!)
+        public EquatableObservableCollection(IEnumerable<T> collection) : base(collection, null!)
         {
         }
 

@@ -50,7 +50,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
         
 
         public ThreadSafeObservableCollection(SynchronizationContext? synchronizationContext = null)
-            : this((IEnumerable<T>?)null, synchronizationContext)
+            : this(null, synchronizationContext)
         { }
 
         /// <summary>
