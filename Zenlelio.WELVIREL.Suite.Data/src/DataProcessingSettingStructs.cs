@@ -145,7 +145,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             builder.Append("Type = ");
             // The type's own ToString supplies the text, which is normally its full name. A null
             // Type prints as nothing after "Type = ".
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -294,7 +294,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             builder.Append("FileStreamProvider = ");
             // The provider's own ToString supplies the text, and a null provider prints as
             // nothing.
-            builder.Append((object?)FileStreamProvider);
+            builder.Append(FileStreamProvider);
 
             return true;
         }
@@ -372,7 +372,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -445,7 +445,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -517,7 +517,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("RelativePathProvider = ");
-            builder.Append((object?)RelativePathProvider);
+            builder.Append(RelativePathProvider);
 
             return true;
         }
@@ -591,7 +591,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -663,7 +663,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -734,7 +734,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
@@ -805,7 +805,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         private bool PrintMembers(StringBuilder builder)
         {
             builder.Append("Type = ");
-            builder.Append((object?)Type);
+            builder.Append(Type);
 
             return true;
         }
