@@ -60,7 +60,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
         protected override Task<IReadOnlyList<IDataProcessingSetting>?> GetOutputSettingsAsync()
         {
             // Settings are forwarded unchanged.
-            return Task.FromResult(InputSettings as IReadOnlyList<IDataProcessingSetting>);
+            return Task.FromResult(InputSettings);
         }
 
         protected override Task<IReadOnlyList<IDataProcessingPart>?> GetOutputPartsAsync()
