@@ -47,7 +47,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
                 // Only the file name is used as the resource name, so two paths with the same file
                 // name resolve to the same resource.
-                return Task.FromResult((Stream?)typeof(EmbeddedResourceStreamProviderDataProcessingStage).Assembly.GetManifestResourceStream(Path.GetFileName(fileRelativePath)));
+                return Task.FromResult(typeof(EmbeddedResourceStreamProviderDataProcessingStage).Assembly.GetManifestResourceStream(Path.GetFileName(fileRelativePath)));
             });
 
             // Combining with the base and making the result relative again normalises segments
@@ -62,7 +62,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     .Except([relativePathDataProcessingPart])
                     .Concat(
                     [
-                        (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => streamProvider).ToArray())
+                        new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => streamProvider).ToArray())
                     ])
                     .ToList(),
                 (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));

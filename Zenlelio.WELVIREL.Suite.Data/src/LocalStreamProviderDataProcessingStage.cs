@@ -68,7 +68,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     .Except([relativePathDataProcessingPart])
                     .Concat(
                     [
-                        (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, streamProviderArray)
+                        new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, streamProviderArray)
                     ])
                     .ToList(),
                 (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));

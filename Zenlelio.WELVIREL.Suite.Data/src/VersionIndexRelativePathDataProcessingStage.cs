@@ -46,7 +46,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     .Except([swDataProcessingPart])
                     .Concat(
                     [
-                        (IDataProcessingPart)new RelativePathDataProcessingPart(
+                        new RelativePathDataProcessingPart(
                             paths.Select(tuple => tuple.Path!).ToArray(),
                             paths.Select(tuple => tuple.Version).ToArray(),
                             paths.Select(_ => false).ToArray())

@@ -51,7 +51,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     .Except([relativePathDataProcessingPart])
                     .Concat(
                     [
-                        (IDataProcessingPart)new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => _StreamProvider!).ToList())
+                        new StreamProviderDataProcessingPart(paths, relativePathDataProcessingPart.RelativePathPartsArray, paths.Select(_ => _StreamProvider!).ToList())
                     ])
                     .ToList(),
                 (IReadOnlyList<Base.ILocalizationData>)Array.Empty<Base.ILocalizationData>()));
