@@ -31,7 +31,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
             this.Add(this._SimpleComponentModelService.GetExportedValue<IParametrizedDataProcessingStage>());
             // The two stage-type settings are appended after the incoming settings rather than
             // replacing them.
-            return base.SetupAsyncInt(settings.Concat<IDataProcessingSetting>(new IDataProcessingSetting[] { (IDataProcessingSetting) new RelativePathStageTypeDataProcessingSetting(typeof (ISoftwareIndexRelativePathDataProcessingStage)), (IDataProcessingSetting) new ParserStageTypeDataProcessingSetting(typeof (ISoftwareIndexParserDataProcessingStage)) }).ToList<IDataProcessingSetting>(), cancellationToken);
+            return base.SetupAsyncInt(settings.Concat<IDataProcessingSetting>(new IDataProcessingSetting[] { new RelativePathStageTypeDataProcessingSetting(typeof (ISoftwareIndexRelativePathDataProcessingStage)), new ParserStageTypeDataProcessingSetting(typeof (ISoftwareIndexParserDataProcessingStage)) }).ToList<IDataProcessingSetting>(), cancellationToken);
         }
 
         protected override Task<IReadOnlyList<IDataProcessingSetting>> GetOutputSettingsAsync() => Task.FromResult<IReadOnlyList<IDataProcessingSetting>>(((IDataProcessingStage)this).InputSettings);
@@ -39,21 +39,21 @@ namespace Zenlelio.WELVIREL.Suite.Data
         protected override Task<IReadOnlyList<IDataProcessingPart>> GetOutputPartsAsync()
         {
             if (this.Status != DataProcessingStatus.RanToCompletion)
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
             // Only the first part of the single sub-stage is checked; it must be a parsed part.
             if (!(this.Stages[0].OutputParts.FirstOrDefault<IDataProcessingPart>() is IParsedDataProcessingPart parsedDataProcessingPart))
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
             // A null path list or one with a count other than 1 both give null, because the
             // software index comes from exactly one file.
             if (parsedDataProcessingPart.RelativePathArray?.Count != 1)
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
             // Exactly one parsed item is required, and it must be SoftwareIndexData; 0 or 2 items
             // give null.
             if ((parsedDataProcessingPart.DataArray?.Count ?? 0) != 1 || !(parsedDataProcessingPart.DataArray[0] is SoftwareIndexData softwareIndexData))
-                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)null);
-            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>((IReadOnlyList<IDataProcessingPart>)new IDataProcessingPart[1]
+                return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(null);
+            return Task.FromResult<IReadOnlyList<IDataProcessingPart>>(new IDataProcessingPart[1]
             {
-        (IDataProcessingPart) new SoftwareIndexDataProcessingPart(parsedDataProcessingPart.RelativePathArray[0], softwareIndexData)
+        new SoftwareIndexDataProcessingPart(parsedDataProcessingPart.RelativePathArray[0], softwareIndexData)
             });
         }
     }
