@@ -56,10 +56,10 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
             // Each stage consumes the parts produced by the one before it; the parsed part is read
             // from the last one.
-            Add((IDataProcessingStage)_SimpleComponentModelService.GetExportedValue<IRelativePathDataProcessingStage>(relativePathStageType),
-                (IDataProcessingStage)_SimpleComponentModelService.GetExportedValue<IAcquireDataProcessingStage>(inputStreamProviderStageType),
-                (IDataProcessingStage)_SimpleComponentModelService.GetExportedValue<IStreamProviderDataProcessingStage>(outputStreamProviderStageType),
-                (IDataProcessingStage)_SimpleComponentModelService.GetExportedValue<IParserDataProcessingStage>(parserStageType),
+            Add(_SimpleComponentModelService.GetExportedValue<IRelativePathDataProcessingStage>(relativePathStageType),
+                _SimpleComponentModelService.GetExportedValue<IAcquireDataProcessingStage>(inputStreamProviderStageType),
+                _SimpleComponentModelService.GetExportedValue<IStreamProviderDataProcessingStage>(outputStreamProviderStageType),
+                _SimpleComponentModelService.GetExportedValue<IParserDataProcessingStage>(parserStageType),
                 new ParseDataProcessingStage());
 
             return base.SetupAsyncInt(settings, cancellationToken);

@@ -120,7 +120,7 @@ abstract class PipelineDataProcessingStage : DataProcessingStage
 
     // Errors are gathered from every sub-stage in the order they were added; a stage with null
     // Errors adds nothing.
-    var errors = Stages.SelectMany(stage => ((IDataProcessingStage)stage).Errors ?? Array.Empty<ILocalizationData>()).ToList();
+    var errors = Stages.SelectMany(stage => stage.Errors ?? Array.Empty<ILocalizationData>()).ToList();
     return (outputSettings, outputParts, errors);
   }
   #endregion
