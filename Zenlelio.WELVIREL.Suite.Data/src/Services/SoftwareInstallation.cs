@@ -203,7 +203,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                     if (_CurrentStage.ExecutionCondition != StageExecution.Always && _CurrentStage.ExecutionCondition != overallResult)
                         continue;
 
-                    (_CurrentStage as INotifyPropertyChanged).PropertyChanged += OnCurrentStagePropertyChanged;
+                    _CurrentStage.PropertyChanged += OnCurrentStagePropertyChanged;
 
                     State = _CurrentStage.State;
                     // The snapshot is written after the subscription and state update but before
@@ -262,7 +262,7 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                 finally
                 {
 
-                    (_CurrentStage as INotifyPropertyChanged).PropertyChanged -= OnCurrentStagePropertyChanged;
+                    _CurrentStage.PropertyChanged -= OnCurrentStagePropertyChanged;
                 }
 
             }
