@@ -256,7 +256,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityInactive) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityInactiveCancel) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UICapacityIndicatorEffect.InactiveColorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UICapacityIndicatorEffect.InactiveColorProperty, multiBinding);
                 }
 
                 {
@@ -273,7 +273,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityActive) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityActiveCancel) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UICapacityIndicatorEffect.ActiveColorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UICapacityIndicatorEffect.ActiveColorProperty, multiBinding);
                 }
 
                 {
@@ -287,7 +287,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualWidthProperty) });
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualHeightProperty) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UICapacityIndicatorEffect.InnerRadiusProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UICapacityIndicatorEffect.InnerRadiusProperty, multiBinding);
                 }
 
                 {
@@ -299,13 +299,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualWidthProperty) });
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualHeightProperty) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UICapacityIndicatorEffect.SmoothnessFactorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UICapacityIndicatorEffect.SmoothnessFactorProperty, multiBinding);
                 }
 
                 {
                     // Percentage changes update the fill here. Only switching between null and a
                     // value reaches UpdateEffect's swap logic.
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UICapacityIndicatorEffect.AngleProperty, new Binding { Source = element, Path = new PropertyPath(PercentageProperty), Converter = AngleConverter });
+                    BindingOperations.SetBinding(element.Effect, UICapacityIndicatorEffect.AngleProperty, new Binding { Source = element, Path = new PropertyPath(PercentageProperty), Converter = AngleConverter });
                 }
             }
             else
@@ -326,7 +326,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityInactive) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityInactiveCancel) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UIIndeterminateProgressIndicatorEffect.InactiveColorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UIIndeterminateProgressIndicatorEffect.InactiveColorProperty, multiBinding);
                 }
 
                 {
@@ -343,7 +343,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityActive) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
                     multiBinding.Bindings.Add(new UILayer(LayerDefault.CapacityActiveCancel) { State = EUILayerState.Enabled, IsLayerStateAsColor = true, RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(FrameworkElement), 1) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UIIndeterminateProgressIndicatorEffect.ActiveColorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UIIndeterminateProgressIndicatorEffect.ActiveColorProperty, multiBinding);
                 }
 
                 {
@@ -360,7 +360,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new Binding { Source = TimeSpan.FromSeconds(2) });
                     multiBinding.Bindings.Add(new Binding { Source = TimeSpan.FromSeconds(1) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UIIndeterminateProgressIndicatorEffect.PeriodProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UIIndeterminateProgressIndicatorEffect.PeriodProperty, multiBinding);
                 }
 
                 {
@@ -372,7 +372,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualWidthProperty) });
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualHeightProperty) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UIIndeterminateProgressIndicatorEffect.InnerRadiusProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UIIndeterminateProgressIndicatorEffect.InnerRadiusProperty, multiBinding);
                 }
 
                 {
@@ -384,7 +384,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualWidthProperty) });
                     multiBinding.Bindings.Add(new Binding { Source = element, Path = new PropertyPath(FrameworkElement.ActualHeightProperty) });
 
-                    BindingOperations.SetBinding((DependencyObject)element.Effect, UIIndeterminateProgressIndicatorEffect.SmoothnessFactorProperty, multiBinding);
+                    BindingOperations.SetBinding(element.Effect, UIIndeterminateProgressIndicatorEffect.SmoothnessFactorProperty, multiBinding);
                 }
             }
         }
