@@ -915,7 +915,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                 {
                     // Resource lookup must run on the owner thread. It is invoked at Send
                     // priority, which runs at once and blocks the caller.
-                    _Owner.Dispatcher.Invoke( DispatcherPriority.Send, (Action)( () =>
+                    _Owner.Dispatcher.Invoke( DispatcherPriority.Send, () =>
                     {
                         // should be executed on owner thread only
                         if ( style == null )
@@ -934,7 +934,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                                 throw new ArgumentException( "Can not find DataTemplate for " + content.GetType() + " type." );
                             }
                         }
-                    } ) );
+                    } );
                 }
                 // A missing template, or a resource that is not a DataTemplate, stops window
                 // creation with an ArgumentException.

@@ -161,11 +161,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         public void Dispose()
         {
-            Dispatcher?.Invoke((Action)(() =>
+            Dispatcher?.Invoke(() =>
              {
                  Unloaded -= OnUnloaded;
                  OnUnloaded(this, null);
-             }));
+             });
         }
 
         /// <summary>

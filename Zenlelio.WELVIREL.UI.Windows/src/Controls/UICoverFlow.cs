@@ -394,7 +394,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 		/// inline when called on the UI thread.
 		/// </summary>
 		public void Dispose() =>
-			Dispatcher?.Invoke((Action) UnloadControls);
+			Dispatcher?.Invoke(UnloadControls);
 
 		public void BringIntoView(IUICoverFlowItem item)
 		{

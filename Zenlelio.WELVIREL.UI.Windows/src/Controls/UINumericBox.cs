@@ -578,7 +578,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// </summary>
         public void Dispose()
         {
-            Dispatcher?.Invoke((Action)delegate
+            Dispatcher?.Invoke(delegate
             {
                 Unloaded -= OnUnloaded;
                 OnUnloaded(this, null);

@@ -150,7 +150,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
             (_UnloadTimer = new Timer(timer => Dispatcher?.Invoke(
                     DispatcherPriority.Send,
-                    (Action)(() => Unload()))))
+                    () => Unload())))
                 .Change(ReleaseResourcesDelay, System.TimeSpan.Zero);
 
             _IsLoaded = false;
@@ -167,12 +167,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // Dispose may be called from any thread; the work is marshalled to the dispatcher, and
             // Unload(true) runs even when no unload timer is pending.
             Dispatcher?.Invoke(DispatcherPriority.Send,
-                (Action)(() =>
+                () =>
                 {
                     Loaded -= OnLoaded;
                     Unloaded -= OnUnloaded;
                     Unload(true);
-                }));
+                });
         }
 
         /// <summary>

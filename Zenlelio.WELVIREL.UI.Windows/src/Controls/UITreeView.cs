@@ -458,7 +458,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                             var lockValue = LockUISelectionUpdate();
                             container.IsSelected = true;
                             UnlockUISelectionUpdate(lockValue);
-                            Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<ItemCollection>)SelectAllItems, container.Items);
+                            Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, SelectAllItems, container.Items);
                         }
                     }
                     else
@@ -466,7 +466,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 }
             }
             if (isRetryNeeded)
-                Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<ItemCollection>)SelectAllItems, items);
+                Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, SelectAllItems, items);
         }
 
         /// <summary>
@@ -761,14 +761,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 // Removing with Except drops every element equal to args[1], not just the first,
                 // so an item equal to a deeper ancestor or to the boxed flag would be dropped as
                 // well.
-                item.Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<object[]>)ExpandAndSelect, args.Except(new[] { args[1] }).ToArray());
+                item.Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, ExpandAndSelect, args.Except(new[] { args[1] }).ToArray());
             }
             else
             {
                 // A container that is still missing after a layout pass is not going to appear.
                 UpdateLayout();
                 if (FindItemContainer(args[1]) != null)
-                    Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, (Action<object[]>)ExpandAndSelect, args);
+                    Dispatcher?.BeginInvoke(DispatcherPriority.ContextIdle, ExpandAndSelect, args);
             }
         }
 

@@ -539,12 +539,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
                             // the original event's routing, and it is also unprotected by the
                             // reentrancy lock.
                             target.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
-                                                          (Action) (() =>
+                                                          () =>
                                                                     {
                                                                         // create target event and handle it
                                                                         if (CreateAndHandleEventArgs(args, target)) 
                                                                             args.Handled = true;
-                                                                    }));
+                                                                    });
                         }
                     }
                 }
