@@ -29,7 +29,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Identifies the UIDropDownItem's Command dependency property
         /// </summary>
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(UIDropDownItem),
-            new FrameworkPropertyMetadata((ICommand)null, (DependencyObject d, DependencyPropertyChangedEventArgs e) =>
+            new FrameworkPropertyMetadata(null, (DependencyObject d, DependencyPropertyChangedEventArgs e) =>
             {
                 // Setting Command to null also re-evaluates IsExecutable and raises CommandChanged.
                 if (!(d is UIDropDownItem item))

@@ -49,9 +49,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             typeof(Geometry),
             typeof(UIGeometryBubbleMenu),                
             new FrameworkPropertyMetadata(
-                (object)null,
+                null,
                 FrameworkPropertyMetadataOptions.None,
-                (PropertyChangedCallback)null,
+                null,
                 (o, value) =>
                 {
                     // Coercion rejects every outside write while _actualGeometryLocked is true by

@@ -93,7 +93,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #endregion
 
         #region DependencyProperty: ArrangeFilter
-        public static readonly DependencyProperty ArrangeFilterProperty = DependencyProperty.Register(nameof(ArrangeFilter), typeof(UIGeometryPanelArrangeFilter), typeof(UIGeometryPanel), new FrameworkPropertyMetadata((UIGeometryPanelArrangeFilter)null, FrameworkPropertyMetadataOptions.AffectsMeasure));
+        public static readonly DependencyProperty ArrangeFilterProperty = DependencyProperty.Register(nameof(ArrangeFilter), typeof(UIGeometryPanelArrangeFilter), typeof(UIGeometryPanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
         /// <summary>
         ///     Defines filter method for special arrangement logic.
         /// </summary>
@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #endregion
 
         #region DependencyProperty: Geometry
-        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register(nameof(Geometry), typeof(Geometry), typeof(UIGeometryPanel), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsMeasure, (o, args) => ((UIGeometryPanel)o).OnGeometryChanged(args.OldValue as Geometry, args.NewValue as Geometry)));
+        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register(nameof(Geometry), typeof(Geometry), typeof(UIGeometryPanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, (o, args) => ((UIGeometryPanel)o).OnGeometryChanged(args.OldValue as Geometry, args.NewValue as Geometry)));
         /// <summary>
         ///     Defines arrangement geometry.
         /// </summary>

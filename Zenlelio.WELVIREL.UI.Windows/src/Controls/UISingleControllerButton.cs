@@ -44,13 +44,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             IconProperty =
                 DependencyProperty.Register(
                     "Icon", typeof(UIIconBase), typeof(UISingleControllerButton),
-                    new FrameworkPropertyMetadata((UIIconBase)null, FrameworkPropertyMetadataOptions.AffectsMeasure,
+                    new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure,
                     (d, args) => ( d as UISingleControllerButton)?.OnIconChanged(args.NewValue as UIIconBase)));
 
             IconAppearanceProperty =
                 DependencyProperty.Register(
                     "IconAppearance", typeof(UIIconAppearanceBase), typeof(UISingleControllerButton),
-                    new FrameworkPropertyMetadata((UIIconAppearanceBase)null, FrameworkPropertyMetadataOptions.AffectsRender,
+                    new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender,
                     (d, args) => (d as UISingleControllerButton)?.OnIconAppearanceChanged(args.NewValue as UIIconAppearanceBase)));
 
             DelayProperty = 

@@ -18,7 +18,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <summary>
         /// IsThreeState
         /// </summary>
-        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(UITableCheckBoxColumn), new FrameworkPropertyMetadata((object)false, new PropertyChangedCallback(delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(UITableCheckBoxColumn), new FrameworkPropertyMetadata(false, new PropertyChangedCallback(delegate(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ((UITableCheckBoxColumn)d)[DataGridCheckBoxColumn.IsThreeStateProperty] = e.NewValue;
         })));

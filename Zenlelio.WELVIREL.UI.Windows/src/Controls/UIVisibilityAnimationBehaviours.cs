@@ -49,7 +49,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Title: Enter easing function of animation.<para/>
         /// Usage Description: Use this property to define the enter easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached("EnterEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
+        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached("EnterEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
@@ -63,7 +63,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Title: Exit easing function of animation.<para/>
         /// Usage Description: Use this property to define the exit easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached("ExitEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
+        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached("ExitEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
