@@ -314,7 +314,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
         /// Gets the active theme type.
         /// </summary>
         [Category("UI"), Description("Gets the active theme type.")]
-        public EUITheme? ActiveThemeType => ActiveTheme is ZuiTheme ? (EUITheme?)EUITheme.Zui : null;
+        public EUITheme? ActiveThemeType => ActiveTheme is ZuiTheme ? EUITheme.Zui : null;
 
         [Category("UI"), Description("Gets or sets a color scheme.")]
         public EUIColorScheme ColorScheme

@@ -95,7 +95,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
 
     public static EUIColors? GetAsEUIColors(this SolidColorBrush brush, bool includingCadColors = false)
     {
-      return brush == null ? (EUIColors?) null : GetAsEUIColors(brush.Color, includingCadColors);
+      return brush == null ? null : GetAsEUIColors(brush.Color, includingCadColors);
     }
 
     public static EUIColors? GetAsEUIColors(this GradientBrush brush)
@@ -103,7 +103,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
       ApplicationResources.Instance.ActiveThemeType?.ToString();
 
       var availableColors = _EuiColorsGradientValuesZui;
-      return brush == null ? (EUIColors?) null : availableColors.Where(e => Equals(brush.GradientStops, e.GetAsGradientStops())).Select(e => new EUIColors?(e)).FirstOrDefault();
+      return brush == null ? null : availableColors.Where(e => Equals(brush.GradientStops, e.GetAsGradientStops())).Select(e => new EUIColors?(e)).FirstOrDefault();
     }
 
     public static GradientStopCollection GetAsGradientStops(this EUIColors color)

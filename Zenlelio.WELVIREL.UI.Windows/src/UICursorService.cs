@@ -136,7 +136,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                     .Select((pair) => pair.Key)
                     .ToArray()
                 ;
-            return !validCursors.Any() ? (EUICursors?)null : validCursors.First();
+            return !validCursors.Any() ? null : validCursors.First();
         }
 
         private static void SetActiveCursor(FrameworkElement targetElement, EUICursors? value)

@@ -79,7 +79,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                              animationManager.Animate(
                                                  bo_NewValue == false && GetReverseAnimation(element));
                                          }
-                                     }, (d, value) => GetLockAnimation((FrameworkElement)d) ? null : (object)value)
+                                     }, (d, value) => GetLockAnimation((FrameworkElement)d) ? null : value)
             );
 
         private static readonly DependencyProperty AnimationManagerProperty =

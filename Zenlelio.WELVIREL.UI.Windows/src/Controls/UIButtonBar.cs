@@ -265,7 +265,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         DependencyObject retvalue;
         switch (_ContainerType.Item1)
         {
-          case EButtonBarButtonTypes.Simple: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : (DependencyObject) new UIButton(); break;
+          case EButtonBarButtonTypes.Simple: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : new UIButton(); break;
           case EButtonBarButtonTypes.Toggle: retvalue = _ContainerType.Item2 ? new UIDropDownToggleButton() : (DependencyObject) new UIToggleButton(); break;
           case EButtonBarButtonTypes.Radio: retvalue = _ContainerType.Item2 ? new UIDropDownRadioButton {GroupName = "Group" + GetHashCode()} : new UIRadioButton {GroupName = "Group" + GetHashCode()}; break;
           default: return base.GetContainerForItemOverride();

@@ -603,8 +603,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
 				// A fully transparent background takes the scheme passed in the second value;
 				// otherwise a brightness below 130 selects Dark and anything else Brite.
-				return background.Color.A == 0 ? (Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme)((Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme)values[1] == Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark
-					? Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark : Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Brite) : (Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme)(background.Color.GetBrightnessAlternative() < 130d ? Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark : Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Brite);
+				return background.Color.A == 0 ? ((Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme)values[1] == Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark
+					? Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark : Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Brite) : (background.Color.GetBrightnessAlternative() < 130d ? Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Dark : Zenlelio.WELVIREL.UI.Enumerations.EUIColorScheme.Brite);
 			}
 
 			public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

@@ -457,7 +457,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Equal colors give a solid brush. Otherwise a vertical gradient runs from
                 // StartColor at the top (the local maximum) to EndColor at the bottom.
-                Brush = Item == null ? null : Item.StartColor != Item.EndColor ? new LinearGradientBrush(Item.StartColor.ToColor(), Item.EndColor.ToColor(), new Point(0, 0), new Point(0, 1)) : (Brush)new SolidColorBrush(Item.StartColor.ToColor());
+                Brush = Item == null ? null : Item.StartColor != Item.EndColor ? new LinearGradientBrush(Item.StartColor.ToColor(), Item.EndColor.ToColor(), new Point(0, 0), new Point(0, 1)) : new SolidColorBrush(Item.StartColor.ToColor());
             }
 
             /// <summary>Represents container for secondary ticks of the block in a ListBox.</summary>

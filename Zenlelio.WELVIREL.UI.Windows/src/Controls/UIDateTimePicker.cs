@@ -182,7 +182,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // An unset value reads as not AM. Otherwise the result comes from GetIsAm and is
                 // null in 24-hour mode.
-                var isAm = value == DependencyProperty.UnsetValue ? (bool?)false : GetIsAm(value as DateTime?);
+                var isAm = value == DependencyProperty.UnsetValue ? false : GetIsAm(value as DateTime?);
                 return isAm;
             }
 
@@ -1050,7 +1050,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// picked up at once.
         /// </summary>
         private static bool? GetIsAm(DateTime? dt) => GetIs12HMode(out var amDesignator, out var pmDesignator)
-            ? (bool?)(dt.HasValue && dt.Value.TimeOfDay >= TimeSpan.Zero && dt.Value.TimeOfDay < TimeSpan.FromHours(12))
+            ? (dt.HasValue && dt.Value.TimeOfDay >= TimeSpan.Zero && dt.Value.TimeOfDay < TimeSpan.FromHours(12))
             : null;
 
         /// <summary>

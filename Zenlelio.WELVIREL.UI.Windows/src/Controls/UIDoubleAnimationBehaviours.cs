@@ -223,7 +223,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         doubleAnimation.EasingFunction = GetEnterEasingFunction(_Element);
                         // A null From lets the animation start from the current animated value; an
                         // explicit From is given only for the zero-length snap.
-                        doubleAnimation.From = double.IsNaN(marker) ? (Double?)To : null;
+                        doubleAnimation.From = double.IsNaN(marker) ? To : null;
                         doubleAnimation.To = To;
                     }
                     else
@@ -232,7 +232,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         // duration of 400 ms and a marker of 0.25, the return lasts 100 ms.
                         doubleAnimation.Duration = double.IsNaN(marker) ? TimeSpan.Zero : new TimeSpan((Int64)(GetExitDuration(_Element).Ticks * marker));
                         doubleAnimation.EasingFunction = GetExitEasingFunction(_Element);
-                        doubleAnimation.From = double.IsNaN(marker) ? (Double?)From : null;
+                        doubleAnimation.From = double.IsNaN(marker) ? From : null;
                         doubleAnimation.To = From;
                     }
                 }

@@ -105,7 +105,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 switch (_ContainerType.Item1)
                 {
                     case EButtonBarButtonTypes.Simple:
-                        returnValue = _ContainerType.Item2 == false ? (DependencyObject)new UIButton() : new UIDropDownButton();
+                        returnValue = _ContainerType.Item2 == false ? new UIButton() : new UIDropDownButton();
                         break;
 
                     case EButtonBarButtonTypes.Toggle:

@@ -273,7 +273,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     }
 
                     var newTransform = !double.IsNaN(alignmentIndent)
-                        ? new RotateTransform(-angle + alignmentIndent) as Transform
+                        ? new RotateTransform(-angle + alignmentIndent)
                         : Transform.Identity;
                     // A new transform is set only when its matrix differs, which avoids needless
                     // render invalidation.
@@ -321,12 +321,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         protected virtual object CoerceMaxEdgeIndent(object value)
         {
             return value is double doubleValue && !double.IsNaN(doubleValue)
-                ? (object)(!double.IsNaN(EdgeIndent) && EdgeIndent > doubleValue
+                ? (!double.IsNaN(EdgeIndent) && EdgeIndent > doubleValue
                             ? EdgeIndent
                             : (!double.IsNaN(MinEdgeIndent) && MinEdgeIndent > doubleValue
                                 ? MinEdgeIndent
                                 : value))
-                : (object)value;
+                : value;
         }
 
         /// <summary>
@@ -335,12 +335,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         protected virtual object CoerceMinEdgeIndent(object value)
         {
             return value is double doubleValue && !double.IsNaN(doubleValue)
-                ? (object)(!double.IsNaN(EdgeIndent) && doubleValue > EdgeIndent
+                ? (!double.IsNaN(EdgeIndent) && doubleValue > EdgeIndent
                             ? EdgeIndent
                             : (!double.IsNaN(MaxEdgeIndent) && doubleValue > MaxEdgeIndent
                                 ? MaxEdgeIndent
                                 : value))
-                : (object)value;
+                : value;
         }
 
         #endregion
@@ -791,7 +791,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                                                                firstPolyline.Second,
                                                                                rs,
                                                                                startAngleContentAlignment == EUIStartAngleAlignment.Center,
-                                                                               edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : (bool?)null,
+                                                                               edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : null,
                                                                                filter,
                                                                                isGapless,
                                                                                false,
@@ -816,7 +816,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                               firstPolyline.Second,
                                               rs,
                                               startAngleContentAlignment == EUIStartAngleAlignment.Center,
-                                              edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : (bool?)null,
+                                              edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : null,
                                               filter,
                                               isGapless,
                                               true,

@@ -114,9 +114,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 if (this._HasError)
                     this._Foreground = UITextLabel.GetBrush(UICommonLayers.LayerDefault.ValidationFill, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
                 else if (this.IsEnabled)
-                    this._Foreground = UITextLabel.GetBrush(this.Mode == EUITextLabelMode.Label ? (Enum) UITextLabel.LayerDefault.Txt : (Enum) UITextLabel.LayerModeSubHeadline.Txt, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
+                    this._Foreground = UITextLabel.GetBrush(this.Mode == EUITextLabelMode.Label ? UITextLabel.LayerDefault.Txt : UITextLabel.LayerModeSubHeadline.Txt, this._ColorScheme.GetValueOrDefault(), EUILayerState.Enabled);
                 else
-                    this._Foreground = UITextLabel.GetBrush(this.Mode == EUITextLabelMode.Label ? (Enum) UITextLabel.LayerDefault.Txt : (Enum) UITextLabel.LayerModeSubHeadline.Txt, this._ColorScheme.GetValueOrDefault(), EUILayerState.Disabled);
+                    this._Foreground = UITextLabel.GetBrush(this.Mode == EUITextLabelMode.Label ? UITextLabel.LayerDefault.Txt : UITextLabel.LayerModeSubHeadline.Txt, this._ColorScheme.GetValueOrDefault(), EUILayerState.Disabled);
                 return this._Foreground;
             }
         }

@@ -233,7 +233,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         thicknessAnimation.EasingFunction = GetEnterEasingFunction(_Element);
                         // A null From starts the animation from the current value; an explicit
                         // From is set only for the zero-length snap.
-                        thicknessAnimation.From = double.IsNaN(marker) ? (Thickness?)To : null;
+                        thicknessAnimation.From = double.IsNaN(marker) ? To : null;
                         thicknessAnimation.To = To;
                     }
                     else
@@ -242,7 +242,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         // marker of 0.5, the return takes 200 ms.
                         thicknessAnimation.Duration = double.IsNaN(marker) ? TimeSpan.Zero : new TimeSpan((Int64)(GetExitDuration(_Element).Ticks * marker));
                         thicknessAnimation.EasingFunction = GetExitEasingFunction(_Element);
-                        thicknessAnimation.From = double.IsNaN(marker) ? (Thickness?)From : null;
+                        thicknessAnimation.From = double.IsNaN(marker) ? From : null;
                         thicknessAnimation.To = From;
                     }
                 }

@@ -504,7 +504,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Non-null only while a storyboard exists. It then holds the Visibility that will
                 // be applied on completion.
-                return _Storyboard != null ? _NewValue : (Visibility?)null;
+                return _Storyboard != null ? _NewValue : null;
             }
         }
 
@@ -575,7 +575,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.WidthProperty);
                         // A binding is kept if present, otherwise the local Width, so it can be
                         // restored when the channel is turned off.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.WidthProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Width;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(FrameworkElement.WidthProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Width;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationWidth = new MultiBinding()
                         {
@@ -643,7 +643,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         IsOpacity = false;
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.HeightProperty);
                         // Same save-and-restore scheme as width, applied to Height.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.HeightProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Height;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(FrameworkElement.HeightProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Height;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationHeight = new MultiBinding()
                         {
@@ -708,7 +708,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, UIElement.OpacityProperty);
                         // Opacity has no third value, so the converter multiplies the marker by
                         // the saved opacity or by its binding.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(UIElement.OpacityProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Opacity;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(UIElement.OpacityProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Opacity;
                         var animationOpacity = new MultiBinding()
                         {
                             Converter = AnimationMarkerConverter,

@@ -65,7 +65,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 			}
 			// Null shows as an empty string. Other types that are not DateTime leave the target
 			// unchanged.
-			return value == null ? string.Empty : (object)Binding.DoNothing;
+			return value == null ? string.Empty : Binding.DoNothing;
 		}
 
 		/// <summary>

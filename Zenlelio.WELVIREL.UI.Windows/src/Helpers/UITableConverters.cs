@@ -170,7 +170,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         {
             var header = value as DataGridColumnHeader;
             var grid = header?.FindAncestor<DataGrid>();
-            return header?.Column == null || grid == null ? (object)Binding.DoNothing : new object[] { header.Column, VisibleColumns(grid) };
+            return header?.Column == null || grid == null ? Binding.DoNothing : new object[] { header.Column, VisibleColumns(grid) };
         }
 
         internal static IList<DataGridColumn> VisibleColumns(DataGrid grid) => grid.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
@@ -183,7 +183,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         {
             var cell = value as DataGridCell;
             var grid = cell?.FindAncestor<DataGrid>();
-            return cell?.Column == null || grid == null ? (object)Binding.DoNothing : new object[] { cell.Column, DataGridColumnHeaderToItemsConverter.VisibleColumns(grid) };
+            return cell?.Column == null || grid == null ? Binding.DoNothing : new object[] { cell.Column, DataGridColumnHeaderToItemsConverter.VisibleColumns(grid) };
         }
     }
 
