@@ -403,7 +403,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         private List<T> SelectedListBoxItemsToList()
         {
             var result = new List<T>(_ListBox.SelectedItems.Count);
-            var source = (IList)_ListBox.SelectedItems;
+            var source = _ListBox.SelectedItems;
             foreach (var item in source)
                 result.Add((T)item);
 

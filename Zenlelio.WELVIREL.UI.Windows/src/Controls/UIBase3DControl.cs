@@ -43,7 +43,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
       new FrameworkPropertyMetadata(new Vector3D(-1, 0, 0), FrameworkPropertyMetadataOptions.AffectsMeasure,
         (o, args) =>
         {
-          ((DependencyObject)o).CoerceValue(UpDirectionProperty);
+          o.CoerceValue(UpDirectionProperty);
           ((UIBase3DControl)o).UpdateCamera();
         },
         (o, value) => ((UIBase3DControl)o).OnCoerceLookDirection(value)));
@@ -240,20 +240,20 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
     #region Utilities
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-    protected virtual Quaternion OnCoerceRotation(object value) => (Quaternion)(value as Quaternion? ?? Rotation);
+    protected virtual Quaternion OnCoerceRotation(object value) => value as Quaternion? ?? Rotation;
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
     protected virtual Vector3D OnCoerceLookDirection(object value)
     {
       // A zero-length look falls back to the normalized diagonal (1,1,1)/sqrt(3).
       var halfSqrt3 = 0.5 * Math.Sqrt(3);
-      var lookDirection = (Vector3D)(value as Vector3D? ?? LookDirection);
+      var lookDirection = value as Vector3D? ?? LookDirection;
       if (lookDirection.Length < double.Epsilon)
         lookDirection = new Vector3D(1 / (2 * halfSqrt3), 1 / (2 * halfSqrt3), 1 / (2 * halfSqrt3));
 
       return lookDirection;
     }
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-    protected virtual Vector3D OnCoerceUpDirection(object value) => CheckAndCorrectPerpendicular(LookDirection, (Vector3D)(value as Vector3D? ?? UpDirection));
+    protected virtual Vector3D OnCoerceUpDirection(object value) => CheckAndCorrectPerpendicular(LookDirection, value as Vector3D? ?? UpDirection);
     #endregion
 
     #region InternalModelVisual3D

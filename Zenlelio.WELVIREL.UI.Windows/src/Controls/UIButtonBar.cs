@@ -351,8 +351,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
           button.SetBinding(ToggleButton.IsCheckedProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsChecked")} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsChecked")});
         }
 
-        if (ddButton != null && ((IUIItem) ddButton).ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("ToolTip")});
-        else if (uiButton != null && ((IUIItem) uiButton).ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("ToolTip")});
+        if (ddButton != null && ddButton.ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("ToolTip")});
+        else if (uiButton != null && uiButton.ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("ToolTip")});
         button.SetBinding(IsEnabledProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsEnabled")} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsEnabled")});
         button.SetBinding(VisibilityProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsHidden"), Converter = BoolToVisibilityCollapsed.Instance, ConverterParameter = "negate"} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsHidden"), Converter = BoolToVisibilityCollapsed.Instance, ConverterParameter = "negate"});
         if (uiButton != null)

@@ -474,7 +474,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     ListHelper.ReplaceItems(itemContainerItems, args);
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
-                    ListHelper.ResetItems((System.Collections.IList)itemContainerItems, args);
+                    ListHelper.ResetItems(itemContainerItems, args);
                     break;
                 default:
                     break;

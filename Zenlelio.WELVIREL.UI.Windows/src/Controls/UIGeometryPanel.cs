@@ -1008,7 +1008,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 if (!result.Where((item, ind) => MathHelpers.AreCirclesIntersect(pt, currRad, new Vector2(item.X, item.Y), radiuses[ind] + ((!firstItemPositioning && ind == 0) ? 0 : indent))).Any()
                     && (!shape2?.Any(p => Vector2.DistanceSquared(pt2, p) > float.Epsilon && Vector2.Distance(p, pt) < currRad + gap) ?? true))
                 {
-                    if (filter?.Invoke((double)pt.X, (double)pt.Y, currRad) ?? true)
+                    if (filter?.Invoke(pt.X, pt.Y, currRad) ?? true)
                     {
                         result.Add(new Vector4(pt, pt4.Z, pt4.W));
                         i++;

@@ -1483,7 +1483,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     try
                     {
                         // first try: assume that a "," is a decimal separator (for example the German one) and replace it with a dot
-                        _LastAcceptedValue = (double)((Calculator.Instance as IValueConverter).Convert(0.0, typeof(double), _UserInput, culture));
+                        _LastAcceptedValue = (double)Calculator.Instance.Convert(0.0, typeof(double), _UserInput, culture);
 
                         // when the precision of the text box. = 0 then the calculated value will be rounded for better conformity with users. expectations
                         if (_Parent.Precision == 0)
@@ -1511,7 +1511,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                             // replaced with a dot.
                             string editing = _UserInput.Replace(culture.NumberFormat.NumberDecimalSeparator.First(), '.');
 
-                            _LastAcceptedValue = (double)((Calculator.Instance as IValueConverter).Convert(0.0, typeof(double), editing, culture));
+                            _LastAcceptedValue = (double)Calculator.Instance.Convert(0.0, typeof(double), editing, culture);
 
                             // when the precision of the text box. = 0 then the calculated value will be rounded for better conformity with users. expectations
                             if (_Parent.Precision == 0)

@@ -303,7 +303,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         internal static int GetKeyboardDelay()
         {
-            var delay = (int) SystemParameters.KeyboardDelay;
+            var delay = SystemParameters.KeyboardDelay;
             if (delay < 0 || delay > 3)
             {
                 delay = 0;
@@ -317,7 +317,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         internal static int GetKeyboardSpeed()
         {
-            var speed = (int) SystemParameters.KeyboardSpeed;
+            var speed = SystemParameters.KeyboardSpeed;
             if (speed < 0 || speed > 31)
             {
                 speed = 31;

@@ -318,7 +318,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             }
             // The step is added in a raster set by Precision, and the result is coerced again so
             // it stays within Minimum and Maximum or wraps as the coercion decides.
-            var newValue = MathHelpers.AddValueAsRaster(oldValue, change, (Int32)control.Precision);
+            var newValue = MathHelpers.AddValueAsRaster(oldValue, change, control.Precision);
             control.UpdateBoundValue(ValueProperty, control.CoerceValue(newValue));
             // If text changed, we do not want to reset it, it will be done later
             if (control.IsTextChanged != null)

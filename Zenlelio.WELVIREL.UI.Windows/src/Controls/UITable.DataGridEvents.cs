@@ -404,7 +404,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // The (uint) cast turns a negative index into a very large value, so the single
             // comparison rejects indices that are either negative or too big.
             if (this.CurrentEditCell == null || this.CurrentEditCell.Item != this._DataGrid.CurrentCell.Item ||
-                (uint)this.CurrentEditCell.ColumnIndex >= this.Columns.Count ||
+                this.CurrentEditCell.ColumnIndex >= this.Columns.Count ||
                 this.Columns[(int)this.CurrentEditCell.ColumnIndex].InternalColumn != this._DataGrid.CurrentCell.Column)
             {
                 uint columnIndex = 0;
