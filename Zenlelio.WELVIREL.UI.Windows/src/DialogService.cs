@@ -1098,10 +1098,10 @@ namespace Zenlelio.WELVIREL.UI.Windows
                 var dpiScaleInfo = VisualTreeHelper.GetDpi( _Window );
                 // Screen working areas are in device pixels and are converted to WPF units by the
                 // DPI scale. Example: 1920 pixels wide at DpiScaleX 1.5 gives 1280.
-                return new Rect( (double)workingArea.Left / dpiScaleInfo.DpiScaleX, 
-                                 (double)workingArea.Top / dpiScaleInfo.DpiScaleY, 
-                                 (double)workingArea.Width / dpiScaleInfo.DpiScaleX, 
-                                 (double)workingArea.Height / dpiScaleInfo.DpiScaleY );
+                return new Rect( workingArea.Left / dpiScaleInfo.DpiScaleX, 
+                                 workingArea.Top / dpiScaleInfo.DpiScaleY, 
+                                 workingArea.Width / dpiScaleInfo.DpiScaleX, 
+                                 workingArea.Height / dpiScaleInfo.DpiScaleY );
             }
             // A minimized main window gives Rect.Empty, which callers treat as "do not move
             // children".

@@ -73,7 +73,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             return IntPtr.Zero;
         }
 
-        public void PostSystemCommand(nint hwnd, SC command) => NativePostMessage(hwnd, (uint)WM.SYSCOMMAND, (nint)(int)command, IntPtr.Zero);
+        public void PostSystemCommand(nint hwnd, SC command) => NativePostMessage(hwnd, (uint)WM.SYSCOMMAND, (int)command, IntPtr.Zero);
 
         public TaskBarInfo GetTaskBarInfo()
         {

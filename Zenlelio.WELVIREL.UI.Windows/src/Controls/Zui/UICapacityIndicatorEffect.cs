@@ -186,7 +186,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls.Zui
                 // 0.5, half of Period remains.
                 if (Math.Abs(HighlightAngle - (-0.2)) > double.Epsilon)
                 {
-                    DoubleAnimation restHighlightAnimation = new DoubleAnimation(1.2, new Duration(new TimeSpan((long)((double)Period.Ticks * (1 - ((HighlightAngle - (-0.2)) / 1.4))))));
+                    DoubleAnimation restHighlightAnimation = new DoubleAnimation(1.2, new Duration(new TimeSpan((long)(Period.Ticks * (1 - ((HighlightAngle - (-0.2)) / 1.4))))));
                     restHighlightAnimation.Completed += (sender, args) => BeginAnimation(CurrentDelayTicksProperty, delayAnimation);
                     BeginAnimation(HighlightAngleProperty, restHighlightAnimation);                    
                 }
