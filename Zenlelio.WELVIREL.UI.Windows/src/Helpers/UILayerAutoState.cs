@@ -35,7 +35,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         /// <summary>
         /// With a null layer no bindings are added until a layer or a brush setter is assigned.
         /// </summary>
-        public UILayerAutoState() : this((Enum)null)
+        public UILayerAutoState() : this(null)
         {
         }
 

@@ -47,7 +47,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
 				if (language == null) { return DoNothing; }
 
-				return UILocalization.Localize(thisInt.ResourceKeyInt, thisInt.ResourceManagerKeyInt, language, (object[])null, thisInt.ForceUpperCaseInt);
+				return UILocalization.Localize(thisInt.ResourceKeyInt, thisInt.ResourceManagerKeyInt, language, null, thisInt.ForceUpperCaseInt);
 			}
 
 			public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
