@@ -915,7 +915,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                 {
                     // Resource lookup must run on the owner thread. It is invoked at Send
                     // priority, which runs at once and blocks the caller.
-                    _Owner.Dispatcher.Invoke( DispatcherPriority.Send, (Action)( () =>
+                    _Owner.Dispatcher.Invoke( DispatcherPriority.Send, () =>
                     {
                         // should be executed on owner thread only
                         if ( style == null )
@@ -934,7 +934,7 @@ namespace Zenlelio.WELVIREL.UI.Windows
                                 throw new ArgumentException( "Can not find DataTemplate for " + content.GetType() + " type." );
                             }
                         }
-                    } ) );
+                    } );
                 }
                 // A missing template, or a resource that is not a DataTemplate, stops window
                 // creation with an ArgumentException.
@@ -1098,10 +1098,10 @@ namespace Zenlelio.WELVIREL.UI.Windows
                 var dpiScaleInfo = VisualTreeHelper.GetDpi( _Window );
                 // Screen working areas are in device pixels and are converted to WPF units by the
                 // DPI scale. Example: 1920 pixels wide at DpiScaleX 1.5 gives 1280.
-                return new Rect( (double)workingArea.Left / dpiScaleInfo.DpiScaleX, 
-                                 (double)workingArea.Top / dpiScaleInfo.DpiScaleY, 
-                                 (double)workingArea.Width / dpiScaleInfo.DpiScaleX, 
-                                 (double)workingArea.Height / dpiScaleInfo.DpiScaleY );
+                return new Rect( workingArea.Left / dpiScaleInfo.DpiScaleX, 
+                                 workingArea.Top / dpiScaleInfo.DpiScaleY, 
+                                 workingArea.Width / dpiScaleInfo.DpiScaleX, 
+                                 workingArea.Height / dpiScaleInfo.DpiScaleY );
             }
             // A minimized main window gives Rect.Empty, which callers treat as "do not move
             // children".

@@ -265,7 +265,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         DependencyObject retvalue;
         switch (_ContainerType.Item1)
         {
-          case EButtonBarButtonTypes.Simple: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : (DependencyObject) new UIButton(); break;
+          case EButtonBarButtonTypes.Simple: retvalue = _ContainerType.Item2 ? new UIDropDownButton() : new UIButton(); break;
           case EButtonBarButtonTypes.Toggle: retvalue = _ContainerType.Item2 ? new UIDropDownToggleButton() : (DependencyObject) new UIToggleButton(); break;
           case EButtonBarButtonTypes.Radio: retvalue = _ContainerType.Item2 ? new UIDropDownRadioButton {GroupName = "Group" + GetHashCode()} : new UIRadioButton {GroupName = "Group" + GetHashCode()}; break;
           default: return base.GetContainerForItemOverride();
@@ -351,8 +351,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
           button.SetBinding(ToggleButton.IsCheckedProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsChecked")} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsChecked")});
         }
 
-        if (ddButton != null && ((IUIItem) ddButton).ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("ToolTip")});
-        else if (uiButton != null && ((IUIItem) uiButton).ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("ToolTip")});
+        if (ddButton != null && ddButton.ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("ToolTip")});
+        else if (uiButton != null && uiButton.ToolTip != null) button.SetBinding(ToolTipProperty, new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("ToolTip")});
         button.SetBinding(IsEnabledProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsEnabled")} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsEnabled")});
         button.SetBinding(VisibilityProperty, ddButton != null ? new Binding {Source = ddButton, Path = new System.Windows.PropertyPath("IsHidden"), Converter = BoolToVisibilityCollapsed.Instance, ConverterParameter = "negate"} : new Binding {Source = uiButton, Path = new System.Windows.PropertyPath("IsHidden"), Converter = BoolToVisibilityCollapsed.Instance, ConverterParameter = "negate"});
         if (uiButton != null)

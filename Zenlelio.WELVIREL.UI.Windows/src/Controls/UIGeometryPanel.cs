@@ -93,7 +93,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #endregion
 
         #region DependencyProperty: ArrangeFilter
-        public static readonly DependencyProperty ArrangeFilterProperty = DependencyProperty.Register(nameof(ArrangeFilter), typeof(UIGeometryPanelArrangeFilter), typeof(UIGeometryPanel), new FrameworkPropertyMetadata((UIGeometryPanelArrangeFilter)null, FrameworkPropertyMetadataOptions.AffectsMeasure));
+        public static readonly DependencyProperty ArrangeFilterProperty = DependencyProperty.Register(nameof(ArrangeFilter), typeof(UIGeometryPanelArrangeFilter), typeof(UIGeometryPanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure));
         /// <summary>
         ///     Defines filter method for special arrangement logic.
         /// </summary>
@@ -121,7 +121,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         #endregion
 
         #region DependencyProperty: Geometry
-        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register(nameof(Geometry), typeof(Geometry), typeof(UIGeometryPanel), new FrameworkPropertyMetadata((Geometry)null, FrameworkPropertyMetadataOptions.AffectsMeasure, (o, args) => ((UIGeometryPanel)o).OnGeometryChanged(args.OldValue as Geometry, args.NewValue as Geometry)));
+        public static readonly DependencyProperty GeometryProperty = DependencyProperty.Register(nameof(Geometry), typeof(Geometry), typeof(UIGeometryPanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure, (o, args) => ((UIGeometryPanel)o).OnGeometryChanged(args.OldValue as Geometry, args.NewValue as Geometry)));
         /// <summary>
         ///     Defines arrangement geometry.
         /// </summary>
@@ -273,7 +273,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     }
 
                     var newTransform = !double.IsNaN(alignmentIndent)
-                        ? new RotateTransform(-angle + alignmentIndent) as Transform
+                        ? new RotateTransform(-angle + alignmentIndent)
                         : Transform.Identity;
                     // A new transform is set only when its matrix differs, which avoids needless
                     // render invalidation.
@@ -321,12 +321,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         protected virtual object CoerceMaxEdgeIndent(object value)
         {
             return value is double doubleValue && !double.IsNaN(doubleValue)
-                ? (object)(!double.IsNaN(EdgeIndent) && EdgeIndent > doubleValue
+                ? (!double.IsNaN(EdgeIndent) && EdgeIndent > doubleValue
                             ? EdgeIndent
                             : (!double.IsNaN(MinEdgeIndent) && MinEdgeIndent > doubleValue
                                 ? MinEdgeIndent
                                 : value))
-                : (object)value;
+                : value;
         }
 
         /// <summary>
@@ -335,12 +335,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         protected virtual object CoerceMinEdgeIndent(object value)
         {
             return value is double doubleValue && !double.IsNaN(doubleValue)
-                ? (object)(!double.IsNaN(EdgeIndent) && doubleValue > EdgeIndent
+                ? (!double.IsNaN(EdgeIndent) && doubleValue > EdgeIndent
                             ? EdgeIndent
                             : (!double.IsNaN(MaxEdgeIndent) && doubleValue > MaxEdgeIndent
                                 ? MaxEdgeIndent
                                 : value))
-                : (object)value;
+                : value;
         }
 
         #endregion
@@ -791,7 +791,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                                                                firstPolyline.Second,
                                                                                rs,
                                                                                startAngleContentAlignment == EUIStartAngleAlignment.Center,
-                                                                               edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : (bool?)null,
+                                                                               edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : null,
                                                                                filter,
                                                                                isGapless,
                                                                                false,
@@ -816,7 +816,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                                               firstPolyline.Second,
                                               rs,
                                               startAngleContentAlignment == EUIStartAngleAlignment.Center,
-                                              edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : (bool?)null,
+                                              edgeContentAlignment != EUIEdgeAlignment.Center ? edgeContentAlignment == EUIEdgeAlignment.Outside : null,
                                               filter,
                                               isGapless,
                                               true,
@@ -1008,7 +1008,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 if (!result.Where((item, ind) => MathHelpers.AreCirclesIntersect(pt, currRad, new Vector2(item.X, item.Y), radiuses[ind] + ((!firstItemPositioning && ind == 0) ? 0 : indent))).Any()
                     && (!shape2?.Any(p => Vector2.DistanceSquared(pt2, p) > float.Epsilon && Vector2.Distance(p, pt) < currRad + gap) ?? true))
                 {
-                    if (filter?.Invoke((double)pt.X, (double)pt.Y, currRad) ?? true)
+                    if (filter?.Invoke(pt.X, pt.Y, currRad) ?? true)
                     {
                         result.Add(new Vector4(pt, pt4.Z, pt4.W));
                         i++;

@@ -44,13 +44,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             IconProperty =
                 DependencyProperty.Register(
                     "Icon", typeof(UIIconBase), typeof(UISingleControllerButton),
-                    new FrameworkPropertyMetadata((UIIconBase)null, FrameworkPropertyMetadataOptions.AffectsMeasure,
+                    new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsMeasure,
                     (d, args) => ( d as UISingleControllerButton)?.OnIconChanged(args.NewValue as UIIconBase)));
 
             IconAppearanceProperty =
                 DependencyProperty.Register(
                     "IconAppearance", typeof(UIIconAppearanceBase), typeof(UISingleControllerButton),
-                    new FrameworkPropertyMetadata((UIIconAppearanceBase)null, FrameworkPropertyMetadataOptions.AffectsRender,
+                    new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender,
                     (d, args) => (d as UISingleControllerButton)?.OnIconAppearanceChanged(args.NewValue as UIIconAppearanceBase)));
 
             DelayProperty = 
@@ -303,7 +303,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         internal static int GetKeyboardDelay()
         {
-            var delay = (int) SystemParameters.KeyboardDelay;
+            var delay = SystemParameters.KeyboardDelay;
             if (delay < 0 || delay > 3)
             {
                 delay = 0;
@@ -317,7 +317,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 
         internal static int GetKeyboardSpeed()
         {
-            var speed = (int) SystemParameters.KeyboardSpeed;
+            var speed = SystemParameters.KeyboardSpeed;
             if (speed < 0 || speed > 31)
             {
                 speed = 31;

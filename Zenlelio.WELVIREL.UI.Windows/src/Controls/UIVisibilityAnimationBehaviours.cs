@@ -49,7 +49,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Title: Enter easing function of animation.<para/>
         /// Usage Description: Use this property to define the enter easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached("EnterEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
+        public static readonly DependencyProperty EnterEasingFunctionProperty = DependencyProperty.RegisterAttached("EnterEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, EnterEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
@@ -63,7 +63,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// Title: Exit easing function of animation.<para/>
         /// Usage Description: Use this property to define the exit easing function of animation.
         /// </summary>
-        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached("ExitEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata((EasingFunctionBase)null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
+        public static readonly DependencyProperty ExitEasingFunctionProperty = DependencyProperty.RegisterAttached("ExitEasingFunction", typeof(EasingFunctionBase), typeof(UIVisibilityAnimationBehaviours), new FrameworkPropertyMetadata(null, (o, args) => UIAnimationBehaviours.UpdateManager(o as FrameworkElement, ExitEasingFunctionProperty)));
 
         /// <summary>
         /// Register a <see cref="DependencyProperty" />:<para/>
@@ -504,7 +504,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             {
                 // Non-null only while a storyboard exists. It then holds the Visibility that will
                 // be applied on completion.
-                return _Storyboard != null ? _NewValue : (Visibility?)null;
+                return _Storyboard != null ? _NewValue : null;
             }
         }
 
@@ -575,7 +575,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.WidthProperty);
                         // A binding is kept if present, otherwise the local Width, so it can be
                         // restored when the channel is turned off.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.WidthProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Width;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(FrameworkElement.WidthProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Width;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationWidth = new MultiBinding()
                         {
@@ -643,7 +643,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         IsOpacity = false;
                         var currentBinding = BindingOperations.GetBinding(_Element, FrameworkElement.HeightProperty);
                         // Same save-and-restore scheme as width, applied to Height.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(FrameworkElement.HeightProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Height;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(FrameworkElement.HeightProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Height;
                         double maximum = (double)_Element.GetValue(SizeAnimationMaximumProperty);
                         var animationHeight = new MultiBinding()
                         {
@@ -708,7 +708,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         var currentBinding = BindingOperations.GetBinding(_Element, UIElement.OpacityProperty);
                         // Opacity has no third value, so the converter multiplies the marker by
                         // the saved opacity or by its binding.
-                        _OriginalValue = currentBinding != null ? (object)currentBinding : _Element.ReadLocalValue(UIElement.OpacityProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : (object)_Element.Opacity;
+                        _OriginalValue = currentBinding != null ? currentBinding : _Element.ReadLocalValue(UIElement.OpacityProperty) == DependencyProperty.UnsetValue ? DependencyProperty.UnsetValue : _Element.Opacity;
                         var animationOpacity = new MultiBinding()
                         {
                             Converter = AnimationMarkerConverter,
