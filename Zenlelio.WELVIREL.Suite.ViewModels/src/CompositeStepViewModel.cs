@@ -48,7 +48,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 			// children are initialized against the ancestor region instead.
 			Region = string.IsNullOrWhiteSpace(RegionName) ? null : new Region(RegionName!,
 				() => (Region)ancestorRegion,
-				() => Items.Select(item => (Region)((IRegionLifecycleManagement)item).Region).ToList(),
+				() => Items.Select(item => (Region)item.Region).ToList(),
 				() => IsSelected,
 				() =>
 				{
@@ -62,7 +62,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
 			// All() stops at the first child that returns false, so later children are not
 			// initialized in that case.
-			return Items.All(step => ((IRegionLifecycleManagement)step).OnInitialization(Region ?? ancestorRegion, progressObserver));
+			return Items.All(step => step.OnInitialization(Region ?? ancestorRegion, progressObserver));
 		}
 
 		public override IStep? GetSelectedStep() => GetsNestedSteps().FirstOrDefault(item => item.IsSelected);
@@ -101,7 +101,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 				if (SelectedItem == step && step.IsSelected is false)
 					SelectedItem = default;
 				else if (SelectedItem != step && step.IsSelected)
-					SelectedItem = step as TItem;
+					SelectedItem = step;
 			}
 		}
 
