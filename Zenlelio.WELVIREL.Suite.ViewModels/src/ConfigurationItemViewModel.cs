@@ -207,7 +207,7 @@ internal sealed class ConfigurationItemViewModel : ConfigurationItemViewModelBas
             new UIMenuItemViewModel
             {
                 Icon = SuiteIcons.MoreVertical,
-                ItemsSource = (IEnumerable<IUIMenuGenericItem>)
+                ItemsSource =
                 [
                     new LocalizableMenuItemViewModel(this._SettingsService)
                     {
