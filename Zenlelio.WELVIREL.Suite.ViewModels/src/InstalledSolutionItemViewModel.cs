@@ -190,7 +190,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         private void OnOpenSolution()
         {
             // Each open builds a new content view model for the solution rather than reusing one.
-            _ContentSelectionService.SelectedContent = (ISolutionUiContract)CreateSolutionItem();
+            _ContentSelectionService.SelectedContent = CreateSolutionItem();
         }
 
         /// <summary>
