@@ -126,7 +126,7 @@ internal sealed class DialogSoftwareItemViewModel : HeaderedItemsViewModel<IDial
         // are reused by matching GeneratedId against the solution Id, which keeps their selection
         // state across a reset.
         return _Software!.Solutions.Where(solution => solution.Type == SolutionType.Native && solution.ProjectExtensions is not null && solution.ProjectExtensions.Contains(_ProjectExtension!, StringComparer.InvariantCultureIgnoreCase)).ToList()
-            .Select(solution => (IDialogSolutionItemUiContract?)oldItems.FirstOrDefault(old => old.GeneratedId.Equals(solution.Id, StringComparison.InvariantCulture)) ?? CreateSolutionItemViewModel(solution)).ToArray();
+            .Select(solution => oldItems.FirstOrDefault(old => old.GeneratedId.Equals(solution.Id, StringComparison.InvariantCulture)) ?? CreateSolutionItemViewModel(solution)).ToArray();
     }
 
     protected override void ResetItems()
@@ -161,7 +161,7 @@ internal sealed class DialogSoftwareItemViewModel : HeaderedItemsViewModel<IDial
         // Existing rows are reused when their Id matches, compared with exact case. Otherwise a
         // new row is created and initialized lazily with the configuration and the dialog parent.
         _ConfigurationItems = orderedConfigurations
-            .Select(configuration => (IDialogConfigurationItemUiContract?)oldConfigurationItems
+            .Select(configuration => oldConfigurationItems
                 .FirstOrDefault(old => old.Id.Equals(configuration.Id, StringComparison.InvariantCulture)) ??
                      _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IDialogConfigurationItemUiContract>()
                         .AddLazyParameter(configuration)
