@@ -118,14 +118,14 @@ internal class SupportSecondaryContentViewModel : UIViewModel, ISupportSecondary
                 {
                     _NotificationService.AddNotification(new NotificationData(NotificationType.Info,
                         new ResourcesSerializableLocalizationData(
-                            (LocalizationKey)LocalizationKey.KSupportDataCollectedSuccessful), null), true);
+                            LocalizationKey.KSupportDataCollectedSuccessful), null), true);
                 }
                 else
                 {
                     _NotificationService.AddNotification(new ExtendedNotificationData(
                         NotificationType.Warning,
                         new ResourcesSerializableLocalizationData(
-                            (LocalizationKey)LocalizationKey.KSupportDataCollectionFailed), null), true);
+                            LocalizationKey.KSupportDataCollectionFailed), null), true);
                 }
             }
     }
