@@ -116,7 +116,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         {
             // Parameter order must match the browser view model's lazy constructor; the order
             // comes from the browser view model, not from this class.
-            IWebBrowser browser = (IWebBrowser)_SimpleComponentModelService.GetContractedViewModelLazyInitialize<IWebBrowserUiContract>()
+            IWebBrowser browser = _SimpleComponentModelService.GetContractedViewModelLazyInitialize<IWebBrowserUiContract>()
                                                                            .AddLazyParameter(_BaseUrl)
                                                                            .AddLazyParameter(false)
                                                                            .AddLazyParameter(_DeleteCookiesOnInitialization) // isPrivate, if you delete the cookie in the login windows, then the login does'nt get active after the cookie was deleted
