@@ -504,7 +504,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
       #region FIELDS
 
-      public static readonly ValidationResult SuccessResult = new ValidationResult(true, (IUIPropertyErrorInfo)null);
+      public static readonly ValidationResult SuccessResult = new ValidationResult(true, null);
 
       #endregion
 
