@@ -83,7 +83,7 @@ public partial class MainView : UIWindow
 		{
 			// The window is not shown yet: it counts as in the tray until it is.
 			newViewModel.IsInTray = !IsVisible;
-			((INotifyPropertyChanged)newViewModel).PropertyChanged += OnViewModelPropertyChanged;
+			newViewModel.PropertyChanged += OnViewModelPropertyChanged;
 			// The saved display: the window is placed on it when its handle is made.
 			if (!string.IsNullOrEmpty(newViewModel.DisplayId))
 			{

@@ -108,7 +108,7 @@ namespace Zenlelio.WELVIREL.Suite.Views.Services
       // Computed once and cached. First() throws when the located assembly has no
       // AssemblyProductAttribute, and the failed lookup is retried on every later read because
       // nothing gets cached.
-      get { return _Name ??= ((AssemblyProductAttribute)ZqsAssembly.GetCustomAttributes(typeof(AssemblyProductAttribute), false).OfType<AssemblyProductAttribute>().First()).Product; }
+      get { return _Name ??= ZqsAssembly.GetCustomAttributes(typeof(AssemblyProductAttribute), false).OfType<AssemblyProductAttribute>().First().Product; }
     }
 
     /// <summary>
