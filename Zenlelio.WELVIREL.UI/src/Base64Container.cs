@@ -336,7 +336,7 @@ namespace Zenlelio.WELVIREL.UI
                     result = type == typeof (string)
                         ? stringBase64
                         : type == typeof (Base64Container)
-                            ? (object) CreateFromBase64String(stringBase64)
+                            ? CreateFromBase64String(stringBase64)
                             : TypeDescriptor.GetConverter(type).ConvertFromInvariantString(stringBase64);
                 }
                 catch (Exception)
