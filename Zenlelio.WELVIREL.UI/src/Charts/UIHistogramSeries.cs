@@ -34,7 +34,7 @@ namespace Zenlelio.WELVIREL.UI.Charts
     private UIChartMinMax _MinMaxX = null;
     private UIChartMinMax _MinMaxY = null;
 
-    public UIHistogramSeries(Guid? id = null) : this((IEnumerable<ulong>)null, id)
+    public UIHistogramSeries(Guid? id = null) : this(null, id)
     {
     }
 
