@@ -23,7 +23,7 @@ namespace Zenlelio.WELVIREL.UI
             // not only those on targetType itself.
             for (Type type = targetType; type != null; type = type.BaseType)
             {
-                if (type.IsGenericType && type.GenericTypeArguments.Any((Func<Type, bool>)(i => IsOfSameInheritanceHierarchy(i, value))))
+                if (type.IsGenericType && type.GenericTypeArguments.Any(i => IsOfSameInheritanceHierarchy(i, value)))
                     return true;
             }
             return false;
@@ -35,7 +35,7 @@ namespace Zenlelio.WELVIREL.UI
         /// </summary>
         internal static bool IsOfSameInheritanceHierarchy(this Type value, Type targetType)
         {
-            if (targetType == (Type)null)
+            if (targetType == null)
                 return false;
             return targetType == value || value.IsSubclassOf(targetType) || value.IsAssignableFrom(targetType);
         }
