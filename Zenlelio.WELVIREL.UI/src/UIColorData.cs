@@ -268,6 +268,6 @@ namespace Zenlelio.WELVIREL.UI
         public static UIBrushData ToUIBrushData(this EUIColors color, double opacity = 1.0) =>
             color.ToString().StartsWith("g")
                 ? new UILinearGradientBrushData(color, opacity)
-                : (UIBrushData)new UISolidColorBrushData(color.ToUIColorData(), opacity);
+                : new UISolidColorBrushData(color.ToUIColorData(), opacity);
     }
 }
