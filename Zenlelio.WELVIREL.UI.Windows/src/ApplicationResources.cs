@@ -15,7 +15,6 @@ namespace Zenlelio.WELVIREL.UI.Windows
     using System.Windows.Data;
     using System.Windows.Input;
     using System.Windows.Media;
-    using System.Windows.Media.Effects;
     using System.Windows.Navigation;
     using System.Windows.Threading;
     using System.Windows.Interop;
