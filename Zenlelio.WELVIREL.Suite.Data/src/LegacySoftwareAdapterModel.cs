@@ -632,25 +632,25 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
             // it behind pending UI work.
             var (invoked, canExecute) = await _MainThreadService.InvokeAsync(() =>
             {
-                IUIMessageBox uIMessageBox = _MessageBoxDialogService.CreateUIMessageBox();
-                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
-                uIMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
-                uIMessageBox.QuestionText = UILocalization.Localize(LocalizationKey.CertificateValidationFailedQuestion);
-                uIMessageBox.Text = UILocalization.Localize(LocalizationKey.CertificateValidationFailedText);
-                uIMessageBox.Instruction = UILocalization.Localize(LocalizationKey.CertificateValidationFailedInstruction);
-                uIMessageBox.Icon = EUIMessageBoxIcon.WARNING;
-                uIMessageBox.DetailsExpandedTexts.Add(process.StartInfo.FileName);
+                IUIMessageBox messageBox = _MessageBoxDialogService.CreateUIMessageBox();
+                messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES));
+                messageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.NO));
+                messageBox.QuestionText = UILocalization.Localize(LocalizationKey.CertificateValidationFailedQuestion);
+                messageBox.Text = UILocalization.Localize(LocalizationKey.CertificateValidationFailedText);
+                messageBox.Instruction = UILocalization.Localize(LocalizationKey.CertificateValidationFailedInstruction);
+                messageBox.Icon = EUIMessageBoxIcon.WARNING;
+                messageBox.DetailsExpandedTexts.Add(process.StartInfo.FileName);
                 if (!string.IsNullOrEmpty(process.StartInfo.Arguments))
                 {
-                    uIMessageBox.DetailsExpandedTexts.Add(process.StartInfo.Arguments);
+                    messageBox.DetailsExpandedTexts.Add(process.StartInfo.Arguments);
                 }
 
-                uIMessageBox.DetailsExpandedLabel = UILocalization.Localize(LocalizationKey.HideDetails);
-                uIMessageBox.DetailsCollapsedLabel = UILocalization.Localize(LocalizationKey.ShowDetails);
-                uIMessageBox.IsDetailsExpanded = true;
-                uIMessageBox.ShowDialog();
+                messageBox.DetailsExpandedLabel = UILocalization.Localize(LocalizationKey.HideDetails);
+                messageBox.DetailsCollapsedLabel = UILocalization.Localize(LocalizationKey.ShowDetails);
+                messageBox.IsDetailsExpanded = true;
+                messageBox.ShowDialog();
                 // Only an explicit No declines. Any other dialog result allows the tool to start.
-                if (uIMessageBox.Result == EUIMessageBoxResult.NO)
+                if (messageBox.Result == EUIMessageBoxResult.NO)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
                     return false;

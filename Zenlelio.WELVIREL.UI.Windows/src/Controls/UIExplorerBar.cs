@@ -84,11 +84,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
             // GetContainerForItemOverride is not overwritten.
             if (explorerBarItem != null && _ContainerType == null)
             {
-                IUIExplorerBarDropDownItem uIExplorerBarDropDownItem = explorerBarItem as IUIExplorerBarDropDownItem; // nur als Info-Quelle, ob auch eine ItemsSource konfiguriert ist
+                IUIExplorerBarDropDownItem dropDownItem = explorerBarItem as IUIExplorerBarDropDownItem; // nur als Info-Quelle, ob auch eine ItemsSource konfiguriert ist
 
                 // Example: a ToggleButton item with a non-null ItemsSource gives (ToggleButton,
                 // true), which yields a drop-down toggle container.
-                _ContainerType = new Tuple<EButtonBarButtonTypes, bool>(explorerBarItem.ButtonType, uIExplorerBarDropDownItem != null && uIExplorerBarDropDownItem.ItemsSource != null);
+                _ContainerType = new Tuple<EButtonBarButtonTypes, bool>(explorerBarItem.ButtonType, dropDownItem != null && dropDownItem.ItemsSource != null);
             }
 
             return false;
