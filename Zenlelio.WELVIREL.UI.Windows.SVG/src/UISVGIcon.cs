@@ -79,10 +79,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.SVG
 
                 // A transparent rectangle covering the full icon size keeps the drawing bounds
                 // equal to the declared size, so Stretch.Uniform scales the whole canvas and not
-                // just the visible shapes.
+                // just the visible shapes. The default 300 by 150 gives way to the view box here,
+                // as DataFromStream does for the icon size.
+                Size clipSize = ViewBoxSize != null && IconSize.Width.Compare(y: _DEFAULT_WIDTH) == 0 &&
+                    IconSize.Height.Compare(y: _DEFAULT_HEIGHT) == 0 ? ViewBoxSize.Value : IconSize;
                 Drawing clip = new GeometryDrawing
                 {
-                    Geometry = new RectangleGeometry(new Rect(0, 0, IconSize.Width, IconSize.Height)),
+                    Geometry = new RectangleGeometry(new Rect(0, 0, clipSize.Width, clipSize.Height)),
                     Brush = Brushes.Transparent
                 };
                 // Inserted first so it sits beneath every shape.
