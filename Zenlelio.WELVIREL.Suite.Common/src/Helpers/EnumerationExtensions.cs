@@ -4,7 +4,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
     {
         /// <summary>
         /// These helpers return null for a null source instead of throwing. The copies compare by
-        /// content, in order.
+        /// content, the lists in order and the dictionaries in any order.
         /// </summary>
         public static EquatableObservableCollection<T>? ToEquatableObservableCollection<T>(this IEnumerable<T> src)
             where T : IEquatable<T> => src is not null ? new(src) : null;

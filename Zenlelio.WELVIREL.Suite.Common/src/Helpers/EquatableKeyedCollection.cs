@@ -47,9 +47,9 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             {
                 return true;
             }
-            // Compares in enumeration order, so the same pairs in a different order may count as
-            // unequal.
-            return this.SequenceEqual(other, _Comparer);
+            // Compares the pairs in any order; the count check keeps a sequence that repeats a
+            // pair from counting as equal.
+            return Count == other.Count() && this.ToHashSet(_Comparer).SetEquals(other);
         }
     }
 
@@ -182,7 +182,7 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
             {
                 return true;
             }
-            return this.SequenceEqual(other, _Comparer);
+            return Count == other.Count() && this.ToHashSet(_Comparer).SetEquals(other);
         }
     }
 

@@ -15,14 +15,14 @@ namespace Zenlelio.WELVIREL.Suite.Common.Helpers
     }
 
     /// <summary>
-    /// Read-only dictionary that compares by content, pair by pair in enumeration order.
+    /// Read-only dictionary that compares by content, its key/value pairs in any order.
     /// </summary>
     public interface IEquatableReadOnlyDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, TValue>, IEquatable<IEquatableReadOnlyDictionary<TKey, TValue>>
     {
     }
 
     /// <summary>
-    /// Dictionary that compares by content, pair by pair in enumeration order.
+    /// Dictionary that compares by content, its key/value pairs in any order.
     /// </summary>
     public interface IEquatableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, IEquatableReadOnlyDictionary<TKey, TValue>, IEquatable<IEquatableDictionary<TKey, TValue>>
     {

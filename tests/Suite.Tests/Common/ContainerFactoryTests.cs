@@ -46,3 +46,15 @@ public class ContainerFactoryTests
         Assert.Contains("exported by multiple parts", error.Message);
     }
 }
+
+public class EquatableDictionaryTests
+{
+    [Fact]
+    public void DictionariesWithTheSamePairsInAnotherOrderAreEqual()
+    {
+        KeyValuePair<string, int>[] pairs = [new("a", 1), new("b", 2)], otherOrder = [new("b", 2), new("a", 1)];
+
+        Assert.True(pairs.ToEquatableDictionary() == otherOrder.ToEquatableDictionary());
+        Assert.True(pairs.ToEquatableReadOnlyDictionary() == otherOrder.ToEquatableReadOnlyDictionary());
+    }
+}
