@@ -257,9 +257,12 @@ namespace Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper
 				}
 			}
 
-			// Runs for every error, including retried ones; SetErrorState ignores all but the
-			// first.
-			SetErrorState(e.ErrorCode, e.ErrorMessage);
+			// Runs for every error the engine does not try again or ignore; SetErrorState ignores
+			// all but the first.
+			if (e.Result != Result.Retry && e.Result != Result.TryAgain && e.Result != Result.Ignore)
+			{
+				SetErrorState(e.ErrorCode, e.ErrorMessage);
+			}
 		}
 
 		private bool CodemeterWillBeInstalled()

@@ -1,7 +1,12 @@
 extern alias setup;
+using System.Reflection;
+using NSubstitute;
+using NSubstitute.Extensions;
 using setup::Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper;
 using WixToolset.BootstrapperApplicationApi;
 using Xunit;
+using Zenlelio.WELVIREL.UI;
+using ErrorEventArgs = WixToolset.BootstrapperApplicationApi.ErrorEventArgs;
 
 namespace Suite.Tests.Setup;
 
@@ -90,5 +95,50 @@ public class SetupVariableServiceTests
 
         service.UpdateSourceType = UpdateSourceType.Internet;
         Assert.Equal("Internet", engine.Variables["UPDATE_SERVER"]);
+    }
+
+    private sealed class Bootstrapper : ISuiteSetupBootstrapper
+    {
+#pragma warning disable CS0067
+        public event EventHandler<DetectBeginEventArgs>? DetectBegin;
+        public event EventHandler<DetectCompleteEventArgs>? DetectComplete;
+        public event EventHandler<DetectRelatedBundleEventArgs>? DetectRelatedBundle;
+        public event EventHandler<DetectPackageCompleteEventArgs>? DetectPackageComplete;
+        public event EventHandler<PlanCompleteEventArgs>? PlanComplete;
+        public event EventHandler<ApplyBeginEventArgs>? ApplyBegin;
+        public event EventHandler<ApplyCompleteEventArgs>? ApplyComplete;
+        public event EventHandler<ExecutePackageBeginEventArgs>? ExecutePackageBegin;
+        public event EventHandler<ExecutePackageCompleteEventArgs>? ExecutePackageComplete;
+        public event EventHandler<ExecuteMsiMessageEventArgs>? ExecuteMsiMessage;
+        public event EventHandler<ProgressEventArgs>? Progress;
+#pragma warning restore CS0067
+        public event EventHandler<ErrorEventArgs>? Error;
+        public void RaiseError(ErrorEventArgs e) => Error?.Invoke(this, e);
+    }
+
+    [Fact]
+    public void AnErrorTheEngineTriesAgainDoesNotEndTheInstallationAsFailed()
+    {
+        var model = new SuiteSetupModel
+        {
+            Bootstrapper = new Bootstrapper(),
+            Engine = new Engine(),
+            BootstrapperCommand = new BootstrapperCommand(LaunchAction.Install, Display.Full, BundleScope.PerMachine, string.Empty, 0,
+                ResumeType.None, IntPtr.Zero, RelationType.None, false, null, null, null),
+        };
+        var wizard = Substitute.For<IWizardUiContractEx>();
+        wizard.ReturnsForAll<ISuiteSetupModel>(model);
+        var step = typeof(SetupVariableService).Assembly.GetType("Zenlelio.WELVIREL.Suite.Setup.UI.Bootstrapper.InstallActionStepViewModel")!;
+        var installStep = Activator.CreateInstance(step, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+            new object[] { wizard, Substitute.For<IDialogService>() }, null)!;
+        step.GetMethod("OnEnter")!.Invoke(installStep, new object?[] { null });
+
+        // A proxy that asks for credentials is answered with TryAgain, and the engine downloads again.
+        var error = new ErrorEventArgs(ErrorType.HttpProxyAuthentication, 407, "Proxy authentication required", 0, new List<string>(), Result.None);
+        ((Bootstrapper)model.Bootstrapper).RaiseError(error);
+
+        Assert.Equal(Result.TryAgain, error.Result);
+        Assert.Equal(SetupState.InProgress, wizard.State);
+        Assert.Equal(0, model.ExitCode);
     }
 }
