@@ -649,8 +649,8 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
                 messageBox.DetailsCollapsedLabel = UILocalization.Localize(LocalizationKey.ShowDetails);
                 messageBox.IsDetailsExpanded = true;
                 messageBox.ShowDialog();
-                // Only an explicit No declines. Any other dialog result allows the tool to start.
-                if (messageBox.Result == EUIMessageBoxResult.NO)
+                // Only an explicit Yes allows the tool to start. Any other dialog result declines.
+                if (messageBox.Result != EUIMessageBoxResult.YES)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
                     return false;
@@ -659,7 +659,7 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
                 return true;
             }, MainThreadPriority.Lowest).ConfigureAwait(continueOnCapturedContext: false);
             // If the dialog could not be invoked on the main thread, this counts as a refusal.
-            // Execution goes ahead only when the dialog ran and was not answered No.
+            // Execution goes ahead only when the dialog ran and was answered Yes.
             return invoked && canExecute;
         }
 
