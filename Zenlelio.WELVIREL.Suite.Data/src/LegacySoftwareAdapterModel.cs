@@ -172,8 +172,8 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
     {
         Version currentVersion = _ParentSoftware.GetMajorVersionAsVersion();
         // Concurrent callers for the same major version share one in-flight task, so the tool runs
-        // only once. The entry is removed after completion, so a later call starts a fresh run and
-        // does not reuse a cached result.
+        // only once. The entry is removed after completion or failure, so a later call starts a
+        // fresh run and does not reuse a cached result or exception.
         if (_GetAppsTaskDictionary.TryGetValue(currentVersion, out Task<IReadOnlyList<ISoftwareApp>>? getAppsTask))
         {
             return await getAppsTask.ConfigureAwait(continueOnCapturedContext: false);
@@ -181,9 +181,19 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
 
         getAppsTask = GetAppsAsyncInt(currentVersion);
         _GetAppsTaskDictionary[currentVersion] = getAppsTask;
-        IReadOnlyList<ISoftwareApp> result = await getAppsTask.ConfigureAwait(continueOnCapturedContext: false);
-        _GetAppsTaskDictionary.TryRemove(currentVersion, out _);
-        return result;
+        try
+        {
+            return await getAppsTask.ConfigureAwait(continueOnCapturedContext: false);
+        }
+        catch
+        {
+            IsRunning = false;
+            throw;
+        }
+        finally
+        {
+            _GetAppsTaskDictionary.TryRemove(currentVersion, out _);
+        }
     }
 
     public async Task<IReadOnlyList<DependenciesDataDependency>?> UpdateDependenciesAsync(IReadOnlyList<DependenciesDataDependency> dependenciesData)
@@ -198,9 +208,19 @@ internal sealed class LegacySoftwareAdapterModel : NotifyPropertyChanged, ILegac
 
         updateDependenciesTask = UpdateDependenciesAsyncInt(currentVersion, dependenciesData);
         _UpdateDependenciesTaskDictionary[currentVersion] = updateDependenciesTask;
-        var result = await updateDependenciesTask.ConfigureAwait(continueOnCapturedContext: false);
-        _UpdateDependenciesTaskDictionary.TryRemove(currentVersion, out _);
-        return result;
+        try
+        {
+            return await updateDependenciesTask.ConfigureAwait(continueOnCapturedContext: false);
+        }
+        catch
+        {
+            IsRunning = false;
+            throw;
+        }
+        finally
+        {
+            _UpdateDependenciesTaskDictionary.TryRemove(currentVersion, out _);
+        }
     }
 
     private async Task<IReadOnlyList<DependenciesDataDependency>?> UpdateDependenciesAsyncInt(Version currentVersion, IReadOnlyList<DependenciesDataDependency> dependenciesData)
