@@ -1874,14 +1874,14 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         /// <summary>Called when the left mouse button is released completes the process of adding ticks.</summary>
         private void OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (!(sender is Button) || AddTicksMode != EUIColorScaleExAddTicksMode.TwoBlocks || _IsDragging == false)
-            {
-                return;
-            }
-
             if (_IsDraggingCanceled)
             {
                 _IsDraggingCanceled = false;
+                return;
+            }
+
+            if (!(sender is Button) || AddTicksMode != EUIColorScaleExAddTicksMode.TwoBlocks || _IsDragging == false)
+            {
                 return;
             }
 
