@@ -140,7 +140,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
         private FrameworkElement _CollapsibleElement;
 
         /// <summary>
-        /// Null outside a mouse capture on the thumb.
+        /// Null outside a mouse capture on the thumb, and once a drag has collapsed the area.
         /// </summary>
         private double? _SizeBeforeMouseCapture;
 
@@ -342,6 +342,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                             UIAnimationBehaviours.SetIsLocked(this, true);
                             SetCurrentValue(IsExpandedProperty, false);
                             UIAnimationBehaviours.SetIsLocked(this, false);
+                            // The width set below may equal the one at capture; forgetting that
+                            // width keeps the release from taking this drag for a click.
+                            _SizeBeforeMouseCapture = null;
                         }
 
                         // A collapsed area keeps the minimum expanded width, so expanding it again
