@@ -769,10 +769,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     {
                         e.Handled = true;
                         var cell2 = this._VisualTreeHelper.FindAncestor<DataGridCell>(e.OriginalSource as UIElement);
-                        // FindAncestor<DataGridCell> is used without a null check. This line
-                        // relies on the press landing inside a cell.
-                        this._Target._DataGrid.CurrentCell = new DataGridCellInfo(dataGridRow.Item, cell2.Column);
-                        Keyboard.Focus(cell2);
+                        // A press outside a cell, such as on the row header, has no cell to make
+                        // current.
+                        if (cell2 != null)
+                        {
+                            this._Target._DataGrid.CurrentCell = new DataGridCellInfo(dataGridRow.Item, cell2.Column);
+                            Keyboard.Focus(cell2);
+                        }
                     }
                 }
             }
