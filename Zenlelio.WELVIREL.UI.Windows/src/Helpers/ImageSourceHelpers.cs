@@ -94,9 +94,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
 
             if (iWidth > 0 && iHeight > 0)
             {
-                // When the region already ends at both bottom-right edges, the source is returned
-                // unchanged, even if the left or top offset is not zero.
-                if (iLeft + iWidth != src.PixelWidth || iTop + iHeight != src.PixelHeight)
+                // Only a region that covers the whole source returns the source unchanged.
+                if (iLeft != 0 || iTop != 0 || iWidth != src.PixelWidth || iHeight != src.PixelHeight)
                 {
                     // Assumes whole-byte pixel formats; e.g. 50 pixels at 32 bits give a stride of
                     // 200.
