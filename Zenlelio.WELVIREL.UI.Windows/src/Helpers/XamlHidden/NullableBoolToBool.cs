@@ -45,11 +45,11 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
 
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
-                // Despite the summary, a null source leaves the target unchanged here and is not
-                // mapped to false.
-                if (value == null || value == DependencyProperty.UnsetValue)
+                // An unset source leaves the target unchanged.
+                if (value == DependencyProperty.UnsetValue)
                     return Binding.DoNothing;
-                // A boxed bool arrives as bool and unboxes to bool?. Any other type gives false.
+                // A boxed bool arrives as bool and unboxes to bool?. Null and any other type give
+                // false.
                 return (value as bool?).GetValueOrDefault();
             }
 
