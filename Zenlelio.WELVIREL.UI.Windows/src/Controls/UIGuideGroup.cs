@@ -74,12 +74,12 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
 		{
             public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
-                // Without an item or enough values the target is left unchanged.
-                if(values == null || values.Length < 2 || !(values[0] is IUIGuideGroupItem item))
+                // Without an item, enough values or a bool second value (an unresolved source
+                // gives the unset value) the target is left unchanged.
+                if(values == null || values.Length < 2 || !(values[0] is IUIGuideGroupItem item) || !(values[1] is bool))
                 {
                     return Binding.DoNothing;
                 }
-                // The second value must be a bool; anything else throws here.
                 var highlighted = (bool)values[1];
                 // Writes the highlight onto the item as a side effect and returns the same value,
                 // so the bound target and the item agree.
