@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Markup;
 using Zenlelio.WELVIREL.UI.Windows.Helpers;
 using Zenlelio.WELVIREL.UI.Windows.Helpers.Exceptions;
@@ -148,6 +149,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                 {
                     throw UIExceptions.ThrowUITemplateKeyException(_ITEMS_CONTROL_NAME, typeof(System.Windows.Controls.ItemsControl));
                 }
+                // HasItems follows the ItemsControl, which holds the items or shows ItemsSource.
+                SetBinding(HasItemsProperty, new Binding(nameof(System.Windows.Controls.ItemsControl.HasItems)) { Source = _ItemsControl });
             }
 
             // Items added before the template was applied are held in _Items. They are moved into
