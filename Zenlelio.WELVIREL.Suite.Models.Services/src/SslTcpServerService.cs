@@ -1556,10 +1556,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             if (!ValidateCertificateChains(clientChain))
                 return false;
 
-            // Chain errors are tolerated because the root is checked by hand above; the root may
-            // not be trusted by the system.
+            // Of the chain errors only an untrusted root is tolerated, because the root is checked by
+            // hand above; the root may not be trusted by the system. A bad signature or an element
+            // out of its validity still fails.
             bool runClientCertificateValidation = sslPolicyErrors == SslPolicyErrors.None ||
-                                                  sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors;
+                                                  sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors &&
+                                                  clientChain.ChainStatus.All(status => status.Status == X509ChainStatusFlags.UntrustedRoot);
             if (runClientCertificateValidation)
             {
                 return true;
