@@ -298,13 +298,12 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
             var result = collection.Where(notification => notification.Timestamp < fiveSecondsAgo).ToArray();
             foreach (var notification in result)
             {
-                // The handler is detached before hiding, so the IsHidden, IsRead and IsPinned
-                // changes made by HideExtendedNotification are not saved through the handler for
-                // these items.
-                notification.PropertyChanged -= OnNotificationCenterItemPropertyChanged;
-
+                // The handler stays attached while hiding, so the IsHidden, IsRead and IsPinned
+                // changes made by HideExtendedNotification are saved through the handler; it is
+                // detached only from items that are removed.
                 if (!HideExtendedNotification(notification))
                 {
+                    notification.PropertyChanged -= OnNotificationCenterItemPropertyChanged;
                     _NotificationCenterItems.Remove(notification);
 
                     _SystemNotificationService.RemoveNotification(notification.Id.ToString());

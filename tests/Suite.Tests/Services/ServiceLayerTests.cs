@@ -92,6 +92,22 @@ public class ServiceLayerTests
     }
 
     [Fact]
+    public void Notifications_ClearingAllSavesTheHiddenOnes()
+    {
+        var (service, environment, _) = CreateNotificationService(null!);
+        environment.TickCount64.Returns(3_600_000L);  // booted an hour ago: an until-reboot notification persists, so clearing hides it
+        var id = service.AddNotification(Data(_Rules.CreateSystemRebootedNotificationPersistenceRule()));
+        var item = service.NotificationCenterItems.Single(n => n.Id == id);
+        item.GetType().GetProperty(nameof(item.Timestamp))!.SetValue(item, DateTime.UtcNow.AddMinutes(-1));
+        var encryption = (IDataEncryptionServiceContract)typeof(NotificationService).GetField("_DataEncryptionService", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(service)!;
+
+        service.RemoveAllNotificationCenterItems(onlyUnread: false);
+
+        Assert.True(item.IsHidden);
+        encryption.Received().Encrypt(Arg.Is<string>(json => json.Contains("\"isHidden\": true")));  // what the next start restores
+    }
+
+    [Fact]
     public void NotificationCenter_ItemsMarkReadOrUnreadAndDeleteThroughTheService()
     {
         // The center's rows as NotificationCenterStepViewModel makes them; the step itself (an IStep, which names WPF's
