@@ -602,9 +602,9 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
         }
 
         // Without options, which means no connection, no configuration or incomplete login
-        // information, or without stored login data, the session cannot be refreshed, so it is
-        // cleared.
-        if (_Options == null || loginData == null)
+        // information, or without stored login data, also when fetching the configuration has
+        // just cleared it, the session cannot be refreshed, so it is cleared.
+        if (_Options == null || loginData == null || GetLoginDataFromRegistry() == null)
         {
             ClearLoginData();
             return;
