@@ -147,8 +147,8 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         public IReadOnlyCollection<(string ConfigurationId, string Version)> StartingConfigurations { get; }
 
         /// <summary>
-        /// Returns true when the signature checks pass or the user chose Yes; only an explicit No
-        /// blocks the start. Closing the dialog any other way lets the start proceed.
+        /// Returns true when the signature checks pass or the user chose Yes; No, or closing the
+        /// dialog any other way, blocks the start.
         /// </summary>
         private bool CanExecuteFile(string applicationName, ISuiteProcess process, bool isSignedAndNotValid)
         {
@@ -184,7 +184,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
                 messageBoxDialog.ShowDialog();
 
-                if (messageBoxDialog.Result == EUIMessageBoxResult.NO)
+                if (messageBoxDialog.Result != EUIMessageBoxResult.YES)
                 {
                     _Logger.LogInformation("Execution for {applicationName} declined by user", applicationName);
 

@@ -13,17 +13,18 @@ using Zenlelio.WELVIREL.UI;
 namespace Suite.Tests.Services;
 
 /// <summary>
-/// The launcher as the program composes it from SuiteModels, over the test's message box (which answers No) and process.
+/// The launcher as the program composes it from SuiteModels, over the test's message box (which answers No or is closed) and process.
 /// </summary>
 public class ApplicationLauncherTests
 {
     [Theory]
-    [InlineData(true, 0)]
-    [InlineData(false, 1)]
-    public async Task SignedApplicationAsksOnlyWhenItsMetadataIsNotValid(bool isValid, int asked)
+    [InlineData(true, EUIMessageBoxResult.NO, 0)]
+    [InlineData(false, EUIMessageBoxResult.NO, 1)]
+    [InlineData(false, EUIMessageBoxResult.NONE, 1)]  // the warning closed without a choice
+    public async Task SignedApplicationAsksOnlyWhenItsMetadataIsNotValid(bool isValid, EUIMessageBoxResult answer, int asked)
     {
         var messageBox = Substitute.For<IUIMessageBox>();
-        messageBox.Result.Returns(EUIMessageBoxResult.NO);
+        messageBox.Result.Returns(answer);
         var messageBoxes = Substitute.For<ISuiteMessageBoxDialogServiceContract>();
         messageBoxes.CreateUIMessageBox().Returns(messageBox);
         var process = Substitute.For<ISuiteProcess>();
