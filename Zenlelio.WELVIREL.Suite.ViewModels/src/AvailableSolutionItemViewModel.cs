@@ -320,15 +320,15 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 		public string Version => SoftwareVersionDisplayHelper.CreateVersionString(_Software.Version, _Software.DisplayVersion, _Software.Type);
 		/// <summary>
 		/// The chain is true only when an installation with this major version is active and its
-		/// state is none of Download, PreInstallation or Installation. For example, Installation
-		/// gives false and any other state gives true.
+		/// state is one of Download, Downloading, PendingInstallation or Installing. For example,
+		/// Installing gives true and any other state gives false.
 		/// </summary>
 		public bool IsUpdating => _SoftwareInstallationService.ActiveInstallation != null
 			&& _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == _Software.MajorVersion
 			&& _SoftwareInstallationService.ActiveInstallation.State switch
 		{
-			InstallationState.Download or InstallationState.PendingInstallation or InstallationState.Installing => false,
-			_ => true,
+			InstallationState.Download or InstallationState.Downloading or InstallationState.PendingInstallation or InstallationState.Installing => true,
+			_ => false,
 		};
 		public bool IsInstalled => SoftwareDataHelpers.GetIsMajorVersionInstalled(_SoftwareDataService.SoftwareList.ToArray(), _Software.Name, _Software.MajorVersion);
 		/// <summary>

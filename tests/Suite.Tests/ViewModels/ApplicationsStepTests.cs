@@ -163,6 +163,18 @@ public class ApplicationsStepTests : IDisposable
     }
 
     [Fact]
+    public void AvailableSolutionIsUpdatingWhileItsSoftwareIsInstalling()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Inspect");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Installing);
+        _Installations.ActiveInstallation.Returns(installation);
+        var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
+        Assert.True(solution.IsUpdating);
+    }
+
+    [Fact]
     public void StartButtonOfAnInstalledSolutionIsDisabledWhileItsSoftwareIsInstalling()
     {
         var installation = Substitute.For<ISoftwareInstallation>();
