@@ -319,11 +319,12 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 		public string LicenseDescription => ResourcesLocalization.Localize(LocalizationKey.WK__LicenseButton__LastCheck__Info, _SettingsService.CultureInfo, _LicenseService.TimeOfLastRefresh ?? DateTime.Now);
 		public string Version => SoftwareVersionDisplayHelper.CreateVersionString(_Software.Version, _Software.DisplayVersion, _Software.Type);
 		/// <summary>
-		/// The chain is true only when an installation with this major version is active and its
-		/// state is one of Download, Downloading, PendingInstallation or Installing. For example,
+		/// The chain is true only when an installation with this name and major version is active and
+		/// its state is one of Download, Downloading, PendingInstallation or Installing. For example,
 		/// Installing gives true and any other state gives false.
 		/// </summary>
 		public bool IsUpdating => _SoftwareInstallationService.ActiveInstallation != null
+			&& _SoftwareInstallationService.ActiveInstallation.SoftwareName == _Software.Name
 			&& _SoftwareInstallationService.ActiveInstallation.InstalledMajorVersion == _Software.MajorVersion
 			&& _SoftwareInstallationService.ActiveInstallation.State switch
 		{

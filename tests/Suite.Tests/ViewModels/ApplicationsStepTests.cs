@@ -175,6 +175,18 @@ public class ApplicationsStepTests : IDisposable
     }
 
     [Fact]
+    public void AvailableSolutionIsNotUpdatingWhileAnotherSoftwareOfItsMajorVersionInstalls()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Measure");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Installing);
+        _Installations.ActiveInstallation.Returns(installation);
+        var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
+        Assert.False(solution.IsUpdating);
+    }
+
+    [Fact]
     public void StartButtonOfAnInstalledSolutionIsDisabledWhileItsSoftwareIsInstalling()
     {
         var installation = Substitute.For<ISoftwareInstallation>();
