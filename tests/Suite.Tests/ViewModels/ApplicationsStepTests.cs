@@ -35,7 +35,8 @@ public class ApplicationsStepTests : IDisposable
     [
         typeof(SimpleComponentModelService), typeof(SuiteUpdateCoordinatorService), typeof(InstalledSoftwareBundleItemViewModel),
         typeof(AvailableSolutionItemViewModel), typeof(LicenseButtonsViewModel), typeof(InstallButtonViewModel),
-        typeof(InstalledSolutionItemViewModel), typeof(StartSolutionButtonViewModel)
+        typeof(InstalledSolutionItemViewModel), typeof(StartSolutionButtonViewModel), typeof(ConfigurationItemViewModel),
+        typeof(StartConfigurationButtonViewModel)
     ];
 
     private readonly ISoftware _Installed = Software(installed: true);
@@ -52,7 +53,7 @@ public class ApplicationsStepTests : IDisposable
         softwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
         softwareData.IsRefreshing.Returns(false);
         _Installations.ActiveInstallation.Returns((ISoftwareInstallation?)null);
-        var dialogs = Substitute.For<ISuiteMessageBoxDialogServiceContract>();
+        var dialogs = Substitute.For<ISuiteDialogServiceContract>();
         dialogs.CreateUIMessageBox().Returns(_Dialog);
         var values = new Dictionary<Type, object?>
         {
@@ -60,6 +61,7 @@ public class ApplicationsStepTests : IDisposable
             [typeof(ISoftwareDataServiceContract)] = softwareData,
             [typeof(ISoftwareInstallationServiceContract)] = _Installations,
             [typeof(ISuiteMessageBoxDialogServiceContract)] = dialogs,
+            [typeof(ISuiteDialogServiceContract)] = dialogs,
             [typeof(ISettingsServiceContract)] = null,
             [typeof(IFileServiceContract)] = null,
             [typeof(IUICursorService)] = Substitute.For<IUICursorService>(),  // exported at run time by the application
@@ -148,6 +150,20 @@ public class ApplicationsStepTests : IDisposable
         Assert.False(await Services.GetExportedValue<ISuiteUpdateCoordinatorServiceContract>().ValidateAndUpdateSuiteAsync(_Available, false));
 
         await _OfferedSuite.Received(1).InstallAsync();
+    }
+
+    [Fact]
+    public void ConfigurationIsKeptWhenItsDeleteWarningIsCancelled()
+    {
+        var configuration = Substitute.For<ISolutionConfiguration>();
+        configuration.Software.Returns(_Installed);
+        _Dialog.Result.Returns(EUIMessageBoxResult.CANCEL);
+        var item = (ConfigurationItemViewModel)Services.GetContractedViewModelLazyInitialize<IInstalledConfigurationItemUiContract>()
+            .AddLazyParameter(configuration).AddLazyParameter(false).LazyInitialize();
+
+        item.DeleteCommand.Execute(null);
+
+        _Installed.DidNotReceive().DeleteConfigurationAsync(Arg.Any<ISolutionConfiguration>());
     }
 
     [Fact]
