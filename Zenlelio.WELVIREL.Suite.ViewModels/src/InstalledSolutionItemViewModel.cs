@@ -148,20 +148,21 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         {
             if (string.Equals(e.PropertyName, nameof(ISoftwareDataServiceContract.IsRefreshing), StringComparison.InvariantCulture))
             {
-                // Nothing is refreshed while data is still loading; the UI is updated once, when
-                // IsRefreshing turns false.
+                // The solution data is re-read once, when IsRefreshing turns false; the refreshing
+                // flag and the command states follow every change.
                 if (!_SoftwareDataService.IsRefreshing)
                 {
                     UpdateUI();
-                    OnPropertyChanged(nameof(IInstalledSolutionUiContract.IsRefreshingData));
-
-                    //runs in another lower priority task to ensure that _SoftwareList has changings applied 
-                    _MainThreadService.CheckAccessAndInvokeAsync(() =>
-                    {
-                        ((DelegateCommand)_SetFavoriteCommand).RaiseCanExecuteChanged();
-                        ((DelegateCommand)_CreateShortcutCommand).RaiseCanExecuteChanged();
-                    }, MainThreadPriority.Background);
                 }
+
+                OnPropertyChanged(nameof(IInstalledSolutionUiContract.IsRefreshingData));
+
+                //runs in another lower priority task to ensure that _SoftwareList has changings applied 
+                _MainThreadService.CheckAccessAndInvokeAsync(() =>
+                {
+                    ((DelegateCommand)_SetFavoriteCommand).RaiseCanExecuteChanged();
+                    ((DelegateCommand)_CreateShortcutCommand).RaiseCanExecuteChanged();
+                }, MainThreadPriority.Background);
             }
         }
 
@@ -236,7 +237,7 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         private bool CanCreateShortcut()
         {
             // A shortcut is offered only when no installation is running and the executable exists
-            // on disk. Its CanExecuteChanged is raised when a data refresh ends.
+            // on disk. Its CanExecuteChanged is raised when a data refresh starts or ends.
             return !_SoftwareDataService.IsRefreshing && _SoftwareInstallationService.ActiveInstallation == null && _FileService.Exists(_Solution.PathToExecutable);
         }
 

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
@@ -45,20 +46,24 @@ public class ApplicationsStepTests : IDisposable
     private readonly ISoftware _OfferedSuite = Suite(installed: false, new Version(7, 1));
     private readonly ISoftwareInstallationServiceContract _Installations = Substitute.For<ISoftwareInstallationServiceContract>();
     private readonly IUIMessageBox _Dialog = Substitute.For<IUIMessageBox>();
+    private readonly ISoftwareDataServiceContract _SoftwareData = Substitute.For<ISoftwareDataServiceContract>();
+    private readonly IUIWeakPropertyEventListener _Listener = Substitute.For<IUIWeakPropertyEventListener>();  // every property listener the items make
 
     public ApplicationsStepTests()
     {
         _Installed.IsMinorUpdateAvailable.Returns(true);
-        var softwareData = Substitute.For<ISoftwareDataServiceContract>();
-        softwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
-        softwareData.IsRefreshing.Returns(false);
+        _SoftwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
+        _SoftwareData.IsRefreshing.Returns(false);
+        var listeners = Substitute.For<IUIWeakEventListenerService>();
+        listeners.CreateWeakPropertyEventListener().Returns(_Listener);
         _Installations.ActiveInstallation.Returns((ISoftwareInstallation?)null);
         var dialogs = Substitute.For<ISuiteDialogServiceContract>();
         dialogs.CreateUIMessageBox().Returns(_Dialog);
         var values = new Dictionary<Type, object?>
         {
             [typeof(ILoggerFactory)] = NullLoggerFactory.Instance,
-            [typeof(ISoftwareDataServiceContract)] = softwareData,
+            [typeof(ISoftwareDataServiceContract)] = _SoftwareData,
+            [typeof(IUIWeakEventListenerService)] = listeners,
             [typeof(ISoftwareInstallationServiceContract)] = _Installations,
             [typeof(ISuiteMessageBoxDialogServiceContract)] = dialogs,
             [typeof(ISuiteDialogServiceContract)] = dialogs,
@@ -164,6 +169,19 @@ public class ApplicationsStepTests : IDisposable
         item.DeleteCommand.Execute(null);
 
         _Installed.DidNotReceive().DeleteConfigurationAsync(Arg.Any<ISolutionConfiguration>());
+    }
+
+    [Fact]
+    public void InstalledSolutionReportsTheStartOfADataRefresh()
+    {
+        var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
+        var raised = new List<string?>();
+        solution.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+
+        _SoftwareData.IsRefreshing.Returns(true);
+        _Listener.PropertyChanged += Raise.Event<PropertyChangedEventHandler>(_SoftwareData, new PropertyChangedEventArgs(nameof(ISoftwareDataServiceContract.IsRefreshing)));
+
+        Assert.Contains(nameof(IInstalledSolutionUiContract.IsRefreshingData), raised);
     }
 
     [Fact]
