@@ -84,9 +84,8 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
         }
 
         /// <summary>
-        /// async void: an exception from the adapter is not caught here, and IsRunning would then
-        /// stay true, keeping the command disabled; one from the refresh is logged by
-        /// RefreshMaintenanceStatusAsync.
+        /// async void: an exception from the adapter or the refresh is caught and logged here, and
+        /// IsRunning is reset in every case, so the command is enabled again.
         /// </summary>
         private async void OnCorrectSystemAsync()
         {
@@ -100,38 +99,48 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
             }
 
             IsRunning = true;
-            // ConfigureAwait(false) means the code below may run off the UI thread; only the final
-            // IsRunning reset is dispatched to the main thread.
-            var result = await legacySoftwareAdapter.CorrectMaintenanceSystemAsync(FixOption).ConfigureAwait(false);
-            // A null result counts as a failure and falls through to the generic retry message.
-            if (result != null && result.ResultStatusOk)
+            try
             {
-                _NotificationService.AddNotification(new NotificationData(NotificationType.Info, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), new ResourcesSerializableLocalizationData(LocalizationKey.SYSTEM_STATUS_CORRECTED), false), true);
-            }
-            else
-            {
-                ISerializableLocalizationData resultMessage;
-                // An adapter error message is shown verbatim if present; otherwise the localised
-                // generic message is used.
-                if (string.IsNullOrEmpty(result?.ErrorMessage))
+                // ConfigureAwait(false) means the code below may run off the UI thread; only the
+                // final IsRunning reset is dispatched to the main thread.
+                var result = await legacySoftwareAdapter.CorrectMaintenanceSystemAsync(FixOption).ConfigureAwait(false);
+                // A null result counts as a failure and falls through to the generic retry message.
+                if (result != null && result.ResultStatusOk)
                 {
-                    resultMessage = new ResourcesSerializableLocalizationData(LocalizationKey.ACTION_NOT_COMPLETED__PLEASE_RETRY_OR_CONTACT_ZENLELIO_SUPPORT);
+                    _NotificationService.AddNotification(new NotificationData(NotificationType.Info, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), new ResourcesSerializableLocalizationData(LocalizationKey.SYSTEM_STATUS_CORRECTED), false), true);
                 }
                 else
                 {
-                    resultMessage = new StringSerializableLocalizationData(result.ErrorMessage);
+                    ISerializableLocalizationData resultMessage;
+                    // An adapter error message is shown verbatim if present; otherwise the
+                    // localised generic message is used.
+                    if (string.IsNullOrEmpty(result?.ErrorMessage))
+                    {
+                        resultMessage = new ResourcesSerializableLocalizationData(LocalizationKey.ACTION_NOT_COMPLETED__PLEASE_RETRY_OR_CONTACT_ZENLELIO_SUPPORT);
+                    }
+                    else
+                    {
+                        resultMessage = new StringSerializableLocalizationData(result.ErrorMessage);
+                    }
+
+                    _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Error, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.Maintenance, reason: NotificationReason.CorrectSystemFailed), removeNotificationToastItemAutomatically: true);
                 }
 
-                _NotificationService.AddNotification(new ExtendedNotificationData(NotificationType.Error, new StringSerializableLocalizationData(Name.GetLocalizedAndFormatted(CultureInfo.CurrentCulture)), resultMessage, context: NotificationContext.Maintenance, reason: NotificationReason.CorrectSystemFailed), removeNotificationToastItemAutomatically: true);
+                // The status is refreshed after both success and failure, before the command is
+                // re-enabled.
+                await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
             }
-
-            // The status is refreshed after both success and failure, before the command is
-            // re-enabled.
-            await _InstalledSoftwareItem.RefreshMaintenanceStatusAsync().ConfigureAwait(false);
-            await _MainThreadService.CheckAccessAndInvokeAsync(() =>
+            catch (Exception exception)
             {
-                IsRunning = false;
-            }, MainThreadPriority.Background).ConfigureAwait(false);
+                _Logger.LogError(exception, "Failed to correct the system with fix option {fixOption}", FixOption);
+            }
+            finally
+            {
+                await _MainThreadService.CheckAccessAndInvokeAsync(() =>
+                {
+                    IsRunning = false;
+                }, MainThreadPriority.Background).ConfigureAwait(false);
+            }
         }
 
         /// <summary>
