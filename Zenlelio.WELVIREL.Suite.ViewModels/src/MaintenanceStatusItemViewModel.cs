@@ -120,38 +120,48 @@ namespace Zenlelio.WELVIREL.Suite.ViewModels
 
         /// <summary>
         /// Async void: an exception here, including the one for an unknown fix option, is not
-        /// returned to the caller, and IsPrimaryActionRunning would stay true; one from the
-        /// maintenance status refresh is logged by RefreshMaintenanceStatusAsync.
+        /// returned to the caller but caught and logged, and IsPrimaryActionRunning is reset in
+        /// every case; one from the maintenance status refresh is logged by
+        /// RefreshMaintenanceStatusAsync.
         /// </summary>
         async void OnPrimaryActionAsync()
         {
             IsPrimaryActionRunning = true;
 
-            switch (FixOption)
+            try
             {
-                case MaintenanceFixOption.CheckUpdate:
-                    // switch to applications tab
-                    _InstalledSoftwareItem.SelectedTabIndex = 3;
-                    break;
+                switch (FixOption)
+                {
+                    case MaintenanceFixOption.CheckUpdate:
+                        // switch to applications tab
+                        _InstalledSoftwareItem.SelectedTabIndex = 3;
+                        break;
 
-                case MaintenanceFixOption.ResolveByTool:
-                    // fix with software adapter and refresh maintenance status
-                    await ResolveByToolAsync().ConfigureAwait(false);
-                    break;
+                    case MaintenanceFixOption.ResolveByTool:
+                        // fix with software adapter and refresh maintenance status
+                        await ResolveByToolAsync().ConfigureAwait(false);
+                        break;
 
-                case MaintenanceFixOption.None:
-                    break;
+                    case MaintenanceFixOption.None:
+                        break;
 
-                default:
-                    throw new InvalidOperationException($"Unknown primary action: {FixOption}");
+                    default:
+                        throw new InvalidOperationException($"Unknown primary action: {FixOption}");
+                }
             }
-
-            // Resets the running flag on the UI thread for every handled option, including Manual
-            // and None.
-            await _MainThreadService.CheckAccessAndInvokeAsync(() =>
+            catch (Exception exception)
             {
-                IsPrimaryActionRunning = false;
-            }).ConfigureAwait(false);
+                _Logger.LogError(exception, "Failed to run the primary action {fixOption}", FixOption);
+            }
+            finally
+            {
+                // Resets the running flag on the UI thread for every option, including None, and
+                // after a failure.
+                await _MainThreadService.CheckAccessAndInvokeAsync(() =>
+                {
+                    IsPrimaryActionRunning = false;
+                }).ConfigureAwait(false);
+            }
         }
 
         async Task ResolveByToolAsync()
