@@ -171,8 +171,8 @@ internal abstract class ConfigurationItemViewModelBase : HeaderedViewModel,
 		uiMessageBox.Icon = EUIMessageBoxIcon.WARNING;
 		uiMessageBox.Instruction = ResourcesLocalization.Localize(LocalizationKey.DeletingUserConfigMessageBox_Instruction);
 		uiMessageBox.QuestionText = ResourcesLocalization.Localize(LocalizationKey.DeletingUserConfigMessageBox_Question);
-		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, EUIMessageBoxButtonStandardAction.DEFAULT));
 		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.CANCEL, EUIMessageBoxButtonStandardAction.CANCEL));
+		uiMessageBox.Buttons.Add(new UIMessageBoxButton(EUIMessageBoxButton.YES, EUIMessageBoxButtonStandardAction.DEFAULT));
 		uiMessageBox.ShowDialog();
 
 		return uiMessageBox.Result == EUIMessageBoxResult.YES;
