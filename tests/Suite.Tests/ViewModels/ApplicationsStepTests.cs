@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
@@ -35,7 +36,8 @@ public class ApplicationsStepTests : IDisposable
     [
         typeof(SimpleComponentModelService), typeof(SuiteUpdateCoordinatorService), typeof(InstalledSoftwareBundleItemViewModel),
         typeof(AvailableSolutionItemViewModel), typeof(LicenseButtonsViewModel), typeof(InstallButtonViewModel),
-        typeof(InstalledSolutionItemViewModel), typeof(StartSolutionButtonViewModel)
+        typeof(InstalledSolutionItemViewModel), typeof(StartSolutionButtonViewModel), typeof(ConfigurationItemViewModel),
+        typeof(StartConfigurationButtonViewModel)
     ];
 
     private readonly ISoftware _Installed = Software(installed: true);
@@ -44,22 +46,27 @@ public class ApplicationsStepTests : IDisposable
     private readonly ISoftware _OfferedSuite = Suite(installed: false, new Version(7, 1));
     private readonly ISoftwareInstallationServiceContract _Installations = Substitute.For<ISoftwareInstallationServiceContract>();
     private readonly IUIMessageBox _Dialog = Substitute.For<IUIMessageBox>();
+    private readonly ISoftwareDataServiceContract _SoftwareData = Substitute.For<ISoftwareDataServiceContract>();
+    private readonly IUIWeakPropertyEventListener _Listener = Substitute.For<IUIWeakPropertyEventListener>();  // every property listener the items make
 
     public ApplicationsStepTests()
     {
         _Installed.IsMinorUpdateAvailable.Returns(true);
-        var softwareData = Substitute.For<ISoftwareDataServiceContract>();
-        softwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
-        softwareData.IsRefreshing.Returns(false);
+        _SoftwareData.SoftwareList.Returns(new ThreadSafeObservableCollection<ISoftware>([_Installed, _Available, _InstalledSuite, _OfferedSuite]));
+        _SoftwareData.IsRefreshing.Returns(false);
+        var listeners = Substitute.For<IUIWeakEventListenerService>();
+        listeners.CreateWeakPropertyEventListener().Returns(_Listener);
         _Installations.ActiveInstallation.Returns((ISoftwareInstallation?)null);
-        var dialogs = Substitute.For<ISuiteMessageBoxDialogServiceContract>();
+        var dialogs = Substitute.For<ISuiteDialogServiceContract>();
         dialogs.CreateUIMessageBox().Returns(_Dialog);
         var values = new Dictionary<Type, object?>
         {
             [typeof(ILoggerFactory)] = NullLoggerFactory.Instance,
-            [typeof(ISoftwareDataServiceContract)] = softwareData,
+            [typeof(ISoftwareDataServiceContract)] = _SoftwareData,
+            [typeof(IUIWeakEventListenerService)] = listeners,
             [typeof(ISoftwareInstallationServiceContract)] = _Installations,
             [typeof(ISuiteMessageBoxDialogServiceContract)] = dialogs,
+            [typeof(ISuiteDialogServiceContract)] = dialogs,
             [typeof(ISettingsServiceContract)] = null,
             [typeof(IFileServiceContract)] = null,
             [typeof(IUICursorService)] = Substitute.For<IUICursorService>(),  // exported at run time by the application
@@ -151,6 +158,33 @@ public class ApplicationsStepTests : IDisposable
     }
 
     [Fact]
+    public void ConfigurationIsKeptWhenItsDeleteWarningIsCancelled()
+    {
+        var configuration = Substitute.For<ISolutionConfiguration>();
+        configuration.Software.Returns(_Installed);
+        _Dialog.Result.Returns(EUIMessageBoxResult.CANCEL);
+        var item = (ConfigurationItemViewModel)Services.GetContractedViewModelLazyInitialize<IInstalledConfigurationItemUiContract>()
+            .AddLazyParameter(configuration).AddLazyParameter(false).LazyInitialize();
+
+        item.DeleteCommand.Execute(null);
+
+        _Installed.DidNotReceive().DeleteConfigurationAsync(Arg.Any<ISolutionConfiguration>());
+    }
+
+    [Fact]
+    public void InstalledSolutionReportsTheStartOfADataRefresh()
+    {
+        var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
+        var raised = new List<string?>();
+        solution.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+
+        _SoftwareData.IsRefreshing.Returns(true);
+        _Listener.PropertyChanged += Raise.Event<PropertyChangedEventHandler>(_SoftwareData, new PropertyChangedEventArgs(nameof(ISoftwareDataServiceContract.IsRefreshing)));
+
+        Assert.Contains(nameof(IInstalledSolutionUiContract.IsRefreshingData), raised);
+    }
+
+    [Fact]
     public void InstalledSolutionIsUpdatingWhileItsSoftwareIsInItsDownloadStage()
     {
         var installation = Substitute.For<ISoftwareInstallation>();
@@ -160,6 +194,30 @@ public class ApplicationsStepTests : IDisposable
         _Installations.ActiveInstallation.Returns(installation);
         var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
         Assert.True(solution.IsUpdating);
+    }
+
+    [Fact]
+    public void AvailableSolutionIsUpdatingWhileItsSoftwareIsInstalling()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Inspect");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Installing);
+        _Installations.ActiveInstallation.Returns(installation);
+        var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
+        Assert.True(solution.IsUpdating);
+    }
+
+    [Fact]
+    public void AvailableSolutionIsNotUpdatingWhileAnotherSoftwareOfItsMajorVersionInstalls()
+    {
+        var installation = Substitute.For<ISoftwareInstallation>();
+        installation.SoftwareName.Returns("Measure");
+        installation.InstalledMajorVersion.Returns("2.1");
+        installation.State.Returns(InstallationState.Installing);
+        _Installations.ActiveInstallation.Returns(installation);
+        var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
+        Assert.False(solution.IsUpdating);
     }
 
     [Fact]
