@@ -104,9 +104,8 @@ internal class SuiteUpdateCoordinatorService : NotifyPropertyChanged, ISuiteUpda
         {
             _Logger.LogInformation("ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
             _TelemetryLogger.LogInformation(TelemetryEventIds.OutdatedZqsOnInstallationId, "ZQS Update is required and user starting update of ZQS {version}", validationResult.newSoftwareVersion);
-            // Candidates must equal the minimum required version exactly, so MaxBy only picks
-            // among equal versions; if none matches the result is null despite the null-forgiving
-            // operator.
+            // Candidates must equal the offered suite version exactly, which the validation took
+            // from this list, so MaxBy only picks among equal versions.
             var softwareToUpdate = _SoftwareDataService.SoftwareList.ToArray().Where(s => s.Type == SoftwareType.SuiteAddOn && s.Version == validationResult.newSoftwareVersion).MaxBy(s => s.Version);
             await UpdateSuite(softwareToUpdate!).ConfigureAwait(false);
             // Returns false after starting the update so the original install or uninstall does
