@@ -97,31 +97,13 @@ public class SetupVariableServiceTests
         Assert.Equal("Internet", engine.Variables["UPDATE_SERVER"]);
     }
 
-    private sealed class Bootstrapper : ISuiteSetupBootstrapper
-    {
-#pragma warning disable CS0067
-        public event EventHandler<DetectBeginEventArgs>? DetectBegin;
-        public event EventHandler<DetectCompleteEventArgs>? DetectComplete;
-        public event EventHandler<DetectRelatedBundleEventArgs>? DetectRelatedBundle;
-        public event EventHandler<DetectPackageCompleteEventArgs>? DetectPackageComplete;
-        public event EventHandler<PlanCompleteEventArgs>? PlanComplete;
-        public event EventHandler<ApplyBeginEventArgs>? ApplyBegin;
-        public event EventHandler<ApplyCompleteEventArgs>? ApplyComplete;
-        public event EventHandler<ExecutePackageBeginEventArgs>? ExecutePackageBegin;
-        public event EventHandler<ExecutePackageCompleteEventArgs>? ExecutePackageComplete;
-        public event EventHandler<ExecuteMsiMessageEventArgs>? ExecuteMsiMessage;
-        public event EventHandler<ProgressEventArgs>? Progress;
-#pragma warning restore CS0067
-        public event EventHandler<ErrorEventArgs>? Error;
-        public void RaiseError(ErrorEventArgs e) => Error?.Invoke(this, e);
-    }
-
     [Fact]
     public void AnErrorTheEngineTriesAgainDoesNotEndTheInstallationAsFailed()
     {
+        var bootstrapper = Substitute.For<ISuiteSetupBootstrapper>();
         var model = new SuiteSetupModel
         {
-            Bootstrapper = new Bootstrapper(),
+            Bootstrapper = bootstrapper,
             Engine = new Engine(),
             BootstrapperCommand = new BootstrapperCommand(LaunchAction.Install, Display.Full, BundleScope.PerMachine, string.Empty, 0,
                 ResumeType.None, IntPtr.Zero, RelationType.None, false, null, null, null),
@@ -135,7 +117,7 @@ public class SetupVariableServiceTests
 
         // A proxy that asks for credentials is answered with TryAgain, and the engine downloads again.
         var error = new ErrorEventArgs(ErrorType.HttpProxyAuthentication, 407, "Proxy authentication required", 0, new List<string>(), Result.None);
-        ((Bootstrapper)model.Bootstrapper).RaiseError(error);
+        bootstrapper.Error += Raise.EventWith(bootstrapper, error);
 
         Assert.Equal(Result.TryAgain, error.Result);
         Assert.Equal(SetupState.InProgress, wizard.State);

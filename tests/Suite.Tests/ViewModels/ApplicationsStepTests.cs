@@ -196,28 +196,18 @@ public class ApplicationsStepTests : IDisposable
         Assert.True(solution.IsUpdating);
     }
 
-    [Fact]
-    public void AvailableSolutionIsUpdatingWhileItsSoftwareIsInstalling()
+    [Theory]
+    [InlineData("Inspect", true)]
+    [InlineData("Measure", false)]  // another software of the same major version
+    public void AvailableSolutionIsUpdatingOnlyWhileItsOwnSoftwareIsInstalling(string installing, bool isUpdating)
     {
         var installation = Substitute.For<ISoftwareInstallation>();
-        installation.SoftwareName.Returns("Inspect");
+        installation.SoftwareName.Returns(installing);
         installation.InstalledMajorVersion.Returns("2.1");
         installation.State.Returns(InstallationState.Installing);
         _Installations.ActiveInstallation.Returns(installation);
         var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
-        Assert.True(solution.IsUpdating);
-    }
-
-    [Fact]
-    public void AvailableSolutionIsNotUpdatingWhileAnotherSoftwareOfItsMajorVersionInstalls()
-    {
-        var installation = Substitute.For<ISoftwareInstallation>();
-        installation.SoftwareName.Returns("Measure");
-        installation.InstalledMajorVersion.Returns("2.1");
-        installation.State.Returns(InstallationState.Installing);
-        _Installations.ActiveInstallation.Returns(installation);
-        var solution = Services.GetContractedViewModelLazyInitialize<IAvailableSolutionUiContract>().AddLazyParameter(_Available.Solutions[0]).LazyInitialize();
-        Assert.False(solution.IsUpdating);
+        Assert.Equal(isUpdating, solution.IsUpdating);
     }
 
     [Fact]
