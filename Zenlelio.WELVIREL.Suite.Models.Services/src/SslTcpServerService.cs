@@ -198,7 +198,7 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
 
         private readonly ILogger<SslTcpServerService> _Logger;
         private volatile bool _ServerCanRun = true;
-        private readonly CancellationTokenSource _Cts = new CancellationTokenSource();
+        private CancellationTokenSource _Cts = new CancellationTokenSource();
         private readonly SynchronizedCollection<TcpClient> _TcpClients = new SynchronizedCollection<TcpClient>();
 
         #endregion private fields
@@ -270,6 +270,10 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
         private TaskCompletionSource StartSslTcpServer()
         {
             TaskCompletionSource myTcs = new TaskCompletionSource();
+            // Each start renews the flag and the token that an earlier stop cleared and cancelled;
+            // a stop that comes before the accept loop begins is then kept.
+            _ServerCanRun = true;
+            _Cts = new CancellationTokenSource();
 
             var thread = new Thread(() =>
             {
@@ -329,7 +333,6 @@ namespace Zenlelio.WELVIREL.Suite.Models.Services
                 return;
             }
 
-            _ServerCanRun = true;
             while (_ServerCanRun)
             {
                 try
