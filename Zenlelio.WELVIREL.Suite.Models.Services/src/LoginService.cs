@@ -547,12 +547,12 @@ internal class LoginService : NotifyPropertyChanged, ILoginServiceContract
         _Logger.LogDebug("Start refresh timer {timeUntilNextRefresh}", timeUntilNextRefresh);
         if (_RefreshTimer != null)
         {
-            // Timeout.Infinite as the period makes the timer one-shot. An existing timer is only
-            // rescheduled, and it keeps the loginData state it was created with.
-            _RefreshTimer.Change(timeUntilNextRefresh, Timeout.Infinite);
-            return;
+            // An existing timer is replaced, since it would refresh with the login data it was
+            // created with and not with these newer tokens.
+            _RefreshTimer.Dispose();
         }
 
+        // Timeout.Infinite as the period makes the timer one-shot.
         _RefreshTimer = new Timer(AccessTokenExpiredAsync, loginData, timeUntilNextRefresh, Timeout.Infinite);
     }
 
