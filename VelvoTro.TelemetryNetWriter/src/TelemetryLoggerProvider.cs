@@ -256,10 +256,11 @@ namespace VelvoTro.TelemetryNetWriter
 
                 if (userData != null)
                 {
-                  // A change in personalisation, or no session yet, closes the current file and
-                  // starts a new session. Each file then holds entries of one session, one
-                  // authentication id and one personalisation state only.
+                  // A change in personalisation or authentication id, or no session yet, closes the
+                  // current file and starts a new session. Each file then holds entries of one
+                  // session, one authentication id and one personalisation state only.
                   if( data.IsPersonalized != userData.IsPersonalized || //Create a new file as we have possibly word wasn't personalized previously
+                      !string.Equals(data.AuthenticationId, userData.AuthenticationId, StringComparison.InvariantCulture) ||
                       data.SessionId == Guid.Empty)
                   {
                     // Pending entries are flushed before the close, because CloseOpenedFile clears

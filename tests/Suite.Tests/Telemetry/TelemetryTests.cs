@@ -130,6 +130,21 @@ public class TelemetryTests
     }
 
     [Fact]
+    public void AChangeOfAuthenticationIdStartsANewFileWithTheNewId()
+    {
+        string dir = Write((logger, users) =>
+        {
+            logger.LogInformation("First");
+            Thread.Sleep(20);
+            lock (users) users.Add(new AuthenticatedUserData(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "b@example.com", true));
+            Thread.Sleep(20);
+            logger.LogInformation("Second");
+        }, new AuthenticatedUserData(0, "a@example.com", true));
+
+        Assert.Equal(new[] { "a@example.com", "b@example.com" }, Read(dir).Select(file => (string)file["Logs"]![0]!["AuthenticatedUserId"]).Order());
+    }
+
+    [Fact]
     public void WithoutUserDataTheFallbackKeepsEveryEntryOfABatch()
     {
         // 20 ms apart, the three entries give at least one batch of two timestamps, however the
