@@ -181,8 +181,8 @@ namespace VelvoTro.TelemetryNetWriter
 
     private IDisposable BeginScope(string categoryName, IScopeData scope)
     {
-      // Scopes are pushed onto the logger's stack even when null is returned here, so their state
-      // is still attached to log entries.
+      // The logger pushes a scope onto its stack only when it is returned here, since a null
+      // scope is never disposed and so never popped.
       return IsDisposed || LogLevel == LogLevel.None ? null : scope;
     }
 
@@ -424,9 +424,10 @@ namespace VelvoTro.TelemetryNetWriter
       public IDisposable BeginScope<TState>(TState state)
       {
         IScopeData scope = ScopeData.Create(this, state);
-        _ScopeStack.Push(scope);
+        IDisposable result = _Parent.BeginScope(_CategoryName, scope);
+        if (result != null) _ScopeStack.Push(scope);
 
-        return _Parent.BeginScope(_CategoryName, scope);
+        return result;
       }
 
       public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)

@@ -145,6 +145,20 @@ public class TelemetryTests
     }
 
     [Fact]
+    public void AScopeBegunWhileTheLevelIsNoneIsNotAttachedToLaterEntries()
+    {
+        string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
+        var provider = new TelemetryLoggerProvider(dir, TelemetryLoggerProvider.MIN_LOGS_SIZE, _AppId, "1.2.3", null, null, LogLevel.None);
+        ILogger logger = provider.CreateLogger("Category");
+        using (logger.BeginScope("Ended")) { }
+        provider.LogLevel = LogLevel.Information;
+        logger.LogInformation("After the scope");
+        provider.Dispose();
+
+        Assert.Equal(JTokenType.Null, Read(dir).Single()["Logs"]![0]!["Scope"]!.Type);
+    }
+
+    [Fact]
     public void WithoutUserDataTheFallbackKeepsEveryEntryOfABatch()
     {
         // 20 ms apart, the three entries give at least one batch of two timestamps, however the
