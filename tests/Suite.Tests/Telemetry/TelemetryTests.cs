@@ -130,6 +130,35 @@ public class TelemetryTests
     }
 
     [Fact]
+    public void AChangeOfAuthenticationIdStartsANewFileWithTheNewId()
+    {
+        string dir = Write((logger, users) =>
+        {
+            logger.LogInformation("First");
+            Thread.Sleep(20);
+            lock (users) users.Add(new AuthenticatedUserData(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "b@example.com", true));
+            Thread.Sleep(20);
+            logger.LogInformation("Second");
+        }, new AuthenticatedUserData(0, "a@example.com", true));
+
+        Assert.Equal(new[] { "a@example.com", "b@example.com" }, Read(dir).Select(file => (string)file["Logs"]![0]!["AuthenticatedUserId"]).Order());
+    }
+
+    [Fact]
+    public void AScopeBegunWhileTheLevelIsNoneIsNotAttachedToLaterEntries()
+    {
+        string dir = Directory.CreateTempSubdirectory("telemetry").FullName;
+        var provider = new TelemetryLoggerProvider(dir, TelemetryLoggerProvider.MIN_LOGS_SIZE, _AppId, "1.2.3", null, null, LogLevel.None);
+        ILogger logger = provider.CreateLogger("Category");
+        using (logger.BeginScope("Ended")) { }
+        provider.LogLevel = LogLevel.Information;
+        logger.LogInformation("After the scope");
+        provider.Dispose();
+
+        Assert.Equal(JTokenType.Null, Read(dir).Single()["Logs"]![0]!["Scope"]!.Type);
+    }
+
+    [Fact]
     public void WithoutUserDataTheFallbackKeepsEveryEntryOfABatch()
     {
         // 20 ms apart, the three entries give at least one batch of two timestamps, however the
