@@ -126,7 +126,8 @@ internal abstract class ConfigurationItemViewModelBase : HeaderedViewModel,
 		// Nothing is deleted unless the warning dialog reports confirmation.
 		if( !ShowDeleteConfigWarningMessageBox() ) return;
 
-		if( !await Configuration.Software.DeleteConfigurationAsync(Configuration).ConfigureAwait(false) )
+		// ConfigureAwait(true) resumes on the UI thread, which the error dialog below needs.
+		if( !await Configuration.Software.DeleteConfigurationAsync(Configuration).ConfigureAwait(true) )
 		{
 			ShowDeleteErrorMessageBox();
 		}

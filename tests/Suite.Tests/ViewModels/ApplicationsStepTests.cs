@@ -172,6 +172,41 @@ public class ApplicationsStepTests : IDisposable
     }
 
     [Fact]
+    public void DeleteErrorIsShownOnTheContextTheDeleteStartedOn()
+    {
+        var configuration = Substitute.For<ISolutionConfiguration>();
+        configuration.Software.Returns(_Installed);
+        var deleted = new TaskCompletionSource<bool>();
+        _Installed.DeleteConfigurationAsync(configuration).Returns(deleted.Task);
+        _Dialog.Result.Returns(EUIMessageBoxResult.YES);
+        var shownOn = new List<SynchronizationContext?>();
+        _Dialog.When(dialog => dialog.ShowDialog()).Do(_ => shownOn.Add(SynchronizationContext.Current));
+        var item = (ConfigurationItemViewModel)Services.GetContractedViewModelLazyInitialize<IInstalledConfigurationItemUiContract>()
+            .AddLazyParameter(configuration).AddLazyParameter(false).LazyInitialize();
+        var ui = new InlineContext();
+        var previous = SynchronizationContext.Current;
+
+        SynchronizationContext.SetSynchronizationContext(ui);
+        item.DeleteCommand.Execute(null);
+        SynchronizationContext.SetSynchronizationContext(previous);
+        deleted.SetResult(false);  // the delete fails later, off the context it started on
+
+        Assert.Equal(new SynchronizationContext?[] { ui, ui }, shownOn);  // the warning, then the error
+    }
+
+    // Stands in for the UI thread's context: a callback posted to it runs at once, with it as the current context.
+    private sealed class InlineContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback callback, object? state)
+        {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            callback(state);
+            SetSynchronizationContext(previous);
+        }
+    }
+
+    [Fact]
     public void InstalledSolutionReportsTheStartOfADataRefresh()
     {
         var solution = Services.GetContractedViewModelLazyInitialize<IInstalledSolutionUiContract>().AddLazyParameter(_Installed.Solutions[0]).LazyInitialize();
