@@ -72,10 +72,10 @@ internal class RegionNavigationService : IRegionNavigationServiceContract
     {
         // ContinueWith runs even if the first navigation faults or is cancelled, so the second
         // step is attempted regardless of that outcome.
-        await this.ActivateAsync("\\AllApplications\\AvailableApplications").ContinueWith((_) =>
+        var (isInvoked, navigation) = await this.ActivateAsync("\\AllApplications\\AvailableApplications").ContinueWith((_) =>
         {
-            // The continuation returns the InvokeAsync task, but the awaited ContinueWith task
-            // completes when that inner task is returned, not when the second navigation finishes.
+            // The continuation returns the InvokeAsync task, which Unwrap awaits. Its result holds the
+            // second navigation's task, awaited below, so this task ends with it and carries its faults.
             return _MainThreadService.InvokeAsync(async () =>
             {
                 // The specific software path is built from the name and major version and is
@@ -83,6 +83,12 @@ internal class RegionNavigationService : IRegionNavigationServiceContract
                 var path = RegionConstants.CreateAvailableSoftwarePath(softwareName, softwareMajorVersion);
                 await this.ActivateAsync(path).ConfigureAwait(false);
             }, MainThreadPriority.Background);
-        }).ConfigureAwait(false);
+        }).Unwrap().ConfigureAwait(false);
+
+        // Without a main thread to invoke there is no second navigation to wait for.
+        if (isInvoked)
+        {
+            await navigation.ConfigureAwait(false);
+        }
     }
 }
