@@ -233,8 +233,8 @@ namespace Zenlelio.WELVIREL.Suite.Data
 
         /// <summary>
         /// A section runs from the first line containing the header up to the first line with fewer
-        /// than two tokens; a later line containing the header starts collecting again. Only the
-        /// first two tokens of each line are kept.
+        /// than two tokens; a later line containing the header starts collecting again. Tokens are
+        /// split at blanks, equals signs and quotes, and only the first two of each line are kept.
         /// </summary>
         internal IReadOnlyList<(string Name, string Info)> ParseIndexStringBySection(string content, string section, string[]? entriesToIgnore = null)
         {
@@ -263,7 +263,7 @@ namespace Zenlelio.WELVIREL.Suite.Data
                     {
                         // Blank lines and lone tokens end the section, which is how the next
                         // header or an empty line closes it.
-                        var values = line.Split([' ', '\t'], StringSplitOptions.RemoveEmptyEntries);
+                        var values = line.Split([' ', '\t', '=', '"'], StringSplitOptions.RemoveEmptyEntries);
                         if (values.Length < 2)
                         {
                             parse = false;

@@ -143,6 +143,22 @@ public sealed class CataloguePipelineTests : IDisposable
         Assert.Equal(["Inspect_7.json", "InstallGigE_2.json", "Inspect_8.json", "ConnectedQualityToolsInstaller_2.json"], index);
     }
 
+    [Fact]
+    public void LegacyIndexFileWithSpacedEqualsSignsAndQuotedValuesGivesItsValues()
+    {
+        var content = string.Join(Environment.NewLine,
+            "[Update]", "Version = \"DALNETRO_Suite_8.0_202510311418\"", "VersionString = \"8.0\"", "Revision = \"62549\"", "ReleaseNotesURL = \"gomsuite/8.0/changelog_000.htm\"", "",
+            "[3rdparty]", "gigedriver = \"GigE\"", "",
+            "[SHA256SUM]", "Setup.exe = \"ab12\"", "GigE_Driver.exe = \"cd34\"", "",
+            "[MinimalVersion]", "runtime = \"8.0.14\"", "[CurrentVersion]", "runtime = \"8.0.20\"");
+
+        var data = new LegacyIndexInfoParser(NullLoggerFactory.Instance).Parse(content)!;
+
+        Assert.Equal(("8.0", "8.0.0.202510311418.62549", "gomsuite/8.0/changelog_000.htm"), (data.MajorVersion, data.Version, data.ReleaseNotesPath));
+        Assert.Equal([("Setup.exe", "ab12", false), ("GigE_Driver.exe", "cd34", true)], data.InstallationFiles);
+        Assert.Equal([("runtime", "8.0.14", "8.0.20")], data.Dependencies);
+    }
+
     // The program's acquire and stream provider stages open files through IFileServiceContract,
     // which carries a WPF type; these two stand in for them on the test's folder, also under the
     // contracts of the program's own stages on local files.
