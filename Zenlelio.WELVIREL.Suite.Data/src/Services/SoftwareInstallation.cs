@@ -242,7 +242,6 @@ namespace Zenlelio.WELVIREL.Suite.Data.Services
                     // CompletedCanled stops the loop at once and returns its own result.
                     if (State == InstallationState.CompletedCanled)
                     {
-                        State = InstallationState.Failed;
                         return result;
                     }
 
