@@ -393,7 +393,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                     // maximum. A null conversion result is returned as is.
                     var minRowHeight = EUIRowHeightToDoubleConverter.Instance.Convert(rowHeightMode, typeof(EUIRowHeightMode), theUsedHeight, null);
 
-                    if (minRowHeight == null || !((double)minRowHeight < maxRowHeight))
+                    if (minRowHeight == null || !((double)minRowHeight > maxRowHeight))
                     {
                         return minRowHeight;
                     }
