@@ -63,8 +63,13 @@ namespace Zenlelio.WELVIREL.UI.Windows.Controls
                         {
                             // The path of each supplied binding is overwritten, so callers only
                             // set Source or ElementName. The binding objects in the collection are
-                            // changed in place.
-                            targetBinding.Path = new PropertyPath(System.Windows.Controls.Validation.HasErrorProperty);
+                            // changed in place, once: a binding already used is sealed and keeps
+                            // the path set on its first use, e.g. when a shared style applies the
+                            // same list again.
+                            if (targetBinding.Path?.PathParameters.FirstOrDefault() != System.Windows.Controls.Validation.HasErrorProperty)
+                            {
+                                targetBinding.Path = new PropertyPath(System.Windows.Controls.Validation.HasErrorProperty);
+                            }
                             binding.Bindings.Add(targetBinding);
                         }
                         // SetBinding replaces whatever binding is already on HasError, so the last
