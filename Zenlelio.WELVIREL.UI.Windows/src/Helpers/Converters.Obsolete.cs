@@ -197,7 +197,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
       public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
       {
         string s = value as string;
-        // A value that is not a string, including null, leaves the target unchanged.
+        // A null value clears the target; any other value that is not a string leaves it
+        // unchanged.
         if (s != null)
         {
           // Only a CR LF pair ends the first line. A lone LF or CR does not split the text.
@@ -213,7 +214,7 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
         }
 
         // All value objects must have been carried to the TargetType parameter.
-        return Binding.DoNothing;
+        return value == null ? null : Binding.DoNothing;
       }
 
       //----------------------------------------------------------------

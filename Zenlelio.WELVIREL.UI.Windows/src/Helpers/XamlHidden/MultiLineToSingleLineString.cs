@@ -44,8 +44,8 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers.XamlHidden
                     // For example, "ab\r\ncd" gives "ab", and an empty string stays empty.
                     return (pos < 0) ? str : str.Substring(0, pos);
                 }
-                // A non-string value, including null, leaves the target unchanged.
-                return Binding.DoNothing;
+                // A null value clears the target; any other non-string value leaves it unchanged.
+                return value == null ? null : Binding.DoNothing;
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
