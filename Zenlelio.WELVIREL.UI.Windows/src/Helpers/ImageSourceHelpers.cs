@@ -62,8 +62,9 @@ namespace Zenlelio.WELVIREL.UI.Windows.Helpers
             // The control will be wrapped into another one to correctly resize and draw it
             var viewBox = new Viewbox { Child = element };
 
-            // The wrapper is measured and arranged at the element's current render size, so an
-            // element that was never laid out keeps a zero size.
+            // The wrapper is measured and arranged at the element's current render size (callers
+            // set it first), and scales the element, which the Viewbox lays out at its own
+            // desired size, to fit it.
             viewBox.Measure(element.RenderSize);
             viewBox.Arrange(new Rect(0, 0, element.RenderSize.Width, element.RenderSize.Height));
             viewBox.UpdateLayout();
